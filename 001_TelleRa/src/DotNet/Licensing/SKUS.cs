@@ -1,0 +1,15 @@
+namespace TelleRa.DotNet.Licensing
+{
+	/// <summary>
+	/// Used to check for licensing.
+	/// </summary>
+	public class SKUS
+	{
+		/// <summary>
+		/// Empty Constructor.
+		/// </summary>
+		public SKUS()
+		{
+        }
+    }
+}

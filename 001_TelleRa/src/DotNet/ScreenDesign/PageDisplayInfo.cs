@@ -1,0 +1,59 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace TelleRa.DotNet.ScreenDesign
+{
+	/// <summary>
+	/// The pointer is internal for use elsewhere in the assembly. After DeleteObject it is zero,
+	/// and any further call skips the release.
+	/// </summary>
+	public class PageDisplayInfo : IDisposable
+	{
+		//Private Functions
+		unsafe private void CleanUp()
+		{
+			DeleteObject();
+		}
+
+		unsafe private void DeleteObject()
+		{
+			if (pageDisplayInfo != (TelleRa.ScreenDesign.PageDisplayInfo*)0)
+			{
+				TelleRa.ScreenDesign.PageDisplayInfo* tmp;
+				tmp = pageDisplayInfo;
+				NativeMethods.PageDisplayInfo_delete(tmp);
+				NativeMethods.Delete(tmp);
+				// The field is cleared only after both native calls, so a repeated DeleteObject
+				// does nothing.
+				pageDisplayInfo = (TelleRa.ScreenDesign.PageDisplayInfo*)0;
+			}
+		}
+
+		//members
+		internal unsafe TelleRa.ScreenDesign.PageDisplayInfo* pageDisplayInfo;
+
+		//Protected Members
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
+		{
+			if (disposing)
+			{
+				//Dispose of Managed resources
+				CleanUp();
+			}
+			else
+			{
+				//Finalize Here
+				DeleteObject();
+			}
+		}
+
+		//Public Functions
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace TelleRa.DotNet.ScreenDesign
+{
+	/// <summary>
+	/// The pointer is internal for use elsewhere in the assembly. It is zero after disposal, which
+	/// makes later DeleteObject calls no-ops.
+	/// </summary>
+	public class StepDisplayInfo : IDisposable
+	{
+		//Private Functions
+		unsafe private void CleanUp()
+		{
+			DeleteObject();
+		}
+
+		unsafe private void DeleteObject()
+		{
+			if (stepDisplayInfo != (TelleRa.ScreenDesign.StepDisplayInfo*)0)
+			{
+				TelleRa.ScreenDesign.StepDisplayInfo* tmp;
+				tmp = stepDisplayInfo;
+				NativeMethods.StepDisplayInfo_delete(tmp);
+				NativeMethods.Delete(tmp);
+				// Resetting to zero guards against a second release on a repeated Dispose.
+				stepDisplayInfo = (TelleRa.ScreenDesign.StepDisplayInfo*)0;
+			}
+		}
+
+		//members
+		internal unsafe TelleRa.ScreenDesign.StepDisplayInfo* stepDisplayInfo;
+
+		//Protected Members
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
+		{
+			if (disposing)
+			{
+				//Dispose of Managed resources
+				CleanUp();
+			}
+			else
+			{
+				//Finalize Here
+				DeleteObject();
+			}
+		}
+
+		//Public Functions
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

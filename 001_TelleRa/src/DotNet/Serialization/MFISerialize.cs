@@ -1,0 +1,4 @@
+namespace TelleRa.DotNet.Serialization
+{
+	using TelleRa.Serialization;
+}

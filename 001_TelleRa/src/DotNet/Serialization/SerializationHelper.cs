@@ -1,0 +1,6 @@
+using TelleRa.DotNet.Database;
+
+namespace TelleRa.DotNet.Serialization
+{
+	using TelleRa.Serialization;
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using System.Runtime.InteropServices;
+
+
+namespace TelleRa.DotNet.Controls
+{
+    /// <summary>
+    /// Functionality is added over the normal RichTextBox.
+    /// </summary>
+    public class RichTextBox5 : RichTextBox
+    {
+        [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+        private static extern IntPtr LoadLibrary(string lpFileName);
+
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                // Use the RichEdit 5.0 window class when msftedit.dll can be loaded.
+                if (LoadLibrary("msftedit.dll") != IntPtr.Zero)
+                {
+                    cp.ClassName = "RICHEDIT50W";
+                }
+                return cp;
+            }
+        }
+    }
+}
