@@ -442,5 +442,50 @@ namespace TelleRa.Database
         /// </summary>
         [global::System.ComponentModel.Description("Anonymous User Account")]
         AnonymousUser = 10,
+        /// <summary>
+        /// Shared login of a thin client server's concurrent login pool
+        /// </summary>
+        [global::System.ComponentModel.Description("Concurrent Login")]
+        ConcurrentLogin = 11,
+    }
+    /// <summary>
+    /// Opaque native values that the wrappers only point at; their managed state lives on the
+    /// wrapper classes in TelleRa.DotNet.Database.
+    /// </summary>
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct DBConnection
+    {
+        private long __fields;
+    }
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct ColumnInfo
+    {
+        private long __fields;
+    }
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct ColumnEntry
+    {
+        private long __fields;
+    }
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct ColumnDefinition
+    {
+        private long __fields;
+    }
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct IndexDefinition
+    {
+        private long __fields;
+    }
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct ExternalDBConnectionInfo
+    {
+        private long __fields;
     }
 }

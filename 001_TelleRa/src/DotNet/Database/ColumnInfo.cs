@@ -16,5 +16,100 @@ namespace TelleRa.DotNet.Database
 			this.columnInfo = ColumnInfo;
 			this.parentObject = ParentObject;
 		}
+
+		private string columnName;
+		private ColumnDataType dataType;
+		private int dataSize;
+
+		/// <summary>
+		/// A column read from its table: the type and size come from the declared SQLite type,
+		/// e.g. VARCHAR(255) is a string of 255.
+		/// </summary>
+		internal ColumnInfo(string ColumnName, string DeclaredType, ObjectInfo ParentObject)
+		{
+			this.columnName = ColumnName;
+			this.parentObject = ParentObject;
+			string type = DeclaredType == null ? "" : DeclaredType.ToUpperInvariant();
+			if (type.Contains("SMALLINT"))
+				dataType = ColumnDataType.MF_SmallInteger;
+			else if (type.Contains("INT"))
+				dataType = ColumnDataType.MF_Integer;
+			else if (type.Contains("BOOL"))
+				dataType = ColumnDataType.MF_Boolean;
+			else if (type.Contains("DATE") || type.Contains("TIME"))
+				dataType = ColumnDataType.MF_DateTime;
+			else if (type.Contains("CURRENCY") || type.Contains("MONEY"))
+				dataType = ColumnDataType.MF_Currency;
+			else if (type.Contains("REAL") || type.Contains("DOUB") || type.Contains("FLOA") || type.Contains("DEC") || type.Contains("NUM"))
+				dataType = ColumnDataType.MF_Double;
+			else if (type.Contains("CHAR"))
+				dataType = ColumnDataType.MF_String;
+			else if (type.Contains("TEXT") || type.Contains("CLOB"))
+				dataType = ColumnDataType.MF_Text;
+			else
+				dataType = ColumnDataType.MF_BlobData;
+			int open = type.IndexOf('(');
+			if (open >= 0 && type.IndexOf(')') > open)
+				int.TryParse(type.Substring(open + 1, type.IndexOf(')') - open - 1), out dataSize);
+		}
+
+		public string ColumnName
+		{
+			get { return columnName; }
+		}
+
+		public string DisplayName
+		{
+			get { return columnName; }
+		}
+
+		public ColumnDataType DataType
+		{
+			get { return dataType; }
+		}
+
+		public int DataSize
+		{
+			get { return dataSize; }
+		}
+
+		public ObjectInfo ParentObject
+		{
+			get { return parentObject; }
+		}
+
+		/// <summary>
+		/// ID and the record columns that DBConnection sets on every insert, update and delete.
+		/// </summary>
+		public bool IsSystemField
+		{
+			get
+			{
+				switch (columnName.ToUpperInvariant())
+				{
+					case "ID":
+					case "CREATE_DATE":
+					case "LAST_UPDATE":
+					case "CREATED_BY":
+					case "LAST_UPDATED_BY":
+					case "DELETED_BY":
+						return true;
+				}
+				return false;
+			}
+		}
+
+		public bool ReadOnly
+		{
+			get { return IsSystemField; }
+		}
+
+		/// <summary>
+		/// Every column but the record stamps is shown; ID stays visible.
+		/// </summary>
+		public bool Visible
+		{
+			get { return !IsSystemField || columnName.ToUpperInvariant() == "ID"; }
+		}
 	}
 }

@@ -8,6 +8,18 @@ namespace TelleRa.DotNet.Database
 	{
 		unsafe internal TelleRa.Database.SQLiteConnection* sqlConn;
 
+		/// <summary>
+		/// Releases the connection block; a second call finds it null and does nothing.
+		/// </summary>
+		unsafe public void Close()
+		{
+			if (sqlConn != (TelleRa.Database.SQLiteConnection*)0)
+			{
+				NativeMethods.Delete(sqlConn);
+				sqlConn = (TelleRa.Database.SQLiteConnection*)0;
+			}
+		}
+
 		//Private Functions
 		private void CleanUp()
 		{

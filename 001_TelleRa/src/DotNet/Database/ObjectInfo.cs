@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
@@ -13,6 +14,95 @@ namespace TelleRa.DotNet.Database
 		/// This holds the byte count reported to the GC, so the same amount can be removed later.
 		/// </summary>
 		private Int64 nativeMemoryUsed;
+
+		private long id;
+		private string objectName;
+		private List<ColumnInfo> columns;
+
+		/// <summary>
+		/// A table of the database with the columns read from it.
+		/// </summary>
+		internal ObjectInfo(DBConnection Connection, long ID, string ObjectName)
+		{
+			id = ID;
+			objectName = ObjectName;
+			columns = new List<ColumnInfo>();
+			MFRecords records = Connection.ExecuteReader("PRAGMA table_info(" + ObjectName + ")").GetAsRecords();
+			for (int i = 0; i < records.RecordCount; i++)
+				columns.Add(new ColumnInfo(records[i].GetString("name"), records[i].GetString("type"), this));
+		}
+
+		public long ID
+		{
+			get { return id; }
+		}
+
+		public string ObjectName
+		{
+			get { return objectName; }
+		}
+
+		public string DisplayName
+		{
+			get { return objectName; }
+		}
+
+		public string Description
+		{
+			get { return ""; }
+		}
+
+		/// <summary>
+		/// The column that names an item: NAME where the table has one, else ID.
+		/// </summary>
+		public string ItemNameAttributeName
+		{
+			get { return HasColumn("NAME") ? "NAME" : "ID"; }
+		}
+
+		public bool Synchronize
+		{
+			get { return true; }
+		}
+
+		public bool UsesGUIDPrimaryKey
+		{
+			get { return false; }
+		}
+
+		public int ColumnCount
+		{
+			get { return columns.Count; }
+		}
+
+		public ColumnInfo this[int Index]
+		{
+			get { return columns[Index]; }
+		}
+
+		public ColumnInfo this[string ColumnName]
+		{
+			get
+			{
+				foreach (ColumnInfo column in columns)
+					if (string.Compare(column.ColumnName, ColumnName, true) == 0)
+						return column;
+				throw new IndexOutOfRangeException("The object \"" + objectName + "\" has no column \"" + ColumnName + "\".");
+			}
+		}
+
+		public bool HasColumn(string ColumnName)
+		{
+			foreach (ColumnInfo column in columns)
+				if (string.Compare(column.ColumnName, ColumnName, true) == 0)
+					return true;
+			return false;
+		}
+
+		public override string ToString()
+		{
+			return DisplayName;
+		}
 
 		//Private Functions
 		private void CleanUp()

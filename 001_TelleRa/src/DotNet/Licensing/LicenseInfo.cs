@@ -41,6 +41,92 @@ namespace TelleRa.DotNet.Licensing
 			// DBConnection must stay reachable until the native call that used its pointer has
 			// returned.
 			GC.KeepAlive(DBConnection);
+			licenseKey = Convert.ToString(DBConnection.GetConfigValue("MF_LICENSE_KEY", "", true));
+		}
+
+		/// <summary>
+		/// The licence key stored in the database ("" when none is stored). This build knows no
+		/// key format, so a key grants no feature: unlicensed, every gate below refuses.
+		/// </summary>
+		private string licenseKey = "";
+
+		public string LicenseKey
+		{
+			get { return licenseKey; }
+		}
+
+		public bool IsFeatureAvailable(string SKU)
+		{
+			return GetSKUInstanceCount(SKU) > 0;
+		}
+
+		public int GetSKUInstanceCount(string SKU)
+		{
+			return 0;
+		}
+
+		public bool IsSubscriptionLicense
+		{
+			get { return false; }
+		}
+
+		/// <summary>
+		/// Checks the subscription held by the licence; there is none, so it does not validate.
+		/// </summary>
+		public bool ValidateSubscription(TelleRa.Licensing.SubscriptionValidationReason Reason, DBConnection Connection,
+			ref bool IsLicenseDataLoaded, bool AllowGracePeriod, bool IsServer)
+		{
+			IsLicenseDataLoaded = true;
+			return IsSubscriptionLicense;
+		}
+
+		/// <summary>
+		/// The number of unique apps the licence allows deployed across the active projects.
+		/// </summary>
+		public long DeployedAppLimitCount
+		{
+			get { return GetSKUInstanceCount(SKUS.DeployedApps); }
+		}
+
+		/// <summary>
+		/// True when the apps of the other active projects and LibraryTaskIDs stay within the
+		/// deployed app limit.
+		/// </summary>
+		public bool CanSaveProject(DBConnection Connection, long ProjectID, System.Collections.Generic.List<long> LibraryTaskIDs)
+		{
+			System.Collections.Generic.List<long> apps = GetActiveProjectApps(Connection, ProjectID);
+			foreach (long app in LibraryTaskIDs)
+				if (!apps.Contains(app))
+					apps.Add(app);
+			return apps.Count <= DeployedAppLimitCount;
+		}
+
+		/// <summary>
+		/// True when activating the project keeps the unique apps of all active projects within
+		/// the deployed app limit.
+		/// </summary>
+		public bool CanActivateProject(DBConnection Connection, long ProjectID)
+		{
+			System.Collections.Generic.List<long> apps = GetActiveProjectApps(Connection, ProjectID);
+			MFDBValues values = new MFDBValues();
+			values.AddInt64(ProjectID, "PROJECTID");
+			MFRecords records = Connection.ExecuteReader("SELECT DISTINCT LIBRARYTASKID FROM MF_SCHEDULED_TASK WHERE DELETED_BY<0 AND PROJECTID=?", values).GetAsRecords();
+			for (int i = 0; i < records.RecordCount; i++)
+				if (!apps.Contains(records[i].GetInt64("LIBRARYTASKID")))
+					apps.Add(records[i].GetInt64("LIBRARYTASKID"));
+			return apps.Count <= DeployedAppLimitCount;
+		}
+
+		private static System.Collections.Generic.List<long> GetActiveProjectApps(DBConnection Connection, long ExceptProjectID)
+		{
+			System.Collections.Generic.List<long> apps = new System.Collections.Generic.List<long>();
+			MFDBValues values = new MFDBValues();
+			values.AddInt64(ExceptProjectID, "ID");
+			MFRecords records = Connection.ExecuteReader("SELECT DISTINCT LIBRARYTASKID FROM MF_SCHEDULED_TASK WHERE DELETED_BY<0 AND PROJECTID IN " +
+				"(SELECT ID FROM MF_SCHEDULED_PROJECT WHERE DELETED_BY<0 AND STATUS=1 AND ID<>?)", values).GetAsRecords();
+			for (int i = 0; i < records.RecordCount; i++)
+				apps.Add(records[i].GetInt64("LIBRARYTASKID"));
+			return apps;
 		}
 
 		/// <summary>

@@ -11,5 +11,15 @@ namespace TelleRa.DotNet.Licensing
 		public SKUS()
 		{
         }
+
+		public const string AdvancedWorkflowPack = "AdvancedWorkflowPack";
+		public const string GPSTracking = "GPSTracking";
+		public const string ServerMachineLicense = "ServerMachineLicense";
+		public const string ThinClientServerMachineLicense = "ThinClientServerMachineLicense";
+		public const string NoAuthoringServer = "NoAuthoringServer";
+		/// <summary>
+		/// Unique apps deployed across the active projects.
+		/// </summary>
+		public const string DeployedApps = "DeployedApps";
     }
 }
