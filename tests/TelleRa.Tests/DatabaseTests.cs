@@ -89,6 +89,18 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void UserPreferencesSavedOnClose()
+		{
+			using (DBConnection connection = Open("secret"))
+				connection.UserPreferences.SetSetting("SelectedThemeIndex", 3);
+			using (DBConnection connection = Open("secret"))
+			{
+				Assert.Equal(3, connection.UserPreferences.GetSetting<int>("SelectedThemeIndex", 0));
+				Assert.False(connection.SystemPreferences.HasSetting("SelectedThemeIndex"));
+			}
+		}
+
+		[Fact]
 		public void UnlicensedGateRefused()
 		{
 			using (DBConnection connection = Open("secret"))

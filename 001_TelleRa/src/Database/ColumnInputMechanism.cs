@@ -29,6 +29,18 @@ namespace TelleRa.Database
         CheckBox = 5,
         //#EnumValue FileAttachment : "File Attachment"
         [ Description("File Attachment")]
-		FileAttachment=6
+		FileAttachment=6,
+        //#EnumValue MultipleChoiceBox : "Multiple Choice Box"
+        [ Description("Multiple Choice Box")]
+		MultipleChoiceBox=7,
+        //#EnumValue PrinterList : "Printer List"
+        [ Description("Printer List")]
+		PrinterList=8,
+        //#EnumValue PrinterListCaption : "Printer List Caption"
+        [ Description("Printer List Caption")]
+		PrinterListCaption=9,
+        //#EnumValue RevealButton : "Reveal Button"
+        [ Description("Reveal Button")]
+		RevealButton=10
 	}
 }

@@ -273,6 +273,26 @@ namespace TelleRa.Database
         [global::System.ComponentModel.Description("Licensing Component")]
         Licensing,
         /// <summary>
+        /// Implicit value 6.
+        /// </summary>
+        [global::System.ComponentModel.Description("Server")]
+        Server,
+        /// <summary>
+        /// Implicit value 7.
+        /// </summary>
+        [global::System.ComponentModel.Description("Project Manager")]
+        ProjectManager,
+        /// <summary>
+        /// Implicit value 8.
+        /// </summary>
+        [global::System.ComponentModel.Description("Unknown")]
+        Unknown,
+        /// <summary>
+        /// Implicit value 9.
+        /// </summary>
+        [global::System.ComponentModel.Description("Not Applicable")]
+        NA,
+        /// <summary>
         /// Fixed at 999 so that new sources can be added before it without changing its value.
         /// </summary>
         [global::System.ComponentModel.Description("Other Component")]
@@ -416,6 +436,14 @@ namespace TelleRa.Database
         /// Client device background operation
         /// </summary>
         Background = 2,
+        /// <summary>
+        /// Deployment started on demand, e.g. from a published package
+        /// </summary>
+        OnDemandDeployment = 3,
+        /// <summary>
+        /// Comparison project, never processed for data
+        /// </summary>
+        Comparison = 4,
     }
     /// <summary>
     /// User role type for: Mobile Worker, Administrator

@@ -26,4 +26,13 @@ namespace TelleRa.Licensing
         /// </summary>
         private long __fields;
     }
+    /// <summary>
+    /// Opaque native value the subscription validation request points at.
+    /// </summary>
+    [global::System.Runtime.InteropServices.StructLayout(global::System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    [global::System.Runtime.CompilerServices.NativeCppClass]
+    internal struct SubscriptionValidationRequest
+    {
+        private long __fields;
+    }
 }

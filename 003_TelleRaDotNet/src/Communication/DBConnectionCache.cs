@@ -8,7 +8,7 @@ namespace TelleRa.DotNet.Communication
 	public class DBConnectionCache
 	{
 		private static int maxConnections = 10;
-		private static TelleRa.Database.DBType dbType = TelleRa.Database.DBType.OLEDB;
+		private static TelleRa.Database.DBType dbType = TelleRa.Database.DBType.SQLite;
 		private static string databaseName = "TelleRa";
 		private static string serverLogin = "sa";
 		private static string serverPassword = "";

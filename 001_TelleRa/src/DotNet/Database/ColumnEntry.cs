@@ -1,6 +1,6 @@
 namespace TelleRa.DotNet.Database
 {
-	public unsafe class ColumnEntry
+	public unsafe partial class ColumnEntry
 	{
 		/// <summary>
 		/// Native entry pointer, stored as given without copying or freeing.

@@ -105,6 +105,32 @@ namespace TelleRa.DotNet.Database
 		}
 
 		/// <summary>
+		/// The list a column takes its values from; the columns of a SQLite table carry none.
+		/// </summary>
+		public ListDefinition List
+		{
+			get { return null; }
+		}
+
+		/// <summary>
+		/// How a value is entered, by the column's type.
+		/// </summary>
+		public TelleRa.Database.ColumnInputMechanism InputMechanism
+		{
+			get
+			{
+				switch (dataType)
+				{
+					case ColumnDataType.MF_Boolean: return TelleRa.Database.ColumnInputMechanism.CheckBox;
+					case ColumnDataType.MF_DateTime: return TelleRa.Database.ColumnInputMechanism.Calendar;
+					case ColumnDataType.MF_Text: return TelleRa.Database.ColumnInputMechanism.MultiLineTextBox;
+					case ColumnDataType.MF_BlobData: return TelleRa.Database.ColumnInputMechanism.FileAttachment;
+				}
+				return TelleRa.Database.ColumnInputMechanism.TextBox;
+			}
+		}
+
+		/// <summary>
 		/// Every column but the record stamps is shown; ID stays visible.
 		/// </summary>
 		public bool Visible

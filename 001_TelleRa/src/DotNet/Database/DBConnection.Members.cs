@@ -19,6 +19,8 @@ namespace TelleRa.DotNet.Database
 		private int commandTimeout = 30;
 		private TelleRa.DotNet.Licensing.LicenseInfo licenseInfo;
 		private static bool isServerDBConnectionContext;
+		private TelleRa.DotNet.Serialization.SettingsCollection userPreferences;
+		private TelleRa.DotNet.Serialization.SettingsCollection systemPreferences;
 
 		/// <summary>
 		/// Opens the database and logs the user in. For SQLite, ServerName is the database file
@@ -134,6 +136,10 @@ namespace TelleRa.DotNet.Database
 					transaction.Rollback();
 					transaction = null;
 				}
+				SavePreferences(userPreferences, "MF_USER_PREFERENCES", false);
+				SavePreferences(systemPreferences, "MF_SYSTEM_PREFERENCES", true);
+				userPreferences = null;
+				systemPreferences = null;
 				sqlConnection.Dispose();
 				sqlConnection = null;
 			}
@@ -387,6 +393,57 @@ namespace TelleRa.DotNet.Database
 			values.AddString(SessionID, "SESSIONID", false);
 			values.AddInt64(UserID, "USERID");
 			return Insert("MF_LOG", values);
+		}
+
+		public Int64 LogMessage(string Message, TelleRa.Database.MessageSource MessageSource, TelleRa.Database.MessageSeverity Severity)
+		{
+			return LogMessage(Message, MessageSource, Severity, "");
+		}
+
+		/// <summary>
+		/// This user's preferences, kept in MF_SYSTEM_CONFIGURATION; changes are saved when the
+		/// connection closes.
+		/// </summary>
+		public TelleRa.DotNet.Serialization.SettingsCollection UserPreferences
+		{
+			get
+			{
+				if (userPreferences == null)
+					userPreferences = LoadPreferences("MF_USER_PREFERENCES", false);
+				return userPreferences;
+			}
+		}
+
+		/// <summary>
+		/// The system-wide preferences, kept in MF_SYSTEM_CONFIGURATION; changes are saved when
+		/// the connection closes.
+		/// </summary>
+		public TelleRa.DotNet.Serialization.SettingsCollection SystemPreferences
+		{
+			get
+			{
+				if (systemPreferences == null)
+					systemPreferences = LoadPreferences("MF_SYSTEM_PREFERENCES", true);
+				return systemPreferences;
+			}
+		}
+
+		private TelleRa.DotNet.Serialization.SettingsCollection LoadPreferences(string Name, bool SystemSetting)
+		{
+			byte[] data = GetConfigValue(Name, null, SystemSetting) as byte[];
+			if (data == null)
+				return new TelleRa.DotNet.Serialization.SettingsCollection();
+			return new TelleRa.DotNet.Serialization.SettingsCollection(new TelleRa.DotNet.Serialization.MFSerializer(data, false));
+		}
+
+		private void SavePreferences(TelleRa.DotNet.Serialization.SettingsCollection Settings, string Name, bool SystemSetting)
+		{
+			if (Settings == null || !Settings.HasChanges)
+				return;
+			TelleRa.DotNet.Serialization.MFSerializer serializer = new TelleRa.DotNet.Serialization.MFSerializer(false);
+			Settings.Serialize(serializer);
+			SetConfigValue(Name, serializer.Close(), false, !SystemSetting);
+			Settings.ClearChanges();
 		}
 
 		/// <summary>

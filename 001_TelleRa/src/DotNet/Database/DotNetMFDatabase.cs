@@ -49,6 +49,11 @@ namespace TelleRa.DotNet.Database
     public enum ColumnDataType : int
     {
         /// <summary>
+        /// Type not given, e.g. for a NULL value
+        /// </summary>
+        [global::System.ComponentModel.Description("Unknown")]
+        Unknown = -1,
+        /// <summary>
         /// String - unicode string
         /// </summary>
         [global::System.ComponentModel.Description("String")]
@@ -126,5 +131,15 @@ namespace TelleRa.DotNet.Database
         /// </summary>
         [global::System.ComponentModel.Description("DB/2")]
         ExternalDB2,
+        /// <summary>
+        /// Connection given by a provider's own string only, e.g. an Excel file
+        /// </summary>
+        [global::System.ComponentModel.Description("None")]
+        ExternalNone,
+        /// <summary>
+        /// ODBC data source
+        /// </summary>
+        [global::System.ComponentModel.Description("ODBC Data Source")]
+        ExternalODBC,
     };
 }

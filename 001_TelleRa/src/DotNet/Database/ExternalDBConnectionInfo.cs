@@ -52,10 +52,10 @@ namespace TelleRa.DotNet.Database
                DbConnection conn = null;
                try
                {
-                    // The connection comes from the native helper and goes back through
+                    // The connection comes from GetDBConnection and goes back through
                     // ReleaseDBConnection, not Close. The finally block does this on every path,
                     // including exceptions.
-                    conn = NativeHelper.GetDBConnection(this.extConnInfo);
+                    conn = GetDBConnection();
                     List<string> tables = new List<string>();
 
                     DataTable schemaTable;
@@ -81,7 +81,7 @@ namespace TelleRa.DotNet.Database
                finally
                {
                     if (conn != null)
-                         NativeHelper.ReleaseDBConnection(this.extConnInfo, conn);
+                         ReleaseDBConnection(conn);
                }
           }
 
@@ -98,7 +98,7 @@ namespace TelleRa.DotNet.Database
 
                try
                {
-                    conn = NativeHelper.GetDBConnection(this.extConnInfo);
+                    conn = GetDBConnection();
                     colInfo = new List<Object[]>();
 
                     // Access, SQL Server and an ExternalNone name ending in "$" are bracket-quoted
@@ -154,7 +154,7 @@ namespace TelleRa.DotNet.Database
                     if (cmd != null)
                          cmd.Dispose();
                     if (conn != null)
-                         NativeHelper.ReleaseDBConnection(this.extConnInfo, conn);
+                         ReleaseDBConnection(conn);
                }
 
           }

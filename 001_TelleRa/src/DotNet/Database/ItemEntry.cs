@@ -7,7 +7,7 @@ namespace TelleRa.DotNet.Database
      /// <summary>
      /// Interface to the native ItemEntry class. This class stores a full entry in a database table
      /// </summary>
-     public class ItemEntry : MFISerialize, IDisposable
+     public partial class ItemEntry : MFISerialize, IDisposable
      {   
           /// <summary>
           /// Native entry owned by this wrapper. It is freed on disposal.
@@ -53,8 +53,7 @@ namespace TelleRa.DotNet.Database
           /// </summary>
           public unsafe int ColumnCount
           {
-               // After disposal, this passes a null pointer to the native helper.
-               get { return NativeHelper.GetColumnCount_ItemEntry(this.itemEntry); }
+               get { return columns.Count; }
           }
 
           #region IDisposable Members

@@ -8,7 +8,7 @@ namespace TelleRa.DotNet.Database
 	/// Both the disposing and non-disposing paths end in DeleteObject, so the native object is
 	/// released the same way either way.
 	/// </summary>
-	public class ItemEntryPointer : Serialization.MFISerialize, IDisposable
+	public partial class ItemEntryPointer : Serialization.MFISerialize, IDisposable
 	{
 		//Private Functions
 		unsafe private void CleanUp()

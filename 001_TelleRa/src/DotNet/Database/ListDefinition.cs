@@ -8,7 +8,7 @@ namespace TelleRa.DotNet.Database
 	/// The listDef field is internal, so other wrappers can hand the native definition on. Once it
 	/// is zero, DeleteObject does nothing.
 	/// </summary>
-	public class ListDefinition : Serialization.MFISerialize, IDisposable
+	public partial class ListDefinition : Serialization.MFISerialize, IDisposable
 	{
 		//Private Functions
 		unsafe private void CleanUp()

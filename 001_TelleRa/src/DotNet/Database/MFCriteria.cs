@@ -6,7 +6,7 @@ namespace TelleRa.DotNet.Database
      /// <summary>
      /// Wraps a native MFCriteria object and frees it when disposed or finalized.
      /// </summary>
-     public class MFCriteria : MFISerialize, IDisposable
+     public partial class MFCriteria : MFISerialize, IDisposable
      {
           internal unsafe TelleRa.Database.MFCriteria* criteria;
 

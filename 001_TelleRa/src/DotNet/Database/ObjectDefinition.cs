@@ -3,7 +3,7 @@ using TelleRa.DotNet.Serialization;
 
 namespace TelleRa.DotNet.Database
 {
-     public class ObjectDefinition : MFISerialize, IDisposable
+     public partial class ObjectDefinition : MFISerialize, IDisposable
      {
           /// <summary>
           /// Native definition owned by this wrapper. It is null after disposal.

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.Odbc;
+using System.Data.OleDb;
+using TelleRa.DotNet.Serialization;
+
+namespace TelleRa.DotNet.Database
+{
+     /// <summary>
+     /// The settings of a connection to an outside database; any of the texts may be a step
+     /// reference ("{S:Step Name}").
+     /// </summary>
+     public partial class ExternalDBConnectionInfo
+     {
+          private ExternalDBType type;
+          private string serverName = "";
+          private string databaseName = "";
+          private string serverLogin = "";
+          private string serverPassword = "";
+          private bool useWindowsAuthentication;
+          private bool useODBC;
+          private bool useDirect;
+          private string customConnectionString = "";
+
+          public ExternalDBConnectionInfo(ExternalDBType Type, string ServerName, string DatabaseName, string ServerLogin, string ServerPassword,
+               bool UseWindowsAuthentication, bool UseODBC, bool UseDirect)
+          {
+               type = Type;
+               serverName = ServerName ?? "";
+               databaseName = DatabaseName ?? "";
+               serverLogin = ServerLogin ?? "";
+               serverPassword = ServerPassword ?? "";
+               useWindowsAuthentication = UseWindowsAuthentication;
+               useODBC = UseODBC;
+               useDirect = UseDirect;
+          }
+
+          public ExternalDBConnectionInfo(MFSerializer Serializer)
+          {
+               byte version = Serializer.GetByte();
+               type = (ExternalDBType)Serializer.GetByte();
+               serverName = Serializer.GetString();
+               databaseName = Serializer.GetString();
+               serverLogin = Serializer.GetString();
+               serverPassword = Serializer.GetString();
+               useWindowsAuthentication = Serializer.GetBoolean();
+               useODBC = Serializer.GetBoolean();
+               useDirect = Serializer.GetBoolean();
+               customConnectionString = Serializer.GetString();
+          }
+
+          public void Serialize(MFSerializer Serializer)
+          {
+               Serializer.PushByte(1);       // version
+               Serializer.PushByte((byte)type);
+               Serializer.PushString(serverName);
+               Serializer.PushString(databaseName);
+               Serializer.PushString(serverLogin);
+               Serializer.PushString(serverPassword);
+               Serializer.PushBoolean(useWindowsAuthentication);
+               Serializer.PushBoolean(useODBC);
+               Serializer.PushBoolean(useDirect);
+               Serializer.PushString(customConnectionString);
+          }
+
+          public ExternalDBType Type { get { return type; } }
+          public string ServerName { get { return serverName; } }
+          public string DatabaseName { get { return databaseName; } }
+          public string ServerLogin { get { return serverLogin; } }
+          public string ServerPassword { get { return serverPassword; } }
+          public bool UseWindowsAuthentication { get { return useWindowsAuthentication; } }
+          public bool UseODBC { get { return useODBC; } }
+          /// <summary>
+          /// The device connects to the database itself rather than through the server.
+          /// </summary>
+          public bool UseDirect { get { return useDirect; } }
+          public string CustomConnectionString { get { return customConnectionString; } }
+
+          /// <summary>
+          /// "Custom connection", or the type with the server (or database) it connects to.
+          /// </summary>
+          public string DisplayName
+          {
+               get
+               {
+                    if (customConnectionString.Length > 0)
+                         return "Custom connection";
+                    return EnumDescription(type) + " connection to " + (AllowServer(type, useODBC) ? serverName : databaseName);
+               }
+          }
+
+          /// <summary>
+          /// The connection string, without the password.
+          /// </summary>
+          public string ConnectionDescription
+          {
+               get { return BuildConnectionString(false); }
+          }
+
+          public bool IsMissingData
+          {
+               get
+               {
+                    if (customConnectionString.Length > 0)
+                         return false;
+                    if (type == ExternalDBType.ExternalCustom || type == ExternalDBType.ExternalNone || type == ExternalDBType.ExternalODBC)
+                         return true;
+                    return (AllowServer(type, useODBC) && serverName.Length == 0) || (AllowDatabase(type, useODBC) && databaseName.Length == 0);
+               }
+          }
+
+          public void ReplaceStepReferences(string OldStepName, string NewStepName)
+          {
+               string oldReference = "{S:" + OldStepName + "}";
+               string newReference = "{S:" + NewStepName + "}";
+               serverName = serverName.Replace(oldReference, newReference);
+               databaseName = databaseName.Replace(oldReference, newReference);
+               serverLogin = serverLogin.Replace(oldReference, newReference);
+               serverPassword = serverPassword.Replace(oldReference, newReference);
+               customConnectionString = customConnectionString.Replace(oldReference, newReference);
+          }
+
+          private static string EnumDescription(ExternalDBType Type)
+          {
+               object[] descriptions = typeof(ExternalDBType).GetField(Type.ToString()).GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
+               return descriptions.Length > 0 ? ((System.ComponentModel.DescriptionAttribute)descriptions[0]).Description : Type.ToString();
+          }
+
+          private string BuildConnectionString(bool WithPassword)
+          {
+               if (customConnectionString.Length > 0)
+                    return customConnectionString;
+               string login = useWindowsAuthentication && AllowWindowsAuthentication(type, useODBC)
+                    ? (useODBC ? "Trusted_Connection=yes;" : "Integrated Security=SSPI;")
+                    : (useODBC ? "Uid=" : "User ID=") + serverLogin + ";" + (useODBC ? "Pwd=" : "Password=") + (WithPassword ? serverPassword : "") + ";";
+               switch (type)
+               {
+                    case ExternalDBType.ExternalMSSQLServer:
+                         return (useODBC ? "Driver={SQL Server};Server=" + serverName + ";Database=" : "Provider=SQLOLEDB;Data Source=" + serverName + ";Initial Catalog=") + databaseName + ";" + login;
+                    case ExternalDBType.ExternalOracle:
+                         return (useODBC ? "Driver={Microsoft ODBC for Oracle};Server=" : "Provider=OraOLEDB.Oracle;Data Source=") + serverName + ";" + login;
+                    case ExternalDBType.ExternalMSAccess:
+                         return (useODBC ? "Driver={Microsoft Access Driver (*.mdb)};Dbq=" : "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=") + serverName + ";" + login;
+                    case ExternalDBType.ExternalDB2:
+                         return (useODBC ? "Driver={IBM DB2 ODBC DRIVER};Hostname=" + serverName + ";Database=" : "Provider=IBMDADB2;Hostname=" + serverName + ";Data Source=") + databaseName + ";" + login;
+               }
+               return "";
+          }
+
+          /// <summary>
+          /// An open connection over ODBC or OLE DB, as UseODBC chooses.
+          /// </summary>
+          private DbConnection GetDBConnection()
+          {
+               DbConnection conn;
+               if (useODBC)
+                    conn = new OdbcConnection(BuildConnectionString(true));
+               else
+                    conn = new OleDbConnection(BuildConnectionString(true));
+               try
+               {
+                    conn.Open();
+               }
+               catch
+               {
+                    conn.Dispose();
+                    throw;
+               }
+               return conn;
+          }
+
+          private void ReleaseDBConnection(DbConnection Connection)
+          {
+               Connection.Dispose();
+          }
+     }
+}
