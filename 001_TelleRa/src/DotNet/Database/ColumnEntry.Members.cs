@@ -25,5 +25,13 @@ namespace TelleRa.DotNet.Database
 			get { return value; }
 			set { this.value = value; }
 		}
+
+		/// <summary>
+		/// The value as shown: "" for none, else its text in the current culture.
+		/// </summary>
+		public string FormattedValue
+		{
+			get { return value == null ? "" : System.Convert.ToString(value, System.Globalization.CultureInfo.CurrentCulture); }
+		}
 	}
 }

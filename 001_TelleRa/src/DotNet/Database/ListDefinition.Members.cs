@@ -104,6 +104,7 @@ namespace TelleRa.DotNet.Database
 		public string GetFilterColumn(int Index) { return filterColumns[Index]; }
 		public string GetFilterOperation(int Index) { return filterOperations[Index]; }
 		public string GetFilterValue(int Index) { return filterValues[Index]; }
+		public void SetFilterValue(int Index, string Value) { filterValues[Index] = Value; }
 
 		/// <summary>
 		/// The entries of a static list.
@@ -119,6 +120,18 @@ namespace TelleRa.DotNet.Database
 		public int FindDisplayNameIndex(string DisplayName)
 		{
 			return displayNames.IndexOf(DisplayName);
+		}
+
+		/// <summary>
+		/// The index of the static entry returning Value, or -1.
+		/// </summary>
+		public int FindIndexForValue(object Value)
+		{
+			string text = Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+			for (int i = 0; i < displayNames.Count; i++)
+				if (GetDatabaseValue(i) == text)
+					return i;
+			return -1;
 		}
 	}
 }
