@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Licensing;
+using TelleRa.DotNet.Serialization;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -97,6 +98,50 @@ namespace TelleRa.Tests
 			{
 				Assert.Equal(3, connection.UserPreferences.GetSetting<int>("SelectedThemeIndex", 0));
 				Assert.False(connection.SystemPreferences.HasSetting("SelectedThemeIndex"));
+			}
+		}
+
+		[Fact]
+		public void ObjectAndItemCarriedToAnotherDatabase()
+		{
+			string otherFile = file + ".other.db";
+			try
+			{
+				byte[] package;
+				using (DBConnection source = Open("secret"))
+				{
+					source.ExecuteNonQuery("CREATE TABLE CUSTOMER (ID INTEGER PRIMARY KEY AUTOINCREMENT, NAME VARCHAR(50), CREATE_DATE DATETIME, LAST_UPDATE DATETIME, " +
+						"CREATED_BY INTEGER, LAST_UPDATED_BY INTEGER, DELETED_BY INTEGER)", null, false);
+					MFDBValues values = new MFDBValues();
+					values.AddString("Ada", "NAME", false);
+					long id = source.Insert("CUSTOMER", values);
+					Assert.True(source.HasObject("customer"));
+
+					MFSerializer writer = new MFSerializer(false);
+					writer.AddContext("DBCONNECTION", source);
+					writer.PushObject(new ObjectDefinition(source, "CUSTOMER"));
+					writer.PushObject(new ItemEntry(source, "CUSTOMER", id));
+					package = writer.Close();
+				}
+
+				using (DBConnection target = new DBConnection(TelleRa.Database.DBType.SQLite, otherFile, "", "", "", "admin", "other"))
+				{
+					MFSerializer reader = new MFSerializer(package, false);
+					reader.AddContext("DBCONNECTION", target);
+					ObjectDefinition definition = new ObjectDefinition(reader);
+					definition.MakeNew();
+					definition.Save(null);
+					ItemEntry item = new ItemEntry(reader);
+					item.Save();
+
+					Assert.Equal("Ada", new ItemEntry(target, "CUSTOMER", item.ID).Name);
+					Assert.Equal(50, target.GetObjectInfo("CUSTOMER", true)["NAME"].DataSize);
+				}
+			}
+			finally
+			{
+				if (File.Exists(otherFile))
+					File.Delete(otherFile);
 			}
 		}
 
