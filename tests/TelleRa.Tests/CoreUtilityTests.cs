@@ -1,0 +1,60 @@
+using System;
+using System.Drawing;
+using System.IO;
+using TelleRa.DotNet;
+using Xunit;
+
+namespace TelleRa.Tests
+{
+	public class CoreUtilityTests
+	{
+		[Fact]
+		public void ExpressionIsParsedToReversePolishTokens()
+		{
+			TelleRa.DotNet.RPNParser.RPNParser parser = new TelleRa.DotNet.RPNParser.RPNParser();
+			Assert.Equal("1\n{S:Qty}\n3\n*\n+", parser.GetTokens("1 + {S:Qty} * 3", false));
+			Assert.Equal("{S:Qty}\n5\n>=\n{S:Name}\n\"a b\"\n==\n||", parser.GetTokens("{S:Qty} >= 5 OR {S:Name} = \"a b\"", true));
+		}
+
+		[Theory]
+		[InlineData("({S:Qty} + 1", false)]
+		[InlineData("{S:Qty} +", false)]
+		[InlineData("{S:Qty} 5", false)]
+		[InlineData("{S:Qty} + 1", true)]
+		[InlineData("{S:Qty} AND 1 > 0", true)]
+		public void MalformedExpressionIsRefused(string Expression, bool Logical)
+		{
+			Assert.ThrowsAny<Exception>(() => new TelleRa.DotNet.RPNParser.RPNParser().TestExpression(Expression, Logical));
+		}
+
+		[Fact]
+		public void CSVLineQuotesCommaAndQuote()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				MFCSVUtility csv = new MFCSVUtility(file, true, true);
+				csv.WriteValuesAsLine(new string[] { "a,b", "say \"hi\"", "c" }, true);
+				csv.Close();
+				csv = new MFCSVUtility(file, false, false);
+				csv.WriteValuesAsLine(new string[] { "a,b", "c" }, false);
+				csv.Close();
+				Assert.Equal("\"a,b\",\"say \"\"hi\"\"\",c\r\na,b\tc", File.ReadAllText(file));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void HSLColorRoundTrips()
+		{
+			Color color = Color.FromArgb(200, 30, 120, 90);
+			MFHSLColor hsl = new MFHSLColor(color);
+			Assert.Equal(color.ToArgb(), hsl.ToRGB().ToArgb());
+			hsl.Luminosity = hsl.Luminosity * 0.8;
+			Assert.True(MFHSLColor.GetLuminosity(hsl.ToRGB()) < MFHSLColor.GetLuminosity(color));
+		}
+	}
+}
