@@ -4,7 +4,6 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web.Script.Serialization;
-using mff = TelleRa.MFFunctions;
 
 namespace TelleRa.DotNet
 {

@@ -1,5 +1,3 @@
-using mff = TelleRa.MFFunctions;
-
 namespace TelleRa.DotNet
 {
     /// <summary>

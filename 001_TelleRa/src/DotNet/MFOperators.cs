@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using mff = TelleRa.MFFunctions;
 
 namespace TelleRa.DotNet
 {

@@ -48,17 +48,6 @@ namespace TelleRa.RPNParser
     }
 }
 
-namespace TelleRa.MFFunctions
-{
-    /// <summary>
-    /// The native core's MFFunctions namespace, which the utility wrappers name through their "mff"
-    /// alias. Its work is done by the managed classes themselves.
-    /// </summary>
-    internal static class MFFunctionsNamespace
-    {
-    }
-}
-
 namespace MF_RPNParser.Values
 {
     /// <summary>

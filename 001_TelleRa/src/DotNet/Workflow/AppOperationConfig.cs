@@ -4,7 +4,7 @@ using TelleRa.Workflow;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public class AppOperationConfig : IDisposable
+    public partial class AppOperationConfig : IDisposable
     {
         // Native AppOperationConfig
         unsafe TelleRa.Workflow.AppOperationConfig* appOperationConfig = null;

@@ -182,7 +182,36 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         [global::System.ComponentModel.Description("Checkpoint now")]
         CheckpointNow = 17,
-
+        /// <summary>
+        /// Delete this app instance now (older form, converted to a system operation)
+        /// </summary>
+        [global::System.ComponentModel.Description("Delete this app immediately")]
+        DeleteAppImmediately,
+        /// <summary>
+        /// Complete this app instance (older form, converted to a system operation)
+        /// </summary>
+        [global::System.ComponentModel.Description("Complete this app")]
+        CompleteApp,
+        /// <summary>
+        /// Resume the app that started this one
+        /// </summary>
+        [global::System.ComponentModel.Description("Resume the parent app")]
+        ResumeParent,
+        /// <summary>
+        /// Close the app that started this one
+        /// </summary>
+        [global::System.ComponentModel.Description("Close the parent app")]
+        CloseParent,
+        /// <summary>
+        /// Return results to the app that started this one
+        /// </summary>
+        [global::System.ComponentModel.Description("Return results to the parent app")]
+        ParentResults,
+        /// <summary>
+        /// Get the locked value of the current grid cell
+        /// </summary>
+        [global::System.ComponentModel.Description("Get the locked value of the current grid cell")]
+        GetCellLockedValue,
     }
     /// <summary>
     /// Type of File Operation that will be carried out
@@ -254,6 +283,11 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         [global::System.ComponentModel.Description("Show TelleRa Messenger")]
         ShowMessaging,
+        /// <summary>
+        /// Delete the current app instance
+        /// </summary>
+        [global::System.ComponentModel.Description("Delete the current app instance")]
+        DeleteCurrentInstance,
     }
     /// <summary>
     /// Types of events that can trigger an workflow
@@ -291,11 +325,97 @@ namespace TelleRa.DotNet.Workflow
         [global::System.ComponentModel.Description("Server Workflow")]
         ServerWorkflow = 128,
         /// <summary>
-        /// The values are powers of two (1, 2, 4, 32, 64, 128, 256), so each event occupies its own
-        /// bit. 256 is the first value above the byte range, which needs the int base type.
+        /// The event values are powers of two (1, 2, 4, 8, 16, 32, ... up to 2^30), so each event
+        /// occupies its own bit. 256 is the first value above the byte range, which needs the int
+        /// base type.
         /// </summary>
         [global::System.ComponentModel.Description("Grid Cell Edited")]
         GridCellEdited = 256,
+        /// <summary>
+        /// The lowest event value
+        /// </summary>
+        FIRST = 1,
+        [global::System.ComponentModel.Description("When a function is executed")]
+        Execute = 8,
+        [global::System.ComponentModel.Description("Run")]
+        Run = 16,
+        [global::System.ComponentModel.Description("On a command")]
+        OnCommand = 512,
+        [global::System.ComponentModel.Description("On a batch of results")]
+        OnResultBatch = 1024,
+        [global::System.ComponentModel.Description("Before parsing")]
+        PreParse = 2048,
+        [global::System.ComponentModel.Description("Before a result")]
+        PreResult = 4096,
+        [global::System.ComponentModel.Description("Before a step")]
+        PreStep = 8192,
+        [global::System.ComponentModel.Description("Before")]
+        Before = 16384,
+        [global::System.ComponentModel.Description("During validation")]
+        DuringValidation = 32768,
+        [global::System.ComponentModel.Description("After completion")]
+        AfterCompletion = 65536,
+        [global::System.ComponentModel.Description("At the end of a step")]
+        EndStep = 131072,
+        [global::System.ComponentModel.Description("On leaving the app")]
+        ExitTask = 262144,
+        [global::System.ComponentModel.Description("Function step key pressed")]
+        FunctionStepKeyPressed = 524288,
+        [global::System.ComponentModel.Description("Grid cell link pushed")]
+        GridCellLinkPushed = 1048576,
+        [global::System.ComponentModel.Description("Grid action button pushed")]
+        GridActionButtonPushed = 2097152,
+        [global::System.ComponentModel.Description("On focus")]
+        OnFocus = 4194304,
+        [global::System.ComponentModel.Description("On item change")]
+        OnItemChange = 8388608,
+        [global::System.ComponentModel.Description("Initial device resource login")]
+        InitialDeviceResourceLogin = 16777216,
+        [global::System.ComponentModel.Description("Authoring")]
+        Authoring = 33554432,
+        [global::System.ComponentModel.Description("Foreign entry")]
+        ForeignEntry = 67108864,
+        [global::System.ComponentModel.Description("Local execute next")]
+        LocalExecuteNext = 134217728,
+        [global::System.ComponentModel.Description("Scheduled project procedure")]
+        Procedure_ScheduledProject = 268435456,
+        /// <summary>
+        /// The names below only say where a function may be used; each stands for any event.
+        /// </summary>
+        Action = AnyEvent,
+        AfterRecordOutput = AnyEvent,
+        AfterRecordOutput_UICheck = AnyEvent,
+        AfterStep = AnyEvent,
+        AfterStepInput_UICheck = AnyEvent,
+        AllowAutoRepeat = AnyEvent,
+        AutoExecuteStartVisit = AnyEvent,
+        AutoExecuteTaskStart = AnyEvent,
+        BeforeStep = AnyEvent,
+        ButtonWorkflow = AnyEvent,
+        CollectTime = AnyEvent,
+        Entering = AnyEvent,
+        EntryExitOnly = AnyEvent,
+        ExecutingMacro = AnyEvent,
+        Exiting = AnyEvent,
+        Function = AnyEvent,
+        HostLoaded = AnyEvent,
+        IOCompletion = AnyEvent,
+        IOStart = AnyEvent,
+        Initializing = AnyEvent,
+        KeepRuntimeSize = AnyEvent,
+        NoResize = AnyEvent,
+        OnContainerActionIconClick = AnyEvent,
+        OnKnockoutChange = AnyEvent,
+        OnReceiveWakeUpNotification = AnyEvent,
+        Procedure = AnyEvent,
+        ProcessStep = AnyEvent,
+        ScreenContinue = AnyEvent,
+        ScreenLoaded = AnyEvent,
+        ScreenLoading = AnyEvent,
+        Selected = AnyEvent,
+        Waking = AnyEvent,
+        Xceed_Next = AnyEvent,
+        Xceed_Previous = AnyEvent,
     }
     /// <summary>
     /// Workflow Operation Type Types
@@ -318,5 +438,43 @@ namespace TelleRa.DotNet.Workflow
         /// Jump to a workflow line
         /// </summary>
         GotoLine
+    }
+    /// <summary>
+    /// What the Encryption function does; the values index its operation names
+    /// </summary>
+    public enum EncryptOperation : byte
+    {
+        Decrypt = 0,
+        Encrypt,
+        Signature,
+        EncodeBase64,
+        DecodeBase64,
+    }
+    /// <summary>
+    /// Where the Populate Grid function takes its rows from (the values of its QueryMode)
+    /// </summary>
+    public static class PopGrid_QueryMode
+    {
+        public const int Database = 0;
+        public const int CustomSQL = 1;
+        public const int CommaSeparatedList = 2;
+    }
+    /// <summary>
+    /// What a query returns into steps
+    /// </summary>
+    public enum ReturnType : byte
+    {
+        /// <summary>
+        /// Nothing is returned
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// One record or value into one step
+        /// </summary>
+        SingleRecord = 1,
+        /// <summary>
+        /// Records into several steps
+        /// </summary>
+        MultipleRecords = 2,
     }
 }

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public class CalculateConfig : IDisposable
+    public partial class CalculateConfig : IDisposable
     {
         // Native CalculateConfig
         unsafe TelleRa.Workflow.CalculateConfig* calcConfig = null;

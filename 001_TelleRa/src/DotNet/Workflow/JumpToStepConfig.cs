@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public class JumpToStepConfig : IDisposable
+    public partial class JumpToStepConfig : IDisposable
     {
         // Native JumpToStepConfig
         unsafe TelleRa.Workflow.JumpToStepConfig* jumpToStepConfig = null;

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public class LogMessageConfig : IDisposable
+    public partial class LogMessageConfig : IDisposable
     {
         // Native LogMessageConfig
         unsafe TelleRa.Workflow.LogMessageConfig* logMessageConfig = null;

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public class MessageBoxConfig : IDisposable
+    public partial class MessageBoxConfig : IDisposable
     {
         // Native MessageBoxConfig
         unsafe TelleRa.Workflow.MessageBoxConfig* messageBoxConfig = null;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public class PopulateGridConfig : IDisposable
+    public partial class PopulateGridConfig : IDisposable
     {
         // Native PopulateGridConfig
         unsafe TelleRa.Workflow.PopulateGridConfig* populateGridConfig = null;
@@ -46,23 +46,11 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                // Returns null when the native config has no criteria; otherwise each get wraps
-                // the native pointer in a new MFCriteria.
-                if (WorkflowNativeI.PopulateGridConfig_get_searchCriteria_1(populateGridConfig) == null)
-                    return null;
-
-                return new MFCriteria(WorkflowNativeI.PopulateGridConfig_get_searchCriteria_1(populateGridConfig));
+                return searchCriteria;
             }
             set
             {
-                if (value == null)
-                    WorkflowNativeI.PopulateGridConfig_set_searchCriteria_1(populateGridConfig, null);
-                else
-                    WorkflowNativeI.PopulateGridConfig_set_searchCriteria_1(populateGridConfig, value.criteria);
-
-                // Keeps value reachable until the native setter has returned, so the GC cannot
-                // collect the wrapper while value.criteria is in use.
-                GC.KeepAlive(value);
+                searchCriteria = value;
             }
         }
 
@@ -70,21 +58,11 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                if (WorkflowNativeI.PopulateGridConfig_get_extConnInfo_1(populateGridConfig) == null)
-                    return null;
-
-                return new ExternalDBConnectionInfo(WorkflowNativeI.PopulateGridConfig_get_extConnInfo_1(populateGridConfig));
+                return externalConnection;
             }
             set
             {
-                if (value == null)
-                    WorkflowNativeI.PopulateGridConfig_set_extConnInfo_1(populateGridConfig, null);
-                else
-                    WorkflowNativeI.PopulateGridConfig_set_extConnInfo_1(populateGridConfig, value.extConnInfo);
-
-                // Same reason as SearchCriteria: value must stay reachable until
-                // PopulateGridConfig_set_extConnInfo_1 has taken value.extConnInfo.
-                GC.KeepAlive(value);
+                externalConnection = value;
             }
         }
 

@@ -7,7 +7,7 @@ namespace TelleRa.DotNet.Workflow
     /// Holds a native SetStepValueConfig in unmanaged memory that this object owns. Call Dispose to
     /// run the native destructor and release that memory.
     /// </summary>
-    public class SetStepValueConfig: IDisposable
+    public partial class SetStepValueConfig: IDisposable
     {
         /// <summary>
         /// Points at this wrapper's own copy of the settings, never at the pointer passed to the
@@ -116,7 +116,7 @@ namespace TelleRa.DotNet.Workflow
     /// Owns a native copy of a grid operation's settings. Allocation, copy and release follow the
     /// same rules as SetStepValueConfig.
     /// </summary>
-    public class GridOperationConfig: IDisposable
+    public partial class GridOperationConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.GridOperationConfig* gridOperationConfig;
 
@@ -194,13 +194,19 @@ namespace TelleRa.DotNet.Workflow
         }
 
         /// <summary>
-        /// Passes the grid definition's native pointer straight to the native object.
-        /// GridDefinition must not be null, and this wrapper must not be disposed, because both are
-        /// dereferenced directly.
+        /// Keeps only the column mappings whose column is still on the grid. GridDefinition must not
+        /// be null.
         /// </summary>
-        unsafe public void UpdateCopyValues(TelleRa.DotNet.AppRuntime.GridDefinition GridDefinition)
+        public void UpdateCopyValues(TelleRa.DotNet.AppRuntime.GridDefinition GridDefinition)
         {
-            gridOperationConfig->UpdateCopyValues(GridDefinition.gridDef);
+            for (int i = columnNames.Count - 1; i >= 0; i--)
+            {
+                if (!GridDefinition.HasColumn(columnNames[i]))
+                {
+                    columnNames.RemoveAt(i);
+                    copyValues.RemoveAt(i);
+                }
+            }
         }
     }
 
@@ -208,7 +214,7 @@ namespace TelleRa.DotNet.Workflow
     /// While forEachConfig is null, Dispose does nothing. Once it is set, Dispose destructs and
     /// frees it like the other wrappers.
     /// </summary>
-    public class ForEachConfig: IDisposable
+    public partial class ForEachConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.ForEachConfig* forEachConfig;
 
@@ -257,7 +263,7 @@ namespace TelleRa.DotNet.Workflow
     /// Owns a native copy of a date and time operation's settings. It is built by CopyConstruct,
     /// with the same failure handling as SetStepValueConfig.
     /// </summary>
-    public class DateTimeOperationConfig: IDisposable
+    public partial class DateTimeOperationConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.DateTimeOperationConfig* dateTimeOperationConfig;
 
@@ -333,7 +339,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of an auto-populate step's settings. It is released by Dispose.
     /// </summary>
-    public class AutoPopulateConfig: IDisposable
+    public partial class AutoPopulateConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.AutoPopulateConfig* autoPopulateConfig;
 
@@ -403,18 +409,15 @@ namespace TelleRa.DotNet.Workflow
            }
         }
 
-        /// <summary>
-        /// Each read wraps what GetCriteria returns in a new MFCriteria object, so two reads give
-        /// two distinct wrappers. Reading after Dispose dereferences a null pointer.
-        /// </summary>
         public TelleRa.DotNet.Database.MFCriteria Criteria
         {
             get
             {
-                unsafe
-                {
-                    return new TelleRa.DotNet.Database.MFCriteria(autoPopulateConfig->GetCriteria());
-                }
+                return criteria;
+            }
+            set
+            {
+                criteria = value;
             }
         }
     }
@@ -423,7 +426,7 @@ namespace TelleRa.DotNet.Workflow
     /// Owns a native copy of a record-update step's settings, with a main criteria and a relate
     /// criteria.
     /// </summary>
-    public class UpdateEDConfig: IDisposable
+    public partial class UpdateEDConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.UpdateEDConfig* updateEDConfig;
 
@@ -495,32 +498,31 @@ namespace TelleRa.DotNet.Workflow
            }
         }
 
-        /// <summary>
-        /// A new MFCriteria wrapper is made on every read. This must not be used after Dispose.
-        /// </summary>
         public TelleRa.DotNet.Database.MFCriteria Criteria
         {
             get
             {
-                unsafe
-                {
-                    return new TelleRa.DotNet.Database.MFCriteria(updateEDConfig->GetCriteria());
-                }
+                return criteria;
+            }
+            set
+            {
+                criteria = value;
             }
         }
 
         /// <summary>
-        /// Comes from a separate native getter from Criteria, and like it is wrapped anew on each
-        /// read.
+        /// Kept apart from Criteria: the record that older configurations related the updated one
+        /// to.
         /// </summary>
         public TelleRa.DotNet.Database.MFCriteria RelateCriteria
         {
             get
             {
-                unsafe
-                {
-                    return new TelleRa.DotNet.Database.MFCriteria(updateEDConfig->GetRelateCriteria());
-                }
+                return relateCriteria;
+            }
+            set
+            {
+                relateCriteria = value;
             }
         }
     }
@@ -528,7 +530,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a record-delete step's settings. It is released by Dispose.
     /// </summary>
-    public class DeleteEDConfig: IDisposable
+    public partial class DeleteEDConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.DeleteEDConfig* deleteEDConfig;
 
@@ -598,18 +600,15 @@ namespace TelleRa.DotNet.Workflow
            }
         }
 
-        /// <summary>
-        /// Each read builds a new MFCriteria around GetCriteria's result. This must not be used
-        /// after Dispose.
-        /// </summary>
         public TelleRa.DotNet.Database.MFCriteria Criteria
         {
             get
             {
-                unsafe
-                {
-                    return new TelleRa.DotNet.Database.MFCriteria(deleteEDConfig->GetCriteria());
-                }
+                return criteria;
+            }
+            set
+            {
+                criteria = value;
             }
         }
     }
@@ -617,7 +616,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a database query step's settings, made by CopyConstruct.
     /// </summary>
-    public class DBQueryConfig: IDisposable
+    public partial class DBQueryConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.DBQueryConfig* dbQueryConfig;
 
@@ -689,9 +688,11 @@ namespace TelleRa.DotNet.Workflow
         }
     }
 
+#if QUERYEXTERNALSOURCECONFIG_001
     /// <summary>
     /// Owns a native copy of an external-source query step's settings, including its connection
-    /// information.
+    /// information. Left out of the build: 003's QueryExternalSourceConfig (QueryExternalSource.cs)
+    /// is the fuller one.
     /// </summary>
     public class QueryExternalSourceConfig: IDisposable
     {
@@ -792,12 +793,12 @@ namespace TelleRa.DotNet.Workflow
             }
         }
     }
+#endif
 
     public partial class ChangePropertiesConfig: IDisposable
     {
         /// <summary>
-        /// Null after Dispose. Count dereferences it directly, so Count must not be read after
-        /// that.
+        /// Null after Dispose.
         /// </summary>
         unsafe internal TelleRa.Workflow.ChangePropertiesConfig* changePropertiesConfig;
 
@@ -830,11 +831,7 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                unsafe
-                {
-                    // The native count is returned as an int.
-                    return (int)changePropertiesConfig->GetCount();
-                }
+                return stepNames.Count;
             }
         }
     }
@@ -842,7 +839,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Holds a native SystemOperationConfig block that Dispose releases with FreeHGlobal.
     /// </summary>
-    public class SystemOperationConfig: IDisposable
+    public partial class SystemOperationConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.SystemOperationConfig* systemOperationConfig;
 
@@ -921,7 +918,7 @@ namespace TelleRa.DotNet.Workflow
     /// Owns a native copy of a launch-external-app step. Unlike the CopyConstruct wrappers, it is
     /// built empty and then filled by Assign.
     /// </summary>
-    public class LaunchExternalAppConfig: IDisposable
+    public partial class LaunchExternalAppConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.LaunchExternalAppConfig* launchExternalAppConfig;
 
@@ -1002,16 +999,13 @@ namespace TelleRa.DotNet.Workflow
         }
 
         /// <summary>
-        /// The native count is returned unchanged as an unsigned value.
+        /// The number of platforms with an application set, as an unsigned value.
         /// </summary>
         public uint Count
         {
             get
             {
-                unsafe
-                {
-                    return launchExternalAppConfig->GetCount();
-                }
+                return (uint)platforms.Count;
             }
         }
     }
@@ -1019,7 +1013,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a file operation step, built by Construct and then Assign.
     /// </summary>
-    public class FileOperationConfig: IDisposable
+    public partial class FileOperationConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.FileOperationConfig* fileOperationConfig;
 
@@ -1163,7 +1157,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a web request step's settings. It is released by Dispose.
     /// </summary>
-    public class URLOperationConfig: IDisposable
+    public partial class URLOperationConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.URLOperationConfig* urlOperationConfig;
 
@@ -1246,7 +1240,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a play-sound step, built empty and then filled by Assign.
     /// </summary>
-    public class PlaySoundConfig: IDisposable
+    public partial class PlaySoundConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.PlaySoundConfig* playSoundConfig;
 
@@ -1356,7 +1350,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a GPS step's settings. It is released by Dispose.
     /// </summary>
-    public class GetGPSInfoConfig: IDisposable
+    public partial class GetGPSInfoConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.GetGPSInfoConfig* getGPSInfoConfig;
 
@@ -1432,7 +1426,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// Owns a native copy of a PDF creation step's settings. It is released by Dispose.
     /// </summary>
-    public class CreatePdfConfig: IDisposable
+    public partial class CreatePdfConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.CreatePdfConfig* createPdfConfig;
 
@@ -1510,7 +1504,7 @@ namespace TelleRa.DotNet.Workflow
     /// Owns a native copy of an address lookup step's settings, built empty and then filled by
     /// Assign.
     /// </summary>
-    public class AddressLookupConfig: IDisposable
+    public partial class AddressLookupConfig: IDisposable
     {
         unsafe internal TelleRa.Workflow.AddressLookupConfig* addressLookupConfig;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
-using Idei;
-using DeviceProviderWrapper;
 using TelleRa;
 
 namespace TelleRa.DotNet.Workflow
@@ -54,7 +52,7 @@ namespace TelleRa.DotNet.Workflow
     /// This owns one native copy that is built and attached in the constructor. Dispose or the
     /// finalizer releases it at most once.
     /// </summary>
-    public class ChangePhotoConfig : IDisposable
+    public partial class ChangePhotoConfig : IDisposable
     {
         unsafe TelleRa.Workflow.ChangePhotoConfig* changePhotoConfig;
 
@@ -151,7 +149,7 @@ namespace TelleRa.DotNet.Workflow
 
         #endregion IDisposable
     }
-    public class CreateChartConfig : IDisposable
+    public partial class CreateChartConfig : IDisposable
     {
         unsafe TelleRa.Workflow.CreateChartConfig* createChartConfig;
         ~CreateChartConfig()
@@ -234,7 +232,7 @@ namespace TelleRa.DotNet.Workflow
 
         #endregion IDisposable
     }
-    public class EncryptionConfig : IDisposable
+    public partial class EncryptionConfig : IDisposable
     {
         unsafe TelleRa.Workflow.EncryptionConfig* encryptionConfig;
 
@@ -317,7 +315,7 @@ namespace TelleRa.DotNet.Workflow
 
         #endregion IDisposable
     }
-    public class GetMapConfig : IDisposable
+    public partial class GetMapConfig : IDisposable
     {
         unsafe TelleRa.Workflow.GetMapConfig* getMapConfig;
 
