@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using TelleRa.DotNet;
+using TelleRa.DotNet.Workflow;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -55,6 +56,20 @@ namespace TelleRa.Tests
 			Assert.Equal(color.ToArgb(), hsl.ToRGB().ToArgb());
 			hsl.Luminosity = hsl.Luminosity * 0.8;
 			Assert.True(MFHSLColor.GetLuminosity(hsl.ToRGB()) < MFHSLColor.GetLuminosity(color));
+		}
+
+		[Fact]
+		public void WorkflowConfigIsSavedAndLoadedBack()
+		{
+			CommentConfig config = CommentConfig.GetConfig(null);
+			config.Comment = "Check {S:Qty}";
+			config.BackgroundColor = Color.FromArgb(255, 10, 20, 30);
+			config.Bold = true;
+			CommentConfig loaded = CommentConfig.GetConfig(config.SaveToBytes());
+			Assert.Equal("Check {S:Qty}", loaded.Comment);
+			Assert.Equal(Color.FromArgb(255, 10, 20, 30).ToArgb(), loaded.BackgroundColor.ToArgb());
+			Assert.Equal(Color.Black.ToArgb(), loaded.TextColor.ToArgb());
+			Assert.True(loaded.Bold);
 		}
 	}
 }
