@@ -36,6 +36,23 @@ namespace TelleRa.DotNet
         }
 
         /// <summary>
+        /// This machine's id, made on first use and kept in the application settings (so reading
+        /// it also writes the settings file once).
+        /// </summary>
+        public static string DeviceID
+        {
+            get
+            {
+                if (!AppSettings.HasSetting("DEVICE_ID"))
+                {
+                    AppSettings.SetSetting("DEVICE_ID", CreateGuid(false));
+                    SaveAppSettings(true);
+                }
+                return AppSettings.GetSetting<string>("DEVICE_ID", null);
+            }
+        }
+
+        /// <summary>
         /// A new unique id. NameSafe gives the 32 hex digits alone, usable inside names; otherwise
         /// the braced form "{xxxxxxxx-xxxx-...}".
         /// </summary>
