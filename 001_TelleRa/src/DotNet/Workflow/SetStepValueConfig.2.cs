@@ -266,6 +266,17 @@ namespace TelleRa.DotNet.Workflow
         {
             return GetConfig<DeleteEDConfig>(Parameters);
         }
+
+        /// <summary>
+        /// As GetConfig(Parameters), with an empty criteria on the connection when none is set.
+        /// </summary>
+        public static DeleteEDConfig GetConfig(byte[] Parameters, DBConnection Connection)
+        {
+            DeleteEDConfig config = GetConfig<DeleteEDConfig>(Parameters);
+            if (config.criteria == null)
+                config.criteria = new MFCriteria(Connection, "", false);
+            return config;
+        }
     }
 
     /// <summary>
