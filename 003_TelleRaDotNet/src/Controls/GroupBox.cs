@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using TelleRa.DotNet.DataModel;
 using TelleRa.DotNet.AppRuntime;
 using System.Drawing;
 using System.Drawing.Design;

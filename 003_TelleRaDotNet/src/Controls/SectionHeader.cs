@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using TelleRa.ScreenDesign;
 using TelleRa.DotNet.Controls;
-using TelleRa.DotNet.My.Resources;
 using TelleRa.DotNet.UserInterface;
 
 namespace TelleRa.DotNet.Controls

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using TelleRa;
 using TelleRa.DotNet;
-using TelleRa.DotNet.My.Resources;
 using TelleRa.AppRuntime;
 using System.Drawing;
 

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Drawing.Drawing2D;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.ScreenDesign;
+using GroupBox = TelleRa.DotNet.Controls.GroupBox;
 
 namespace TelleRa.DotNet.UserInterface {
 	/// <summary>
