@@ -50,6 +50,9 @@ namespace TelleRa.DotNet.Controls
 
                     client.Paint += new PaintEventHandler(client_Paint);
 
+                    // Runtimes without these user32 entry points (Mono) keep the client's own border.
+                    try
+                    {
                     // Set the appropriate border according to style.
                     int style = GetWindowLong(client.Handle, GWL_EXSTYLE);
                     // With edge false the sunken client border is always cleared.
@@ -66,6 +69,10 @@ namespace TelleRa.DotNet.Controls
                     SetWindowPos(client.Handle, IntPtr.Zero, 0, 0, 0, 0,
                         SWP_NOSIZE | SWP_NOMOVE | SWP_NOZORDER
                         | SWP_NOOWNERZORDER | SWP_FRAMECHANGED);
+                    }
+                    catch (EntryPointNotFoundException)
+                    {
+                    }
                     break;
                 }
             }
