@@ -472,7 +472,7 @@ namespace TelleRa.DotNet.Controls
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                         foreColor = SystemColors.HighlightText;
                     else if ((e.State & DrawItemState.ComboBoxEdit) == DrawItemState.ComboBoxEdit)
-                        foreColor = IsColorized ? DataBinding.GraphicCache.LinkTextColor : Color.Blue;
+                        foreColor = IsColorized ? GraphicCache.LinkTextColor : Color.Blue;
                     else
                         foreColor = this.foreColor;
                 }
@@ -513,7 +513,7 @@ namespace TelleRa.DotNet.Controls
             {
                 if (SelectedItem is LibraryStep)
                 {
-                    return IsColorized ? DataBinding.GraphicCache.LinkTextColor : Color.Blue;
+                    return IsColorized ? GraphicCache.LinkTextColor : Color.Blue;
                 }
 
                 return foreColor;
@@ -564,7 +564,7 @@ namespace TelleRa.DotNet.Controls
 
             if (SelectedItem is LibraryStep)
             {
-                Color blue = IsColorized ? DataBinding.GraphicCache.LinkTextColor : Color.Blue;
+                Color blue = IsColorized ? GraphicCache.LinkTextColor : Color.Blue;
                 if (base.ForeColor != blue)
                 {
                     base.ForeColor = blue;

@@ -1644,7 +1644,7 @@ namespace TelleRa.DotNet.Controls {
             foreach (int Col in BasedOnCols) {
                 if (Col != 0) {
                     object o = this.GetCellDisplayValue(RowIndex, Col, this.GetRowDataAt(RowIndex)[Col]);
-                    Size sizeRequired = base.MeasureDefaultContents(Graphics, o, base.Font, base.ColumnDisplayWidths[Col]);
+                    Size sizeRequired = InfoGrid.MeasureDefaultContents(Graphics, o, base.Font, base.ColumnDisplayWidths[Col]);
                     if (sizeRequired.Height > holdDisplayHeight)
                         holdDisplayHeight = sizeRequired.Height;
                 }

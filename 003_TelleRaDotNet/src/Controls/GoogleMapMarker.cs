@@ -527,7 +527,8 @@ namespace TelleRa.DotNet.Controls
         {
             DotOnly = 0,
             SmallDescription = 1,
-            LargeDescription = 2
+            LargeDescription = 2,
+            Auto = 3
         }
 
         public string UniqueID

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using TelleRa.DotNet;
 using TelleRa.DotNet.UserInterface;
-using TelleRa.Structures;
 
 namespace TelleRa.DotNet.Controls
 {

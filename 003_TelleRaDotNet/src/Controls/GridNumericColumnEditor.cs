@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using TelleRa.DotNet;
-using TelleRa.Structures;
 
 namespace TelleRa.DotNet.Controls
 {

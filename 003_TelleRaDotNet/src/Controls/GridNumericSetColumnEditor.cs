@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using TelleRa.DotNet.UserInterface;
-using TelleRa.Structures;
 
 namespace TelleRa.DotNet.Controls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using TelleRa.Structures;
 using TelleRa.DotNet.UserInterface;
 
 namespace TelleRa.DotNet.Controls

@@ -270,12 +270,12 @@ namespace TelleRa.DotNet.Controls {
                 leftCenterFormat.Trimming = StringTrimming.None;
                 rightCenterFormat.Trimming = StringTrimming.None;
                 centerCenterFormat.Trimming = StringTrimming.None;
-                nextYearIcon = UserInterface.Utility.GetImageResource("DOUBLEARROWRIGHT.PNG");
-                prevYearIcon = UserInterface.Utility.GetImageResource("DOUBLEARROWLEFT.PNG");
-                nextMonthIcon = UserInterface.Utility.GetImageResource("ARROWRIGHT.PNG");
-                prevMonthIcon = UserInterface.Utility.GetImageResource("ARROWLEFT.PNG");
-                upIcon = UserInterface.Utility.GetImageResource("ARROWUP.PNG");
-                downIcon = UserInterface.Utility.GetImageResource("ARROWDOWN.PNG");
+                nextYearIcon = Utility.GetImageResource("DOUBLEARROWRIGHT.PNG");
+                prevYearIcon = Utility.GetImageResource("DOUBLEARROWLEFT.PNG");
+                nextMonthIcon = Utility.GetImageResource("ARROWRIGHT.PNG");
+                prevMonthIcon = Utility.GetImageResource("ARROWLEFT.PNG");
+                upIcon = Utility.GetImageResource("ARROWUP.PNG");
+                downIcon = Utility.GetImageResource("ARROWDOWN.PNG");
                 nowIcon = Utility.ImageStepCalendar;
             }
 

@@ -252,12 +252,12 @@ namespace TelleRa.DotNet.Controls
 			{
 				if (Color.IsEmpty)
 				{
-					Graphics.FillRectangle(TelleRa.DotNet.GraphicCache.GetBrush(Color.White), DisplayRectangle);
+					Graphics.FillRectangle(TelleRa.DotNet.Controls.GraphicCache.GetBrush(Color.White), DisplayRectangle);
 					TelleRa.DotNet.UserInterface.UI.DrawPictureZoomed(Graphics, GraphicCache.ImageEmpty, DisplayRectangle, StringAlignment.Center, StringAlignment.Center, 1, false);
 				}
 				else if (Color.A < 255)
 				{
-					Graphics.FillRectangle(TelleRa.DotNet.GraphicCache.GetBrush(Color.White), DisplayRectangle);
+					Graphics.FillRectangle(TelleRa.DotNet.Controls.GraphicCache.GetBrush(Color.White), DisplayRectangle);
 
 					Rectangle Tile = new Rectangle(DisplayRectangle.Left + 1, DisplayRectangle.Top + 1, DisplayRectangle.Width - 2, DisplayRectangle.Height - 2);
 
@@ -313,7 +313,7 @@ namespace TelleRa.DotNet.Controls
 
 				// Alpha 0 draws nothing, leaving only the checkerboard.
 				if (!Color.IsEmpty && Color.A != 0)
-					Graphics.FillRectangle(TelleRa.DotNet.GraphicCache.GetBrush(Color), DisplayRectangle);
+					Graphics.FillRectangle(TelleRa.DotNet.Controls.GraphicCache.GetBrush(Color), DisplayRectangle);
 
 				Color BorderColor = Color.Black;
 				if (Focused)

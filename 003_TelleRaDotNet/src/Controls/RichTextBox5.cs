@@ -19,10 +19,20 @@ namespace TelleRa.DotNet.Controls
             get
             {
                 CreateParams cp = base.CreateParams;
-                // Use the RichEdit 5.0 window class when msftedit.dll can be loaded.
+                // Use the RichEdit 5.0 window class when msftedit.dll can be loaded; runtimes
+                // without kernel32's LoadLibrary (Mono) keep the standard class.
+                try
+                {
                 if (LoadLibrary("msftedit.dll") != IntPtr.Zero)
                 {
                     cp.ClassName = "RICHEDIT50W";
+                }
+                }
+                catch (EntryPointNotFoundException)
+                {
+                }
+                catch (DllNotFoundException)
+                {
                 }
                 return cp;
             }
