@@ -7,6 +7,7 @@ using TelleRa.DotNet;
 using System.ComponentModel;
 using System.Drawing.Design;
 using TelleRa.ScreenDesign;
+using LabelAlignments = TelleRa.ScreenDesign.LabelAlignments;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.UserInterface;
 
@@ -119,7 +120,7 @@ namespace TelleRa.DotNet.Controls
             {
                 //if we have rounded corners, or we are a line whose color isn't solid, we need to pass transparent to the
                 //draw background because we will be drawing a transparent layer anyway
-                if ((style == ShapeStyle.Rectangle && this.cornerWidth > 0) || ((style == ShapeStyle.VLine || style == ShapeStyle.HLine) && this.ForeColor.A < 255))
+                if ((style == ShapeStyle.Rectangle && this.cornerWidth > 0) || ((style == ShapeStyle.VerticalLine || style == ShapeStyle.HorizontalLine) && this.ForeColor.A < 255))
                     UI.PaintControlBackground(this, e, Offset, Color.Transparent, Color.Transparent);
                 else
                     UI.PaintControlBackground(this, e, Offset, this.BackColor, this.backgroundColor2);
@@ -179,7 +180,7 @@ namespace TelleRa.DotNet.Controls
 
                         break;
 
-                    case ShapeStyle.HLine:
+                    case ShapeStyle.HorizontalLine:
                         if (this.lineWidth > 0)
                         {
                             // Lines are drawn from the top-left corner at the converted thickness;
@@ -188,7 +189,7 @@ namespace TelleRa.DotNet.Controls
                             e.Graphics.FillRectangle(GraphicCache.GetBrush(this.ForeColor), rLine);
                         }
                         break;
-                    case ShapeStyle.VLine:
+                    case ShapeStyle.VerticalLine:
                         if (this.lineWidth > 0)
                         {
                             Rectangle rLine = new Rectangle(r.Left, r.Top, UI.GetFullPixelsFromInches(this.lineWidth), r.Height);
@@ -284,11 +285,11 @@ namespace TelleRa.DotNet.Controls
         {
             // Line styles are locked to their thickness: an HLine's height and a VLine's width are
             // forced to the line width in whole pixels.
-            if (this.style == ShapeStyle.HLine && lineWidth > 0)
+            if (this.style == ShapeStyle.HorizontalLine && lineWidth > 0)
             {
                 this.Size = new Size(Width, UI.GetFullPixelsFromInches(this.lineWidth));
             }
-            if (this.style == ShapeStyle.VLine && lineWidth > 0)
+            if (this.style == ShapeStyle.VerticalLine && lineWidth > 0)
             {
                 this.Size = new Size(UI.GetFullPixelsFromInches(this.lineWidth), Height );
             }
@@ -369,7 +370,7 @@ namespace TelleRa.DotNet.Controls
                 this.style = value;
                 // Switching to a line style immediately snaps the size to the line thickness;
                 // OnResize is passed null args here.
-                if (this.style == ShapeStyle.VLine || this.style == ShapeStyle.HLine)
+                if (this.style == ShapeStyle.VerticalLine || this.style == ShapeStyle.HorizontalLine)
                     OnResize(null);
                 this.Invalidate(); 
             }
