@@ -95,7 +95,7 @@ namespace TelleRa.DotNet
                 }
                 //Connection strings must match perfectly should the connections use custom connection strings.  There is not logic which
                 //can determine if two connections are similar enough using custom connection strings.
-                if (Connection.Type == TelleRa.DotNet.Database.ExternalDBType.CustomDBConnection)
+                if (Connection.Type == TelleRa.DotNet.Database.ExternalDBType.ExternalCustom)
                 {
                     // Case-insensitive comparison, so strings that differ only in letter case are
                     // treated as the same connection.

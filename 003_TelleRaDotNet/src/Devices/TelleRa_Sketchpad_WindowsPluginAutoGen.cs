@@ -239,7 +239,7 @@ namespace TelleRa.DotNet.Devices
         /// </summary>
         public TelleRa.DeviceManager.IODeviceType DeviceType
         {
-            get { return TelleRa.DeviceManager.IODeviceType.UserSketchPad; }
+            get { return TelleRa.DeviceManager.IODeviceType.InputSketchPad; }
         }
 
         /// <summary>

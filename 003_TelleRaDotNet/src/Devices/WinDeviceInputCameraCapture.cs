@@ -41,7 +41,7 @@ namespace TelleRa.DotNet.Devices
         /// </summary>
         public TelleRa.DeviceManager.IODeviceType DeviceType
         {
-            get { return TelleRa.DeviceManager.IODeviceType.PhotoCapture; }
+            get { return TelleRa.DeviceManager.IODeviceType.InputCamera; }
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace TelleRa.DotNet.Devices
                 // caught error returns false without any fallback.
                 if( bNoCameraInstalled)
                 {
-                    return deviceManager.RequestInputRead(ref Value, ExpectedDataType, TelleRa.DeviceManager.IODeviceType.FileAttach);
+                    return deviceManager.RequestInputRead(ref Value, ExpectedDataType, TelleRa.DeviceManager.IODeviceType.InputFileAttachment);
                 }
                 else
                 {

@@ -41,7 +41,7 @@ namespace TelleRa.DotNet.Devices
         /// </summary>
         public TelleRa.DeviceManager.IODeviceType DeviceType
         {
-            get { return TelleRa.DeviceManager.IODeviceType.FileAttach; }
+            get { return TelleRa.DeviceManager.IODeviceType.InputFileAttachment; }
         }
 
         /// <summary>
@@ -81,15 +81,15 @@ namespace TelleRa.DotNet.Devices
             // Only these three picture types load the file as an image. The sound type only
             // narrows the filter and is still loaded as raw bytes; every other type accepts any
             // file.
-            if( ExpectedDataType == TelleRa.AppRuntime.ResultType.PictureBitmap ||
-                ExpectedDataType == TelleRa.AppRuntime.ResultType.PictureIcon ||
-                ExpectedDataType == TelleRa.AppRuntime.ResultType.PicturePNG )
+            if( ExpectedDataType == TelleRa.AppRuntime.ResultType.Drawing ||
+                ExpectedDataType == TelleRa.AppRuntime.ResultType.Photo ||
+                ExpectedDataType == TelleRa.AppRuntime.ResultType.DigitalSignature )
             {
                 DialogFilter = "Image Files (*.png, *.jpg, *.jpeg, *.gif, *.ico, *.bmp)|*.png;*.jpg;*.jpeg;*.gif;*.ico;*.bmp";
                 Title = "Attach Image";
                 IsImage = true;
             }
-            else if( ExpectedDataType == TelleRa.AppRuntime.ResultType.SoundMP3 )
+            else if( ExpectedDataType == TelleRa.AppRuntime.ResultType.Sound )
             {
                 DialogFilter = "Sound Files (*.mp3, *.wav)|*.mp3;*.wav";
                 Title = "Attach Sound File";

@@ -38,7 +38,7 @@ namespace TelleRa.DotNet.Devices
         /// </summary>
         public TelleRa.DeviceManager.IODeviceType DeviceType
         {
-            get { return TelleRa.DeviceManager.IODeviceType.SignatureCapture; }
+            get { return TelleRa.DeviceManager.IODeviceType.InputSignatureCapture; }
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ public class WinDeviceOutputAudioPlayer : MFIDevice, IDisposable
 
     public new IODeviceType DeviceType
     {
-        get { return IODeviceType.AUDIOPLAYER; }
+        get { return IODeviceType.OutputAudioPlayer; }
     }
       
     public bool InputGetData(ref ResultValue Value, ResultType ExpectedDataType)

@@ -27,7 +27,7 @@ public class WinDeviceOutputFileViewer : MFIDevice
 
     public new IODeviceType DeviceType
     {
-        get { return IODeviceType.FILEVIEWER; }
+        get { return IODeviceType.OutputFileViewer; }
     }
 
 
@@ -63,14 +63,14 @@ public class WinDeviceOutputFileViewer : MFIDevice
 
         // Only a BLOB ResultValue is shown. A null parameter or a null ResultValue brings up a
         // notice, and anything else throws.
-        if ((OutputParameters is ResultValue) && ((ResultValue)OutputParameters).ValueType == ResultValueType.BLOB)
+        if ((OutputParameters is ResultValue) && ((ResultValue)OutputParameters).ValueType == ResultValueType.Blob)
         {
             ResultBlobValue Blob = (ResultBlobValue)((ResultValue)OutputParameters).GetValueAsObject();
             if (Blob.IsPictureType)
             {
                 // This is a picture - display it as an image                
-                using (frmDisplayPicture frmDisplayPicture = new frmDisplayPicture(Blob.GetAsBitmap()))
-                    frmDisplayPicture.ShowDialog(parentForm);
+                using (frmDisplayPicture displayForm = new frmDisplayPicture(Blob.GetAsBitmap()))
+                    displayForm.ShowDialog(parentForm);
             }
             else
             {
@@ -79,8 +79,8 @@ public class WinDeviceOutputFileViewer : MFIDevice
                     // Keeps the original name and extension with a prefix. For example,
                     // C:\docs\report.pdf becomes TMP_report.pdf in the temp folder, and the same
                     // name is overwritten next time.
-                    string FileName = "TMP_" + Path.GetFileName(Blob.FullFileName);
-                    string FullFileName = Path.GetTempPath() + "\\" + FileName;                        
+                    string FileName = "TMP_" + System.IO.Path.GetFileName(Blob.FullFileName);
+                    string FullFileName = System.IO.Path.GetTempPath() + "\\" + FileName;                        
 
                     // For other files, try and view the file using whatever associated program is detected - do not delete the file
                     // afterwards either!

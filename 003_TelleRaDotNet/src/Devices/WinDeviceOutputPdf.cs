@@ -37,6 +37,15 @@ namespace TelleRa.DotNet.Devices
         /// </summary>
         private PdfDocument currentDoc;
 
+        static WinDeviceOutputPdf()
+        {
+            // PDFsharp 6 looks up no fonts by itself: it takes the Windows fonts under Windows, and
+            // any font it cannot find there or elsewhere is drawn with the Segoe WP fonts it ships.
+            PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            if (PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+        }
+
         public WinDeviceOutputPdf(MFDeviceManager ParentManager)
         {
             parentManager = ParentManager;
@@ -44,7 +53,7 @@ namespace TelleRa.DotNet.Devices
 
         public IODeviceType DeviceType
         {
-            get { return IODeviceType.Printer; }
+            get { return IODeviceType.OutputPrinter; }
         }
 
         public bool InputGetData(ref ResultValue Value, TelleRa.AppRuntime.ResultType ExpectedDataType)
@@ -94,7 +103,7 @@ namespace TelleRa.DotNet.Devices
                     // set, the document is written unencrypted.
                     if (config.UserPassword.Length > 0 || config.OwnerPassword.Length > 0)
                     {
-                        currentDoc.SecuritySettings.DocumentSecurityLevel = PdfDocumentSecurityLevel.Encrypted128Bit;
+                        currentDoc.SecurityHandler.SetEncryptionToV2With128Bits();
                     }
 
                     if (config.UserPassword.Length > 0)
@@ -160,7 +169,7 @@ namespace TelleRa.DotNet.Devices
                                 case ControlType.Step:
                                     DrawStep(gfx, control, config);
                                     break;
-                                case ControlType.Group:
+                                case ControlType.GroupBox:
                                     DrawGroupBox(gfx, control);
                                     break;
                                 case ControlType.Grid:
@@ -392,7 +401,7 @@ namespace TelleRa.DotNet.Devices
             {
                 if (!BackColor.IsEmpty && BackColor != Color.Transparent)
                 {
-                    return new XSolidBrush(BackColor);
+                    return new XSolidBrush(BackColor.ToXColor());
                 }
                 else
                 {
@@ -412,11 +421,11 @@ namespace TelleRa.DotNet.Devices
 
                 if (BackColor == BackColorBlend)
                 {
-                    return new XSolidBrush(BackColor);
+                    return new XSolidBrush(BackColor.ToXColor());
                 }
                 else
                 {
-                    return new XLinearGradientBrush(BackgroundArea, BackColor, BackColorBlend, XLinearGradientMode.Vertical);
+                    return new XLinearGradientBrush(BackgroundArea, BackColor.ToXColor(), BackColorBlend.ToXColor(), XLinearGradientMode.Vertical);
                 }
             }
         }
@@ -428,30 +437,30 @@ namespace TelleRa.DotNet.Devices
         /// </summary>
         private static XFont GetFont(Font Font)
         {
-            XFontStyle style = XFontStyle.Regular;
+            XFontStyleEx style = XFontStyleEx.Regular;
             if (Font.Bold == true)
-                style = style | XFontStyle.Bold;
+                style = style | XFontStyleEx.Bold;
             if (Font.Italic == true)
-                style = style | XFontStyle.Italic;
+                style = style | XFontStyleEx.Italic;
             if (Font.Underline == true)
-                style = style | XFontStyle.Underline;
+                style = style | XFontStyleEx.Underline;
             if (Font.Strikeout == true)
-                style = style | XFontStyle.Strikeout;
+                style = style | XFontStyleEx.Strikeout;
 
             return new XFont(Font.FontFamily.Name, Font.Size, style, new XPdfFontOptions(PdfSharp.Pdf.PdfFontEncoding.Unicode, PdfSharp.Pdf.PdfFontEmbedding.Always));
         }
 
         private static XStringAlignment GetAlignment(LabelAlignment Alignment)
         {
-            if (Alignment == LabelAlignment.LeftAlignment)
+            if (Alignment == LabelAlignment.Left)
             {
                 return XStringAlignment.Near;
             }
-            else if (Alignment == LabelAlignment.RightAlignment)
+            else if (Alignment == LabelAlignment.Right)
             {
                 return XStringAlignment.Far;
             }
-            else if (Alignment == LabelAlignment.CenterAlignment)
+            else if (Alignment == LabelAlignment.Center)
             {
                 return XStringAlignment.Center;
             }
@@ -497,14 +506,14 @@ namespace TelleRa.DotNet.Devices
 
             switch (Control.ShapeStyle)
             {
-                case ShapeStyle.Line:
+                case ShapeStyle.HorizontalLine:
                     {
                         // PDF coordinates are at the middle of a line
 
                         if (Control.LineWidth > 0)
                         {
                             double halfWidth = InchesToPDFPoints(Control.LineWidth) / 2;
-                            drawPen = new XPen(Control.ForeColor, InchesToPDFPoints(Control.LineWidth));
+                            drawPen = new XPen(Control.ForeColor.ToXColor(), InchesToPDFPoints(Control.LineWidth));
 
                             Graphics.DrawLine(drawPen, bounds.X, bounds.Y + halfWidth, bounds.Right, bounds.Y + halfWidth);
                         }
@@ -517,7 +526,7 @@ namespace TelleRa.DotNet.Devices
                         if (Control.LineWidth > 0)
                         {
                             double halfWidth = InchesToPDFPoints(Control.LineWidth) / 2;
-                            drawPen = new XPen(Control.ForeColor, InchesToPDFPoints(Control.LineWidth));
+                            drawPen = new XPen(Control.ForeColor.ToXColor(), InchesToPDFPoints(Control.LineWidth));
 
                             Graphics.DrawLine(drawPen, bounds.X + halfWidth, bounds.Y, bounds.X + halfWidth, bounds.Bottom);
                         }
@@ -533,7 +542,7 @@ namespace TelleRa.DotNet.Devices
                             // outer stroke edge on the designed bounds.
                             double transformOffset = -1.0 * ((InchesToPDFPoints(Control.LineWidth) / 2));
                             adjBounds.Inflate(transformOffset, transformOffset);
-                            drawPen = new XPen(Control.ForeColor, InchesToPDFPoints(Control.LineWidth));
+                            drawPen = new XPen(Control.ForeColor.ToXColor(), InchesToPDFPoints(Control.LineWidth));
                         }
 
                         // The fill uses the inset bounds. Unlike the rectangle case, TextBox and
@@ -569,7 +578,7 @@ namespace TelleRa.DotNet.Devices
                         break;
                     }
 
-                case ShapeStyle.TextBox:
+                case ShapeStyle.Label:
                     {
                         XRect adjBounds = bounds;
                         XRect adjTextBounds = bounds;
@@ -581,7 +590,7 @@ namespace TelleRa.DotNet.Devices
                             // Text is inset by a further half pen width, a full line width in
                             // total, so glyphs do not touch the border.
                             adjTextBounds.Inflate(transformOffset, transformOffset);
-                            drawPen = new XPen(Control.ForeColor, InchesToPDFPoints(Control.LineWidth));
+                            drawPen = new XPen(Control.ForeColor.ToXColor(), InchesToPDFPoints(Control.LineWidth));
                         }
 
                         fillBrush = GetBackColorBrush(bounds, Control.BackColor, Control.BackColorBlend);
@@ -599,21 +608,21 @@ namespace TelleRa.DotNet.Devices
 
                         XTextFormatter formatter = new XTextFormatter(Graphics);
                         formatter.Alignment = XParagraphAlignment.Left;
-                        if (Control.LabelAlignment == LabelAlignment.CenterAlignment)
+                        if (Control.LabelAlignment == LabelAlignment.Center)
                         {
                             formatter.Alignment = XParagraphAlignment.Center;
                         }
-                        else if (Control.LabelAlignment == LabelAlignment.RightAlignment)
+                        else if (Control.LabelAlignment == LabelAlignment.Right)
                         {
                             formatter.Alignment = XParagraphAlignment.Right;
                         }
 
-                        formatter.DrawString(textBoxValue, GetFont(Control.Font), new XSolidBrush(Control.ForeColor), adjTextBounds);
+                        formatter.DrawString(textBoxValue, GetFont(Control.Font), new XSolidBrush(Control.ForeColor.ToXColor()), adjTextBounds);
 
                         break;
                     }
 
-                case ShapeStyle.Picture:
+                case ShapeStyle.Image:
                     {
                         XRect adjBounds = bounds;
                         XRect adjTextBounds = bounds;
@@ -623,16 +632,16 @@ namespace TelleRa.DotNet.Devices
                             adjBounds.Inflate(transformOffset, transformOffset);
                             adjTextBounds = adjBounds;
                             adjTextBounds.Inflate(transformOffset, transformOffset);
-                            drawPen = new XPen(Control.ForeColor, InchesToPDFPoints(Control.LineWidth));
+                            drawPen = new XPen(Control.ForeColor.ToXColor(), InchesToPDFPoints(Control.LineWidth));
                         }
 
                         fillBrush = GetBackColorBrush(bounds, Control.BackColor, Control.BackColorBlend);
                         StringAlignment imgAlign = StringAlignment.Near;
-                        if (Control.LabelAlignment == LabelAlignment.CenterAlignment)
+                        if (Control.LabelAlignment == LabelAlignment.Center)
                         {
                             imgAlign = StringAlignment.Center;
                         }
-                        else if (Control.LabelAlignment == LabelAlignment.RightAlignment)
+                        else if (Control.LabelAlignment == LabelAlignment.Right)
                         {
                             imgAlign = StringAlignment.Far;
                         }
@@ -654,7 +663,7 @@ namespace TelleRa.DotNet.Devices
 
                         if (imgValue != null)
                         {
-                            XImage mfImage = XImage.FromGdiPlusImage(imgValue);
+                            XImage mfImage = PdfSharpGdi.FromGdiPlusImage(imgValue);
 
                             double pageWidth = mfImage.PointWidth;
                             double pageHeight = mfImage.PointHeight;
@@ -663,7 +672,7 @@ namespace TelleRa.DotNet.Devices
                             // horizontally per the label alignment and centered vertically.
                             RectangleF imageZoomRect = UI.CalculateZoomedRect(adjTextBounds.ToRectangleF(), pageWidth, pageHeight, imgAlign, StringAlignment.Center, 1.0);
 
-                            Graphics.DrawImage(mfImage, imageZoomRect);
+                            Graphics.DrawImage(mfImage, imageZoomRect.ToXRect());
                         }
 
                         break;
@@ -684,12 +693,12 @@ namespace TelleRa.DotNet.Devices
 
             backBrush = GetBackColorBrush(totalRect, Control.BackColor, Control.BackColorBlend);
 
-            XPen linePen = new XPen(Control.ForeColor, 0.75);
-            XBrush textBrush = new SolidBrush(Control.ForeColor);
+            XPen linePen = new XPen(Control.ForeColor.ToXColor(), 0.75);
+            XBrush textBrush = new XSolidBrush(Control.ForeColor.ToXColor());
             XFont font = GetFont(Control.Font);
 
             XStringFormat strFormat = new XStringFormat();
-            strFormat.Alignment = GetAlignment(LabelAlignment.LeftAlignment);
+            strFormat.Alignment = GetAlignment(LabelAlignment.Left);
             SizeF measuredSize = Graphics.MeasureString(groupLabel, font, strFormat).ToSizeF();
 
             // The label starts 9 pt, 0.125 in, from the left edge. The box's top line sits at half
@@ -734,7 +743,7 @@ namespace TelleRa.DotNet.Devices
 
             switch (Control.StepStyle)
             {
-                case StepStyle.Checkbox:
+                case StepStyle.CheckBox:
                     {
                         string dataValue = Control.StringPrintValue;
                         Boolean checkboxSelected = false;
@@ -759,13 +768,13 @@ namespace TelleRa.DotNet.Devices
                         if (Control.Image != null && Control.ImageDown != null)
                         {
                             //Read the explicit checkbox state images off the control itself
-                            resultImage = XImage.FromGdiPlusImage(checkboxSelected ? Control.ImageDown : Control.Image);
-                            resultPosition = (XRect)UI.CalculateZoomedRect(controlArea.ToRectangleF(), resultImage.PointWidth, resultImage.PointHeight, StringAlignment.Near, StringAlignment.Near, 1.0);
+                            resultImage = PdfSharpGdi.FromGdiPlusImage(checkboxSelected ? Control.ImageDown : Control.Image);
+                            resultPosition = UI.CalculateZoomedRect(controlArea.ToRectangleF(), resultImage.PointWidth, resultImage.PointHeight, StringAlignment.Near, StringAlignment.Near, 1.0).ToXRect();
                         }
                         else
                         {
                             //Use our default WinForms checkbox images to get started.
-                            resultImage = XImage.FromGdiPlusImage(checkboxSelected ? Utility.ImageCheckboxChecked : Utility.ImageCheckboxUnchecked);
+                            resultImage = PdfSharpGdi.FromGdiPlusImage(checkboxSelected ? Utility.ImageCheckboxChecked : Utility.ImageCheckboxUnchecked);
                             // Convert.ToInt32 rounds 13.5 to the even integer 14, so the default
                             // checkbox is drawn 14 pt square at the top-left corner.
                             int resultWidth = Convert.ToInt32(13.5);
@@ -780,8 +789,8 @@ namespace TelleRa.DotNet.Devices
                     }
 
                 case StepStyle.Barcode:
-                case StepStyle.ColorString:
-                case StepStyle.Signature:
+                case StepStyle.ImageOnlyZoom:
+                case StepStyle.DigitalSignature:
                 case StepStyle.Drawing:
                     {
                         DrawFillBackground(Graphics, backBrush, controlArea);
@@ -806,7 +815,7 @@ namespace TelleRa.DotNet.Devices
                             {
                                 XFont font = GetFont(Control.Font);
                                 XTextFormatter formatter = new XTextFormatter(Graphics);
-                                formatter.DrawString("Error generating barcode: " + ex.Message, font, new XSolidBrush(Color.Black), controlArea);
+                                formatter.DrawString("Error generating barcode: " + ex.Message, font, new XSolidBrush(Color.Black.ToXColor()), controlArea);
                             }
                         }
                         else
@@ -827,7 +836,7 @@ namespace TelleRa.DotNet.Devices
                         // Control.StringPrintValue must be non-null on this path.
                         if (imagePrintValue != null)
                         {
-                            mfImage = XImage.FromGdiPlusImage(imagePrintValue);
+                            mfImage = PdfSharpGdi.FromGdiPlusImage(imagePrintValue);
 
                             imageZoomRect = controlArea;
 
@@ -838,23 +847,23 @@ namespace TelleRa.DotNet.Devices
                             if (Control.StepStyle == StepStyle.Barcode)
                             {
                                 //Draw the image within the control area
-                                imageZoomRect = (XRect)UI.CalculateZoomedRect(controlArea.ToRectangleF(), mfImage.PointWidth, mfImage.PointHeight, StringAlignment.Near, StringAlignment.Near, 0);
+                                imageZoomRect = UI.CalculateZoomedRect(controlArea.ToRectangleF(), mfImage.PointWidth, mfImage.PointHeight, StringAlignment.Near, StringAlignment.Near, 0).ToXRect();
                             }
-                            else if (Control.StepStyle == StepStyle.ColorString)
+                            else if (Control.StepStyle == StepStyle.ImageOnlyZoom)
                             {
                                 //Align the image horizontally per the label alignment, at the top of the control area.
                                 imgAlign = StringAlignment.Near;
-                                if (Control.LabelAlignment == LabelAlignment.CenterAlignment)
+                                if (Control.LabelAlignment == LabelAlignment.Center)
                                 {
                                     imgAlign = StringAlignment.Center;
                                 }
-                                else if (Control.LabelAlignment == LabelAlignment.RightAlignment)
+                                else if (Control.LabelAlignment == LabelAlignment.Right)
                                 {
                                     imgAlign = StringAlignment.Far;
                                 }
-                                imageZoomRect = (XRect)UI.CalculateZoomedRect(controlArea.ToRectangleF(), mfImage.PointWidth, mfImage.PointHeight, imgAlign, StringAlignment.Near, 0);
+                                imageZoomRect = UI.CalculateZoomedRect(controlArea.ToRectangleF(), mfImage.PointWidth, mfImage.PointHeight, imgAlign, StringAlignment.Near, 0).ToXRect();
                             }
-                            else if (Control.StepStyle == StepStyle.Signature)
+                            else if (Control.StepStyle == StepStyle.DigitalSignature)
                             {
                                 //Max align left top
                                 imageZoomRect = new XRect(controlArea.Left, controlArea.Top, mfImage.PointHeight, mfImage.PointHeight);
@@ -874,7 +883,7 @@ namespace TelleRa.DotNet.Devices
                         {
                             //Failsafe, should not happen
                             XTextFormatter formatter = new XTextFormatter(Graphics);
-                            formatter.DrawString(Control.StringPrintValue, GetFont(Control.Font), new XSolidBrush(Color.Black), controlArea);
+                            formatter.DrawString(Control.StringPrintValue, GetFont(Control.Font), new XSolidBrush(Color.Black.ToXColor()), controlArea);
                         }
                         break;
                     }
@@ -888,15 +897,15 @@ namespace TelleRa.DotNet.Devices
                         {
                             XTextFormatter formatter = new XTextFormatter(Graphics);
                             formatter.Alignment = XParagraphAlignment.Left;
-                            if (Control.LabelAlignment == LabelAlignment.CenterAlignment)
+                            if (Control.LabelAlignment == LabelAlignment.Center)
                             {
                                 formatter.Alignment = XParagraphAlignment.Center;
                             }
-                            else if (Control.LabelAlignment == LabelAlignment.RightAlignment)
+                            else if (Control.LabelAlignment == LabelAlignment.Right)
                             {
                                 formatter.Alignment = XParagraphAlignment.Right;
                             }
-                            formatter.DrawString(Control.StringPrintValue, GetFont(Control.Font), new XSolidBrush(Control.ForeColor), controlArea);
+                            formatter.DrawString(Control.StringPrintValue, GetFont(Control.Font), new XSolidBrush(Control.ForeColor.ToXColor()), controlArea);
                         }
                         break;
                     }
@@ -956,7 +965,7 @@ namespace TelleRa.DotNet.Devices
             try
             {
                 //Draw the "canvas" for the excess space to the right of the body
-                Graphics.DrawRectangle(new XSolidBrush(gridStyle.UnusedAreaColor), controlArea);
+                Graphics.DrawRectangle(new XSolidBrush(gridStyle.UnusedAreaColor.ToXColor()), controlArea);
 
                 //Draw the header, if desired.
                 double rowY = controlArea.Top;
@@ -978,7 +987,7 @@ namespace TelleRa.DotNet.Devices
                     double lineWidth = InchesToPDFPoints(0.5 * 0.015625);
                     double inflateSize = -1.0 * (lineWidth / 2);
                     controlArea.Inflate(inflateSize, inflateSize);
-                    Graphics.DrawRectangle(new XPen(Color.Black, lineWidth), controlArea);
+                    Graphics.DrawRectangle(new XPen(Color.Black.ToXColor(), lineWidth), controlArea);
                 }
             }
             finally
@@ -1082,16 +1091,16 @@ namespace TelleRa.DotNet.Devices
             {
                 state = Graphics.Save();
                 // Fixed cells always get a vertical light-to-dark gradient.
-                Graphics.DrawRectangle(new XLinearGradientBrush(CellRect, CellDisplayInfo.FixedBackColorLight, CellDisplayInfo.FixedBackColorDark, XLinearGradientMode.Vertical), CellRect);
+                Graphics.DrawRectangle(new XLinearGradientBrush(CellRect, CellDisplayInfo.FixedBackColorLight.ToXColor(), CellDisplayInfo.FixedBackColorDark.ToXColor(), XLinearGradientMode.Vertical), CellRect);
                 Graphics.Restore(state);
                 if (CellDisplayInfo.FixedTextContent.Length > 0)
                 {
-                    Graphics.DrawString(CellDisplayInfo.FixedTextContent, GetFont(Font), new XSolidBrush(CellDisplayInfo.TextColor), cell, cellFmt);
+                    Graphics.DrawString(CellDisplayInfo.FixedTextContent, GetFont(Font), new XSolidBrush(CellDisplayInfo.TextColor.ToXColor()), cell, cellFmt);
                 }
             }
             else if (CellDisplayInfo.IsTextContent)
             {
-                Graphics.DrawRectangle(new XSolidBrush(CellDisplayInfo.BackgroundColor), CellRect);
+                Graphics.DrawRectangle(new XSolidBrush(CellDisplayInfo.BackgroundColor.ToXColor()), CellRect);
                 if (CellDisplayInfo.TextContent.Length > 0)
                 {
                     DrawFancyText(Graphics, Font, CellDisplayInfo.TextColor, cellFmt, CellDisplayInfo.TextContent, cell, false);
@@ -1099,7 +1108,7 @@ namespace TelleRa.DotNet.Devices
             }
             else if (CellDisplayInfo.IsImageContent)
             {
-                Graphics.DrawRectangle(new XSolidBrush(CellDisplayInfo.BackgroundColor), CellRect);
+                Graphics.DrawRectangle(new XSolidBrush(CellDisplayInfo.BackgroundColor.ToXColor()), CellRect);
 
                 img = CellDisplayInfo.ImageContent;
                 if (PDFConfig.ScaledImageQuality > 0)
@@ -1113,12 +1122,12 @@ namespace TelleRa.DotNet.Devices
                 if (img != null)
                 {
                     imageRect = GetImageAreaRectangle(CellDisplayInfo, cell);
-                    Graphics.DrawImage(XImage.FromGdiPlusImage(img), imageRect);
+                    Graphics.DrawImage(PdfSharpGdi.FromGdiPlusImage(img), imageRect);
                 }
             }
             else if (CellDisplayInfo.IsButtonContent)
             {
-                Graphics.DrawRectangle(new XSolidBrush(CellDisplayInfo.BackgroundColor), CellRect);
+                Graphics.DrawRectangle(new XSolidBrush(CellDisplayInfo.BackgroundColor.ToXColor()), CellRect);
 
                 buttonState = Graphics.Save();
 
@@ -1128,7 +1137,7 @@ namespace TelleRa.DotNet.Devices
                     //windows forms client.  It wouldn't hurt to move it to a central location and codify
                     //the /windows client logic to actually use the resource there as well.
                     buttonBrush = GetBackColorBrush(cell, Color.WhiteSmoke, Color.Silver);
-                    buttonPen = new XPen(Color.DimGray, InchesToPDFPoints(0.5 * 0.015625));
+                    buttonPen = new XPen(Color.DimGray.ToXColor(), InchesToPDFPoints(0.5 * 0.015625));
 
                     // The button is inset by half its pen width so its outline stays inside the
                     // cell. The label is then clipped to this button area.
@@ -1145,11 +1154,11 @@ namespace TelleRa.DotNet.Devices
                 }
                 else
                 {
-                    buttonImage = XImage.FromGdiPlusImage(CellDisplayInfo.ButtonImage);
+                    buttonImage = PdfSharpGdi.FromGdiPlusImage(CellDisplayInfo.ButtonImage);
 
                     buttonTextFmt = ClientGrid.ConvertAlignmentToStringFormat(CellDisplayInfo.Alignment);
 
-                    cell = (XRect)UI.CalculateZoomedRect(cell.ToRectangleF(), buttonImage.PointWidth, buttonImage.PointHeight, buttonTextFmt.Alignment, buttonTextFmt.LineAlignment, 1.0);
+                    cell = UI.CalculateZoomedRect(cell.ToRectangleF(), buttonImage.PointWidth, buttonImage.PointHeight, buttonTextFmt.Alignment, buttonTextFmt.LineAlignment, 1.0).ToXRect();
 
                     Graphics.DrawImage(buttonImage, cell);
                 }
@@ -1164,7 +1173,7 @@ namespace TelleRa.DotNet.Devices
                     {
                         Graphics.IntersectClip(cell);
                         //Middle, center
-                        Graphics.DrawString(CellDisplayInfo.ButtonLabelText, GetFont(CellDisplayInfo.ButtonFont), new XSolidBrush(CellDisplayInfo.ButtonTextColor), cell, ConvertAlignmentToStringFormat(11));
+                        Graphics.DrawString(CellDisplayInfo.ButtonLabelText, GetFont(CellDisplayInfo.ButtonFont), new XSolidBrush(CellDisplayInfo.ButtonTextColor.ToXColor()), cell, ConvertAlignmentToStringFormat(11));
                     }
                     finally
                     {
@@ -1181,7 +1190,7 @@ namespace TelleRa.DotNet.Devices
                 //Bottom line
                 double y = CellRect.Bottom - (area_line_thickness / 2);
 
-                Graphics.DrawLine(new XPen(SystemColors.ControlDark, area_line_thickness), CellRect.Left, y, CellRect.Right, y);
+                Graphics.DrawLine(new XPen(SystemColors.ControlDark.ToXColor(), area_line_thickness), CellRect.Left, y, CellRect.Right, y);
             }
 
             if (GridStyle != null && GridStyle.ShowVerticalGridLines == true)
@@ -1189,7 +1198,7 @@ namespace TelleRa.DotNet.Devices
                 //Right line
                 double x = CellRect.Right - (area_line_thickness / 2);
 
-                Graphics.DrawLine(new XPen(SystemColors.ControlDark, area_line_thickness), x, CellRect.Top, x, CellRect.Bottom);
+                Graphics.DrawLine(new XPen(SystemColors.ControlDark.ToXColor(), area_line_thickness), x, CellRect.Top, x, CellRect.Bottom);
             }
         }
 
@@ -1258,7 +1267,7 @@ namespace TelleRa.DotNet.Devices
             Bitmap generatedImage = DisplayInfo.ImageContent;
             if (generatedImage != null)
             {
-                XImage mfImage = XImage.FromGdiPlusImage(generatedImage);
+                XImage mfImage = PdfSharpGdi.FromGdiPlusImage(generatedImage);
                 double pageWidth = mfImage.PointWidth;
                 double pageHeight = mfImage.PointHeight;
 
@@ -1270,7 +1279,7 @@ namespace TelleRa.DotNet.Devices
                 }
 
                 //Draw the image within the image area
-                return (XRect)UI.CalculateZoomedRect(CellRectangle.ToRectangleF(), pageWidth, pageHeight, format.Alignment, format.LineAlignment, DisplayInfo.ImageMaxZoom);
+                return UI.CalculateZoomedRect(CellRectangle.ToRectangleF(), pageWidth, pageHeight, format.Alignment, format.LineAlignment, DisplayInfo.ImageMaxZoom).ToXRect();
             }
             else
             {
@@ -1506,7 +1515,7 @@ namespace TelleRa.DotNet.Devices
                                 formatter.Alignment = XParagraphAlignment.Right;
                             }
 
-                            formatter.DrawString(partialStr, Font, new XSolidBrush(finalColor), renderRect);
+                            formatter.DrawString(partialStr, Font, new XSolidBrush(finalColor.ToXColor()), renderRect);
                         }
                     }
                     finally

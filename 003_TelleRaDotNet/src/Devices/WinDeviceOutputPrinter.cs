@@ -55,7 +55,7 @@ namespace TelleRa.DotNet.Devices
         {
             get
             {
-                return IODeviceType.Printer;
+                return IODeviceType.OutputPrinter;
             }
         }
         public bool InputGetData(ref ResultValue Value, TelleRa.AppRuntime.ResultType ExpectedDataType)
@@ -336,7 +336,7 @@ namespace TelleRa.DotNet.Devices
                     }
                     g.DrawString(stringValue, Control.Font, Controls.GraphicCache.GetBrush(Control.ForeColor), PrintRectangle, stringFormat);
                     break;
-                case ShapeStyle.Frame:
+                case ShapeStyle.Rectangle:
                     // A corner width of 0 draws a plain rectangle. Otherwise a rounded path is
                     // built from the corner and line widths in hundredths of an inch.
                     if (Control.CornerWidth == 0)
@@ -375,13 +375,13 @@ namespace TelleRa.DotNet.Devices
                         }
                     }
                     break;
-                case ShapeStyle.LineHorizontal:
+                case ShapeStyle.HorizontalLine:
                     using (Pen p = new System.Drawing.Pen(Control.ForeColor, Convert.ToSingle(Control.LineWidth * 100)))
                     {
                         g.DrawLine(p, PrintRectangle.X, PrintRectangle.Y, (PrintRectangle.Right), PrintRectangle.Y);
                     }
                     break;
-                case ShapeStyle.LineVertical:
+                case ShapeStyle.VerticalLine:
                     using (Pen p = new System.Drawing.Pen(Control.ForeColor, Convert.ToSingle(Control.LineWidth * 100)))
                     {
                         g.DrawLine(p, PrintRectangle.X, PrintRectangle.Y, PrintRectangle.X, PrintRectangle.Bottom);
@@ -469,9 +469,9 @@ namespace TelleRa.DotNet.Devices
                     break;
 
                 case StepStyle.Barcode:
-                case StepStyle.Image:
-                case StepStyle.ImageStretched:
-                case StepStyle.ImageZoomed:
+                case StepStyle.ImageOnly:
+                case StepStyle.ImageOnlyStretch:
+                case StepStyle.ImageOnlyZoom:
                     if (Control.BackColor != Color.White && Control.BackColor != Color.Transparent)
                     {
                         g.FillRectangle(Controls.GraphicCache.GetBrush(Control.BackColor), PrintRectangle);
@@ -511,18 +511,18 @@ namespace TelleRa.DotNet.Devices
                         {
                             UI.DrawPictureZoomed(g, stepImage, PrintRectangle, StringAlignment.Near, StringAlignment.Near, 0, false);
                         }
-                        else if (Control.StepStyle == StepStyle.Image)
+                        else if (Control.StepStyle == StepStyle.ImageOnly)
                         {
                             // Plain images are drawn at their natural size from the top-left
                             // corner, without clipping to the control rectangle.
                             g.DrawImage(stepImage, PrintRectangle.X, PrintRectangle.Y);
                         }
-                        else if (Control.StepStyle == StepStyle.ImageStretched)
+                        else if (Control.StepStyle == StepStyle.ImageOnlyStretch)
                         {
                             g.DrawImage(stepImage, PrintRectangle,
                                 new Rectangle(0, 0, stepImage.Width, stepImage.Height), GraphicsUnit.Pixel);
                         }
-                        else if (Control.StepStyle == StepStyle.ImageZoomed)
+                        else if (Control.StepStyle == StepStyle.ImageOnlyZoom)
                         {
                             StringAlignment stringAlign = StringAlignment.Near;
                             if (Control.LabelAlignment == TelleRa.ScreenDesign.LabelAlignments.LabelAlignment.Center)

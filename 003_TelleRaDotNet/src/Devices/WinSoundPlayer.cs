@@ -26,10 +26,10 @@ namespace TelleRa.DotNet.Devices
         string currentFileName;
 
 
-        [DllImport("winmm.dll", EntryPoint = "mciSendString")]
-        static extern long mciSendString(string strCommand, StringBuilder strReturn,
+        // winmm through its stand-in (stubs/Winmm.cs), which calls winmm itself on Windows.
+        static long mciSendString(string strCommand, StringBuilder strReturn,
 
-        Int32 iReturnLength, IntPtr oCallback);
+        Int32 iReturnLength, IntPtr oCallback) { return TelleRa.Stubs.Winmm.mciSendString(strCommand, strReturn, iReturnLength, oCallback); }
 
         internal void PlaySound(ResultBlobValue SoundData, bool Interactive)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TelleRa.DotNet.DeviceManager;
-using TelleRa.DotNet.Databinding;
 using TelleRa.AppRuntime;
 
 namespace TelleRa.DotNet.Devices
@@ -342,7 +341,7 @@ namespace TelleRa.DotNet.Devices
             ret.AddRange(userplugins);
 
             //Add extra devices if under Windows Forms
-            if (sessionType == SessionType.WindowsForms)
+            if (sessionType == SessionType.ThickClient)
             {
                 // These input devices need a desktop form, so they are listed only for Windows
                 // Forms sessions.
@@ -355,7 +354,7 @@ namespace TelleRa.DotNet.Devices
             ret.Add("MF_WINDEVICE_OUTPUT_FILEVIEWER");
             ret.Add("MF_WINDEVICE_OUTPUT_PRINTER");
             ret.Add("MF_WINDEVICE_OUTPUT_AUDIOPLAYER");
-            if (sessionType == SessionType.ASPNET)
+            if (sessionType == SessionType.WebClient)
             {
                 // The PDF output device is listed only for ASP.NET sessions.
                 ret.Add("MF_WINDEVICE_OUTPUT_PDF");

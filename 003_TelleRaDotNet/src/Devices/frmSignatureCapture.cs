@@ -2,7 +2,7 @@ using System;
 using System.Drawing; 
 using System.Windows.Forms;
 using TelleRa.DotNet.UserInterface;
-using Utility; 
+using static TelleRa.DotNet.Utility; 
 
 namespace TelleRa.DotNet.Devices
 {

@@ -4,8 +4,7 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using TelleRa.DotNet.UserInterface;
-using TelleRa.DotNet.Utility;
-using Utility;
+using static TelleRa.DotNet.Utility;
 
 namespace TelleRa.DotNet.Devices
 {

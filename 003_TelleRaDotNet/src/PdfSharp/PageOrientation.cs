@@ -9,7 +9,7 @@ namespace PdfSharp
     /// <summary>
     /// Specifies the orientation of a page
     /// </summary>
-    public enum PageOrientation
+    internal enum PageOrientation
     {
         /// <summary>
         /// Portrait is 0, so an unset orientation means Portrait.

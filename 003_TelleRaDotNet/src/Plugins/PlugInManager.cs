@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using TelleRa.Core;
-
 using TelleRa.DotNet.Database;
 
 namespace TelleRa.DotNet.Plugins

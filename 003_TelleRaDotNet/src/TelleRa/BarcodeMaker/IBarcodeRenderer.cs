@@ -1,4 +1,5 @@
 using TelleRa.BarcodeMaker;
+using ZXing.Common;
 
 namespace TelleRa.BarcodeMaker
 {

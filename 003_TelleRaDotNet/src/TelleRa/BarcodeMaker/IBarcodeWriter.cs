@@ -1,4 +1,5 @@
 using System.Drawing;
+using ZXing.Common;
 
 using TelleRa.BarcodeMaker;
 

@@ -1,3 +1,5 @@
+using ZXing.Common;
+
 namespace TelleRa.BarcodeMaker
 {
     /// <summary>

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using BitMatrix = ZXing.Common.BitMatrix;
+using EncodeHintType = ZXing.EncodeHintType;
 
 namespace TelleRa.BarcodeMaker
 {
