@@ -6,12 +6,16 @@ using System.Windows.Forms;
 using DirectX.Capture;
 
 using TelleRa.DotNet.UserInterface;
-using App = Utility.AppSettings;
 
 namespace TelleRa.DotNet.Devices
 {
     public partial class frmCameraCapture : Form
     {
+        /// <summary>
+        /// The application settings, where the chosen camera, rate and size are kept.
+        /// </summary>
+        static TelleRa.DotNet.Serialization.SettingsCollection App { get { return Utility.AppSettings; } }
+
         /// <summary>
         /// Never reassigned, so device indices stay valid for the life of the form.
         /// </summary>
@@ -445,7 +449,7 @@ namespace TelleRa.DotNet.Devices
                 currentDeviceIndex = DeviceIndex;
 
                 // Retrieve the user's chosen capture rate and picture size
-                double captureRate = Convert.ToDouble(App.GetSetting("DS_CAMERA_FRAME_RATE", 15));
+                double captureRate = Convert.ToDouble(App.GetSetting("DS_CAMERA_FRAME_RATE", 15.0));
                 string captureSize = App.GetSetting("DS_CAMERA_FRAME_SIZE", "320 x 240").ToString();
                 Size pictureSize = Size.Empty;
                 // An empty stored size leaves pictureSize empty, so the camera keeps its own frame
