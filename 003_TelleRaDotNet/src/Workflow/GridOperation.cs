@@ -150,6 +150,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public class functionGridOperation : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private Bitmap icon = null;
         public string DisplayName
         {

@@ -99,6 +99,11 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public partial class functionQueryExternalSource : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface, MFFunctionCompare
 	{
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+		{
+			throw new NotSupportedException();
+		}
+
 		#region Members
 
 		private Bitmap icon;
@@ -210,7 +215,7 @@ namespace TelleRa.DotNet.Workflow
 		}
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
 		{
-			if (Change == ChangeType.StepNameChange)
+			if (Change == ChangeType.StepRenamed)
 			{
 				QueryExternalSourceConfig config = QueryExternalSourceConfig.GetConfig(Workflow.Parameters);
 				// A renamed step is updated in the SQL text, in the target step list and inside

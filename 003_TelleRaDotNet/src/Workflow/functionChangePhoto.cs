@@ -19,6 +19,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionChangePhoto : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Cached after the first successful load; stays null if the resource cannot be read, and
         /// the next access tries again.
@@ -155,7 +160,7 @@ namespace TelleRa.DotNet.Workflow
         {
             ChangePhotoConfig config = ChangePhotoConfig.GetConfig(Workflow.Parameters);
 
-            if (Change == ChangeType.StepNameChanged)
+            if (Change == ChangeType.StepRenamed)
             {
                 // Only an exact match of the whole picture step name is renamed; references inside
                 // the tag text are rewritten by UpdateStepReferences.

@@ -19,6 +19,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionChangeProperties : MFFunctionInterface, MFFunctionReferences, MFFunctionUsabilityInterface, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private Bitmap icon;
 
         private string getAttibuteDescription(PropertyType PropertyType, string StepName, object Value)
@@ -376,7 +381,7 @@ namespace TelleRa.DotNet.Workflow
                     Workflow.Parameters = config.SaveToBytes();
                 }
             }
-            else if (Change == ChangeType.StepNameChanged)
+            else if (Change == ChangeType.StepRenamed)
             {
                 bool changesMade = false;
                 int entryCount = config.Count;
@@ -388,7 +393,7 @@ namespace TelleRa.DotNet.Workflow
                     string stepName = (string)entry[1];
                     if (stepName == Source.ToString())
                     {
-                        if (Change == ChangeType.StepNameChanged)
+                        if (Change == ChangeType.StepRenamed)
                         {
                             // Only the target step name of the entry is rewritten here; the value
                             // is handled separately below.
@@ -404,7 +409,7 @@ namespace TelleRa.DotNet.Workflow
                         string sEntryParam = (string)entry[2];
                         if (TelleRa.DotNet.Utility.IsStep(sEntryParam) && TelleRa.DotNet.Utility.ConvertStepName(sEntryParam) == Source.ToString())
                         {
-                            if (Change == ChangeType.StepNameChanged)
+                            if (Change == ChangeType.StepRenamed)
                             {
                                 // This ChangeEntry runs after the one above and passes the entry's
                                 // original step name, so when an entry matches both checks the

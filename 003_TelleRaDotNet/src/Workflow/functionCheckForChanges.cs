@@ -284,7 +284,7 @@ namespace TelleRa.DotNet.Workflow
         public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
         {
             // If the step has changed, then the workflow might need updating
-            if (Change == ChangeType.StepNameChanged)
+            if (Change == ChangeType.StepRenamed)
             {
                 CheckForChangesConfig config = CheckForChangesConfig.GetConfig(Workflow.Parameters);
 
@@ -295,7 +295,7 @@ namespace TelleRa.DotNet.Workflow
                 {
                     // Parameters are saved only when the table text holds a step reference; a list
                     // of plain names is never rewritten.
-                    if (Change == ChangeType.StepNameChanged)
+                    if (Change == ChangeType.StepRenamed)
                     {
                         config.TableNames = AuthoringUtility.UpdateStepReferences(config.TableNames, Source.ToString(), Target.ToString());
                     }

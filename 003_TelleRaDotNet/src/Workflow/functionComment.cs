@@ -18,6 +18,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public partial class functionComment : MFFunctionInterface, MFFunctionUsabilityInterface, MFFunctionCompare
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private Bitmap icon;
 
         public functionComment()
@@ -129,7 +134,7 @@ namespace TelleRa.DotNet.Workflow
 
         public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
         {
-            if (Change == ChangeType.StepNameChanged)
+            if (Change == ChangeType.StepRenamed)
             {
                 if (Source != null && Target != null)
                 {

@@ -7,6 +7,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionContinueForEach : MFFunctionInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new System.NotSupportedException();
+        }
+
         /// <summary>
         /// Loaded on first use and then cached. If the resource is missing the getter returns null,
         /// and it retries on each call.
@@ -19,7 +24,7 @@ namespace TelleRa.DotNet.Workflow
         {
             return "Continue to next row of For Each Grid Row operation";
         }
-        public TelleRa.Workflow.WorkflowEventType SupportedEvent { get { return TelleRa.Workflow.WorkflowEventType.NetworkIDChange; } }
+        public WorkflowEventType SupportedEvent { get { return WorkflowEventType.NetworkIDChange; } }
 
         public string UniqueID { get { return "*CFR"; } }
 
@@ -97,7 +102,7 @@ namespace TelleRa.DotNet.Workflow
         /// <summary>
         /// Holds no step or layout names, so renames and deletions never affect it.
         /// </summary>
-        public void AutoCorrect(TelleRa.DotNet.Authoring.ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
+        public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
         }
     }

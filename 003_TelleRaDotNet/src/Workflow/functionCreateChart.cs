@@ -5,8 +5,13 @@ using TelleRa.Workflow;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public partial class functionCreateChart : MFFunctionInterface, TelleRa.DotNet.Authoring.MFFunctionReferences, TelleRa.DotNet.Authoring.MFFunctionPeekConfigurationInterface
+    public partial class functionCreateChart : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new System.NotSupportedException();
+        }
+
         private Bitmap icon = null;
 
         public string DisplayName { get { return "Create Chart"; } }
@@ -27,7 +32,7 @@ namespace TelleRa.DotNet.Workflow
             // the same way even when a name is empty.
             return "Create a " + chartTypeName + " from the values in {S:" + chartConfig.SourceGridStep + "} and put it into {S:" + chartConfig.TargetPhotoStep + "}";
         }
-        public TelleRa.Workflow.WorkflowEventType SupportedEvent { get { return TelleRa.Workflow.WorkflowEventType.NetworkIDChange; } }
+        public WorkflowEventType SupportedEvent { get { return WorkflowEventType.NetworkIDChange; } }
 
         public string UniqueID { get { return "*CCH"; } }
 
@@ -80,7 +85,7 @@ namespace TelleRa.DotNet.Workflow
             return true;
         }
 
-        public void AutoCorrect(TelleRa.DotNet.Authoring.ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
+        public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
             CreateChartConfig chartConfig = CreateChartConfig.GetConfig(Workflow.Parameters);
 
@@ -91,7 +96,7 @@ namespace TelleRa.DotNet.Workflow
 
             // Only renames are applied. For any other change type that matches a name, the
             // parameters are saved back unchanged.
-            if (Change == TelleRa.DotNet.Authoring.ChangeType.DynamicStepNameChange)
+            if (Change == ChangeType.StepRenamed)
             {
                 // Both names are checked separately, so a config that uses the same step for
                 // source and target has both updated.

@@ -9,8 +9,13 @@ using TelleRa.DotNet.ScreenDesign;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public partial class functionCreatePdf : MFFunctionInterface, TelleRa.DotNet.Authoring.MFFunctionReferences, TelleRa.DotNet.Authoring.MFFunctionPeekConfigurationInterface
+    public partial class functionCreatePdf : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private Bitmap icon = null;
 
         public string DisplayName { get { return "Create PDF"; } }
@@ -34,7 +39,7 @@ namespace TelleRa.DotNet.Workflow
 
             return "Create a finished " + securedPdfLabel + "PDF from \"" + pdfConfig.PrintLayoutName + "\" and put it into step {S:" + pdfConfig.StepName + "}";
         }
-        public TelleRa.Workflow.WorkflowEventType SupportedEvent { get { return TelleRa.Workflow.WorkflowEventType.TaskComplete; } }
+        public WorkflowEventType SupportedEvent { get { return WorkflowEventType.TaskComplete; } }
 
         public string UniqueID { get { return "{9E5B9EBD-C268-475c-A84E-F7DA70650E60}"; } }
 
@@ -104,11 +109,11 @@ namespace TelleRa.DotNet.Workflow
             return true;
         }
 
-        public void AutoCorrect(TelleRa.DotNet.Authoring.ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
+        public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
             // A step rename has to update the target step name and also any references embedded
             // inside the file name and password text.
-            if (Change == TelleRa.DotNet.Authoring.ChangeType.DynamicStepNameChange)
+            if (Change == ChangeType.StepRenamed)
             {
                 CreatePdfConfig createPdfConfig = CreatePdfConfig.GetConfig(Workflow.Parameters);
 
@@ -121,7 +126,7 @@ namespace TelleRa.DotNet.Workflow
 
                 Workflow.Parameters = createPdfConfig.SaveToBytes();
             }
-            else if (Change == TelleRa.DotNet.Authoring.ChangeType.UIPrintLayoutNameChanged)
+            else if (Change == ChangeType.UIPrintLayoutNameChanged)
             {
                 CreatePdfConfig createPdfConfig = CreatePdfConfig.GetConfig(Workflow.Parameters);
 

@@ -11,8 +11,13 @@ using TelleRa.Workflow;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public partial class functionDBQuery : MFFunctionInterface, TelleRa.DotNet.Authoring.MFFunctionReferences, TelleRa.DotNet.Authoring.MFFunctionPeekConfigurationInterface
+    public partial class functionDBQuery : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new System.NotSupportedException();
+        }
+
         private Bitmap icon = null;
 
         public string DisplayName { get { return "Database Query"; } }
@@ -22,7 +27,7 @@ namespace TelleRa.DotNet.Workflow
             DBQueryConfig config = DBQueryConfig.GetConfig(Workflow.Parameters);
             return (config.RemoteQuery ? "Execute on server: " : "") + config.SQLStatement;
         }
-        public TelleRa.Workflow.WorkflowEventType SupportedEvent { get { return TelleRa.Workflow.WorkflowEventType.NetworkIDChange; } }
+        public WorkflowEventType SupportedEvent { get { return WorkflowEventType.NetworkIDChange; } }
 
         public string UniqueID { get { return "*DBQ"; } }
 
@@ -77,14 +82,14 @@ namespace TelleRa.DotNet.Workflow
             return true;
         }
 
-        public void AutoCorrect(TelleRa.DotNet.Authoring.ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
+        public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
             // StepDeleted passes this guard, but nothing below handles it, so a deletion leaves
             // the parameters untouched.
-            if (Change != TelleRa.DotNet.Authoring.ChangeType.DynamicStepNameChange && Change != TelleRa.DotNet.Authoring.ChangeType.StepDeleted)
+            if (Change != ChangeType.StepRenamed && Change != ChangeType.StepDeleted)
                 return;
             DBQueryConfig config = DBQueryConfig.GetConfig(Workflow.Parameters);
-            if (Change == TelleRa.DotNet.Authoring.ChangeType.DynamicStepNameChange)
+            if (Change == ChangeType.StepRenamed)
             {
                 List<string> names = config.StepNames;
                 for (int i = 0; i < names.Count; i++)

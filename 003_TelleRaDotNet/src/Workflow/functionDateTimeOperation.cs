@@ -8,8 +8,13 @@ using TelleRa.Workflow.DateTimeOperationTypes;
 
 namespace TelleRa.DotNet.Workflow
 {
-    public partial class functionDateTimeOperation : MFFunctionInterface, TelleRa.DotNet.Authoring.MFFunctionReferences, TelleRa.DotNet.Authoring.MFFunctionPeekConfigurationInterface
+    public partial class functionDateTimeOperation : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private Bitmap icon = null;
 
         public string DisplayName { get { return "Date/Time Operation"; } }
@@ -52,7 +57,7 @@ namespace TelleRa.DotNet.Workflow
 
             return summary;
         }
-        public TelleRa.Workflow.WorkflowEventType SupportedEvent { get { return TelleRa.Workflow.WorkflowEventType.NetworkIDChange; } }
+        public WorkflowEventType SupportedEvent { get { return WorkflowEventType.NetworkIDChange; } }
 
         public string UniqueID { get { return "*DTE"; } }
 
@@ -123,14 +128,14 @@ namespace TelleRa.DotNet.Workflow
             return true;
         }
 
-        public void AutoCorrect(TelleRa.DotNet.Authoring.ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
+        public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
             // StepDeleted passes this guard but changes nothing below, so it only re-serializes
             // the parameters.
-            if (Change != TelleRa.DotNet.Authoring.ChangeType.DynamicStepNameChange && Change != TelleRa.DotNet.Authoring.ChangeType.StepDeleted)
+            if (Change != ChangeType.StepRenamed && Change != ChangeType.StepDeleted)
                 return;
             DateTimeOperationConfig config = DateTimeOperationConfig.GetConfig(Workflow.Parameters);
-            if (Change == TelleRa.DotNet.Authoring.ChangeType.DynamicStepNameChange)
+            if (Change == ChangeType.StepRenamed)
             {
                 if (config.TargetStep == Source.ToString())
                     config.TargetStep = Target.ToString();

@@ -11,6 +11,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionDeleteED : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Loaded on first use of Icon and then reused; stays null if the embedded resource cannot
         /// be loaded.
@@ -149,7 +154,7 @@ namespace TelleRa.DotNet.Workflow
         {
             // Only renames, deletions and parameter upgrades rewrite the parameters; every other
             // change leaves them untouched.
-            if ((Change != ChangeType.StepName) &&
+            if ((Change != ChangeType.StepRenamed) &&
                 (Change != ChangeType.StepDeleted) &&
                 (Change != ChangeType.UpgradeParameters))
                 return;
@@ -158,7 +163,7 @@ namespace TelleRa.DotNet.Workflow
 
             switch (Change)
             {
-                case ChangeType.StepName:
+                case ChangeType.StepRenamed:
                     // The criteria is taken out, updated and assigned back so the config holds the
                     // renamed reference before it is saved.
                     MFCriteria Criteria = config.Criteria;

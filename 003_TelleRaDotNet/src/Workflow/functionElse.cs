@@ -9,6 +9,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionElse : MFFunctionInterface, MFFunctionUsabilityInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new System.NotSupportedException();
+        }
+
         Bitmap icon = null;
 
         #region MFFunctionInterface Members

@@ -12,6 +12,11 @@ namespace TelleRa.DotNet.Workflow
     public partial class functionElseIf : MFFunctionInterface, MFFunctionUsabilityInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface,
                             MFFunctionCompare
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         Bitmap icon = null;
 
         #region MFFunctionInterface Members

@@ -10,6 +10,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionEncryption : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         Bitmap icon = null;
 
         #region MFFunctionInterface Members
@@ -240,7 +245,7 @@ namespace TelleRa.DotNet.Workflow
 
             switch (Change)
             {
-                case ChangeType.StepName:
+                case ChangeType.StepRenamed:
                     // Source, target and key are each checked separately, so one rename can update
                     // several of them.
                     if (config.SourceStepName == Source.ToString())

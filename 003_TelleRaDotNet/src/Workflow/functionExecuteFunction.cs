@@ -11,6 +11,11 @@ namespace TelleRa.DotNet.Workflow
 {
     public partial class functionExecuteFunction : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         Bitmap icon = null;
 
         public string DisplayName
@@ -99,7 +104,7 @@ namespace TelleRa.DotNet.Workflow
 
             switch (Change)
             {
-                case ChangeType.StepName:
+                case ChangeType.StepRenamed:
                     // Only an exact match of the old name is replaced, but the parameters are
                     // saved again for every rename.
                     if (config.StepName == Source.ToString())

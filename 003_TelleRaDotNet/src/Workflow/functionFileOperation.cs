@@ -18,6 +18,11 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public partial class functionFileOperation : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
 	{
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Stores the icon
         /// </summary>
@@ -294,7 +299,7 @@ namespace TelleRa.DotNet.Workflow
                     Workflow.Parameters = laConfig.SaveToBytes();
                 }
             }
-            else if (Change == ChangeType.StepRename)
+            else if (Change == ChangeType.StepRenamed)
             {
                 FileOperationConfig fconfig = FileOperationConfig.GetConfig(Workflow.Parameters);
                 // Source and Target must not be null because ToString is called on them directly.

@@ -15,6 +15,11 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public partial class functionForEach : MFFunctionInterface, MFFunctionReferences, MFFunctionUsabilityInterface, MFFunctionPeekConfigurationInterface
 	{
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+		{
+			throw new NotSupportedException();
+		}
+
 		/// <summary>
 		/// Stores the icon
 		/// </summary>
@@ -223,7 +228,7 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
         {
-            if (Change == ChangeType.StepRename)
+            if (Change == ChangeType.StepRenamed)
             {
                 ForEachConfig config = ForEachConfig.GetConfig(Workflow.Parameters);
                 // Parameters are written back only when the grid step matches the old name.

@@ -13,6 +13,11 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public partial class functionForEachBreak : MFFunctionInterface
 	{
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+		{
+			throw new System.NotSupportedException();
+		}
+
 		/// <summary>
 		/// Stores the icon
 		/// </summary>

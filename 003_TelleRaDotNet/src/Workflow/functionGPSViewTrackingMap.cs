@@ -251,7 +251,7 @@ namespace TelleRa.DotNet.Workflow
         public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
             GPSTrackingConfig config = GPSTrackingConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
-            if (Change == ChangeType.Step)
+            if (Change == ChangeType.StepRenamed)
             {
                 if (config.StaticMarkerSettings != null && config.StaticMarkerSettings.GridStep == Source.ToString())
                 {

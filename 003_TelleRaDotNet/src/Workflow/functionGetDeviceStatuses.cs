@@ -19,6 +19,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public partial class functionGetDeviceStatuses : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new System.NotSupportedException();
+        }
+
         /// <summary>
         /// Stores the icon
         /// </summary>
@@ -170,7 +175,7 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
         {
-            if (Change == ChangeType.StepRename)
+            if (Change == ChangeType.StepRenamed)
             {
                 GetDeviceStatusesConfig config = GetDeviceStatusesConfig.GetConfig(Workflow.Parameters);
                 if (config.GridStep == Source.ToString())

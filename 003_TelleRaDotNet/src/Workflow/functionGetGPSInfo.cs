@@ -20,6 +20,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public partial class functionGetGPSInfo : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Stores the icon
         /// </summary>
@@ -280,7 +285,7 @@ namespace TelleRa.DotNet.Workflow
             // Parameters are parsed on every change type, but they are saved only for StepRename.
             GetGPSInfoConfig config = GetGPSInfoConfig.GetConfig(Workflow.Parameters);
 
-            if (Change == ChangeType.StepRename)
+            if (Change == ChangeType.StepRenamed)
             {
                 // Several fields may name the same step, and every one that matches is renamed.
                 if (config.LatitudeStep != null && Source.ToString() == config.LatitudeStep)

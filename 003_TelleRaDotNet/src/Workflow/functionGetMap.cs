@@ -18,6 +18,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public class functionGetMap : MFFunctionInterface , MFFunctionReferences , MFFunctionPeekConfigurationInterface , MFFunctionCompare
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private System.Drawing.Bitmap icon;
 
 
@@ -155,7 +160,7 @@ namespace TelleRa.DotNet.Workflow
         public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
             GetMapConfig Config = GetMapConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
-            if (Change == ChangeType.Step)
+            if (Change == ChangeType.StepRenamed)
             {
                 if (Config.CenterLatitude != null && Config.CenterLatitude is string && Utility.IsStep(Config.CenterLatitude.ToString()) == true)
                 {

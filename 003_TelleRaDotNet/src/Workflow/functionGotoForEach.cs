@@ -16,6 +16,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public class functionGotoForEach : MFFunctionInterface , MFFunctionUsabilityInterface 
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private System.Drawing.Bitmap icon;
 
         #region function elements

@@ -19,6 +19,11 @@ namespace TelleRa.DotNet.Workflow
     /// </summary>
     public class functionIf : MFFunctionInterface, MFFunctionUsabilityInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface, MFFunctionCompare
     {
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         private Bitmap icon = null;
         public string DisplayName
         {

@@ -4,7 +4,7 @@ using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.DeviceMonitor;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.UserInterface;
 using System.Drawing;
 using System.Reflection;
@@ -16,6 +16,10 @@ namespace TelleRa.DotNet.Workflow {
 	/// a step reference, and 1 is a retired mode that validation rejects.
 	/// </summary>
 	public class functionJumpToStep: MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface {
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo) {
+			throw new NotSupportedException();
+		}
+
 		private Bitmap icon;
 
 		#region MFFunctionInterface Members
@@ -158,12 +162,12 @@ namespace TelleRa.DotNet.Workflow {
 		/// UpgradeParameters branch below can therefore never run.
 		/// </summary>
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target) {
-			if (!(Change == ChangeType.StepChanged || Change == ChangeType.StepDeleted || Change == ChangeType.UIPageNameChanged))
+			if (!(Change == ChangeType.StepRenamed || Change == ChangeType.StepDeleted || Change == ChangeType.UIPageNameChanged))
 				return;
 
 			JumpToStepConfig Config = JumpToStepConfig.GetConfig(Workflow.Parameters);
 
-			if (Change == ChangeType.StepChanged) {
+			if (Change == ChangeType.StepRenamed) {
 				if (Config.JumpType == 0) {
 					if (Config.Target == Source.ToString()) {
 						Config.Target = Target.ToString();

@@ -4,7 +4,7 @@ using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.DeviceMonitor;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.UserInterface;
 using System.Reflection;
 using System.Drawing;
@@ -15,6 +15,10 @@ namespace TelleRa.DotNet.Workflow {
 	/// Windows, iOS and Android. It can also store the exit code in a step.
 	/// </summary>
 	public class functionLaunchExternalApp: MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface {
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo) {
+			throw new NotSupportedException();
+		}
+
 		private Bitmap icon;
 
 		#region MFFunctionInterface Members
@@ -127,7 +131,7 @@ namespace TelleRa.DotNet.Workflow {
 
 			// Only step renames are handled. A deleted step stays referenced until validation
 			// reports it.
-			if (Change == ChangeType.StepChanged) {
+			if (Change == ChangeType.StepRenamed) {
 				LaunchExternalAppConfig c = LaunchExternalAppConfig.GetConfig(Workflow.Parameters);
 				if (c.ApplicationExitCodeStep == Source.ToString())
 					c.ApplicationExitCodeStep = Target.ToString();

@@ -2,7 +2,7 @@ using TelleRa.DotNet;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.ScreenDesign;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.DeviceMonitor;
 using TelleRa.DotNet.UserInterface;
 using System.Reflection;
@@ -15,6 +15,10 @@ namespace TelleRa.DotNet.Workflow {
 	/// with that message.
 	/// </summary>
 	public class functionLogMessage : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface {
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo) {
+			throw new System.NotSupportedException();
+		}
+
 		private Bitmap icon;
 
 		#region MFFunctionInterface Members
@@ -89,7 +93,7 @@ namespace TelleRa.DotNet.Workflow {
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target) {
 			// Handle step renaming
 			LogMessageConfig Cfg = LogMessageConfig.GetConfig(Workflow.Parameters);
-			if (Change == ChangeType.StepChanged) {
+			if (Change == ChangeType.StepRenamed) {
 				// The message may embed step references, and these are rewritten in place when a
 				// step is renamed. The config is saved on every rename, even if nothing in the
 				// message changed.

@@ -2,7 +2,7 @@ using TelleRa.DotNet;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.ScreenDesign;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.DeviceMonitor;
 using TelleRa.DotNet.UserInterface;
 using System.Reflection;
@@ -14,6 +14,10 @@ namespace TelleRa.DotNet.Workflow {
 	/// the answer.
 	/// </summary>
 	public class functionMessageBox : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface {
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo) {
+			throw new System.NotSupportedException();
+		}
+
 		private Bitmap icon;
 
 		#region MFFunctionInterface Members
@@ -83,7 +87,7 @@ namespace TelleRa.DotNet.Workflow {
 		}
 
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target) {
-			if (Change == ChangeType.StepChanged) {
+			if (Change == ChangeType.StepRenamed) {
 				MessageBoxConfig cfg = MessageBoxConfig.GetConfig(Workflow.Parameters);
 				// TargetStep holds a bare step name, so it is compared directly. Message may embed
 				// references and is rewritten through UpdateStepReferences. Title is not rewritten

@@ -2,7 +2,7 @@ using TelleRa.DotNet;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.ScreenDesign;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.DeviceMonitor;
 using TelleRa.DotNet.UserInterface;
 using System.Reflection;
@@ -16,6 +16,11 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public class functionPlaySound : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
 	{
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+		{
+			throw new System.NotSupportedException();
+		}
+
 		#region MFFunctionInterface Members
 
 		private Bitmap icon;
@@ -108,7 +113,7 @@ namespace TelleRa.DotNet.Workflow
 		}
 
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target) {
-			if (Change == ChangeType.StepChanged) {
+			if (Change == ChangeType.StepRenamed) {
 				PlaySoundConfig cfg = PlaySoundConfig.GetConfig(Workflow.Parameters);
 				// SourceStep is renamed whatever the PlayType, so a stale value left from step
 				// mode still follows renames.

@@ -11,6 +11,11 @@ namespace TelleRa.DotNet.Workflow
 {
 	public partial class functionPopulateGrid : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface, MFFunctionCompare
 	{
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         #region MFFunctionInterface - DisplayName, GetConfigSummary(), SupportedEvent, UniqueID, Icon
 
         private Bitmap icon = null;
@@ -192,7 +197,7 @@ namespace TelleRa.DotNet.Workflow
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
 		{
 			PopulateGridConfig Settings = PopulateGridConfig.GetConfig(Workflow.Parameters);
-			if (Change == ChangeType.UIStepNameChanged)
+			if (Change == ChangeType.StepRenamed)
 			{
 				// Only an exact match of the grid step name is replaced; step references embedded
 				// in the SQL text, connection and criteria are rewritten separately.

@@ -10,6 +10,11 @@ namespace TelleRa.DotNet.Workflow
 {
 	public partial class functionPrinting : MFFunctionInterface, MFFunctionPeekConfigurationInterface
 	{
+        public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+        {
+            throw new NotSupportedException();
+        }
+
         #region MFFunctionInterface - DisplayName, GetConfigSummary(), SupportedEvent, UniqueID, Icon
 
         private Bitmap icon = null;

@@ -213,7 +213,7 @@ namespace TelleRa.DotNet.Workflow
 
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
 		{
-			if (Change == ChangeType.UIStepNameChanged)
+			if (Change == ChangeType.StepRenamed)
 			{
                 // Update (with Target value) any place that references steps (with Source value):
 				ProcessNowConfig config = ProcessNowConfig.GetConfig(Workflow.Parameters);

@@ -595,7 +595,7 @@ namespace TelleRa.DotNet.Workflow
 		{
 			// StepDeleted and UpgradeParameters still fall through and re-save the parameters,
 			// which rewrites them in the current format without changing any references.
-			if (Change != ChangeType.StepNameChanged &&
+			if (Change != ChangeType.StepRenamed &&
 				Change != ChangeType.StepDeleted &&
 				Change != ChangeType.UpgradeParameters)
 				return;
@@ -603,7 +603,7 @@ namespace TelleRa.DotNet.Workflow
 			SendEmailConfig parameters =
 				SendEmailConfig.GetConfig(Workflow.Parameters);
 
-			if (Change == ChangeType.StepNameChanged)
+			if (Change == ChangeType.StepRenamed)
 			{
 				parameters.Body = AuthoringUtility.UpdateStepReferences(
 					parameters.Body, Source.ToString(), Target.ToString());

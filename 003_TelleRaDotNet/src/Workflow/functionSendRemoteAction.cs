@@ -119,14 +119,14 @@ namespace TelleRa.DotNet.Workflow
             object Target)
         {
             // StepDeleted leaves the references unchanged and only re-saves the parameters.
-            if (Change != ChangeType.StepNameChanged &&
+            if (Change != ChangeType.StepRenamed &&
                 Change != ChangeType.StepDeleted)
                 return;
 
             SendRemoteActionConfig parameters =
                 SendRemoteActionConfig.GetConfig(Workflow.Parameters);
 
-            if (Change == ChangeType.StepNameChanged)
+            if (Change == ChangeType.StepRenamed)
             {
                 parameters.Body = AuthoringUtility.UpdateStepReferences(
                     parameters.Body, Source.ToString(), Target.ToString());

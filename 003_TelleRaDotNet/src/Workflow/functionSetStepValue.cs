@@ -5,7 +5,7 @@ using Microsoft.VisualBasic;
 using System.Drawing;
 
 using TelleRa.DotNet;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.Workflow;
 using TelleRa.DotNet.Struct;
 using TelleRa.DotNet.Authoring;

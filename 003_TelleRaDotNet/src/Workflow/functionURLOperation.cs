@@ -8,6 +8,11 @@ namespace TelleRa.DotNet.Workflow
 {
 	public partial class functionURLOperation : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface
 	{
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+		{
+			throw new NotSupportedException();
+		}
+
 		// Member Variables -------------------------------------------------------
 		private System.Drawing.Bitmap icon;
 
@@ -132,14 +137,14 @@ namespace TelleRa.DotNet.Workflow
 			}
 			return true;
 		}
-		public void AutoCorrect(TelleRa.DotNet.Authoring.ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
+		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
 		{
 			// Only step renames affect this configuration. For other change types, Parameters is
 			// left untouched.
-			if (Change != ChangeType.RenameStep)
+			if (Change != ChangeType.StepRenamed)
 				return;
 			URLOperationConfig Config = URLOperationConfig.GetConfig(Workflow.Parameters);
-			if (Change == ChangeType.RenameStep)
+			if (Change == ChangeType.StepRenamed)
 			{
 				Config.URL = TelleRa.DotNet.Authoring.AuthoringUtility.UpdateStepReferences(Config.URL, Source.ToString(), Target.ToString());
 				if (Config.ResponseStep == Source.ToString())
@@ -179,7 +184,7 @@ namespace TelleRa.DotNet.Workflow
 			References.AddSteps(Utility.GetStepReferences(Config.URL));
 			if (Config.ReturnResponse)
 				References.AddStep(Config.ResponseStep);
-			if (Config.Operation >= TelleRa.DotNet.Workflow.Built_In_Functions.URLOperationConfig.Operations.URLPOST)
+			if (Config.Operation >= URLOperationConfig.Operations.URLPOST)
 			{
 				References.AddStep(Config.SendContentStep);
 				References.AddSteps(Utility.GetStepReferences(Config.ContentType));

@@ -3,7 +3,7 @@ using TelleRa.DotNet;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Struct;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.Workflow;
 using System;
 using System.Collections.Generic;
