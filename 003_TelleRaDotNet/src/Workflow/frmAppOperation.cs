@@ -26,9 +26,9 @@ namespace TelleRa.DotNet.Workflow
 			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.CancelApp));
 			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.CloseParent));
 			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.StartNewApp));
-			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.ResumeApp));
+			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.ResumeRunningApp));
 			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.ParentResults));
-			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.ChangeAppInstanceName));
+			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.ChangeName));
 			cmbOperation.Items.Add(new EnumDescription<AppOperationType>(AppOperationType.GetCellLockedValue));
 			cmbSessionIDStep.Bind(workflow.TaskDesigner,new ResultType[1],null);
 			cmbResumeApp.Bind(workflow.TaskDesigner,new ResultType[1],null);
@@ -131,11 +131,11 @@ namespace TelleRa.DotNet.Workflow
 		private void RefreshScreen()
 		{
 			EnumDescription<AppOperationType>.SelectEnumValueOnCombo(cmbOperation,config.OperationType,true);
-			if (config.OperationType==AppOperationType.ChangeAppInstanceName)
+			if (config.OperationType==AppOperationType.ChangeName)
 				pnlChangeName.Bind(config.AppName,null,workflow.TaskDesigner);
 			else
 				pnlChangeName.Bind("",null,workflow.TaskDesigner);
-			if (config.OperationType==AppOperationType.ResumeApp)
+			if (config.OperationType==AppOperationType.ResumeRunningApp)
 			{
 				// An empty AppName means "resume the parent". Otherwise it holds a step reference,
 				// which the step combo needs as a bare step name.
@@ -241,7 +241,7 @@ namespace TelleRa.DotNet.Workflow
 			// SelectedItem must already be set. The constructor runs RefreshScreen first for this
 			// reason.
 			AppOperationType op=((EnumDescription<AppOperationType>) cmbOperation.SelectedItem).Value;
-			if (op==AppOperationType.ChangeAppInstanceName)
+			if (op==AppOperationType.ChangeName)
 			{
 				pnlChangeName.Dock=DockStyle.Fill;
 				pnlChangeName.Visible=true;
@@ -252,7 +252,7 @@ namespace TelleRa.DotNet.Workflow
 				pnlResults.Visible=false;
 				pnlCancelApp.Visible=false;
 			}
-			else if (op==AppOperationType.StartNewApp || op==AppOperationType.ResumeApp)
+			else if (op==AppOperationType.StartNewApp || op==AppOperationType.ResumeRunningApp)
 			{
 				bool start=(op==AppOperationType.StartNewApp);
 				lblStart.Visible=start;
@@ -300,7 +300,7 @@ namespace TelleRa.DotNet.Workflow
 			}
 			cmbCancelSessionID.Enabled=!chkCancelCurrent.Checked;
 			cmbSessionIDStep.Enabled=chkSessionID.Checked;
-			if (op==AppOperationType.ResumeApp)
+			if (op==AppOperationType.ResumeRunningApp)
 			{
 				chkUseAsDefaults.Visible=false;
 				chkResumeParent.Visible=true;
@@ -345,9 +345,9 @@ namespace TelleRa.DotNet.Workflow
 					AuthoringUtility.ConfirmStepReference(cmbStartTask.Text,workflow.ParentTask,false);
 				}
 			}
-			if (cfg.OperationType==AppOperationType.ResumeApp && !chkResumeParent.Checked && cmbResumeApp.StepName==null) throw new Exception("Please select the step that contains the app instance id you would like to resume.");
+			if (cfg.OperationType==AppOperationType.ResumeRunningApp && !chkResumeParent.Checked && cmbResumeApp.StepName==null) throw new Exception("Please select the step that contains the app instance id you would like to resume.");
 			if (cfg.OperationType==AppOperationType.CancelApp && !chkCancelCurrent.Checked && cmbCancelSessionID.StepName==null) throw new Exception("Please select the step that contains the app instance id of the app you would like to cancel and close.");
-			if (cfg.OperationType==AppOperationType.ChangeAppInstanceName)
+			if (cfg.OperationType==AppOperationType.ChangeName)
 				cfg.AppName=pnlChangeName.SQL;
 			else if (cfg.OperationType==AppOperationType.StartNewApp)
 			{
@@ -357,7 +357,7 @@ namespace TelleRa.DotNet.Workflow
 				else cfg.SessionIDStep="";
 				SaveSourceTargetInfo(cfg);
 			}
-			else if (cfg.OperationType==AppOperationType.ResumeApp)
+			else if (cfg.OperationType==AppOperationType.ResumeRunningApp)
 			{
 				if (chkResumeParent.Checked) cfg.AppName="";
 				else cfg.AppName=Utility.MakeStepName(cmbResumeApp.StepName);

@@ -39,7 +39,7 @@ namespace TelleRa.DotNet.Workflow
         public string GetConfigSummary(LibraryWorkflow Workflow)
         {
             AppOperationConfig Config = AppOperationConfig.GetConfig(Workflow.Parameters);
-            if (Config.OperationType == AppOperationType.ChangeAppName)
+            if (Config.OperationType == AppOperationType.ChangeName)
             {
                 return "Change name to \"" + Config.AppName + "\"";
             }
@@ -49,13 +49,13 @@ namespace TelleRa.DotNet.Workflow
                     return "Start new app with the name in step " + Config.AppName + (Config.SessionIDStep.Length == 0 ? "" : " and put its instance id into {S:" + Config.SessionIDStep + "}");
                 return "Start new app called \"" + Config.AppName + "\"" + (Config.SessionIDStep.Length == 0 ? "" : " and put its instance id into {S:" + Config.SessionIDStep + "}");
             }
-            else if (Config.OperationType == AppOperationType.ResumeApp)
+            else if (Config.OperationType == AppOperationType.ResumeRunningApp)
             {
                 if (Config.AppName.Length == 0)
                     return "Resume the parent app";
                 return "Resume the app with the instance id in \"" + Config.AppName + "\"";
             }
-            else if (Config.OperationType == AppOperationType.SaveResults && Config.ResultSteps != null && Config.ResultSteps.Count > 0)
+            else if (Config.OperationType == AppOperationType.SaveCopyOfResults && Config.ResultSteps != null && Config.ResultSteps.Count > 0)
             {
                 return "Save a copy of the selected results";
             }
@@ -148,21 +148,21 @@ namespace TelleRa.DotNet.Workflow
                     ConvertToSystemOperation(Config, Workflow);
                     return true;
                 }
-                else if (Config.OperationType == AppOperationType.CompleteCloseRepeat)
+                else if (Config.OperationType == AppOperationType.CompleteTaskNowAndRepeat)
                 {
                     throw new WorkflowValidationException("The complete, close, and repeat functionality is no longer supported.  Please use a App Operation to first complete and a second App Operation to start the same app if you wish to keep the same effect.");
                 }
-                else if (Config.OperationType == AppOperationType.MarkAsDeletableApp || Config.OperationType == AppOperationType.MarkAsNonDeletableApp)
+                else if (Config.OperationType == AppOperationType.SetTaskDeletable || Config.OperationType == AppOperationType.SetTaskNonDeletable)
                 {
                     throw new WorkflowValidationException("The marking of apps as deletable or non-deletable is no longer supported.  If you have need for this functionality, please review the release notes for tips on implementing it.");
                 }
-                else if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeApp || Config.OperationType == AppOperationType.ChangeAppName)
+                else if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeRunningApp || Config.OperationType == AppOperationType.ChangeName)
                 {
                     // AppName may be a literal name or a step expression, and only step
                     // expressions are checked against the task.
                     if (Utility.IsStep(Config.AppName))
                         AuthoringUtility.ConfirmStepReferences(Config.AppName, Workflow.ParentTask, true);
-                    if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeApp)
+                    if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeRunningApp)
                     {
                         List<string> SourceSteps = Config.SourceSteps;
                         List<string> TargetSteps = Config.TargetSteps;
@@ -183,7 +183,7 @@ namespace TelleRa.DotNet.Workflow
                         AuthoringUtility.ConfirmStepReference(Config.SessionIDStep, Workflow.ParentTask, true);
                     }
                 }
-                else if (Config.OperationType == AppOperationType.SaveResults && Config.ResultSteps.Count>0)
+                else if (Config.OperationType == AppOperationType.SaveCopyOfResults && Config.ResultSteps.Count>0)
                 {
                     foreach (string S in Config.ResultSteps)
                         AuthoringUtility.ConfirmStepReference(S, Workflow.ParentTask, false);
@@ -224,7 +224,7 @@ namespace TelleRa.DotNet.Workflow
                 
                 List<string> SourceSteps = Config.SourceSteps;
                 List<string> TargetSteps = Config.TargetSteps;
-                if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeApp)
+                if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeRunningApp)
                 {
                     // Mapping entries are stored in step-name form, so each is converted before
                     // comparing and rebuilt with MakeStepName. The index walks TargetSteps and
@@ -247,7 +247,7 @@ namespace TelleRa.DotNet.Workflow
                 List<string> SourceSteps = Config.SourceSteps;
                 List<string> TargetSteps = Config.TargetSteps;
             
-                if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeApp)
+                if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeRunningApp)
                 {
                     // Iterating backwards keeps the indices valid while pairs are removed. A pair
                     // is dropped if either side refers to the deleted step.
@@ -303,10 +303,10 @@ namespace TelleRa.DotNet.Workflow
         public void GetReferences(LibraryWorkflow Workflow, TaskReferences References)
         {
             AppOperationConfig Config=AppOperationConfig.GetConfig(Workflow.Parameters);
-            if (Config.OperationType == AppOperationType.ChangeAppName || Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeApp)
+            if (Config.OperationType == AppOperationType.ChangeName || Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeRunningApp)
             {
                 References.AddSteps(Utility.GetStepReferences(Config.AppName));
-                if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeApp)
+                if (Config.OperationType == AppOperationType.StartNewApp || Config.OperationType == AppOperationType.ResumeRunningApp)
                 {
                     foreach (string S in Config.SourceSteps)
                     {
@@ -325,7 +325,7 @@ namespace TelleRa.DotNet.Workflow
                         References.AddStep(Config.SessionIDStep);
                 }
             }
-            else if (Config.OperationType == AppOperationType.SaveResults && Config.ResultSteps.Count>0)
+            else if (Config.OperationType == AppOperationType.SaveCopyOfResults && Config.ResultSteps.Count>0)
             {
                 References.AddSteps(Config.ResultSteps.ToArray());
             }

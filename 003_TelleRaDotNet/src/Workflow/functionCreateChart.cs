@@ -62,10 +62,10 @@ namespace TelleRa.DotNet.Workflow
             {
                 // The step must exist and still be a multi-value grid, because a step can change
                 // type after this action was configured.
-                if (!Workflow.ParentTask.LibrarySteps.HasStepName(chartConfig.SourceGridStep) || Workflow.ParentTask.LibrarySteps[chartConfig.SourceGridStep].InputType != TelleRa.AppRuntime.ResultType.StandardMultiValueGridResultType)
+                if (!Workflow.ParentTask.LibrarySteps.HasStepName(chartConfig.SourceGridStep) || Workflow.ParentTask.LibrarySteps[chartConfig.SourceGridStep].InputType != TelleRa.AppRuntime.ResultType.MultiValueGrid)
                     throw new WorkflowValidationException("The step defined to contain the data from which to generate the chart is either missing or no longer a multi-value grid step.  Step name \"" + chartConfig.SourceGridStep + "\".", false);
 
-                if (!Workflow.ParentTask.LibrarySteps.HasStepName(chartConfig.TargetPhotoStep) || Workflow.ParentTask.LibrarySteps[chartConfig.TargetPhotoStep].InputType != TelleRa.AppRuntime.ResultType.StandardPhotographResultType)
+                if (!Workflow.ParentTask.LibrarySteps.HasStepName(chartConfig.TargetPhotoStep) || Workflow.ParentTask.LibrarySteps[chartConfig.TargetPhotoStep].InputType != TelleRa.AppRuntime.ResultType.Photo)
                     throw new WorkflowValidationException("The step to return the generated chart into is either missing or no longer a photograph step.  Step name \"" + chartConfig.TargetPhotoStep + "\".", false);
 
                 // Indexing by name is safe here because both step checks above have already thrown

@@ -50,17 +50,17 @@ namespace TelleRa.DotNet.Workflow
 			// The summary is rebuilt from the stored parameter bytes on each call, so it always
 			// reflects the saved configuration rather than any open dialog.
 			FileOperationConfig config = FileOperationConfig.GetConfig(Workflow.Parameters);
-            if (config.OperationType == FileOperationType.ImportToStep)
+            if (config.OperationType == FileOperationType.Import)
             {
                 // Import reads from the file path into the named step; the path text is shown as
                 // stored, so step references inside it are not expanded here.
                 return "Import \"" + config.ImportExportFilePath + "\" into " + Utility.MakeStepName(config.ImportExportStep);
             }
-            else if (config.OperationType == FileOperationType.ExportFromStep)
+            else if (config.OperationType == FileOperationType.Export)
             {
                 return "Export " + Utility.MakeStepName(config.ImportExportStep) + " out to \"" + config.ImportExportFilePath + "\"";
             }
-            else if (config.OperationType == FileOperationType.OpenDocument)
+            else if (config.OperationType == FileOperationType.OpenDocumentInStep)
             {
                 // Only DocumentStep matters for this operation; ImportExportStep and the file path
                 // are ignored.
@@ -167,7 +167,7 @@ namespace TelleRa.DotNet.Workflow
             FileOperationConfig fconfig = FileOperationConfig.GetConfig(Workflow.Parameters);
             if (Validating)
             {
-                if (fconfig.OperationType == FileOperationType.OpenFile)
+                if (fconfig.OperationType == FileOperationType.OpenFileAttachment)
                 {
                     // Passing false with these exceptions appears to mark them as errors; the
                     // web-layout message below passes true for a warning that still lets
@@ -175,12 +175,12 @@ namespace TelleRa.DotNet.Workflow
                     throw new WorkflowValidationException("The open from attached file configuration is no longer supported.  Use the File/Document Operation option to open a document in a step.", false);
                 }
 
-                else if (fconfig.OperationType == FileOperationType.OpenWeb)
+                else if (fconfig.OperationType == FileOperationType.URL)
                 {
                     throw new WorkflowValidationException("The option to open a URL from this workflow is no longer supported.  Use the URL Operation workflow instead.", false);
                 }
 
-                else if (fconfig.OperationType == FileOperationType.LaunchExternalApplication)
+                else if (fconfig.OperationType == FileOperationType.OpenApplication)
                 {
                     //Special logic here.  We are upgrading to a new function, which requires regenerating the parameters.
                     LaunchExternalAppConfig laConfig = LaunchExternalAppConfig.GetConfig(null);
@@ -192,7 +192,7 @@ namespace TelleRa.DotNet.Workflow
                     object[] oldConfig = fconfig.OldLaunchParameters;
 
                     //Set parameters as appropriate for the new function
-                    laConfig.UpdateLaunchAppEntry(Platform.windows, oldConfig[0].ToString(), oldConfig[1].ToString());
+                    laConfig.UpdateLaunchAppEntry(Platform.Windows, oldConfig[0].ToString(), oldConfig[1].ToString());
                     // The "is Boolean" check keeps a missing or non-boolean value from throwing on
                     // the cast; such a value is treated as false.
                     if (oldConfig[2] is Boolean && (Boolean)oldConfig[2])
@@ -211,7 +211,7 @@ namespace TelleRa.DotNet.Workflow
                     // same conversion runs in AutoCorrect for UpgradeParameters.
                     Workflow.Parameters = laConfig.SaveToBytes();
                 }
-                else if (fconfig.OperationType == FileOperationType.OpenDocument)
+                else if (fconfig.OperationType == FileOperationType.OpenDocumentInStep)
                 {
                     //Confirm that the step still resides here.
                     if (!Workflow.ParentTask.LibrarySteps.HasStepName(fconfig.DocumentStep))
@@ -229,7 +229,7 @@ namespace TelleRa.DotNet.Workflow
                     }
 
                 }
-                else if (fconfig.OperationType == FileOperationType.ExportFromStep || fconfig.OperationType == FileOperationType.ImportToStep)
+                else if (fconfig.OperationType == FileOperationType.Export || fconfig.OperationType == FileOperationType.Import)
                 {
                     //Confirm that the steps still exist.
                     AuthoringUtility.ConfirmStepReferences(fconfig.ImportExportFilePath, Workflow.ParentTask, true);
@@ -276,7 +276,7 @@ namespace TelleRa.DotNet.Workflow
             if (Change == ChangeType.UpgradeParameters)
             {
                 FileOperationConfig fconfig = FileOperationConfig.GetConfig(Workflow.Parameters);
-                if (fconfig.OperationType == FileOperationType.LaunchExternalApplication)
+                if (fconfig.OperationType == FileOperationType.OpenApplication)
                 {
                     //Special logic here.  We are upgrading to a new function, which requires regenerating the parameters.
                     LaunchExternalAppConfig laConfig = LaunchExternalAppConfig.GetConfig(null);
@@ -284,7 +284,7 @@ namespace TelleRa.DotNet.Workflow
                     object[] oldConfig = fconfig.OldLaunchParameters;
 
                     //Set parameters as appropriate for the new function
-                    laConfig.UpdateLaunchAppEntry(Platform.windows, oldConfig[0].ToString(), oldConfig[1].ToString());
+                    laConfig.UpdateLaunchAppEntry(Platform.Windows, oldConfig[0].ToString(), oldConfig[1].ToString());
                     if (oldConfig[2] is Boolean && (Boolean)oldConfig[2])
                     {
                         laConfig.WaitUntilFinished = true;
@@ -336,7 +336,7 @@ namespace TelleRa.DotNet.Workflow
             FileOperationConfig fconfig = FileOperationConfig.GetConfig(Workflow.Parameters);
             // Retired operation types fall through to the import/export branch and report
             // ImportExportStep and path references, even if those are empty.
-            if (fconfig.OperationType == FileOperationType.OpenDocument)
+            if (fconfig.OperationType == FileOperationType.OpenDocumentInStep)
             {
                 References.AddStep(fconfig.DocumentStep);
             }

@@ -38,9 +38,9 @@ namespace TelleRa.DotNet.Workflow {
 			if (LaunchConfig.GetAppPathForPlatform(Platform.Windows).Length > 0)
 				SummaryLabel += LaunchConfig.GetAppPathForPlatform(Platform.Windows) + " on Windows";
 
-			if (LaunchConfig.GetAppPathForPlatform(Platform.IOS).Length > 0) {
+			if (LaunchConfig.GetAppPathForPlatform(Platform.iOS).Length > 0) {
 				if (SummaryLabel.Length > 0) SummaryLabel += ", ";
-				SummaryLabel += LaunchConfig.GetAppPathForPlatform(Platform.IOS) + " on iOS";
+				SummaryLabel += LaunchConfig.GetAppPathForPlatform(Platform.iOS) + " on iOS";
 			}
 
 			if (LaunchConfig.GetAppPathForPlatform(Platform.Android).Length > 0) {
@@ -97,7 +97,7 @@ namespace TelleRa.DotNet.Workflow {
 						throw new WorkflowValidationException("The step \"" + c.ApplicationExitCodeStep + "\" to return the exist code in to is not present.", false);
 				}
 
-				Platform[] pl = new Platform[] { Platform.Windows, Platform.IOS, Platform.Android };
+				Platform[] pl = new Platform[] { Platform.Windows, Platform.iOS, Platform.Android };
 
 				foreach (Platform cp in pl) {
 					if (c.GetAppPathForPlatform(cp).Length > 0) {
@@ -127,7 +127,7 @@ namespace TelleRa.DotNet.Workflow {
 
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target) {
 			// step renamed
-			Platform[] pl = new Platform[] { Platform.Windows, Platform.IOS, Platform.Android };
+			Platform[] pl = new Platform[] { Platform.Windows, Platform.iOS, Platform.Android };
 
 			// Only step renames are handled. A deleted step stays referenced until validation
 			// reports it.
@@ -170,7 +170,7 @@ namespace TelleRa.DotNet.Workflow {
 			if (c.ApplicationExitCodeStep.Length > 0)
 				References.AddStep(c.ApplicationExitCodeStep);
 
-			Platform[] pl = new Platform[] { Platform.Windows, Platform.IOS, Platform.Android };
+			Platform[] pl = new Platform[] { Platform.Windows, Platform.iOS, Platform.Android };
 
 			foreach (Platform cp in pl) {
 				if (c.GetAppPathForPlatform(cp).Length > 0) {

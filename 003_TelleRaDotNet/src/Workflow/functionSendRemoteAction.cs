@@ -26,7 +26,7 @@ namespace TelleRa.DotNet.Workflow
 
             string target = config.To;
             string summary = "";
-            if(config.ActionType == TelleRa.DotNet.DeviceMonitor.ActionType.Message)
+            if(config.ActionType == TelleRa.DotNet.DeviceMonitor.ActionType.InstantMessage)
                 summary = "Send to " + target + " the message: " + config.Body;
             else
                 summary = "Perform \"" + EnumDescription<TelleRa.DotNet.DeviceMonitor.ActionType>.GetDisplayName( config.ActionType).ToLower() + "\" remote action on user " + target;

@@ -52,19 +52,19 @@ namespace TelleRa.DotNet.Workflow
             SystemOperationConfig Config = SystemOperationConfig.GetConfig(Workflow.Parameters);
             switch (Config.OperationType)
             {
-                case SystemOperationType.Synchronize:
+                case SystemOperationType.SyncGetChanges:
                     return "Get and process changes from server";
-                case SystemOperationType.PushResults:
+                case SystemOperationType.SyncResults:
                     return "Sync results is no longer supported.  Please open the configuration and update it.";
-                case SystemOperationType.PushApplicationUpdates:
+                case SystemOperationType.SyncApplyUpdates:
                     return "Applying system updates is no longer supported.  Please open the configuration and update it.";
                 case SystemOperationType.Logoff:
                     return "Logoff user";
-                case SystemOperationType.LogoffAndExit:
+                case SystemOperationType.Exit:
                     return "Logoff and exit TelleRa client";
                 case SystemOperationType.CompactDatabase:
                     return "Compact database (Thick clients only)";
-                case SystemOperationType.ShowMobileMessenger:
+                case SystemOperationType.ShowMessaging:
                     return "Show the TelleRa Messenger";
                 default:
                     return "System Operation";
@@ -141,7 +141,7 @@ namespace TelleRa.DotNet.Workflow
                     {
                         throw new WorkflowValidationException("The compact database system operation is not applicable to web-based clients.  This workflow line will be ignored on web-based clients.", true);
                     }
-                    else if (Config.OperationType == SystemOperationType.ShowMobileMessenger)
+                    else if (Config.OperationType == SystemOperationType.ShowMessaging)
                     {
                         throw new WorkflowValidationException("The web-based clients do not support an interactive messenger.  This workflow line will be ignored on web-based client.", true);
                     }
