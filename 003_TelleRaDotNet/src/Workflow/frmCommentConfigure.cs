@@ -21,24 +21,9 @@ namespace TelleRa.DotNet.Workflow
 		{
 			config = CommentConfig.GetConfig(Workflow.Parameters);
 			txtComment = AddText("&Comment:", config.Comment, true);
-			btnTextColor = AddField("&Text color:", new Button());
-			btnTextColor.BackColor = config.TextColor;
-			btnTextColor.Click += new EventHandler(btnColor_Click);
-			btnBackgroundColor = AddField("Back&ground color:", new Button());
-			btnBackgroundColor.BackColor = config.BackgroundColor;
-			btnBackgroundColor.Click += new EventHandler(btnColor_Click);
+			btnTextColor = AddColor("&Text color:", config.TextColor);
+			btnBackgroundColor = AddColor("Back&ground color:", config.BackgroundColor);
 			chkBold = AddCheck("&Bold", config.Bold);
-		}
-
-		private void btnColor_Click(object sender, EventArgs e)
-		{
-			Button button = (Button)sender;
-			using (ColorDialog dialog = new ColorDialog())
-			{
-				dialog.Color = button.BackColor;
-				if (dialog.ShowDialog(this) == DialogResult.OK)
-					button.BackColor = dialog.Color;
-			}
 		}
 
 		protected override void RealizeChanges()

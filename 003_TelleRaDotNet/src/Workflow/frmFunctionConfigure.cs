@@ -120,6 +120,28 @@ namespace TelleRa.DotNet.Workflow
 			return number;
 		}
 
+		/// <summary>
+		/// A button showing a colour, which it lets the user change.
+		/// </summary>
+		protected Button AddColor(string Caption, Color Value)
+		{
+			Button button = AddField(Caption, new Button());
+			button.BackColor = Value;
+			button.Click += new EventHandler(btnColor_Click);
+			return button;
+		}
+
+		private void btnColor_Click(object sender, EventArgs e)
+		{
+			Button button = (Button)sender;
+			using (ColorDialog dialog = new ColorDialog())
+			{
+				dialog.Color = button.BackColor;
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+					button.BackColor = dialog.Color;
+			}
+		}
+
 		protected ComboBox AddChoice(string Caption)
 		{
 			ComboBox choice = AddField(Caption, new ComboBox());
