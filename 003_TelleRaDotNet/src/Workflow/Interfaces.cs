@@ -33,6 +33,13 @@ namespace TelleRa.DotNet.Workflow
     }
 
     /// <summary>
+    /// Keys for MFFunctionUsabilityInterface.GetOption; the built-in functions ask for none.
+    /// </summary>
+    public enum UsabilityOptions
+    {
+    }
+
+    /// <summary>
     /// Implemented by every workflow function; UniqueID must differ between functions, as its
     /// summary states.
     /// </summary>

@@ -47,6 +47,10 @@ namespace TelleRa.DotNet.Workflow
 			message = Message;
 			warning = Warning;
 		}
+		public WorkflowValidationException(string Message)
+			: this(Message, false)
+		{
+		}
 
 		public string StepName
 		{

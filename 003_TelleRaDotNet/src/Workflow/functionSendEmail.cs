@@ -452,7 +452,7 @@ namespace TelleRa.DotNet.Workflow
 				                                      e is ThreadAbortException);
 			}
 
-			return new WorkflowOperation(WorkflowOperationType.Next);
+			return new WorkflowOperation(WorkflowOperationType.ProcessNext);
 		}
 
 		public string DisplayName
