@@ -247,7 +247,7 @@ namespace TelleRa.DotNet.Workflow
 			this.cmbSort.Enabled = this.chkSort.Checked;
 
 			// #521 A custom connection string always populates on the server; CSV population never runs on the server.
-			this.chkRemote.Enabled = workflow.WorkflowType != WorkflowType.ForeignEntry && !chkConnectionString.Checked && !this.radioCSV.Checked;
+			this.chkRemote.Enabled = workflow.WorkflowType != WorkflowEventType.ForeignEntry && !chkConnectionString.Checked && !this.radioCSV.Checked;
 		}
 
 		private void RealizeData()

@@ -70,7 +70,7 @@ namespace TelleRa.DotNet.Workflow
 
             // Local-execute workflows cannot update on the server, so the option is forced off and
             // locked.
-            if (workflow.WorkflowType == LibraryWorkflowType.LocalExecuteNext)
+            if (workflow.WorkflowType == WorkflowEventType.LocalExecuteNext)
             {
                 chkRemoteQuery.Checked = false;
                 chkRemoteQuery.Enabled = false;

@@ -223,7 +223,7 @@ namespace TelleRa.DotNet.Workflow
 
                     // The step check runs first, so a missing step is reported even for server
                     // workflows.
-                    if (Workflow.WorkflowType == WorkflowType.Server)
+                    if (Workflow.WorkflowType == WorkflowEventType.ServerWorkflow)
                     {
                         throw new WorkflowValidationException("Opening a document is not allowed in server-side workflow as there is no user to view the document.", false);
                     }
@@ -239,7 +239,7 @@ namespace TelleRa.DotNet.Workflow
 
                     // The warning is thrown before the path check, so for non-server workflows in
                     // web-layout apps the path is not validated here.
-                    if (Workflow.ParentTask.HasWebLayouts && Workflow.WorkflowType != WorkflowType.Server)
+                    if (Workflow.ParentTask.HasWebLayouts && Workflow.WorkflowType != WorkflowEventType.ServerWorkflow)
                     {
                         throw new WorkflowValidationException("Import and export operations in the web environment will occur on the server, not on the system hosting the browser.  Please use this function with caution for web-based apps.", true);
                     }

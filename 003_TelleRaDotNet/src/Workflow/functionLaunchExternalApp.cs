@@ -111,7 +111,7 @@ namespace TelleRa.DotNet.Workflow {
 				// The second argument to the exception marks this as a warning, not an error. On
 				// web layouts the step is allowed but does nothing unless it runs in the current
 				// app.
-				if (Workflow.ParentTask.HasWebLayouts && Workflow.WorkflowType != WorkflowExecutionLocation.CurrentApp)
+				if (Workflow.ParentTask.HasWebLayouts && Workflow.WorkflowType != WorkflowEventType.CurrentApp)
 					throw new WorkflowValidationException("Launching external application is not allowed in a browser-based environment.  This function will do nothing on these environments.", true);
 				
 				return true; // returning false will cancel compiling of app
