@@ -86,7 +86,7 @@ namespace TelleRa.DotNet.Workflow
 			for (int i = 0; i < stepsCount; i++)
 				StepNames.Add(Serializer.GetString());
 			if (Serializer.IsAtEnd == false)
-				ExternalConnection = (ExternalDBConnectionInfo)Serializer.GetObject();
+				ExternalConnection = (ExternalDBConnectionInfo)Serializer.GetObject<ExternalDBConnectionInfo>();
 			return;
 		}
 
