@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using TelleRa.DotNet.Serialization;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.LicenseData;
+using TelleRa.DotNet.Licensing;
 
 namespace TelleRa.DotNet.Communication
 {

@@ -57,6 +57,17 @@ namespace TelleRa.DotNet.Communication
     }
 
     /// <summary>
+    /// Type byte written before a stored match value.
+    /// </summary>
+    public enum MFDataType : byte
+    {
+        MFString = 0,
+        MFInt64 = 1,
+        MFFloat64 = 2,
+        MFDateTime = 3
+    }
+
+    /// <summary>
     /// Starts at 1, so 0 matches no request type; the rest count up to DbMonitorState at 14.
     /// </summary>
     public enum ServerStateRequestType : byte

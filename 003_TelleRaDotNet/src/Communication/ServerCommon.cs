@@ -50,7 +50,7 @@ namespace TelleRa.DotNet.Communication
 
         public static void StartServer(bool IsThinClient = false)
         {
-            MFUtility.ChangeDocumentsPath(System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath);
+            MFUtility.ChangeDocumentsPath(HostingEnvironment.ApplicationPhysicalPath == null ? System.Environment.CurrentDirectory : HostingEnvironment.ApplicationPhysicalPath);
 
             ServerRequest.InitializeDotNetNetworking();
             MFDotNetDatabase.DBConnection.IsServerDBConnectionContext = true;

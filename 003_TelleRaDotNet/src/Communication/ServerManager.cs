@@ -292,7 +292,7 @@ namespace TelleRa.DotNet.Communication
                 // The server stores the server returned in the reply, which carries the assigned
                 // ID, not the object passed in. The local list changes only after the remote call
                 // succeeds.
-                result = (byte[])Server.SendServerRequest(RequestType.RegisterServer, MFSerializer.Serialize(Server), 30);
+                result = (byte[])Server.SendServerRequest(RequestType.CommonRegisterServer, MFSerializer.Serialize(Server), 30);
                 resultServer = MFSerializer.Deserialize<Server>(result);
 
                 // Add throws if the returned ID is already in the list. Like every other error
@@ -320,7 +320,7 @@ namespace TelleRa.DotNet.Communication
 
             // The remote request runs first. If it throws, the local list and the environment are
             // left unchanged.
-            ServerToUnregister.SendServerRequest(RequestType.UnregisterServer, MFSerializer.Serialize(ServerToUnregister), 30);
+            ServerToUnregister.SendServerRequest(RequestType.CommonUnregisterServer, MFSerializer.Serialize(ServerToUnregister), 30);
             servers.Remove(ServerToUnregister.serverId);
             this.environmentSetup.NotifyServerUnregistered(ServerToUnregister.serverId);
             this.NotifyRegisteredServersChanges();
@@ -416,62 +416,62 @@ namespace TelleRa.DotNet.Communication
 
         public void NotifyRegisteredServersChanges()
         {
-            this.SendServerRequest(-1, RequestType.ReloadRegisteredServers, null, false);
+            this.SendServerRequest(-1, RequestType.CommonNotifyRegisteredServersChanges, null, false);
         }
 
         public void NotifySystemConfigurationUpdated()
         {
-            this.SendServerRequest(-1, RequestType.ReloadSystemConfiguration, null, false);
+            this.SendServerRequest(-1, RequestType.CommonNotifySystemConfigurationUpdate, null, false);
         }
 
         public void NotifyMetaDataUpdate(long ObjectID)
         {
-            this.SendServerRequest(-1, RequestType.ReloadMetadataModel, ObjectID, false);
+            this.SendServerRequest(-1, RequestType.CommonNotifyMetaDataUpdate, ObjectID, false);
         }
 
         public void NotifyAdminLogsUpdated()
         {
-            this.SendServerRequest(-1, RequestType.ReloadAdminLogInformation, null, false);
+            this.SendServerRequest(-1, RequestType.CommonNotifyAdminLogsUpdated, null, false);
         }
 
         public void NotifyProjectUpdate(long ProjectID)
         {
-            this.SendServerRequest(-1, RequestType.ReloadProject, ProjectID, false);
+            this.SendServerRequest(-1, RequestType.CommonNotifyProjectUpdate, ProjectID, false);
         }
 
         public void NotifyDEDDataChanged(long DEDID)
         {
             // Numeric masks are combinations of MFServerComponentType bits, tested with
             // MaskContains. For example, 3 is 1|2 and picks servers having either role bit.
-            this.SendServerRequest(1, RequestType.EntryAvailableDynamicData, DEDID, false);
+            this.SendServerRequest(1, RequestType.ServerDEDEntryDetectedChange, DEDID, false);
         }
 
         public void NotifyEDDelete(ItemReferences DeletedItems)
         {
             EDItemsChanged updatedItems = new EDItemsChanged(true, DeletedItems);
-            this.SendServerRequest(3, RequestType.EntryDataLibraryObjectDeleted, MFSerializer.Serialize(updatedItems), false);
+            this.SendServerRequest(3, RequestType.ServerNotifyEDDelete, MFSerializer.Serialize(updatedItems), false);
         }
 
         public void NotifyEDChange(ItemReferences ChangedItems)
         {
             EDItemsChanged updatedItems = new EDItemsChanged(true, ChangedItems);
-            this.SendServerRequest(3, RequestType.EntryDataLibraryObjectUpdated, MFSerializer.Serialize(updatedItems), false);
+            this.SendServerRequest(3, RequestType.ServerNotifyEDChange, MFSerializer.Serialize(updatedItems), false);
         }
         
 
         public void ExecuteDatabaseCleanup(DBCleanupRequest CleanupParameters)
         {
-            this.SendServerRequest(2, RequestType.DatabaseCleanUpRequest, MFSerializer.Serialize(CleanupParameters), true);
+            this.SendServerRequest(2, RequestType.ServerExecuteDatabaseCleanup, MFSerializer.Serialize(CleanupParameters), true);
         }
 
         public void NotifyServerWorkflowChanges()
         {
-            this.SendServerRequest(4, RequestType.ResetWorkflow, null, false);
+            this.SendServerRequest(4, RequestType.ServerActivateNextWorkflowServer, null, false);
         }
 
         public void NotifyResetSyncForDBID(string DBID)
         {
-            this.SendServerRequest(3, RequestType.ResetSyncForServer, DBID, false);
+            this.SendServerRequest(3, RequestType.ServerResetDBIDSync, DBID, false);
         }
         
 
@@ -484,7 +484,7 @@ namespace TelleRa.DotNet.Communication
             Server dbServer = this.GetByServerID(environmentSetup.DatabaseMonitor);
             if (dbServer != null)
             {
-                ServerStateCollection states = MFSerializer.Deserialize<ServerStateCollection>((byte[])dbServer.SendServerRequest(RequestType.GetDynamicDataMonitorStates, null));
+                ServerStateCollection states = MFSerializer.Deserialize<ServerStateCollection>((byte[])dbServer.SendServerRequest(RequestType.ServerGetDynamicDataStates, null));
                 foreach (ServerStateEntry state in states.States.Values)
                 {
                     if (!itemStates.ContainsKey(state.ID))
@@ -502,7 +502,7 @@ namespace TelleRa.DotNet.Communication
             Server dbServer = this.GetByServerID(environmentSetup.DatabaseMonitor);
             if (dbServer != null)
             {
-                ServerStateCollection states = MFSerializer.Deserialize<ServerStateCollection>((byte[])dbServer.SendServerRequest(RequestType.GetBackgroundJobMonitorStates, null));
+                ServerStateCollection states = MFSerializer.Deserialize<ServerStateCollection>((byte[])dbServer.SendServerRequest(RequestType.ServerGetBackgroundJobStates, null));
                 foreach (ServerStateEntry state in states.States.Values)
                 {
                     if (!itemStates.ContainsKey(state.ID))
@@ -514,18 +514,18 @@ namespace TelleRa.DotNet.Communication
 
         public void ExecuteResetBackgroundJobStateInfo(long ProjectID)
         {
-            this.SendServerRequest(2, RequestType.ResetBackgroundJobStateInfo, ProjectID, false);
+            this.SendServerRequest(2, RequestType.ServerResetBackgroundJobState, ProjectID, false);
         }
 
         public void ExecuteResetDEDStateInfo(long DEDEntryID)
         {            
-           this.SendServerRequest(2, RequestType.ResetDynamicDataStateInfo, DEDEntryID, false);
+           this.SendServerRequest(2, RequestType.ServerResetDEDState, DEDEntryID, false);
         }
         
 
         public void ExecuteBackgroundJob(long ProjectID)
         {
-            this.SendServerRequest(2, RequestType.RunBackgroundJob, ProjectID, true);
+            this.SendServerRequest(2, RequestType.ServerExecuteBackgroundJob, ProjectID, true);
         }
 
         /// <summary>
@@ -588,7 +588,7 @@ namespace TelleRa.DotNet.Communication
         public void ExecuteDynamicDataEntry(long ProjectID, long DynamicDataItemID)
         {
             DynDataReference reference = new DynDataReference(ProjectID, DynamicDataItemID);           
-            this.SendServerRequest(2, RequestType.RunDynamicDataItem, MFSerializer.Serialize(reference), true);
+            this.SendServerRequest(2, RequestType.ServerExecuteDynamicDataEntry, MFSerializer.Serialize(reference), true);
         }
 
         #endregion
@@ -600,7 +600,7 @@ namespace TelleRa.DotNet.Communication
         public List<DeviceMonitor.DeviceStatistics> ExecuteGetDeviceStats(List<string> DeviceIDs, DateTime AfterDate)
         {
             GetStatisticsRequest request = new GetStatisticsRequest(DeviceIDs, AfterDate, false);
-            Dictionary<Server, object> serverResults = this.SendServerRequest(8, RequestType.ProcessDeviceMonitorStatsRequest, MFSerializer.Serialize(request), true);
+            Dictionary<Server, object> serverResults = this.SendServerRequest(8, RequestType.DesktopGetStatistics, MFSerializer.Serialize(request), true);
 
             // Only the first entry of the dictionary is used. When no server replied, MoveNext
             // returns false and the Count check stops any read of Current.
@@ -614,7 +614,7 @@ namespace TelleRa.DotNet.Communication
         public List<DeviceMonitor.DeviceStatistics> ExecuteGetDeviceStats(long UserID, int AgeInMinutes)
         {
             GetStatisticsRequest request = new GetStatisticsRequest(UserID, AgeInMinutes, false);
-            Dictionary<Server, object> serverResults = this.SendServerRequest(8, RequestType.ProcessDeviceMonitorStatsRequest, MFSerializer.Serialize(request), true);
+            Dictionary<Server, object> serverResults = this.SendServerRequest(8, RequestType.DesktopGetStatistics, MFSerializer.Serialize(request), true);
 
             IEnumerator<Server> srvEnum = serverResults.Keys.GetEnumerator();
             srvEnum.MoveNext();
@@ -625,7 +625,7 @@ namespace TelleRa.DotNet.Communication
         
         public void ExecuteGetPendingActionSummary(ref Dictionary<string, int> UserMessages, ref Dictionary<string, DeviceMonitor.ActionType> UserActions, ref Dictionary<string, List<DeviceMonitor.ActionType> > DeviceActions)
         {
-            Dictionary<Server, object> serverResults = this.SendServerRequest(8, RequestType.ProcessDeviceMonitorActionListRequest, null, true);
+            Dictionary<Server, object> serverResults = this.SendServerRequest(8, RequestType.DesktopGetPendingMessageSummary, null, true);
             IEnumerator<Server> srvEnum = serverResults.Keys.GetEnumerator();
             srvEnum.MoveNext();
             if (serverResults.Count >= 1 && serverResults[srvEnum.Current] is byte[])
@@ -688,22 +688,22 @@ namespace TelleRa.DotNet.Communication
                 serializedRequest.PushByte((byte)type);
 
             byte[] result = serializedRequest.Close();
-            this.SendServerRequest(8, RequestType.ClearRemoteActions, result, false);
+            this.SendServerRequest(8, RequestType.DesktopClearPendingActions, result, false);
         }
 
         public void ExecuteClearPendingActionsForDevice(string DeviceID)
         {
-            this.SendServerRequest(8, RequestType.ClearRemoteActions, DeviceID, false);
+            this.SendServerRequest(8, RequestType.DesktopClearPendingActions, DeviceID, false);
         }
 
         public void ExecuteClearPendingMessagesForUser(string UserID)
         {
-            this.SendServerRequest(8, RequestType.ClearMFMessages, UserID, false);
+            this.SendServerRequest(8, RequestType.DesktopClearPendingMessagesForUser, UserID, false);
         }
 
         public void ExecuteSendRemoteAction(DeviceMonitor.MFRemoteAction Action)
         {
-            this.SendServerRequest(8, RequestType.SendRemoteActionByServer, MFSerializer.Serialize(Action), true);
+            this.SendServerRequest(8, RequestType.ServerSendRemoteAction, MFSerializer.Serialize(Action), true);
         }
 
         #endregion
@@ -750,7 +750,7 @@ namespace TelleRa.DotNet.Communication
                             serializedRequest.PushString(messageData);
                             byte[] result = serializedRequest.Close();
 
-                            registeredServer.SendServerRequest(RequestType.ThinClientLogout, result, 30);
+                            registeredServer.SendServerRequest(RequestType.WebServerLogoffUser, result, 30);
                             if (ServerID != -1)
                                 break;
                         }
@@ -783,7 +783,7 @@ namespace TelleRa.DotNet.Communication
                             Action.Serialize(serializedRequest);
                             byte[] result = serializedRequest.Close();
 
-                            object returnValue = registeredServer.SendServerRequest(RequestType.ProcessMFRemoteAction, result, 30);
+                            object returnValue = registeredServer.SendServerRequest(RequestType.WebServerRemoteAction, result, 30);
                             if (returnValue == null)
                                 return null;
 
@@ -807,12 +807,12 @@ namespace TelleRa.DotNet.Communication
 
         public void ExecuteResetSyncForUser(long UserID)
         {
-            this.SendServerRequest(3, RequestType.ResetSyncForUser, UserID, false);
+            this.SendServerRequest(3, RequestType.ServerResetUserSync, UserID, false);
         }
         
         public void ExecuteCleanPayloadFiles(int DaysToKeepPayloadFiles)
         {
-            this.SendServerRequest(-1, RequestType.CleanUpPayloads, DaysToKeepPayloadFiles, false);
+            this.SendServerRequest(-1, RequestType.ServerCleanPayloadFiles, DaysToKeepPayloadFiles, false);
         }
 
         #region IEnumerable Members

@@ -486,7 +486,7 @@ namespace TelleRa.DotNet.Communication
                 {
                     // An unknown channel number yields an idle state stamped with the snapshot
                     // date, so every channel number up to the total has a state to show.
-                    state = new SyncChannelState(ChannelState.Idle, serverDate, ChannelOperation.Idle, null, false, null);
+                    state = new SyncChannelState(ChannelState.Idle, serverDate, (ChannelOperation)ChannelState.Idle, null, false, null);
                 }
             }
 
@@ -505,7 +505,7 @@ namespace TelleRa.DotNet.Communication
                 }
                 else
                 {
-                    state = new SyncChannelState(ChannelState.Idle, serverDate, ChannelOperation.Idle, null, false, null);
+                    state = new SyncChannelState(ChannelState.Idle, serverDate, (ChannelOperation)ChannelState.Idle, null, false, null);
                 }
             }
 

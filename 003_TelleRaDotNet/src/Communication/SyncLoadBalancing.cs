@@ -59,7 +59,7 @@ namespace TelleRa.DotNet.Communication
         /// </summary>
         internal List<long> GetSyncServersForUser(ItemEntry User)
         {
-            if (distributionMethod == LoadBalancingMethod.RoundRobin)
+            if (distributionMethod == LoadBalancingMethod.EvenUnweightedDistribution)
             {
                 long[] syncServers = parent.SyncServers.ToArray();
 

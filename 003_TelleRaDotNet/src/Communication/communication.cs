@@ -228,7 +228,7 @@ namespace TelleRa.DotNet.Communication
                     // alone.
                     this.FailedRunCount++;
                 }
-                else if (this.lastRunState.Status == RunStatus.Completed)
+                else if (this.lastRunState.Status == RunStatus.Success)
                 {
                     this.SuccessfulRunCount++;
                     // MaxDuration keeps milliseconds while TotalDuration keeps seconds. The two

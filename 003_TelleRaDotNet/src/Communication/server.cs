@@ -498,13 +498,13 @@ namespace TelleRa.DotNet.Communication
                 if (UseClientURLs)
                 {
                     // Everything types other than status messages need client request urls because they go through a load balancer
-                    byte[] imgData = (byte[])ServerRequest.SendServerRequest(RequestType.StatusUpdate, this.ClientRequestURL, ShowDetails);
+                    byte[] imgData = (byte[])ServerRequest.SendServerRequest(RequestType.CommonGetServerStatus, this.ClientRequestURL, ShowDetails);
                     return MFSerializer.Deserialize<ServerStatus>(imgData);
                 }
                 else
                 {
                     // Status message used internal urls - because it will be used to verify internal connectivity
-                    return MFSerializer.Deserialize<ServerStatus>((byte[])this.SendServerRequest(RequestType.StatusUpdate, ShowDetails));
+                    return MFSerializer.Deserialize<ServerStatus>((byte[])this.SendServerRequest(RequestType.CommonGetServerStatus, ShowDetails));
                 }
             }
             catch (Exception ex)
@@ -616,7 +616,7 @@ namespace TelleRa.DotNet.Communication
             {
                 // If the restart command is sent, the web server won't respond to the command.
                 // So a success operation is defined as the web server restarting and not sending any reply.
-                this.SendServerRequest(RequestType.Restart, null);
+                this.SendServerRequest(RequestType.CommonRestartServer, null);
             }
             catch
             {
@@ -633,7 +633,7 @@ namespace TelleRa.DotNet.Communication
             {
                 // The request body is the serialized ApplyUpdatesRequest byte array, not the
                 // object itself.
-                this.SendServerRequest(RequestType.ApplySystemUpdates, 
+                this.SendServerRequest(RequestType.CommonApplySystemUpdates, 
                     MFSerializer.Serialize(new ApplyUpdatesRequest(UserName, Password, Domain)));
             }
             catch(Exception ex)
@@ -659,7 +659,7 @@ namespace TelleRa.DotNet.Communication
         /// </summary>
         public void NotifyCheckForUpdates()
         {
-            this.SendServerRequest(RequestType.NotifyCheckForSystemUpdates, null);
+            this.SendServerRequest(RequestType.CommonCheckForUpdates, null);
         }
 
         /// <summary>

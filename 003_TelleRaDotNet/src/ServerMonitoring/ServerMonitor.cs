@@ -292,7 +292,7 @@ namespace TelleRa.DotNet.ServerMonitoring
 
             // The trailing 10 is passed to the request as a limit for this call; a failure throws
             // and is reported by the monitor loop.
-            byte[] StateBytes = (byte[])ServerRequest.SendServerRequest(RequestType.GetMonitorState,
+            byte[] StateBytes = (byte[])ServerRequest.SendServerRequest(RequestType.CommonGetFullServerState,
                 serverURL, ComparisonDate, 10);
 
             return ServerMonitorState.LoadFromBytes(StateBytes);
@@ -602,7 +602,7 @@ namespace TelleRa.DotNet.ServerMonitoring
                 }
 
                 gridChannels.ChangeData(Rows);
-                gridChannels.AutoSizeColumn(1, 0.25);
+                gridChannels.AutoSizeColumn(1, 0.25, 0);
                 gridChannels.Tag = new int[] { TotalSyncChannels, TotalDedicatedResultsChannels };
             }
             else
