@@ -5,10 +5,7 @@ using System.Collections.Generic;
 using TelleRa.Database;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Serialization;
-using TelleRa.DotNet.DataClasses;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Indexing;
-using TelleRa.DotNet.Authentication;
 
 namespace TelleRa.DotNet.Authoring
 {

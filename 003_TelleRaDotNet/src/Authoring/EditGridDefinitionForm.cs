@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Controls;
-using TelleRa.DotNet.EditorBase;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.UserInterface;
 

@@ -9,7 +9,6 @@ using TelleRa.DotNet.Workflow;
 using TelleRa.DotNet.Database;
 using TelleRa.Database;
 using TelleRa.AppRuntime;
-using TelleRa.StringTable;
 using TelleRa.Help;
 
 namespace TelleRa.DotNet.Authoring

@@ -2,11 +2,9 @@
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
-using TelleRa.Core;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Communication;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Database.Publication;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet;
 using TelleRa.DotNet.ScreenDesign;

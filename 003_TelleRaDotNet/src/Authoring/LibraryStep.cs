@@ -4,7 +4,6 @@ using System.Text;
 using System.Drawing;
 
 using TelleRa;
-using TelleRa.Authoring;
 using TelleRa.DotNet.Database;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.Serialization;

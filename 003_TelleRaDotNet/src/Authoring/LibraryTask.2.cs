@@ -1,6 +1,5 @@
 #define MFWINAPI
 
-using TelleRa.Core;
 using TelleRa.DotNet.AppRuntime;
 
 namespace TelleRa.DotNet.Authoring

@@ -4,7 +4,6 @@ using TelleRa.DotNet;
 using TelleRa.DotNet.Serialization;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.BackwardCompatibility;
-using TelleRa.DotNet.Exceptions;
 using TelleRa.DotNet.Licensing;
 
 namespace TelleRa.DotNet.Authoring

@@ -1,7 +1,5 @@
 using System;
 using TelleRa.DotNet.Serialization;
-using TelleRa.DotNet.General;
-using TelleRa.DotNet.COM;
 
 namespace TelleRa.DotNet.Authoring
 {

@@ -6,7 +6,6 @@ using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
 using TelleRa.Database;
 using TelleRa.DotNet.Client;
-using TelleRa.DotNet.Utilities;
 
 namespace TelleRa.DotNet.Authoring
 {

@@ -4,9 +4,6 @@ using System.Resources;
 using TelleRa.DotNet;
 using TelleRa.DotNet.Serialization;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.DataEntry;
-using TelleRa.DotNet.Security;
-using TelleRa.DotNet.Util;
 
 namespace TelleRa.DotNet.Authoring
 {

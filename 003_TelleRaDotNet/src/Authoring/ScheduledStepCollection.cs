@@ -1,7 +1,6 @@
 using System;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
-using TelleRa.DotNet.ExpressionEvaluator;
 using System.Collections.Generic;
 
 namespace TelleRa.DotNet.Authoring

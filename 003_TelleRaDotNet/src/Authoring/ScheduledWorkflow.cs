@@ -1,10 +1,8 @@
 using System;
 using System.Text;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Sql;
 using TelleRa.DotNet.Workflow;
 using TelleRa.DotNet.Serialization;
-using TelleRa.DotNet.General;
 
 namespace TelleRa.DotNet.Authoring
 {

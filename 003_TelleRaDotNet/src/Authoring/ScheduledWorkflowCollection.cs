@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using TelleRa.DotNet.DBManagement;
 using TelleRa.DotNet.Database;
 using MFTools.Specialized.Serialization;
-using TelleRa.DotNet.Authoring.Report;
 using TelleRa.DotNet.Workflow;
 using TelleRa.DotNet.Serialization;
 

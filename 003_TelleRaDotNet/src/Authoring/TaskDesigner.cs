@@ -4,7 +4,6 @@ using System.Drawing;
 using TelleRa.AppRuntime;
 using TelleRa.ScreenDesign;
 using TelleRa.DotNet.AppRuntime;
-using TelleRa.DotNet.Configuration;
 using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.Workflow;
 using ScreenControl = System.Windows.Forms.Control;
