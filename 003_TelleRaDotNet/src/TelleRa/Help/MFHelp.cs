@@ -6,6 +6,7 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Process = System.Diagnostics.Process;
 
 namespace TelleRa.Help
 {
@@ -113,6 +114,18 @@ namespace TelleRa.Help
             // the process to exit.
             externalHelpProcess = (Process)null;
         }
+        /// <summary>
+        /// Address of the help web site, from the HelpSiteURL application setting; by default
+        /// this machine.
+        /// </summary>
+        public static string HelpSiteURL
+        {
+            get
+            {
+                return Utility.AppSettings.GetSetting<string>("HelpSiteURL", "http://127.0.0.1");
+            }
+        }
+
         public static string CurrentHelpVersion
         {
             get

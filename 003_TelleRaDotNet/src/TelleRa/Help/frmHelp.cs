@@ -150,7 +150,7 @@ namespace TelleRa.Help {
                     System.IO.StreamReader reader = null;
                     try {
                         // make a request to the help server to find the help ID
-                        req = System.Net.WebRequest.Create("http://help.vendor.example/gethelp.aspx?ID=" + this.currentHelpID +
+                        req = System.Net.WebRequest.Create(MFHelp.HelpSiteURL + "/gethelp.aspx?ID=" + this.currentHelpID +
                             "&KEY=" + OldMFEncryption.Encrypt(this.customerKey) +
                             "&VERSION=" + this.version);
 
@@ -162,7 +162,7 @@ namespace TelleRa.Help {
                             url = url.Substring(0, url.IndexOf("<BR>"));
                         }
                         if (url.StartsWith("/")) {
-                            url = "http://help.vendor.example" + url;
+                            url = MFHelp.HelpSiteURL + url;
                         }
 
                     } catch (Exception ex) {
@@ -357,7 +357,7 @@ namespace TelleRa.Help {
 
             ShowWaitCursor(true);
             try {
-                string url = "http://help.vendor.example/searchhelp.aspx?SEARCHTEXT=" + Uri.EscapeDataString(SearchText) +
+                string url = MFHelp.HelpSiteURL + "/searchhelp.aspx?SEARCHTEXT=" + Uri.EscapeDataString(SearchText) +
                     "&KEY=" + OldMFEncryption.Encrypt(this.customerKey) +
                     "&VERSION=" + this.version;
 
