@@ -43,7 +43,7 @@ namespace TelleRa.DotNet.Authoring
         {
             if (DynamicUserAssignment)
             {
-                this.objectCriteria = new MFCriteria(DBConnection, "MF_USER", "MFROLE", "==", Convert.ToInt32(UserRoleType.MOBILE_WORKER_ROLE).ToString());
+                this.objectCriteria = new MFCriteria(DBConnection, "MF_USER", "MFROLE", "==", Convert.ToInt32(UserRoleType.MobileWorker).ToString());
                 this.refreshSchedule = new Schedule(60);
 
                 userAssignment = UserAssignmentType.DynamicUserAssignment;

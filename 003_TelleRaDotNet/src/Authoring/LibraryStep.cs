@@ -53,7 +53,7 @@ namespace TelleRa.DotNet.Authoring
         /// <summary>
         /// Step Type
         /// </summary>
-        private ResultSyncTypes syncType = ResultSyncTypes.Referencable;
+        private ResultSyncTypes syncType = ResultSyncTypes.AlwaysSyncResults;
 
         #endregion
 
@@ -76,8 +76,8 @@ namespace TelleRa.DotNet.Authoring
             if (parent.Count > 0) ordinal = parent[parent.Count - 1].Ordinal + 1;
             else ordinal = 0;
 
-            inputType = ResultType.None;
-            inputMechanism = ResultInputMechanism.None;
+            inputType = ResultType.String;
+            inputMechanism = ResultInputMechanism.TextBox;
 
             defaultPrompt = "";
             // The default name goes through the StepName setter, so it is cleaned up and given a
@@ -104,7 +104,7 @@ namespace TelleRa.DotNet.Authoring
             inputMechanism = (ResultInputMechanism)record.GetInt32("inputmechanism");
             // Offline steps are always loaded as comments, whatever input type is stored.
             if (inputMechanism == ResultInputMechanism.Offline)
-                inputType = ResultType.Comment;
+                inputType = ResultType.UserComment;
             stepName = record.GetString("reportcolumnname");
             syncType = (ResultSyncTypes)record.GetInt32("synctype");
             // Attributes that cannot be read are replaced with defaults, so one bad attribute blob
@@ -251,14 +251,14 @@ namespace TelleRa.DotNet.Authoring
         {
             // A list is required only when a jump-list mechanism is paired with one of these plain
             // input types; every other pairing returns false.
-            if (inputType == ResultType.None ||
+            if (inputType == ResultType.String ||
                 inputType == ResultType.String ||
-                inputType == ResultType.Number ||
-                inputType == ResultType.Numeric ||
-                inputType == ResultType.NumericStrips)
+                inputType == ResultType.Integer ||
+                inputType == ResultType.Double ||
+                inputType == ResultType.Currency)
                 if (inputMechanism == 
-                    ResultInputMechanism.JumpEditableList ||    //Added JumpEditableList support
-                    inputMechanism == ResultInputMechanism.JumpWithText) return true;
+                    ResultInputMechanism.ComboList ||    //Added JumpEditableList support
+                    inputMechanism == ResultInputMechanism.ComboBox) return true;
             return false;
         }
 
@@ -412,7 +412,7 @@ namespace TelleRa.DotNet.Authoring
         public bool CanStoreData
         {
             // Deleted steps, and the page, image and comment types, never store data.
-            get { return deletedBy < 0 && inputType != ResultType.Page && inputType != ResultType.Image && inputType != ResultType.Comment;}
+            get { return deletedBy < 0 && inputType != ResultType.Page && inputType != ResultType.Image && inputType != ResultType.UserComment;}
         }   //End of CanStoreData
 
         /// <summary>Gets the collection of LibraryWorkflow items that are associated with this LibraryStep item</summary>
@@ -498,15 +498,15 @@ namespace TelleRa.DotNet.Authoring
             {
                 // Steps that cannot hold data always report None, whatever sync value is stored,
                 // so saves and serialization write None for them.
-                if (inputType == ResultType.Page || inputType == ResultType.Image || inputType == ResultType.Comment)
-                    return ResultSyncTypes.None;
+                if (inputType == ResultType.Page || inputType == ResultType.Image || inputType == ResultType.UserComment)
+                    return ResultSyncTypes.NeverSyncResults;
                 return syncType;
             }
             set
             {
                 // Setting a sync type on a page, image or comment step stores None instead.
-                if (inputType == ResultType.Page || inputType == ResultType.Image || inputType == ResultType.Comment)
-                    syncType = ResultSyncTypes.None;
+                if (inputType == ResultType.Page || inputType == ResultType.Image || inputType == ResultType.UserComment)
+                    syncType = ResultSyncTypes.NeverSyncResults;
                 else
                     syncType = value;
             }
@@ -597,7 +597,7 @@ namespace TelleRa.DotNet.Authoring
             inputType = (ResultType)Serializer.GetInt32();
             inputMechanism = (ResultInputMechanism)Serializer.GetInt32();
             if (inputMechanism == ResultInputMechanism.Offline)
-                inputType = ResultType.Comment;
+                inputType = ResultType.UserComment;
             // Older versions have extra fields in the middle of the stream. Each one has to be
             // read, even if it is then thrown away, so that the fields after it line up.
             if (Version < 7)
@@ -661,7 +661,7 @@ namespace TelleRa.DotNet.Authoring
             Serializer.RemoveContext("PARENTWORKFLOWLIBRARYCOLLECTIONOBJECT");
             // Version 1 data has no sync type and is loaded as Synchronize.
             if (Version >= 2) syncType = (ResultSyncTypes)Serializer.GetInt32();
-            else syncType = ResultSyncTypes.Synchronize;
+            else syncType = ResultSyncTypes.AlwaysSyncResults;
             // Bundles the older min, max, default, required and format values into one record so
             // the attributes can take them over. For newer versions these are still null, false
             // and empty.

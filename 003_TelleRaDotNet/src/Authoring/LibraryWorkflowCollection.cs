@@ -195,11 +195,11 @@ namespace TelleRa.DotNet.Authoring
 
 
 		/// <summary>
-		/// Inserts a blank Run entry.
+		/// Inserts a blank After Step Value Change entry.
 		/// </summary>
 		public LibraryWorkflow Insert(int BeforeEvaluationOrder)
 		{
-			return this.Insert(BeforeEvaluationOrder, null, Workflow.WorkflowEventType.Run, null);
+			return this.Insert(BeforeEvaluationOrder, null, Workflow.WorkflowEventType.AfterStepValueChange, null);
 		}
 
 
@@ -322,7 +322,7 @@ namespace TelleRa.DotNet.Authoring
 
 
 		/// <summary>
-		/// Authoring returns every live entry. Any other type returns entries whose type flags
+		/// AnyEvent returns every live entry. Any other type returns entries whose type flags
 		/// include all the requested bits, sorted by evaluation order.
 		/// </summary>
 		public List<LibraryWorkflow> GetInExecuteOrder(Workflow.WorkflowEventType WorkflowEventType)
@@ -336,7 +336,7 @@ namespace TelleRa.DotNet.Authoring
 
 				if(!Workflow.IsDeleted)
 				{
-					if((WorkflowEventType == TelleRa.DotNet.Workflow.WorkflowEventType.Authoring) || ((Workflow.WorkflowType & WorkflowEventType) == WorkflowEventType))
+					if((WorkflowEventType == TelleRa.DotNet.Workflow.WorkflowEventType.AnyEvent) || ((Workflow.WorkflowType & WorkflowEventType) == WorkflowEventType))
 					{	// this is how I will know whether to use a workflow in "both" mode (run/edit)
 						try
 						{

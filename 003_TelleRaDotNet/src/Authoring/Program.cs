@@ -27,7 +27,7 @@ namespace TelleRa.DotNet.Authoring
 			else
 				this.evaluationOrder = ParentCollection[ParentCollection.Count - 1].EvaluationOrder + 1;	// add to end
 
-			this.WorkflowType = Workflow.WorkflowEventType.Run;
+			this.WorkflowType = Workflow.WorkflowEventType.AfterStepValueChange;
 			this.createdBy = this.dbConnection.UserID;
 			this.lastUpdatedBy = -1;
 			this.deletedBy = -1;
@@ -189,11 +189,11 @@ namespace TelleRa.DotNet.Authoring
 			if(this.parent.Parent is LibraryStep)
 			{
 				V.AddInt64(((LibraryStep)this.parent.Parent).ID, "STEPID");
-				V.AddNull(Database.ColumnDataType.Unknown, "TASKID");
+				V.AddNull(Database.ColumnDataType.MF_Integer, "TASKID");
 			}
 			else
 			{
-				V.AddNull(Database.ColumnDataType.Unknown, "STEPID");
+				V.AddNull(Database.ColumnDataType.MF_Integer, "STEPID");
 				V.AddInt64(((LibraryTask)this.parent.Parent).ID, "TASKID");
 			}
 
@@ -229,7 +229,7 @@ namespace TelleRa.DotNet.Authoring
 			Database.MFDBValues V = new TelleRa.DotNet.Database.MFDBValues();
 			V.AddInt32((int)this.WorkflowType, "WORKFLOWTYPE");
 			V.AddInt64(ScheduledStepID, "STEPID");
-			V.AddNull(Database.ColumnDataType.Unknown, "TASKID");
+			V.AddNull(Database.ColumnDataType.MF_Integer, "TASKID");
 			V.AddString(this.functionID, "FUNCTIONID");
 			V.AddByteArray(this.Parameters, "PARAMETERS");
 			V.AddInt32(this.evaluationOrder, "EVALUATIONORDER");
@@ -245,7 +245,7 @@ namespace TelleRa.DotNet.Authoring
 
 			Database.MFDBValues V = new TelleRa.DotNet.Database.MFDBValues();
 			V.AddInt32((int)this.WorkflowType, "WORKFLOWTYPE");
-			V.AddNull(Database.ColumnDataType.Unknown, "STEPID");
+			V.AddNull(Database.ColumnDataType.MF_Integer, "STEPID");
 			V.AddInt64(ScheduledTaskID, "TASKID");
 			V.AddString(this.functionID, "FUNCTIONID");
 			V.AddByteArray(this.Parameters, "PARAMETERS");
@@ -322,10 +322,10 @@ namespace TelleRa.DotNet.Authoring
 				throw new Exception("A library workflow collection must be specified in the serialization context in order to deserialize this library workflow.");
 
 			int i = Serializer.GetInt32();			// workflowtype
-			// A stored type of zero is replaced with FIRST so old data still gets a usable event
+			// A stored type of zero is replaced with the first event type so old data still gets a usable event
 			// type.
 			if(i == 0)
-				i = (int)Workflow.WorkflowEventType.FIRST;		// fix a bug where it was sometimes zero
+				i = (int)Workflow.WorkflowEventType.AfterStepValueChange;		// fix a bug where it was sometimes zero
 
 			this.WorkflowType = (Workflow.WorkflowEventType)i;
 

@@ -235,14 +235,14 @@ namespace TelleRa.DotNet.Authoring
                 this.dynamicItems = new List<ProjectPublishItem>();
             }
             this.dataDefs = Serializer.GetListSequentially<DynamicDataDefinition>();
-            // Streams before version 4 carry no type byte. They default to OnDemandDeployment.
+            // Streams before version 4 carry no type byte. They default to Deployment.
             if (version >= 4)
             {
                 this.projectType = (ScheduledProjectType)Serializer.GetByte();
             }
             else
             {
-                this.projectType = ScheduledProjectType.OnDemandDeployment;
+                this.projectType = ScheduledProjectType.Deployment;
             }
         }
 

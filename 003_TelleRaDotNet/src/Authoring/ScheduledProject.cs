@@ -331,7 +331,7 @@ namespace TelleRa.DotNet.Authoring
             {
                 // Only background projects have a schedule; the setter compares serialized bytes
                 // so that an equivalent schedule does not mark the project dirty.
-                if (projectType != ScheduledProjectType.BackGround)
+                if (projectType != ScheduledProjectType.Background)
                     throw new MFException(MFErrors.InvalidValue, "Schedules can only be set for background projects.");
 
                 if (value == null)
@@ -369,7 +369,7 @@ namespace TelleRa.DotNet.Authoring
 
             // Background projects start with Schedule(1440); the same value is used when a loaded
             // row has no schedule.
-            if (projectType == ScheduledProjectType.BackGround)
+            if (projectType == ScheduledProjectType.Background)
                 schedule = new Schedule(1440);
 
             tasks = new ScheduledTaskCollection(this);
@@ -448,7 +448,7 @@ namespace TelleRa.DotNet.Authoring
                 authorID = rs.GetInt64Value("Author");
 
                 projectType = (ScheduledProjectType)(byte)rs.GetInt32Value("projecttype");
-                if (projectType == ScheduledProjectType.BackGround)
+                if (projectType == ScheduledProjectType.Background)
                 {
                     if (rs.IsNull("schedule"))
                         schedule = new Schedule(1440);
@@ -549,10 +549,10 @@ namespace TelleRa.DotNet.Authoring
             vals.AddBoolean(active, "STATUS");
             vals.AddInt32(Convert.ToInt32(projectType), "PROJECTTYPE");
 
-            if (projectType == ScheduledProjectType.BackGround)
+            if (projectType == ScheduledProjectType.Background)
                 vals.AddByteArray(schedule.GetAsBytes(), "SCHEDULE");
             else
-                vals.AddNull(ColumnDataType.Byte_Array_FixedLength, "SCHEDULE");
+                vals.AddNull(ColumnDataType.MF_BlobData, "SCHEDULE");
 
             // An active project has no pending activation, so the stored activate date is cleared
             // before it is written.
@@ -571,12 +571,12 @@ namespace TelleRa.DotNet.Authoring
                 deactivateDate = Utility.NullDate;
 
             if (Utility.IsNullDate(activateDate))
-                vals.AddNull(ColumnDataType.DateTime, "ACTIVATEDATE");
+                vals.AddNull(ColumnDataType.MF_DateTime, "ACTIVATEDATE");
             else
                 vals.AddDateTime(activateDate, "ACTIVATEDATE");
 
             if (Utility.IsNullDate(deactivateDate))
-                vals.AddNull(ColumnDataType.DateTime, "DEACTIVATEDATE");
+                vals.AddNull(ColumnDataType.MF_DateTime, "DEACTIVATEDATE");
             else
                 vals.AddDateTime(deactivateDate, "DEACTIVATEDATE");
 
@@ -586,7 +586,7 @@ namespace TelleRa.DotNet.Authoring
                 lastActivated = DateTime.Now.ToUniversalTime();
 
             if (Utility.IsNullDate(lastActivated))
-                vals.AddNull(ColumnDataType.DateTime, "LASTACTIVATED");
+                vals.AddNull(ColumnDataType.MF_DateTime, "LASTACTIVATED");
             else
                 vals.AddDateTime(lastActivated, "LASTACTIVATED");
 
@@ -1017,7 +1017,7 @@ namespace TelleRa.DotNet.Authoring
             Serializer.PushByte((byte)projectType);
             // The schedule is written only for background projects; the reader relies on the
             // projectType byte just before it to know whether a schedule follows.
-            if (projectType == ScheduledProjectType.BackGround)
+            if (projectType == ScheduledProjectType.Background)
                 schedule.Serialize(Serializer);
             Serializer.PushInt64(authorID);
         }
@@ -1165,7 +1165,7 @@ namespace TelleRa.DotNet.Authoring
             if (version >= 7)
             {
                 projectType = (ScheduledProjectType)Serializer.GetByte();
-                if (projectType == ScheduledProjectType.BackGround)
+                if (projectType == ScheduledProjectType.Background)
                     schedule = new Schedule(Serializer);
             }
             else
@@ -1408,7 +1408,7 @@ namespace TelleRa.DotNet.Authoring
             }
             catch (Exception exc)
             {
-                Connection.LogMessage("Unable to check project statuses: " + exc.Message, TelleRa.Database.MessageSource.Unknown, TelleRa.Database.MessageSeverity.Warning, null);
+                Connection.LogMessage("Unable to check project statuses: " + exc.Message, TelleRa.Database.MessageSource.Other, TelleRa.Database.MessageSeverity.Warning, null);
                 return retVal;
             }
             finally
@@ -1454,7 +1454,7 @@ namespace TelleRa.DotNet.Authoring
             {
                 foreach (long change in projectNames.Keys)
                     Connection.LogMessage("Project \"" + projectNames[change] + "\" was automatically " + (retVal[change] ? "activated." : "deactivated."),
-                        TelleRa.Database.MessageSource.ProjectManager, TelleRa.Database.MessageSeverity.Information, null);
+                        TelleRa.Database.MessageSource.Other, TelleRa.Database.MessageSeverity.Information, null);
             }
             catch { }
 

@@ -236,11 +236,11 @@ namespace TelleRa.DotNet.Authoring
 				// Exactly one of the two instance columns is filled and the other is written as
 				// null; the loader reads the string column first.
 				dataValues.AddString(instanceID.ToString(), "DATAENTITYGUID");
-				dataValues.AddNull(ColumnDataType.Int64, "DATAENTITY");
+				dataValues.AddNull(ColumnDataType.MF_Integer, "DATAENTITY");
 			}
 			else if(instanceID is long) {
 				dataValues.AddInt64(Convert.ToInt64(instanceID), "DATAENTITY");
-				dataValues.AddNull(ColumnDataType.String, "DATAENTITYGUID");
+				dataValues.AddNull(ColumnDataType.MF_String, "DATAENTITYGUID");
 			}
 			else throw new Exception("Instance is is not a valid Int64 or string.");
 			

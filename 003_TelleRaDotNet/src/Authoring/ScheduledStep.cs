@@ -98,8 +98,8 @@ namespace TelleRa.DotNet.Authoring
 			// A new step is placed after the existing ones, so its ordinal equals the current
 			// count.
 			Ordinal = parent.Count;
-			inputType = ResultType.InputBox;
-			inputMechanism = ResultInputMechanism.KeyboardAndReader;
+			inputType = ResultType.String;
+			inputMechanism = ResultInputMechanism.TextBox;
 			stepName = StepName;
             attributes = new StepAttributes(null, null, null);
             workflows = new ScheduledWorkflowCollection(dbConnection, this);
@@ -123,11 +123,11 @@ namespace TelleRa.DotNet.Authoring
             inputType = (ResultType)record.GetInt32("inputtype");
             inputMechanism = (ResultInputMechanism)record.GetInt32("inputmechanism");
 
-            // A Bluetooth reader mechanism always forces the indicator input type, overriding the
+            // A barcode reader mechanism always forces the barcode input type, overriding the
             // stored one.
-            if (inputMechanism == ResultInputMechanism.BluetoothReader)
+            if (inputMechanism == ResultInputMechanism.BarcodeReader)
             {
-                inputType = ResultType.BluetoothReaderIndicator;
+                inputType = ResultType.Barcode;
             }
 
             stepName = record.GetString("reportcolumnname");
@@ -321,11 +321,11 @@ namespace TelleRa.DotNet.Authoring
 		{
 			get
 			{
-                // A list is needed only for text, integer, numeric, Bluetooth without indicator or
-                // numeral system input taken from a list.
-                if ((inputType == ResultType.InputBox || inputType == ResultType.Integer || inputType == ResultType.Numeric ||
-                    inputType == ResultType.BluetoothReaderNoIndicator || inputType == ResultType.NumeralSystem) &&
-                    (inputMechanism == ResultInputMechanism.ListOnly || inputMechanism == ResultInputMechanism.ListOrKeyboard))
+                // A list is needed only for text, integer, decimal, barcode or
+                // currency input taken from a list.
+                if ((inputType == ResultType.String || inputType == ResultType.Integer || inputType == ResultType.Double ||
+                    inputType == ResultType.Barcode || inputType == ResultType.Currency) &&
+                    (inputMechanism == ResultInputMechanism.ComboList || inputMechanism == ResultInputMechanism.ComboBox))
                 {
                     return true;
                 }
@@ -616,9 +616,9 @@ namespace TelleRa.DotNet.Authoring
             inputType = (ResultType)Serializer.GetInt32();
             inputMechanism = (ResultInputMechanism)Serializer.GetInt32();
 
-            if (inputMechanism == ResultInputMechanism.BluetoothReader)
+            if (inputMechanism == ResultInputMechanism.BarcodeReader)
             {
-                inputType = ResultType.BluetoothReaderIndicator;
+                inputType = ResultType.Barcode;
             }
 
             // Versions before 6 carried a string here that is read and discarded.
@@ -695,7 +695,7 @@ namespace TelleRa.DotNet.Authoring
 			else
 			{
 				// Version 1 had no sync type, so WhenNeeded is used.
-				syncType = ResultSyncTypes.WhenNeeded;
+				syncType = ResultSyncTypes.SyncOnlyModified;
 			}
 
             if (version >= 8)

@@ -183,7 +183,7 @@ namespace TelleRa.DotNet.Authoring {
                 values.AddString(this.description, "DESCRIPTION");
 
                 if (screenLayout == null) {
-                    values.AddNull(ColumnDataType.Binary, "SCREENLAYOUT");
+                    values.AddNull(ColumnDataType.MF_BlobData, "SCREENLAYOUT");
                 }
                 else {
                     values.AddByteArray(this.screenLayout, "SCREENLAYOUT");

@@ -35,7 +35,7 @@ namespace TelleRa.DotNet.Authoring
 			this.id = ScheduledWorkflowID;
 			EvaluationOrder = ParentCollection.Count;
 
-			WorkflowType = WorkflowEventType.Before;
+			WorkflowType = WorkflowEventType.BeforeStepValueChanged;
 			createdBy = parent.dbConnection.UserID;
 			lastUpdatedBy = -1;
 			deletedBy = -1;
@@ -120,11 +120,11 @@ namespace TelleRa.DotNet.Authoring
 			if (this.parent.Parent is ScheduledStep)
 			{
 				vals.AddInt64(((ScheduledStep)this.parent.Parent).ID, "STEPID");
-				vals.AddNull(ColumnDataType.ByteStream, "TASKID");
+				vals.AddNull(ColumnDataType.MF_BlobData, "TASKID");
 			}
 			else
 			{
-				vals.AddNull(ColumnDataType.ByteStream, "STEPID");
+				vals.AddNull(ColumnDataType.MF_BlobData, "STEPID");
 				vals.AddInt64(((ScheduledTask)this.parent.Parent).ID, "TASKID");
 			}
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TelleRa.DotNet.Database;
-using MFTools.Specialized.Serialization;
 using TelleRa.DotNet.Workflow;
 using TelleRa.DotNet.Serialization;
 
@@ -82,9 +81,9 @@ namespace TelleRa.DotNet.Authoring
 			if (ParentID >= 0)
 			{
 				string ExcludedWorkflows = string.Empty;
-				// On a client database, EndStep workflows are left out of a task's list.
+				// On a client database, server workflows are left out of a task's list.
 				if (dbConnection.IsClientDatabase)
-					ExcludedWorkflows = " AND WORKFLOWTYPE!=" + Convert.ToInt32(WorkflowEventType.EndStep).ToString();
+					ExcludedWorkflows = " AND WORKFLOWTYPE!=" + Convert.ToInt32(WorkflowEventType.ServerWorkflow).ToString();
 				
 				MFDBValues values = new MFDBValues();
 				values.AddInt64(ParentTask.ID, "TASKID");

@@ -280,8 +280,8 @@ namespace TelleRa.DotNet.Authoring
         private int GetWorkflowCount(Dictionary<WorkflowEventType, int> Entry, WorkflowEventType EventType)
         {
             int Result = 0;
-            // WorkflowEventType.All sums every event type recorded for the step.
-            if (EventType == WorkflowEventType.All)
+            // WorkflowEventType.AnyEvent sums every event type recorded for the step.
+            if (EventType == WorkflowEventType.AnyEvent)
             {
                 foreach (int A in Entry.Values) Result += A;
             }
