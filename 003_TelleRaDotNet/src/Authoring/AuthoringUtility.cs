@@ -410,12 +410,12 @@ namespace TelleRa.DotNet.Authoring
             {
                 // Database lists reference their display and value columns. SQL lists reference
                 // steps embedded in the query. Grid-step lists reference their source grid step.
-                if (List.ListType == TelleRa.Database.ListType.Database)
+                if (List.ListType == TelleRa.Database.ListType.Dynamic)
                 {
                     SR.AddColumn(List.TableName, List.DisplayNameColumn);
                     SR.AddColumn(List.TableName, List.DatabaseValueColumn);
                 }
-                else if (List.ListType == TelleRa.Database.ListType.SQL)
+                else if (List.ListType == TelleRa.Database.ListType.CustomQuery)
                 {
                     // We have to manually find the step references here, because it isn't stored
                     // at the step level, but individual list level  :S
@@ -425,20 +425,20 @@ namespace TelleRa.DotNet.Authoring
                         SR.AddStep(StepListRef);
                     }
                 }
-                else if (List.ListType == TelleRa.Database.ListType.GridStep)
+                else if (List.ListType == TelleRa.Database.ListType.Grid)
                 {
                     SR.AddStep(List.GridStepName);
                 }
 
                 // Get References out of filters
-                if (List.ListType == TelleRa.Database.ListType.Database || List.ListType == TelleRa.Database.ListType.GridStep)
+                if (List.ListType == TelleRa.Database.ListType.Dynamic || List.ListType == TelleRa.Database.ListType.Grid)
                 {
                     // Filters apply only to database and grid-step lists. Filter columns are
                     // recorded as object columns only for database lists, since grid columns are
                     // not database objects.
                     for (int i = 0; i < List.FilterCount; i++)
                     {
-                        if (List.ListType == TelleRa.Database.ListType.Database)
+                        if (List.ListType == TelleRa.Database.ListType.Dynamic)
                         {
                             SR.AddColumn(List.TableName, List.GetFilterColumn(i));
                         }
@@ -456,7 +456,7 @@ namespace TelleRa.DotNet.Authoring
             #endregion
 
             #region Gather Grid References and step the recursion process
-            if (Step.InputType == TelleRa.AppRuntime.ResultType.MFGrid)
+            if (Step.InputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
             {
                 DotNet.AppRuntime.GridDefinition GridDef = Step.Attributes.GridDefinition;
                 if (GridDef != null)
@@ -632,13 +632,13 @@ namespace TelleRa.DotNet.Authoring
 
             // A workflow section is written only when it has lines for that event, so empty
             // sections are left out.
-            if (MyTask.Workflow.GetInExecuteOrder(TelleRa.DotNet.Workflow.WorkflowEventType.Execute).Count > 0)
+            if (MyTask.Workflow.GetInExecuteOrder(TelleRa.DotNet.Workflow.WorkflowEventType.TaskStart).Count > 0)
             {
-                SB.AppendLine(@"<BR>" + DocumentWorkflow(MyTask.Workflow, TelleRa.DotNet.Workflow.WorkflowEventType.Execute, WorkflowEngine));
+                SB.AppendLine(@"<BR>" + DocumentWorkflow(MyTask.Workflow, TelleRa.DotNet.Workflow.WorkflowEventType.TaskStart, WorkflowEngine));
             }
-            if (MyTask.Workflow.GetInExecuteOrder(TelleRa.DotNet.Workflow.WorkflowEventType.ExitTask).Count > 0)
+            if (MyTask.Workflow.GetInExecuteOrder(TelleRa.DotNet.Workflow.WorkflowEventType.ServerWorkflow).Count > 0)
             {
-                SB.AppendLine(@"<BR>" + DocumentWorkflow(MyTask.Workflow, TelleRa.DotNet.Workflow.WorkflowEventType.ExitTask, WorkflowEngine));
+                SB.AppendLine(@"<BR>" + DocumentWorkflow(MyTask.Workflow, TelleRa.DotNet.Workflow.WorkflowEventType.ServerWorkflow, WorkflowEngine));
             }
 
             // References are gathered once and reused for every step section and summary, then
@@ -742,7 +742,7 @@ namespace TelleRa.DotNet.Authoring
 
             // Push and function buttons have no value attributes, so only their header row is
             // shown.
-            if (Step.InputType != TelleRa.AppRuntime.ResultType.PushButton && Step.InputType != TelleRa.AppRuntime.ResultType.FunctionButton)
+            if (Step.InputType != TelleRa.AppRuntime.ResultType.Function && Step.InputType != TelleRa.AppRuntime.ResultType.Function)
             {
                 // The tables used to display information generally in this method act as horizontal
                 // spacers.  The styles have borders that are set to 0.  This forces printed help and
@@ -767,7 +767,7 @@ namespace TelleRa.DotNet.Authoring
                 DotNet.Database.ListDefinition List = Step.Attributes.ListDefinition;
                 ReturnString += MakeDIV(@"ld", "<B>" + EnumDescription<TelleRa.Database.ListType>.GetDisplayName(List.ListType) + "</B>", null);
 
-                if (List.ListType == TelleRa.Database.ListType.List)
+                if (List.ListType == TelleRa.Database.ListType.Static)
                 {
                     Data = new List<string[]>();
                     Data.Add(new string[] { "<B>Display Name</B>", "<B>Database Value</B>" });
@@ -777,7 +777,7 @@ namespace TelleRa.DotNet.Authoring
                     }
                     ReturnString += MakeTable(@"ld", Data, new int[] { 20, 0 }, null, null);
                 }
-                else if (List.ListType == TelleRa.Database.ListType.Database)
+                else if (List.ListType == TelleRa.Database.ListType.Dynamic)
                 {
                     // Reads column display names from the live database. A table or column that no
                     // longer exists would fail here.
@@ -800,7 +800,7 @@ namespace TelleRa.DotNet.Authoring
                     }
                     ReturnString += MakeDIV(@"ld", FilterText, null);
                 }
-                else if (List.ListType == TelleRa.Database.ListType.SQL)
+                else if (List.ListType == TelleRa.Database.ListType.CustomQuery)
                 {
                     string SQL = List.SQL;
                     string[] StepListRefs = DotNet.Utility.GetStepReferences(SQL);
@@ -812,7 +812,7 @@ namespace TelleRa.DotNet.Authoring
                     }
                     ReturnString += MakeDIV(@"ld", SQL, null);
                 }
-                else if (List.ListType == TelleRa.Database.ListType.GridStep)
+                else if (List.ListType == TelleRa.Database.ListType.Grid)
                 {
                     string FilterText = "Populates from Grid Step: " + MakeStep(List.GridStepName, true);
                     if (List.FilterCount > 0)
@@ -851,19 +851,19 @@ namespace TelleRa.DotNet.Authoring
             }
 
             // Now document workflow
-            if (Step.InputType == TelleRa.AppRuntime.ResultType.FunctionButton)
+            if (Step.InputType == TelleRa.AppRuntime.ResultType.Function)
             {
-                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.FunctionStepKeyPressed, WorkflowEngine);
+                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.AfterStepValueChange, WorkflowEngine);
             }
-            else if (Step.InputType == TelleRa.AppRuntime.ResultType.MFGrid)
+            else if (Step.InputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
             {
-                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.GridCellLinkPushed, WorkflowEngine);
-                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.GridActionButtonPushed, WorkflowEngine);
+                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.GridRowChange, WorkflowEngine);
+                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.GridCellEdited, WorkflowEngine);
             }
             else
             {
-                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.OnFocus, WorkflowEngine);
-                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.FunctionStepKeyPressed, WorkflowEngine);
+                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.BeforeStepValueChanged, WorkflowEngine);
+                ReturnString += DocumentWorkflow(Step.LibraryWorkflow, TelleRa.DotNet.Workflow.WorkflowEventType.AfterStepValueChange, WorkflowEngine);
             }
 
             // Document references to other steps and objects
@@ -892,7 +892,7 @@ namespace TelleRa.DotNet.Authoring
 
             // On a function button, the key-press event is labelled as button workflow, so the
             // heading matches what the author sees.
-            if (WorkflowCollection.Parent is LibraryStep && ((LibraryStep)WorkflowCollection.Parent).InputType == TelleRa.AppRuntime.ResultType.FunctionButton)
+            if (WorkflowCollection.Parent is LibraryStep && ((LibraryStep)WorkflowCollection.Parent).InputType == TelleRa.AppRuntime.ResultType.Function)
                 Name = "Function Button Workflow";
            
             string ReturnString = MakeDIV(@"wfh", Name, null);
@@ -1083,14 +1083,14 @@ namespace TelleRa.DotNet.Authoring
             foreach (string s in WorkflowReferenced)
             {
                 DotNet.Workflow.MFFunctionInterface WorkflowBase = WorkflowEngine[s];
-                // A null step with OnItemChange yields the total count across all steps, as the
+                // A null step with AnyEvent yields the total count across all steps, as the
                 // "Used N times" column shows. The event argument is the same in both calls.
-                int count = References.GetWorkflowUseCount(s, null, DotNet.Workflow.WorkflowEventType.OnItemChange);
+                int count = References.GetWorkflowUseCount(s, null, DotNet.Workflow.WorkflowEventType.AnyEvent);
                 string stepsUsing = "";
                 List<string> StepsUsedAt = References.GetStepsUsedForWorkflow(s);
                 foreach (string step in StepsUsedAt)
                 {
-                    int stepCount = References.GetWorkflowUseCount(s, step, DotNet.Workflow.WorkflowEventType.OnItemChange);
+                    int stepCount = References.GetWorkflowUseCount(s, step, DotNet.Workflow.WorkflowEventType.AnyEvent);
                     // App-level usage is stored under the app key and labelled by text rather than
                     // with a step link.
                     if (step == TaskReferences.TaskReference)
@@ -1291,7 +1291,7 @@ namespace TelleRa.DotNet.Authoring
                     Graphics.DrawString(Value.ToString(), Font, DotNet.Controls.GraphicCache.GetBrush(TextColor), DisplayRectangle, DotNet.Controls.GraphicCache.LeftCenterSingleLineFormat);
 
                     // Show the list display name beside the stored value.
-                    if (StepAttributes != null && StepAttributes.ListDefinition != null && StepAttributes.ListDefinition.ListType == TelleRa.Database.ListType.List)
+                    if (StepAttributes != null && StepAttributes.ListDefinition != null && StepAttributes.ListDefinition.ListType == TelleRa.Database.ListType.Static)
                     {
                         // The list's display name is looked up only for fixed lists, using the
                         // stored value.
@@ -1531,7 +1531,7 @@ namespace TelleRa.DotNet.Authoring
                 {
                     Title = "[Step \"" + ((LibraryStep)WorkflowCollection.Parent).StepName + @""": ";
 
-                    if (Workflow.WorkflowType == TelleRa.DotNet.Workflow.WorkflowEventType.FunctionStepKeyPressed && ((LibraryStep)WorkflowCollection.Parent).InputType == TelleRa.AppRuntime.ResultType.FunctionButton)
+                    if (Workflow.WorkflowType == TelleRa.DotNet.Workflow.WorkflowEventType.AfterStepValueChange && ((LibraryStep)WorkflowCollection.Parent).InputType == TelleRa.AppRuntime.ResultType.Function)
                         EventTypeDescr = @"function step pressed";
                 }
                 else
@@ -1714,14 +1714,14 @@ namespace TelleRa.DotNet.Authoring
                 catch { }
 
                 TelleRa.DotNet.ScreenDesign.MFScreenLayoutCollection MFCollection = new TelleRa.DotNet.ScreenDesign.MFScreenLayoutCollection();
-                MFCollection.Add(TelleRa.ScreenDesign.ScreenLayoutType.Desktop, null, new List<string>(new string[] { "Desktop", "Tablet" }), "Any Desktop Device", false);
+                MFCollection.Add(TelleRa.ScreenDesign.ScreenLayoutType.Device, null, new List<string>(new string[] { "Desktop", "Tablet" }), "Any Desktop Device", false);
                 // The desktop layout is fixed at 640×480 and uses a single view.
                 MFCollection[0].PortraitWidth = 640; // Scale above DPI 96 will impact; use 640 as DeviceControl min width.
                 MFCollection[0].PortraitHeight = 480;
                 MFCollection[0].SupportsMultipleViews = false;
                 CreateDefaultLayout(SelectedTheme, FromTask, MFCollection[0]);
 
-                MFCollection.Add(TelleRa.ScreenDesign.ScreenLayoutType.Handheld, null, new List<string>(new string[] { "Handheld" }), "Any Handheld Device", false);
+                MFCollection.Add(TelleRa.ScreenDesign.ScreenLayoutType.Device, null, new List<string>(new string[] { "Handheld" }), "Any Handheld Device", false);
                 // The handheld layout is 2 × 3.25 inches at the current DPI. Example: at 96 DPI,
                 // 192×312 portrait. Landscape swaps the two.
                 MFCollection[1].PortraitWidth = Convert.ToInt32(UserInterface.UI.CurrentDPI.Width * 2f); // Scale above DPI 96 will impact; start at double CurrentDPI.
@@ -1774,7 +1774,7 @@ namespace TelleRa.DotNet.Authoring
                 LibraryStep Step = FromTask.LibrarySteps[StepCounter];
                 // Skipped: deleted steps, steps that cannot store data on handhelds, and anywhere,
                 // non-data steps other than function buttons.
-                if (Step.IsDeleted || (Layout.TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Handheld && !Step.CanStoreData) || (!Step.CanStoreData && Step.InputType != TelleRa.AppRuntime.ResultType.FunctionButton))
+                if (Step.IsDeleted || (Layout.TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Device && !Step.CanStoreData) || (!Step.CanStoreData && Step.InputType != TelleRa.AppRuntime.ResultType.Function))
                 {
                     StepCounter++;
                     continue;
@@ -1812,7 +1812,7 @@ namespace TelleRa.DotNet.Authoring
         public static TelleRa.DotNet.ScreenDesign.MFControl CreateDefaultControlForStep(TelleRa.DotNet.ScreenDesign.Theme Theme, TelleRa.DotNet.ScreenDesign.MFScreenLayout Layout, LibraryStep Step, int PageWidth, int BorderSize)
         {
             Control TargetControl;
-            if (Step.InputType == TelleRa.AppRuntime.ResultType.MFGrid)
+            if (Step.InputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
             {
                 TargetControl = new TelleRa.DotNet.ScreenDesign.ClientGridProxy();
             }
@@ -1843,7 +1843,7 @@ namespace TelleRa.DotNet.Authoring
             if (ExpectedSize.IsEmpty)
             {
                 TargetControl.Width = PageWidth - (BorderSize * 2);
-                if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Lookup || Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Lookup_Multiple)
+                if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.ComboList || Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Lookup_Multiple)
                     TargetControl.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * 1.5);
                 else if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Slider)
                     TargetControl.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * .1875);
@@ -1867,11 +1867,11 @@ namespace TelleRa.DotNet.Authoring
 
         public static void SetControlPropertiesFromStep(TelleRa.DotNet.ScreenDesign.Theme Theme, TelleRa.DotNet.ScreenDesign.MFScreenLayout Layout, LibraryStep Step, Control TargetControl, ref Size ExpectedSize)
         {
-            if (Step.InputType == TelleRa.AppRuntime.ResultType.MFGrid)
+            if (Step.InputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
             {
                 TelleRa.DotNet.Controls.ClientGrid SGC = (TelleRa.DotNet.Controls.ClientGrid)TargetControl;
                 SGC.Name = Step.StepName;
-                if (Layout.Sizable && Layout.TargetDevice != TelleRa.ScreenDesign.ScreenLayoutType.Handheld)
+                if (Layout.Sizable && Layout.TargetDevice != TelleRa.ScreenDesign.ScreenLayoutType.Device)
                 {
                     SGC.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 }
@@ -1887,7 +1887,7 @@ namespace TelleRa.DotNet.Authoring
                 if (StepDefinition == null)
                 {
                     StepDefinition = new DotNet.AppRuntime.GridDefinition();
-                    StepDefinition.AddColumn(new DotNet.AppRuntime.GridColumnDefinition("Column1", TelleRa.AppRuntime.ResultType.Global, TelleRa.AppRuntime.ResultInputMechanism.NotSet, null));
+                    StepDefinition.AddColumn(new DotNet.AppRuntime.GridColumnDefinition("Column1", TelleRa.AppRuntime.ResultType.String, TelleRa.AppRuntime.ResultInputMechanism.NotSpecified, null));
                     Step.Attributes.GridDefinition = StepDefinition;
                 }
                 SGC.Bind("DESIGNER", Step.StepName, null, true);
@@ -1898,7 +1898,7 @@ namespace TelleRa.DotNet.Authoring
             {
                 TelleRa.DotNet.Controls.ClientStep CS = (TelleRa.DotNet.Controls.ClientStep)TargetControl;
                 CS.Name = Step.StepName;
-                if (Layout.Sizable && Layout.TargetDevice != TelleRa.ScreenDesign.ScreenLayoutType.Handheld && Step.InputType != TelleRa.AppRuntime.ResultType.FunctionButton)
+                if (Layout.Sizable && Layout.TargetDevice != TelleRa.ScreenDesign.ScreenLayoutType.Device && Step.InputType != TelleRa.AppRuntime.ResultType.Function)
                 {
                     CS.Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 }
@@ -1922,7 +1922,7 @@ namespace TelleRa.DotNet.Authoring
                 ExpectedSize = CS.Size;
 
                 // Link buttons keep a fixed size.
-                if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Button_Link)
+                if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.FunctionButton)
                 {
                     CS.Anchor = AnchorStyles.Left | AnchorStyles.Top;
                     // Link buttons are forced to 100×28 pixels and left-top anchoring, regardless
@@ -1939,23 +1939,23 @@ namespace TelleRa.DotNet.Authoring
                 // that can't resize well are constrained to the default size
                 // they were created with.
                 //
-                if (Layout.TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Handheld)
+                if (Layout.TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Device)
                 {
                     switch (Step.InputType)
                     {
-                        case TelleRa.AppRuntime.ResultType.PictureZoom:
-                        case TelleRa.AppRuntime.ResultType.Picture:
+                        case TelleRa.AppRuntime.ResultType.Drawing:
+                        case TelleRa.AppRuntime.ResultType.Photo:
                         case TelleRa.AppRuntime.ResultType.File:
-                            CS.Style = TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallMedia;
-                            CS.LabelAlignment = TelleRa.ScreenDesign.LabelAlignments.LabelAlignment.Centered;
+                            CS.Style = TelleRa.ScreenDesign.StepStyle.FileAttachment;
+                            CS.LabelAlignment = TelleRa.ScreenDesign.LabelAlignments.LabelAlignment.Center;
                             CS.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * 1.5);
                             break;
-                        case TelleRa.AppRuntime.ResultType.Button:
-                            CS.Style = TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallButton;
+                        case TelleRa.AppRuntime.ResultType.Function:
+                            CS.Style = TelleRa.ScreenDesign.StepStyle.FunctionButton;
                             CS.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * 1.5);
                             break;
                         default:
-                            CS.Style = TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallText;
+                            CS.Style = TelleRa.ScreenDesign.StepStyle.TextBox;
                             if (Step.InputType == TelleRa.AppRuntime.ResultType.Integer && Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Slider)
                             {
                                 CS.Style = TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallUpDown;
@@ -1963,14 +1963,14 @@ namespace TelleRa.DotNet.Authoring
                                 CS.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * 0.1875) + 1; // Recommended height of 12 at 96 dpi
                                 CS.LabelPosition = TelleRa.ScreenDesign.LabelPosition.None;
                             }
-                            else if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.Lookup)
+                            else if (Step.InputMechanism == TelleRa.AppRuntime.ResultInputMechanism.ComboList)
                             {
-                                CS.Style = TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallText;
+                                CS.Style = TelleRa.ScreenDesign.StepStyle.TextBox;
                                 CS.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * 1.5);
                             }
                             else
                             {
-                                CS.Style = TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallText;
+                                CS.Style = TelleRa.ScreenDesign.StepStyle.TextBox;
                                 using (Graphics Graphics = CS.CreateGraphics())
                                 {
                                     // A string with an ascender and descenders sets the height to
@@ -1997,45 +1997,45 @@ namespace TelleRa.DotNet.Authoring
         {
             switch (InputMechanism)
             {
-                case TelleRa.AppRuntime.ResultInputMechanism.Default:
-                    return TelleRa.ScreenDesign.StepStyle.Client_Default;
-                case TelleRa.AppRuntime.ResultInputMechanism.Keypad:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallPopUp;
+                case TelleRa.AppRuntime.ResultInputMechanism.TextBox:
+                    return TelleRa.ScreenDesign.StepStyle.TextBox;
+                case TelleRa.AppRuntime.ResultInputMechanism.NumericKeypad:
+                    return TelleRa.ScreenDesign.StepStyle.NumericKeypad;
                 case TelleRa.AppRuntime.ResultInputMechanism.Calendar:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallDatePicker;
+                    return TelleRa.ScreenDesign.StepStyle.Calendar;
                 case TelleRa.AppRuntime.ResultInputMechanism.Popup_Calculator:
                     return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallCalculator;
-                case TelleRa.AppRuntime.ResultInputMechanism.Lookup:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmall;
+                case TelleRa.AppRuntime.ResultInputMechanism.ComboList:
+                    return TelleRa.ScreenDesign.StepStyle.ComboList;
                 case TelleRa.AppRuntime.ResultInputMechanism.Slider:
                     return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallUpDown;
-                case TelleRa.AppRuntime.ResultInputMechanism.File:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallFilePicker;
+                case TelleRa.AppRuntime.ResultInputMechanism.FileAttachment:
+                    return TelleRa.ScreenDesign.StepStyle.FileAttachment;
                 case TelleRa.AppRuntime.ResultInputMechanism.Slide_Show:
                     return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallPictureSlideShow;
                 case TelleRa.AppRuntime.ResultInputMechanism.Popup_Timespan:
                     return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallTimespan;
-                case TelleRa.AppRuntime.ResultInputMechanism.Picture:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallPicture;
-                case TelleRa.AppRuntime.ResultInputMechanism.Button_Link:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallLink;
-                case TelleRa.AppRuntime.ResultInputMechanism.Check_Radio:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallCheckRadio;
-                case TelleRa.AppRuntime.ResultInputMechanism.Barcode:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallBarcode;
+                case TelleRa.AppRuntime.ResultInputMechanism.Camera:
+                    return TelleRa.ScreenDesign.StepStyle.Photograph;
+                case TelleRa.AppRuntime.ResultInputMechanism.FunctionButton:
+                    return TelleRa.ScreenDesign.StepStyle.FunctionButton;
+                case TelleRa.AppRuntime.ResultInputMechanism.CheckBox:
+                    return TelleRa.ScreenDesign.StepStyle.CheckBox;
+                case TelleRa.AppRuntime.ResultInputMechanism.BarcodeReader:
+                    return TelleRa.ScreenDesign.StepStyle.Barcode;
                 case TelleRa.AppRuntime.ResultInputMechanism.Slider_Dotted:
                     return TelleRa.ScreenDesign.StepStyle.Client_DefaultMiddlePopup;
                 case TelleRa.AppRuntime.ResultInputMechanism.Popup_Gauge:
                     return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallGauge;
                 case TelleRa.AppRuntime.ResultInputMechanism.Zoom_Picture:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallPictureZoom;
-                case TelleRa.AppRuntime.ResultInputMechanism.Keypad2:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallKeypad;
-                case TelleRa.AppRuntime.ResultInputMechanism.Signature:
-                    return TelleRa.ScreenDesign.StepStyle.Client_DefaultSmallSignature;
+                    return TelleRa.ScreenDesign.StepStyle.ImageOnlyZoom;
+                case TelleRa.AppRuntime.ResultInputMechanism.AlphaKeypad:
+                    return TelleRa.ScreenDesign.StepStyle.AlphaKeypad;
+                case TelleRa.AppRuntime.ResultInputMechanism.DigitalSignatureCapture:
+                    return TelleRa.ScreenDesign.StepStyle.DigitalSignature;
                 // Any input mechanism not listed falls back to the default step style.
                 default:
-                    return TelleRa.ScreenDesign.StepStyle.Client_Default;
+                    return TelleRa.ScreenDesign.StepStyle.TextBox;
             }
         }
 
@@ -2047,12 +2047,12 @@ namespace TelleRa.DotNet.Authoring
             if (Task == null)
             {
                 TelleRa.DotNet.AppRuntime.GridDefinition Definition = new DotNet.AppRuntime.GridDefinition();
-                Definition.AddColumn(new DotNet.AppRuntime.GridColumnDefinition("Column1", TelleRa.AppRuntime.ResultType.Global, TelleRa.AppRuntime.ResultInputMechanism.NotSet, null));
-                Definition.AddColumn(new DotNet.AppRuntime.GridColumnDefinition("Column2", TelleRa.AppRuntime.ResultType.Integer, TelleRa.AppRuntime.ResultInputMechanism.NotSet, null));
+                Definition.AddColumn(new DotNet.AppRuntime.GridColumnDefinition("Column1", TelleRa.AppRuntime.ResultType.String, TelleRa.AppRuntime.ResultInputMechanism.NotSpecified, null));
+                Definition.AddColumn(new DotNet.AppRuntime.GridColumnDefinition("Column2", TelleRa.AppRuntime.ResultType.Integer, TelleRa.AppRuntime.ResultInputMechanism.NotSpecified, null));
                 TelleRa.DotNet.AppRuntime.ResultGrid Grid = new DotNet.AppRuntime.ResultGrid(Definition);
                 for (int i = 1; i < 4; i++)
                 {
-                    Grid.AddRow(new DotNet.AppRuntime.ResultValue[] { new DotNet.AppRuntime.ResultValue("Row" + i, TelleRa.AppRuntime.ResultType.Global), new DotNet.AppRuntime.ResultValue(i, TelleRa.AppRuntime.ResultType.Integer) });
+                    Grid.AddRow(new DotNet.AppRuntime.ResultValue[] { new DotNet.AppRuntime.ResultValue("Row" + i, TelleRa.AppRuntime.ResultType.String), new DotNet.AppRuntime.ResultValue(i, TelleRa.AppRuntime.ResultType.Integer) });
                 }
                 return Grid;
             }
@@ -2064,7 +2064,7 @@ namespace TelleRa.DotNet.Authoring
             {
                 LibraryStep Step = Steps[StepName];
 
-                if (Step.InputType == TelleRa.AppRuntime.ResultType.MFGrid)
+                if (Step.InputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
                 {
                     TelleRa.DotNet.AppRuntime.GridDefinition Definition = Step.Attributes.GridDefinition;
                     TelleRa.DotNet.AppRuntime.ResultGrid Grid = new DotNet.AppRuntime.ResultGrid(Definition);
@@ -2081,7 +2081,7 @@ namespace TelleRa.DotNet.Authoring
                         {
                             switch (Definition[k].DataType)
                             {
-                                case TelleRa.AppRuntime.ResultType.Global:
+                                case TelleRa.AppRuntime.ResultType.String:
                                     Values[k] = new DotNet.AppRuntime.ResultValue(S[Counter], Definition[k].DataType);
                                     Counter++;
                                     // Global cells cycle through the four sample strings.
@@ -2094,7 +2094,7 @@ namespace TelleRa.DotNet.Authoring
                                 case TelleRa.AppRuntime.ResultType.DateTime:
                                     Values[k] = new DotNet.AppRuntime.ResultValue(DateTime.Now, Definition[k].DataType);
                                     break;
-                                case TelleRa.AppRuntime.ResultType.Money:
+                                case TelleRa.AppRuntime.ResultType.Currency:
                                 case TelleRa.AppRuntime.ResultType.Double:
                                     // Money and double samples are passed as the text "123.45".
                                     Values[k] = new DotNet.AppRuntime.ResultValue("123.45", Definition[k].DataType);
@@ -2102,8 +2102,8 @@ namespace TelleRa.DotNet.Authoring
                                 case TelleRa.AppRuntime.ResultType.Integer:
                                     Values[k] = new DotNet.AppRuntime.ResultValue(123, Definition[k].DataType);
                                     break;
-                                case TelleRa.AppRuntime.ResultType.PictureZoom:
-                                case TelleRa.AppRuntime.ResultType.Picture:
+                                case TelleRa.AppRuntime.ResultType.Drawing:
+                                case TelleRa.AppRuntime.ResultType.Photo:
                                 case TelleRa.AppRuntime.ResultType.File:
                                     Values[k] = new DotNet.AppRuntime.ResultValue(new DotNet.AppRuntime.ResultBlobValue(Utility.ImageTelleRaLogoLarge, "Fake Image"), Definition[k].DataType);
                                     // Column types not listed stay null in the row.
@@ -2506,7 +2506,7 @@ namespace TelleRa.DotNet.Authoring
                 TelleRa.DotNet.ScreenDesign.GridColumnStyle style = NewStyle.GetGridColumnStyle((uint)i);
                 // "{G:Name}" tags in a Global column's format are remapped when a column was
                 // renamed, matched by position.
-                if (NewDefinition[i].DataType == TelleRa.AppRuntime.ResultType.Global && style.Format.IndexOf("{G:") >= 0)
+                if (NewDefinition[i].DataType == TelleRa.AppRuntime.ResultType.String && style.Format.IndexOf("{G:") >= 0)
                 {
                     string[] formatRefs = TelleRa.DotNet.Utility.GetTagReferences(style.Format, "{G:", "}");
                     foreach (string refName in formatRefs)

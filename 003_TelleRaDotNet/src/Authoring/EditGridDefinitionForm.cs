@@ -51,23 +51,23 @@ namespace TelleRa.DotNet.Authoring
             gridColumnDefs.AddEditor(1, new GridTextColumnEditor(false));
 
             List<ListEntry<ResultType>> columnDefDataTypes = new List<ListEntry<ResultType>>();
-            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Text), ResultType.Text));
+            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.String), ResultType.String));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.EmailAddress), ResultType.EmailAddress));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.PhoneNumber), ResultType.PhoneNumber));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Currency), ResultType.Currency));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Percentage), ResultType.Percentage));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.TimeOfDay), ResultType.TimeOfDay));
-            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Date), ResultType.Date));
+            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.DateTime), ResultType.DateTime));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Hours), ResultType.Hours));
             columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Minutes), ResultType.Minutes));
-            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Number), ResultType.Number));
-            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Decimal), ResultType.Decimal));
+            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Integer), ResultType.Integer));
+            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Double), ResultType.Double));
             // This label has to match the "Raw Data" text returned by
             // gridColumnDefs_GetDisplayValue, which uses the same label instead of the enum
             // display name.
-            columnDefDataTypes.Add(new ListEntry<ResultType>("Raw Data", ResultType.RawDataBlob));
-            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Signature), ResultType.Signature));
-            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.FunctionButton), ResultType.FunctionButton));
+            columnDefDataTypes.Add(new ListEntry<ResultType>("Raw Data", ResultType.RawData));
+            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.DigitalSignature), ResultType.DigitalSignature));
+            columnDefDataTypes.Add(new ListEntry<ResultType>(EnumDescription<ResultType>.GetDisplayName(ResultType.Function), ResultType.Function));
 
             gridColumnDefs.AddEditor(2, new GridComboColumnEditor<ResultType>(false, columnDefDataTypes, true));
 
@@ -150,7 +150,7 @@ namespace TelleRa.DotNet.Authoring
             List<object[]> rows = new List<object[]>();
             if (attributes.GridDefinition == null)
             {
-                rows.Add(new object[] { null, "Column1", ResultType.Text, ResultInputMechanism.NotSpecified, null });
+                rows.Add(new object[] { null, "Column1", ResultType.String, ResultInputMechanism.NotSpecified, null });
             }
             else
             {
@@ -183,14 +183,14 @@ namespace TelleRa.DotNet.Authoring
         /// </summary>
         private bool IsInCellEditingAllowed(ResultType ResultType)
         {
-            if (ResultType == ResultType.Date ||
+            if (ResultType == ResultType.DateTime ||
                 ResultType == ResultType.Hours ||
                 ResultType == ResultType.Minutes ||
-                ResultType == ResultType.Number ||
                 ResultType == ResultType.Integer ||
-                ResultType == ResultType.Decimal ||
-                ResultType == ResultType.RawDataBlob ||
-                ResultType == ResultType.Signature)
+                ResultType == ResultType.Integer ||
+                ResultType == ResultType.Double ||
+                ResultType == ResultType.RawData ||
+                ResultType == ResultType.DigitalSignature)
             {
                 return false;
             }
@@ -210,7 +210,7 @@ namespace TelleRa.DotNet.Authoring
                 // TotalRows - 1 rows hold column definitions.
                 for (int idx = gridColumnDefs.TotalRows - 1, i = 0; i < idx; i++)
                 {
-                    ResultType dataType = ResultType.Text;
+                    ResultType dataType = ResultType.String;
                     ResultInputMechanism inputMech = ResultInputMechanism.NotSpecified;
                     string listStepName;
 
@@ -243,7 +243,7 @@ namespace TelleRa.DotNet.Authoring
                             inputMech = (ResultInputMechanism)rd[3];
                         // A linked step name is kept only for mechanisms that use one. With
                         // NotSpecified or MultiLineText, any leftover step in the cell is dropped.
-                        if (rd[4] == null || inputMech == ResultInputMechanism.NotSpecified || inputMech == ResultInputMechanism.MultiLineText)
+                        if (rd[4] == null || inputMech == ResultInputMechanism.NotSpecified || inputMech == ResultInputMechanism.MultilineTextBox)
                             listStepName = "";
                         else
                             listStepName = Utility.ConvertStepName(rd[4].ToString());
@@ -299,15 +299,15 @@ namespace TelleRa.DotNet.Authoring
             if (Column == 3)  //Mech
             {
                 // A row with no data type yet is treated as Text.
-                ResultType resultType = ((rowData[2] == null) ? ResultType.Text : (ResultType)rowData[2]);
+                ResultType resultType = ((rowData[2] == null) ? ResultType.String : (ResultType)rowData[2]);
 
                 List<ListEntry<ResultInputMechanism>> inputMechList = new List<ListEntry<ResultInputMechanism>>();
 
                 // A FunctionButton column can only use a push button. MultiLineText is offered
                 // only for email address columns.
-                if (resultType == ResultType.FunctionButton)
+                if (resultType == ResultType.Function)
                 {
-                    inputMechList.Add(new ListEntry<ResultInputMechanism>(EnumDescription<ResultInputMechanism>.GetDisplayName(ResultInputMechanism.PushButton), ResultInputMechanism.PushButton));
+                    inputMechList.Add(new ListEntry<ResultInputMechanism>(EnumDescription<ResultInputMechanism>.GetDisplayName(ResultInputMechanism.FunctionButton), ResultInputMechanism.FunctionButton));
                 }
                 else
                 {
@@ -316,7 +316,7 @@ namespace TelleRa.DotNet.Authoring
                     inputMechList.Add(new ListEntry<ResultInputMechanism>("Combo Box", ResultInputMechanism.ComboBox));
 
                     if (resultType == ResultType.EmailAddress)
-                        inputMechList.Add(new ListEntry<ResultInputMechanism>(EnumDescription<ResultInputMechanism>.GetDisplayName(ResultInputMechanism.MultiLineText), ResultInputMechanism.MultiLineText));
+                        inputMechList.Add(new ListEntry<ResultInputMechanism>(EnumDescription<ResultInputMechanism>.GetDisplayName(ResultInputMechanism.MultilineTextBox), ResultInputMechanism.MultilineTextBox));
                 }
 
                 if (!IsInCellEditingAllowed(resultType))
@@ -349,7 +349,7 @@ namespace TelleRa.DotNet.Authoring
                     linkStepEditor.GridLinkMode = GridLinkStepMode.ListLink;
                     return;
                 }
-                if (inputMech == ResultInputMechanism.PushButton)
+                if (inputMech == ResultInputMechanism.FunctionButton)
                 {
                     linkStepEditor.GridLinkMode = GridLinkStepMode.FunctionLink;
                 }
@@ -454,11 +454,11 @@ namespace TelleRa.DotNet.Authoring
                         gridColumnDefs.ChangeCellValue(Row, 3, null);
                         gridColumnDefs.ChangeCellValue(Row, 4, null);
                     }
-                    else if (resultType == ResultType.FunctionButton)
+                    else if (resultType == ResultType.Function)
                     {
-                        gridColumnDefs.ChangeCellValue(Row, 3, ResultInputMechanism.PushButton);
+                        gridColumnDefs.ChangeCellValue(Row, 3, ResultInputMechanism.FunctionButton);
                     }
-                    else if (resultType != ResultType.FunctionButton && rd[3] is ResultInputMechanism && (ResultInputMechanism)rd[3] == ResultInputMechanism.PushButton)
+                    else if (resultType != ResultType.Function && rd[3] is ResultInputMechanism && (ResultInputMechanism)rd[3] == ResultInputMechanism.FunctionButton)
                     {
                         gridColumnDefs.ChangeCellValue(Row, 3, ResultInputMechanism.NotSpecified);
                     }
@@ -505,7 +505,7 @@ namespace TelleRa.DotNet.Authoring
                 // existing columns, TotalRows is 4 and the new row becomes "Column3".
                 gridColumnDefs.ChangeCellValue(gridColumnDefs.TotalRows - 1, 1, "Column" + (gridColumnDefs.TotalRows - 1).ToString());
             }
-            object resultType = ResultType.Text;
+            object resultType = ResultType.String;
             if (rd[2] != null)
                 resultType = rd[2];
             gridColumnDefs.ChangeCellValue(gridColumnDefs.TotalRows - 1, 2, resultType);
@@ -545,7 +545,7 @@ namespace TelleRa.DotNet.Authoring
                 if (rd[3] == null)
                     return false;   //no input mech
                 ResultInputMechanism inputMech = (ResultInputMechanism)rd[3];
-                if (inputMech == ResultInputMechanism.TextBox || inputMech == ResultInputMechanism.ComboBox || inputMech == ResultInputMechanism.PushButton)
+                if (inputMech == ResultInputMechanism.TextBox || inputMech == ResultInputMechanism.ComboBox || inputMech == ResultInputMechanism.FunctionButton)
                     return true;   
                 return false;
             }
@@ -560,7 +560,7 @@ namespace TelleRa.DotNet.Authoring
                 object inputMech = gridColumnDefs.GetRowDataAt(Row)[3];
                 if (inputMech is ResultInputMechanism)
                 {
-                    if ((ResultInputMechanism)inputMech == ResultInputMechanism.NotSpecified || (ResultInputMechanism)inputMech == ResultInputMechanism.MultiLineText)
+                    if ((ResultInputMechanism)inputMech == ResultInputMechanism.NotSpecified || (ResultInputMechanism)inputMech == ResultInputMechanism.MultilineTextBox)
                         return "";
                 }
 
@@ -572,7 +572,7 @@ namespace TelleRa.DotNet.Authoring
 
             if (CellValue is ResultType)
             {
-                if ((ResultType)CellValue == ResultType.RawDataBlob)
+                if ((ResultType)CellValue == ResultType.RawData)
                     return "Raw Data";
                 return EnumDescription<ResultType>.GetDisplayName((ResultType)CellValue);
             }
@@ -604,7 +604,7 @@ namespace TelleRa.DotNet.Authoring
                 for (int row = 0; row < rowCount; row++)
                 {
                     string columnName = "Column " + row.ToString();
-                    ResultType dataType = ResultType.Text;
+                    ResultType dataType = ResultType.String;
                     ResultInputMechanism inputMechanism = ResultInputMechanism.NotSpecified;
                     string listStepName = null;
 
@@ -625,9 +625,9 @@ namespace TelleRa.DotNet.Authoring
 
                     // A function button column needs both a push button and a linked function
                     // step.
-                    if (dataType == ResultType.FunctionButton)
+                    if (dataType == ResultType.Function)
                     {
-                        if (inputMechanism != ResultInputMechanism.PushButton)
+                        if (inputMechanism != ResultInputMechanism.FunctionButton)
                         {
                             throw new Exception("The column \"" + columnName + "\" has been defined as a function button column but the input mechanism isn't a push button.");
                         }

@@ -39,7 +39,7 @@ namespace TelleRa.DotNet.Authoring
 
 			// Setup SQL configuration
 			cbObjectName.Bind(task.Task.DBConnection, true, false);
-			cbGridStep.Bind(task, new ResultType[] { ResultType.Grid }, null);
+			cbGridStep.Bind(task, new ResultType[] { ResultType.MultiValueGrid }, null);
 			pnlSQL.Bind((string)null, task.Task.DBConnection, task);
 
 			// Setup filter grid
@@ -79,7 +79,7 @@ namespace TelleRa.DotNet.Authoring
 			}
 
 			// Populate the form with the list that's currently configured
-			if(listDef.ListType == TelleRa.Database.ListType.EnterpriseData)
+			if(listDef.ListType == TelleRa.Database.ListType.Dynamic)
 			{
 				radioED.Checked = true;
 
@@ -120,12 +120,12 @@ namespace TelleRa.DotNet.Authoring
 					chkFilter.Checked = false;
 				}
 			}
-			else if(listDef.ListType == TelleRa.Database.ListType.SQLQuery)
+			else if(listDef.ListType == TelleRa.Database.ListType.CustomQuery)
 			{
 				radioSQL.Checked = true;
 				this.pnlSQL.SQL = listDef.SQL;
 			}
-			else if(listDef.ListType == TelleRa.Database.ListType.Manual)
+			else if(listDef.ListType == TelleRa.Database.ListType.Static)
 			{
 				radioManual.Checked = true;
 
@@ -432,9 +432,9 @@ namespace TelleRa.DotNet.Authoring
 			{
 				step = task.Task.LibrarySteps[cbGridStep.StepName];
 			}
-			// Only a step whose input type is Grid supplies columns. Any other step yields an
+			// Only a step whose input type is MultiValueGrid supplies columns. Any other step yields an
 			// empty list.
-			if (step != null && step.InputType != ResultType.Grid)
+			if (step != null && step.InputType != ResultType.MultiValueGrid)
 			{
 				step = null;
 			}
@@ -447,7 +447,7 @@ namespace TelleRa.DotNet.Authoring
 					// Only columns of these data types are offered. The same list is used to
 					// validate filter columns, so a filter on any other column fails.
 					if (grid[c].DataType == ResultType.Unknown || grid[c].DataType == ResultType.Manual ||
-						grid[c].DataType == ResultType.Step || grid[c].DataType == ResultType.Filtered || grid[c].DataType == ResultType.Text)
+						grid[c].DataType == ResultType.Step || grid[c].DataType == ResultType.Filtered || grid[c].DataType == ResultType.String)
 					{
 						columns.Add(grid[c].ColumnName);
 					}

@@ -107,11 +107,11 @@ namespace TelleRa.DotNet.Authoring
                     // stored.
                     defaults.Add(new ListEntry<string>("General Currency (" + (1234.56).ToString("c") + ")", "c"));
                     break;
-                case ResultType.Integer64:
+                case ResultType.Integer:
                     defaults.Add(new ListEntry<string>("System Default (" + Convert.ToInt64(1234).ToString() + ")", ""));
                     defaults.Add(new ListEntry<string>("General Number (" + (1234).ToString("#,##0") + ")", "#,##0"));                    
                     break;
-                case ResultType.Float64:
+                case ResultType.Double:
                     defaults.Add(new ListEntry<string>("System Default (" + (1234.56).ToString() + ")", ""));
                     defaults.Add(new ListEntry<string>("General Number (" + (1234.56).ToString("#,##0.######") + ")", "#,##0.######"));
                     defaults.Add(new ListEntry<string>("Scientific Notation (" + (1234.56).ToString("e") + ")", "e"));
@@ -142,48 +142,48 @@ namespace TelleRa.DotNet.Authoring
                 case ResultType.String:
                     lst.Add(ResultInputMechanism.Password);
                     lst.Add(ResultInputMechanism.None);
-                    lst.Add(ResultInputMechanism.MultilineKeyboard);
-                    lst.Add(ResultInputMechanism.PickListAutoComplete);
-                    lst.Add(ResultInputMechanism.PickListComboBox);
-                    lst.Add(ResultInputMechanism.Keyboard);
+                    lst.Add(ResultInputMechanism.MultilineTextBox);
+                    lst.Add(ResultInputMechanism.ComboBox);
+                    lst.Add(ResultInputMechanism.ComboList);
+                    lst.Add(ResultInputMechanism.TextBox);
                     break;
-                case ResultType.Integer64:
-                    lst.Add(ResultInputMechanism.Keyboard);
+                case ResultType.Integer:
+                    lst.Add(ResultInputMechanism.TextBox);
                     lst.Add(ResultInputMechanism.None);
-                    lst.Add(ResultInputMechanism.PickListAutoComplete);
-                    lst.Add(ResultInputMechanism.PickListComboBox);
+                    lst.Add(ResultInputMechanism.ComboBox);
+                    lst.Add(ResultInputMechanism.ComboList);
                     lst.Add(ResultInputMechanism.External_XML);
                     break;
-                case ResultType.Float64:
+                case ResultType.Double:
                 case ResultType.Currency:
-                    lst.Add(ResultInputMechanism.Keyboard);
+                    lst.Add(ResultInputMechanism.TextBox);
                     lst.Add(ResultInputMechanism.None);
-                    lst.Add(ResultInputMechanism.PickListAutoComplete);
-                    lst.Add(ResultInputMechanism.PickListComboBox);
+                    lst.Add(ResultInputMechanism.ComboBox);
+                    lst.Add(ResultInputMechanism.ComboList);
                     break;
                 case ResultType.DateTime:
-                    lst.Add(ResultInputMechanism.DatePicker);
+                    lst.Add(ResultInputMechanism.Calendar);
                     lst.Add(ResultInputMechanism.None);
-                    lst.Add(ResultInputMechanism.PickListAutoComplete);
-                    lst.Add(ResultInputMechanism.PickListComboBox);
+                    lst.Add(ResultInputMechanism.ComboBox);
+                    lst.Add(ResultInputMechanism.ComboList);
                     break;
-                case ResultType.Signature:
-                    lst.Add(ResultInputMechanism.SignaturePad);
+                case ResultType.DigitalSignature:
+                    lst.Add(ResultInputMechanism.DigitalSignatureCapture);
                     break;
-                case ResultType.PhotoJpegPointer:
-                    lst.Add(ResultInputMechanism.Photograph);
-                    lst.Add(ResultInputMechanism.ThisComputer);
+                case ResultType.Photo:
+                    lst.Add(ResultInputMechanism.Camera);
+                    lst.Add(ResultInputMechanism.FileAttachment);
                     break;
                 case ResultType.File:
-                    lst.Add(ResultInputMechanism.ThisComputer);
+                    lst.Add(ResultInputMechanism.FileAttachment);
                     break;
-                case ResultType.DrawingPNGPointer:
-                    lst.Add(ResultInputMechanism.ThisComputer);
-                    lst.Add(ResultInputMechanism.DrawingPad);
+                case ResultType.Drawing:
+                    lst.Add(ResultInputMechanism.FileAttachment);
+                    lst.Add(ResultInputMechanism.SketchPad);
                     break;
                 case ResultType.Sound:
-                    lst.Add(ResultInputMechanism.ThisComputer);
-                    lst.Add(ResultInputMechanism.SoundRecorder);
+                    lst.Add(ResultInputMechanism.FileAttachment);
+                    lst.Add(ResultInputMechanism.AudioRecorder);
                     break;
                 case ResultType.Video:
                     lst.Add(ResultInputMechanism.VideoRecorder);
@@ -195,8 +195,8 @@ namespace TelleRa.DotNet.Authoring
                     lst.Add(ResultInputMechanism.GPSReceiver);
                     lst.Add(ResultInputMechanism.MapPicker);
                     break;
-                case ResultType.SketchPad:
-                    lst.Add(ResultInputMechanism.ConfigurableGrid);
+                case ResultType.MultiValueGrid:
+                    lst.Add(ResultInputMechanism.Grid);
                     break;
                 case ResultType.DataImport:
                     lst.Add(ResultInputMechanism.External_CSV);
@@ -337,7 +337,7 @@ namespace TelleRa.DotNet.Authoring
                 btnDefineList_Click(null, new EventArgs());
             }
 
-            if (CurrentInputMechanism == ResultInputMechanism.ConfigurableGrid)
+            if (CurrentInputMechanism == ResultInputMechanism.Grid)
             {
                 // New steps always reopen the grid designer, even if a grid definition exists.
                 if (step.Attributes.GridDefinition == null || newStepCreated)
@@ -404,8 +404,8 @@ namespace TelleRa.DotNet.Authoring
             cmbSyncResults.SelectedIndex = (int)step.SyncType;
 
             if (step.InputType == ResultType.String
-                || step.InputType == ResultType.Integer64
-                || step.InputType == ResultType.Float64
+                || step.InputType == ResultType.Integer
+                || step.InputType == ResultType.Double
                 || step.InputType == ResultType.DateTime
                 || step.InputType == ResultType.Barcode
                 || step.InputType == ResultType.Currency)
@@ -438,15 +438,15 @@ namespace TelleRa.DotNet.Authoring
         {
             try
             {
-                // Sketch pad steps describe their grid; all other types describe their pick list.
-                if (this.CurrentInputType != ResultType.SketchPad)
+                // Grid steps describe their grid; all other types describe their pick list.
+                if (this.CurrentInputType != ResultType.MultiValueGrid)
                 {
                     ListDefinition listDefintion = step.Attributes.ListDefinition;
                     if (listDefintion == null)
                     {
                         lblList.Text = "No list defined";
                     }
-                    else if (listDefintion.ListType == ListType.Table)
+                    else if (listDefintion.ListType == ListType.Dynamic)
                     {
                         // Looking up a missing table throws, which the catch below turns into the
                         // "missing objects" message.
@@ -470,7 +470,7 @@ namespace TelleRa.DotNet.Authoring
                         if (listDefintion.Count > 3) lblList.Text += "," + listDefintion.GetDisplayName(3);
                         if (listDefintion.Count > 4) lblList.Text += "...";
                     }
-                    else if (listDefintion.ListType == TelleRa.Database.ListType.GridDefinition)
+                    else if (listDefintion.ListType == TelleRa.Database.ListType.Grid)
                     {
                         lblList.Text = "List from \"" + listDefintion.GridStepName + "\" grid step";
                     }
@@ -515,24 +515,24 @@ namespace TelleRa.DotNet.Authoring
             switch (rt)
             {
                 case ResultType.String:
-                case ResultType.Integer64:
-                case ResultType.Float64:
+                case ResultType.Integer:
+                case ResultType.Double:
                 case ResultType.DateTime:
                 case ResultType.Currency:
                     enableMinMax = true;
                     // Minimum and maximum do not apply to dates or to mechanisms that take their
                     // values from a list or XML.
-                    if (rt == ResultType.DateTime || (mech == ResultInputMechanism.PickListAutoComplete 
-                        || mech == ResultInputMechanism.PickListComboBox || mech == ResultInputMechanism.External_XML))
+                    if (rt == ResultType.DateTime || (mech == ResultInputMechanism.ComboBox 
+                        || mech == ResultInputMechanism.ComboList || mech == ResultInputMechanism.External_XML))
                         enableMinMax = false;
 
                     enableDefaultValue = true;
-                    enableFormat = (rt == ResultType.Integer64 || rt == ResultType.Float64 || rt == ResultType.DateTime
+                    enableFormat = (rt == ResultType.Integer || rt == ResultType.Double || rt == ResultType.DateTime
                         || rt == ResultType.Currency);
                     enableSync = true;
                     enableAllowWeb = true;
                     
-                    enableList = (mech == ResultInputMechanism.PickListAutoComplete || mech == ResultInputMechanism.PickListComboBox);
+                    enableList = (mech == ResultInputMechanism.ComboBox || mech == ResultInputMechanism.ComboList);
                     if (rt == ResultType.String)
                     {
                         labelMaxLength.Text = "&Maximum Length:";
@@ -544,7 +544,7 @@ namespace TelleRa.DotNet.Authoring
                         labelMinLength.Text = "&Minimum Value:";
                     }
                     break;
-                case ResultType.SketchPad:
+                case ResultType.MultiValueGrid:
                     enableGrid = true;
                     enableSync = true;
                     break;
@@ -552,11 +552,11 @@ namespace TelleRa.DotNet.Authoring
                     enableSync = true;
                     enableAllowWeb = true;
                     break;
-                case ResultType.Signature:
-                case ResultType.PhotoJpegPointer:
+                case ResultType.DigitalSignature:
+                case ResultType.Photo:
                 case ResultType.File:
                 case ResultType.Video:
-                case ResultType.DrawingPNGPointer:
+                case ResultType.Drawing:
                 case ResultType.GPSCoordinate:
                 case ResultType.Sound:
                     enableSync = true;
@@ -565,7 +565,7 @@ namespace TelleRa.DotNet.Authoring
 
             // The box is reconfigured only when multiline-ness changes. The multiline height is
             // half an inch at the current DPI, for example 48 pixels at 96 DPI.
-            bool newMultiline = (mech == ResultInputMechanism.MultilineKeyboard);
+            bool newMultiline = (mech == ResultInputMechanism.MultilineTextBox);
             if (newMultiline != this.textDefaultValue.Multiline)
             {
                 this.textDefaultValue.ScrollBars = (newMultiline ? System.Windows.Forms.ScrollBars.Vertical : System.Windows.Forms.ScrollBars.None);
@@ -593,7 +593,7 @@ namespace TelleRa.DotNet.Authoring
             btnDefineList.Enabled = enableList;
             // Column 1 holds btnDefineList and column 2 holds btnDefineGrid. The hidden button's
             // column is set to a fixed width of zero so it takes no space.
-            if (rt == ResultType.SketchPad)
+            if (rt == ResultType.MultiValueGrid)
             {
                 btnDefineGrid.Visible = true;
                 btnDefineList.Visible = false;
@@ -669,10 +669,10 @@ namespace TelleRa.DotNet.Authoring
             }
 
             // Clear list attributes that we don't need first, since this can impact whether we are allowed to set the attributes we need to set.
-            if (mech != ResultInputMechanism.PickListComboBox && mech != ResultInputMechanism.PickListAutoComplete && step.Attributes.ListDefinition != null)
+            if (mech != ResultInputMechanism.ComboList && mech != ResultInputMechanism.ComboBox && step.Attributes.ListDefinition != null)
                 step.Attributes.ListDefinition = null;
 
-            if (mech != ResultInputMechanism.ConfigurableGrid && step.Attributes.GridDefinition != null)
+            if (mech != ResultInputMechanism.Grid && step.Attributes.GridDefinition != null)
                 step.Attributes.GridDefinition = null;
 
             // The names only look swapped. oldStepName holds what the name box asks for, and
@@ -686,7 +686,7 @@ namespace TelleRa.DotNet.Authoring
             // applied, and so does any list or grid cleared above.
             if (oldStepName != step.StepName)
             {
-                if (Err.AskQuestion(this, "The step name was automatically renamed from \"" + oldStepName + "\" to \"" + step.StepName + "\" in order to ensure it is unique.  Do you want to keep this change and continue?", MessageBoxButtons.YesNo, "TelleRa", null, null) == TelleRa.StringTable.DialogReturn.No)
+                if (Err.AskQuestion(this, "The step name was automatically renamed from \"" + oldStepName + "\" to \"" + step.StepName + "\" in order to ensure it is unique.  Do you want to keep this change and continue?", MessageBoxButtons.YesNo, "TelleRa", null, null) == DialogResult.No)
                 {
                     step.StepName = requestedStepName;
                     if (txtStepName.Visible)
@@ -766,16 +766,16 @@ namespace TelleRa.DotNet.Authoring
             if (!inRefresh)
             {
                 // If this is date, set to calendar no matter what the data direction is.
-                if (this.CurrentInputType == ResultType.DateTime && step.InputMechanism != ResultInputMechanism.DatePicker)
-                    step.InputMechanism = ResultInputMechanism.DatePicker;
+                if (this.CurrentInputType == ResultType.DateTime && step.InputMechanism != ResultInputMechanism.Calendar)
+                    step.InputMechanism = ResultInputMechanism.Calendar;
 
                 // If this is a number or currency, set to keyboard no matter what the data direction is.
                 if (CurrentInputType == TelleRa.AppRuntime.ResultType.Currency
-                    || CurrentInputType == TelleRa.AppRuntime.ResultType.Integer64
-                    || CurrentInputType == TelleRa.AppRuntime.ResultType.Float64)
+                    || CurrentInputType == TelleRa.AppRuntime.ResultType.Integer
+                    || CurrentInputType == TelleRa.AppRuntime.ResultType.Double)
                 {
-                    if (step.InputMechanism != ResultInputMechanism.Keyboard)
-                        step.InputMechanism = ResultInputMechanism.Keyboard;
+                    if (step.InputMechanism != ResultInputMechanism.TextBox)
+                        step.InputMechanism = ResultInputMechanism.TextBox;
                 }
             }
 
@@ -849,7 +849,7 @@ namespace TelleRa.DotNet.Authoring
                 }
 
 				// Open up the grid definition if necessary
-				if (CurrentInputMechanism == ResultInputMechanism.ConfigurableGrid)
+				if (CurrentInputMechanism == ResultInputMechanism.Grid)
 				{
 					if (step.Attributes.GridDefinition == null || newStepCreated)
 					{

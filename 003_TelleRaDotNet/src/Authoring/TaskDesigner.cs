@@ -133,8 +133,8 @@ namespace TelleRa.DotNet.Authoring
                     for (UInt32 i = 0; i < Layouts.Count; i++)
                     {
                         MFScreenLayout Layout = Layouts[i];
-                        // Windows layouts are left alone when the input mechanism changes.
-                        if (Layout.TargetDevice == ScreenLayoutType.Windows) { continue; }
+                        // Print layouts are left alone when the input mechanism changes.
+                        if (Layout.TargetDevice == ScreenLayoutType.Print) { continue; }
                         for (UInt32 x = 0; x < Layout.PageCount; x++)
                         {
                             MFPage Page = Layout[x];
@@ -254,9 +254,9 @@ namespace TelleRa.DotNet.Authoring
                                 {
                                     MFControl Control = pageView.Controls.GetControlByName(OldName);
                                     Control.Name = NewName;
-                                    // Only Windows layouts copy the step name into the caption,
+                                    // Only print layouts copy the step name into the caption,
                                     // and only when the caption still equals the old name.
-                                    if (Layout.TargetDevice == ScreenLayoutType.Windows &&
+                                    if (Layout.TargetDevice == ScreenLayoutType.Print &&
                                         Control.LabelCaption == OldName)
                                     {
                                         Control.LabelCaption = NewName;
@@ -294,10 +294,10 @@ namespace TelleRa.DotNet.Authoring
                             {
                                 MFPageView pageView = Page[c];
 
-                                // A deleted lookup step keeps its controls on screen and only
+                                // A deleted property controller step keeps its controls on screen and only
                                 // clears the controller links to it; any other step has its
                                 // control removed.
-                                if (DeletedStep.InputType == ResultType.Lookup)
+                                if (DeletedStep.InputType == ResultType.PropertyController)
                                 {
                                     List<MFControl> controlsUsingPropertyController = pageView.Controls.GetControlsUsingPropertyController(DeletedStep.StepName);
                                     if(controlsUsingPropertyController != null)
@@ -375,20 +375,20 @@ namespace TelleRa.DotNet.Authoring
 
         private void OnInputTypeChanged(ResultType OldType, LibraryStep ChangedStep)
         {
-            // Only a change into or out of Grid touches layouts, since only those swap the control
+            // Only a change into or out of MultiValueGrid touches layouts, since only those swap the control
             // kind.
-            if ((ChangedStep.InputType == ResultType.Grid && OldType != ResultType.Grid) ||
-                (ChangedStep.InputType != ResultType.Grid && OldType == ResultType.Grid))
+            if ((ChangedStep.InputType == ResultType.MultiValueGrid && OldType != ResultType.MultiValueGrid) ||
+                (ChangedStep.InputType != ResultType.MultiValueGrid && OldType == ResultType.MultiValueGrid))
             {
                 if (task.ScreenLayout != null)
                 {
                     try
                     {
                         bool Updated = false;
-                        // Dummy stands for a plain step control and ClientGrid for a grid; the
+                        // Step stands for a plain step control and Grid for a grid; the
                         // target kind follows from the new input type.
-                        ControlType newScreenControl = ControlType.Dummy;
-                        if (ChangedStep.InputType == ResultType.Grid) { newScreenControl = ControlType.ClientGrid; }
+                        ControlType newScreenControl = ControlType.Step;
+                        if (ChangedStep.InputType == ResultType.MultiValueGrid) { newScreenControl = ControlType.Grid; }
                         MFScreenLayoutCollection Layouts = MFScreenLayoutCollection.LoadFromBytes(task.ScreenLayout);
                         for (UInt32 i = 0; i < Layouts.Count; i++)
                         {
@@ -407,13 +407,13 @@ namespace TelleRa.DotNet.Authoring
                                         if (newScreenControl != control.ControlType)
                                         {
                                             ScreenControl replacementControl = null;
-                                            if (newScreenControl == ControlType.Dummy)
+                                            if (newScreenControl == ControlType.Step)
                                             {
                                                 replacementControl = new StepControlProxy();
                                                 ((StepControlProxy)replacementControl).LabelCaption = ChangedStep.StepName;
-                                                ((StepControlProxy)replacementControl).Style = StepStyle.OptionList;
+                                                ((StepControlProxy)replacementControl).Style = StepStyle.ComboList;
                                             }
-                                            else if (newScreenControl == ControlType.ClientGrid)
+                                            else if (newScreenControl == ControlType.Grid)
                                             {
                                                 replacementControl = new ClientGridProxy();
                                                 ((ClientGridProxy)replacementControl).GridStyle = new GridStyle(ChangedStep.Attributes.GridDefinition);
@@ -440,13 +440,13 @@ namespace TelleRa.DotNet.Authoring
                                         }
                                         else
                                         {
-                                            if (newScreenControl == ControlType.Dummy)
+                                            if (newScreenControl == ControlType.Step)
                                             {
                                                 // A control that is already the right kind only has
                                                 // its caption or grid style reset to match the step.
                                                 control.LabelCaption = ChangedStep.DefaultPrompt;
                                             }
-                                            else if (newScreenControl == ControlType.ClientGrid)
+                                            else if (newScreenControl == ControlType.Grid)
                                             {
                                                 control.GridStyle = new GridStyle(ChangedStep.Attributes.GridDefinition);
                                             }
@@ -532,7 +532,7 @@ namespace TelleRa.DotNet.Authoring
                         catch(Exception e)
                         { throw new AutoCorrectException("There is an error on the list: " + e.Message); }
 
-                        if (Step.InputType == ResultType.Grid && Step.Attributes.GridDefinition == null)
+                        if (Step.InputType == ResultType.MultiValueGrid && Step.Attributes.GridDefinition == null)
                         {
                             throw new AutoCorrectException(
                                 "A multi-value step cannot accept values until its structure has been defined.  " +
@@ -540,8 +540,8 @@ namespace TelleRa.DotNet.Authoring
                         }
 
                         // Non-grid steps lose any leftover grid definition, so an input type
-                        // changed away from Grid leaves no stale structure behind.
-                        if (Step.InputType != ResultType.Grid && Step.Attributes.GridDefinition != null)
+                        // changed away from MultiValueGrid leaves no stale structure behind.
+                        if (Step.InputType != ResultType.MultiValueGrid && Step.Attributes.GridDefinition != null)
                         {
                             Step.Attributes.GridDefinition = null;
                         }
@@ -598,24 +598,24 @@ namespace TelleRa.DotNet.Authoring
                 LibraryStep Step = task.LibrarySteps[i];
                 if (!Step.IsDeleted)
                 {
-                    // Non-grid steps are checked on PreParse and PreResult, grid steps on PreStep
-                    // and Execute; other events on steps are not validated here.
-                    if (Step.InputType != ResultType.Grid)
+                    // Non-grid steps are checked before and after a value change, grid steps on a
+                    // row change and a cell edit; other events on steps are not validated here.
+                    if (Step.InputType != ResultType.MultiValueGrid)
                     {
-                        ValidateWorkflow(WorkflowEventType.PreParse, Step.LibraryWorkflow, Warnings, FunctionList);
-                        ValidateWorkflow(WorkflowEventType.PreResult, Step.LibraryWorkflow, Warnings, FunctionList);
+                        ValidateWorkflow(WorkflowEventType.BeforeStepValueChanged, Step.LibraryWorkflow, Warnings, FunctionList);
+                        ValidateWorkflow(WorkflowEventType.AfterStepValueChange, Step.LibraryWorkflow, Warnings, FunctionList);
                     }
                     else
                     {
-                        ValidateWorkflow(WorkflowEventType.PreStep, Step.LibraryWorkflow, Warnings, FunctionList);
-                        ValidateWorkflow(WorkflowEventType.Execute, Step.LibraryWorkflow, Warnings, FunctionList);
+                        ValidateWorkflow(WorkflowEventType.GridRowChange, Step.LibraryWorkflow, Warnings, FunctionList);
+                        ValidateWorkflow(WorkflowEventType.GridCellEdited, Step.LibraryWorkflow, Warnings, FunctionList);
                     }
                 }
             }
 
             //Validate Task Functions
-            ValidateWorkflow(WorkflowEventType.OnCommand, task.Workflow, Warnings, FunctionList);
-            ValidateWorkflow(WorkflowEventType.OnResultBatch, task.Workflow, Warnings, FunctionList);
+            ValidateWorkflow(WorkflowEventType.TaskStart, task.Workflow, Warnings, FunctionList);
+            ValidateWorkflow(WorkflowEventType.ServerWorkflow, task.Workflow, Warnings, FunctionList);
 
             return Warnings;
         }
