@@ -994,7 +994,7 @@ namespace TelleRa.DotNet.Authoring
                         {
                             DotNet.Database.ColumnInfo ColumnInfo = TableInfo[ColumnName];
                             // Only string columns show a size. Example: "String (50)".
-                            Data.Add(new string[] { ColumnInfo.DisplayName, ColumnInfo.ColumnName, EnumDescription<TelleRa.DotNet.Database.ColumnDataType>.GetDisplayName(ColumnInfo.DataType) + (ColumnInfo.DataType == DotNet.Database.ColumnDataType.String ? " (" + ColumnInfo.DataSize + ")" : "") });
+                            Data.Add(new string[] { ColumnInfo.DisplayName, ColumnInfo.ColumnName, EnumDescription<TelleRa.DotNet.Database.ColumnDataType>.GetDisplayName(ColumnInfo.DataType) + (ColumnInfo.DataType == DotNet.Database.ColumnDataType.MF_String ? " (" + ColumnInfo.DataSize + ")" : "") });
                         }
                         ReturnString += MakeTable(@"ref", Data, new int[] { 20, 20, 0 }, null, null);
 
@@ -1286,7 +1286,7 @@ namespace TelleRa.DotNet.Authoring
             switch (Value.ValueType)
             {
                 case TelleRa.AppRuntime.ResultValueType.String:
-                case TelleRa.AppRuntime.ResultValueType.Integer:
+                case TelleRa.AppRuntime.ResultValueType.Int64:
                 case TelleRa.AppRuntime.ResultValueType.Double:
                     Graphics.DrawString(Value.ToString(), Font, DotNet.Controls.GraphicCache.GetBrush(TextColor), DisplayRectangle, DotNet.Controls.GraphicCache.LeftCenterSingleLineFormat);
 
@@ -1624,7 +1624,7 @@ namespace TelleRa.DotNet.Authoring
                 {
                     // On failure the built-in defaults are installed before the error is rethrown,
                     // so callers that catch it still have usable themes.
-                    themes = TelleRa.DotNet.ScreenDesign.Themes.LoadThemes(null);
+                    themes = TelleRa.DotNet.ScreenDesign.Themes.LoadThemes((byte[])null);
                     selectedThemeIndex = 0;
                     throw;
                 }

@@ -3,7 +3,6 @@ namespace TelleRa.DotNet.Authoring {
     using System.Collections.Generic;
     using TelleRa.DotNet.Serialization;
     using TelleRa.DotNet.Database;
-    using TelleRa.DotNet.OCI;
     using TelleRa.DotNet.AppRuntime;
     using System.Drawing;
 
