@@ -5,10 +5,7 @@ using System.Collections.Generic;
 using TelleRa.Database;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Serialization;
-using TelleRa.DotNet.DataClasses;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Indexing;
-using TelleRa.DotNet.Authentication;
 
 namespace TelleRa.DotNet.Authoring
 {
@@ -46,7 +43,7 @@ namespace TelleRa.DotNet.Authoring
         {
             if (DynamicUserAssignment)
             {
-                this.objectCriteria = new MFCriteria(DBConnection, "MF_USER", "MFROLE", "==", Convert.ToInt32(UserRoleType.MOBILE_WORKER_ROLE).ToString());
+                this.objectCriteria = new MFCriteria(DBConnection, "MF_USER", "MFROLE", "==", Convert.ToInt32(UserRoleType.MobileWorker).ToString());
                 this.refreshSchedule = new Schedule(60);
 
                 userAssignment = UserAssignmentType.DynamicUserAssignment;
