@@ -147,3 +147,11 @@ namespace TelleRa.DeviceManager
         private long _Filepath;
     }
 }
+
+// Named in the usings of DotNet/DeviceManager/DevEngineHost.cs; they have no types of their own.
+namespace TelleRa.DesignTime
+{
+}
+namespace TelleRa.DotNet.DesignTime
+{
+}

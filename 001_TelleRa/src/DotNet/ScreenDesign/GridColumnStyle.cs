@@ -237,5 +237,15 @@ namespace TelleRa.DotNet.ScreenDesign
                 buttonStyle = value;
             }
         }
+
+        /// <summary>
+        /// An independent copy; the button style is copied as GridColumnButtonStyle.Clone does.
+        /// </summary>
+        internal GridColumnStyle Clone()
+        {
+            GridColumnStyle retVal = (GridColumnStyle)MemberwiseClone();
+            retVal.buttonStyle = buttonStyle == null ? null : buttonStyle.Clone();
+            return retVal;
+        }
     }
 }

@@ -32,6 +32,32 @@ namespace TelleRa.DotNet.ScreenDesign
 
 		//members
 		internal unsafe TelleRa.ScreenDesign.PageDisplayInfo* pageDisplayInfo;
+		private string pageViewID;
+		private int pageWidth;
+		private int pageHeight;
+
+		internal PageDisplayInfo(string PageViewID, int PageWidth, int PageHeight)
+		{
+			pageViewID = PageViewID;
+			pageWidth = PageWidth;
+			pageHeight = PageHeight;
+		}
+
+		/// <summary>
+		/// Identifies the page view shown, so a host can keep what it built for it.
+		/// </summary>
+		public string PageViewID { get { return pageViewID; } }
+		public int PageWidth { get { return pageWidth; } }
+		public int PageHeight { get { return pageHeight; } }
+
+		/// <summary>
+		/// Scales the page size by Ratio, for a page shown zoomed.
+		/// </summary>
+		public void ZoomPageInfo(double Ratio)
+		{
+			pageWidth = (int)(pageWidth * Ratio);
+			pageHeight = (int)(pageHeight * Ratio);
+		}
 
 		//Protected Members
 		[HandleProcessCorruptedStateExceptions]

@@ -31,6 +31,41 @@ namespace TelleRa.DotNet.ScreenDesign
 
 		//members
 		internal unsafe TelleRa.ScreenDesign.StepDisplayInfo* stepDisplayInfo;
+		private string displayText;
+		private TelleRa.DotNet.AppRuntime.GridDefinition gridDefinition;
+		private uint gridRowCount;
+		private uint gridCurrentSelectedRow;
+		private int gridDataRevision;
+
+		public StepDisplayInfo(string DisplayText)
+		{
+			displayText = DisplayText ?? "";
+		}
+
+		/// <summary>
+		/// The display of a grid step: its definition, its row count, the selected row and the
+		/// revision of its data.
+		/// </summary>
+		internal StepDisplayInfo(TelleRa.DotNet.AppRuntime.GridDefinition GridDefinition, uint GridRowCount, uint GridCurrentSelectedRow, int GridDataRevision)
+			: this("")
+		{
+			gridDefinition = GridDefinition;
+			gridRowCount = GridRowCount;
+			gridCurrentSelectedRow = GridCurrentSelectedRow;
+			gridDataRevision = GridDataRevision;
+		}
+
+		public string DisplayText { get { return displayText; } }
+		public bool IsGrid { get { return gridDefinition != null; } }
+		public TelleRa.DotNet.AppRuntime.GridDefinition GridDefinition { get { return gridDefinition; } }
+		public uint GridRowCount { get { return gridRowCount; } }
+		public uint GridCurrentSelectedRow { get { return gridCurrentSelectedRow; } }
+		public int GridDataRevision { get { return gridDataRevision; } }
+
+		public override string ToString()
+		{
+			return displayText;
+		}
 
 		//Protected Members
 		[HandleProcessCorruptedStateExceptions]

@@ -8,10 +8,9 @@ using System.Drawing;
 namespace TelleRa.DotNet.Workflow
 {
     /// <summary>
-    /// Wraps one native workflow operation. Both properties read through the pointer and throw once
-    /// the wrapper has been disposed.
+    /// What a workflow function asks the engine to do next, and the line it applies to.
     /// </summary>
-    public unsafe class WorkflowOperation : IDisposable
+    public unsafe partial class WorkflowOperation : IDisposable
     {
         internal TelleRa.Workflow.WorkflowOperation* Operation;
 
@@ -30,8 +29,7 @@ namespace TelleRa.DotNet.Workflow
                 // Only delete is called here. No separate native call runs on the object first,
                 // unlike most wrappers in this file.
                 Module1.delete((void*)_op);
-                // Clearing the field is what makes the getters throw after disposal rather than
-                // read released memory.
+                // Clearing the field keeps a second Dispose from releasing the block again.
                 Operation = (TelleRa.Workflow.WorkflowOperation*)0;
             }
         }
@@ -40,16 +38,7 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                if (Operation != ((TelleRa.Workflow.WorkflowOperation*)0))
-                {
-                    // The native result is cast straight to the enum, so a value with no defined
-                    // member still comes back as is.
-                    return (WorkflowOperationType)Module1.atjz(Operation);
-                }
-                else
-                {
-                    throw new Exception("Workflow Operation wrapper no longer valid.");
-                }
+                return nextOperationType;
             }
         }
 
@@ -57,16 +46,7 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                // Same disposal check as NextOperationType; both getters refuse to run once the
-                // pointer is null.
-                if (Operation != ((TelleRa.Workflow.WorkflowOperation*)0))
-                {
-                    return Module1.atka(Operation);
-                }
-                else
-                {
-                    throw new Exception("Workflow Operation wrapper no longer valid.");
-                }
+                return lineNumber;
             }
         }
 
@@ -215,7 +195,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// Owns one native result blob; IsPictureType throws once the wrapper has been disposed.
     /// </summary>
-    public unsafe class ResultBlobValue : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
+    public unsafe partial class ResultBlobValue : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
     {
         internal TelleRa.AppRuntime.ResultBlobValue* resultBlobValue;
 
@@ -241,11 +221,9 @@ namespace TelleRa.DotNet.AppRuntime
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                if (resultBlobValue != ((TelleRa.AppRuntime.ResultBlobValue*)0))
+                if (data != null)
                 {
-                    // The native result is marshalled as a one-byte bool, matching the return
-                    // attribute on the getter.
-                    return Module1.aorq(resultBlobValue);
+                    return IsPicture();
                 }
                 else
                 {
@@ -286,7 +264,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// Owns its own native grid column definition, built from the pointer passed to the
     /// constructor.
     /// </summary>
-    public unsafe class GridColumnDefinition : IDisposable
+    public unsafe partial class GridColumnDefinition : IDisposable
     {
         internal TelleRa.AppRuntime.GridColumnDefinition* gridColumnDef;
 
@@ -368,7 +346,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// Owns its own native grid definition, built the same way as GridColumnDefinition.
     /// </summary>
-    public unsafe class GridDefinition : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
+    public unsafe partial class GridDefinition : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
     {
         internal TelleRa.AppRuntime.GridDefinition* gridDef;
 
@@ -417,11 +395,11 @@ namespace TelleRa.DotNet.AppRuntime
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool Equals(object Obj)
         {
-            // Equality is decided by aoiv on the two native pointers, not by reference. A null
-            // argument or any other type gives false.
+            // Equality is decided by the columns, not by reference. A null argument or any
+            // other type gives false.
             if ((Obj != null) && (Obj is GridDefinition))
             {
-                return Module1.aoiv(gridDef, (Obj as GridDefinition).gridDef);
+                return SameColumns(Obj as GridDefinition);
             }
             else
             {
@@ -460,7 +438,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// Owns one native result grid, released on disposal.
     /// </summary>
-    public unsafe class ResultGrid : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
+    public unsafe partial class ResultGrid : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
     {
         internal TelleRa.AppRuntime.ResultGrid* resultGrid;
 
@@ -512,7 +490,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// Owns one native result value, released on disposal.
     /// </summary>
-    public unsafe class ResultValue : IDisposable
+    public unsafe partial class ResultValue : IDisposable
     {
         internal TelleRa.AppRuntime.ResultValue* resultValue;
 
@@ -564,7 +542,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// Owns the native config returned by amhm; the caller's Config pointer is never stored.
     /// </summary>
-    public unsafe class SyncConfig : IDisposable
+    public unsafe partial class SyncConfig : IDisposable
     {
         internal TelleRa.AppRuntime.SyncConfig* syncConfig;
 
@@ -624,7 +602,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// Owns one native server info, released on disposal.
     /// </summary>
-    public unsafe class ServerInfo : IDisposable
+    public unsafe partial class ServerInfo : IDisposable
     {
         internal TelleRa.AppRuntime.ServerInfo* serverInfo;
 
@@ -676,7 +654,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// <summary>
     /// The pointer is private, so only this class can set or release it.
     /// </summary>
-    public unsafe class GridChangeInfo : IDisposable
+    public unsafe partial class GridChangeInfo : IDisposable
     {
         private TelleRa.AppRuntime.GridChangeInfo* gridChangeInfo;
 
@@ -731,7 +709,7 @@ namespace TelleRa.DotNet.DeviceManager
     /// Never releases native memory. Both disposal paths only clear the pointer, so the device
     /// manager passed in stays with whoever created it.
     /// </summary>
-    public unsafe class MFDeviceManager : IDisposable
+    public unsafe partial class MFDeviceManager : IDisposable
     {
         private TelleRa.DeviceManager.MFDeviceManager* deviceManager;
 
@@ -787,7 +765,7 @@ namespace TelleRa.DotNet.ScreenDesign
     /// <summary>
     /// Owns one native grid display info, released on disposal.
     /// </summary>
-    public unsafe class GridDisplayInfo : IDisposable
+    public unsafe partial class GridDisplayInfo : IDisposable
     {
         internal TelleRa.ScreenDesign.GridDisplayInfo* displayInfo;
 
@@ -839,7 +817,7 @@ namespace TelleRa.DotNet.ScreenDesign
     /// <summary>
     /// Whether the native style is released on disposal is fixed at construction by ownedPointer.
     /// </summary>
-    public unsafe class GridStyle : IDisposable
+    public unsafe partial class GridStyle : IDisposable
     {
         internal TelleRa.ScreenDesign.GridStyle* gridStyle;
         internal bool ownedPointer;
@@ -923,7 +901,7 @@ namespace TelleRa.DotNet.ScreenDesign
     /// Wraps a native control, with ownership fixed at construction as in GridStyle. The static
     /// helpers read and write Windows Forms control properties by name through reflection.
     /// </summary>
-    public unsafe class MFControl : IDisposable
+    public unsafe partial class MFControl : IDisposable
     {
         internal TelleRa.ScreenDesign.MFControl* control;
         internal bool ownedPointer;
@@ -1108,7 +1086,7 @@ namespace TelleRa.DotNet.ScreenDesign
     /// <summary>
     /// Owns one native print output control, released on disposal.
     /// </summary>
-    public unsafe class PrintOutputControl : IDisposable
+    public unsafe partial class PrintOutputControl : IDisposable
     {
         internal TelleRa.ScreenDesign.PrintOutputControl* printOutputControl;
 
@@ -1160,7 +1138,7 @@ namespace TelleRa.DotNet.ScreenDesign
     /// <summary>
     /// Owns one native print output info, released on disposal.
     /// </summary>
-    public unsafe class PrintOutputInfo : IDisposable
+    public unsafe partial class PrintOutputInfo : IDisposable
     {
         internal TelleRa.ScreenDesign.PrintOutputInfo* printOutputInfo;
 

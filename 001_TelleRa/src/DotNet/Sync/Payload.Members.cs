@@ -1,0 +1,14 @@
+namespace TelleRa.DotNet.Sync
+{
+	public partial class Payload
+	{
+		unsafe void DisposeMFNativeObjects()
+		{
+			if (payload != null)
+			{
+				NativeHeap.Delete(payload);
+				payload = null;
+			}
+		}
+	}
+}
