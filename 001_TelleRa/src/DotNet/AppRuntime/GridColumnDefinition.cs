@@ -43,6 +43,14 @@ namespace TelleRa.DotNet.AppRuntime
 			internal set { linkStepName = value; }
 		}
 
+		/// <summary>
+		/// True when the column takes its values from a step.
+		/// </summary>
+		public bool HasLink()
+		{
+			return !string.IsNullOrEmpty(linkStepName);
+		}
+
 		internal GridColumnDefinition Clone()
 		{
 			return new GridColumnDefinition(columnName, dataType, inputMechanism, linkStepName);

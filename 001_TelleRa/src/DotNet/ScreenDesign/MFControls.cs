@@ -60,12 +60,22 @@ namespace TelleRa.DotNet.ScreenDesign
 		/// </summary>
 		public string Add(MFControl Control)
 		{
-			string name = Control.Name;
-			for (int i = 1; HasControl(name); i++)
-				name = Control.Name + i;
-			Control.Name = name;
+			if (HasControl(Control.Name))
+				Control.Name = GetUniqueControlName(Control.Name, Control.ControlType);
 			list.Add(Control);
-			return name;
+			return Control.Name;
+		}
+
+		/// <summary>
+		/// The base name followed by the first number from 1 that no element here has, e.g.
+		/// "Shape3". Names are unique whatever the kind of element.
+		/// </summary>
+		public string GetUniqueControlName(string BaseName, TelleRa.ScreenDesign.ControlType ControlType)
+		{
+			int i = 1;
+			while (HasControl(BaseName + i))
+				i++;
+			return BaseName + i;
 		}
 
 		public void RemoveAt(uint Index)
