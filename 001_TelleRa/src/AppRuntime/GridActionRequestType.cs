@@ -10,6 +10,10 @@ namespace TelleRa.AppRuntime
         FunctionButtonClick = 2,
         UserSort = 3,
         GridCellEdit = 4,
-        RowPositionChange = 5
+        RowPositionChange = 5,
+        /// <summary>
+        /// A click on the picture of a picture cell.
+        /// </summary>
+        PictureInImage = 6
     }
 }

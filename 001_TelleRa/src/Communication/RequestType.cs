@@ -95,6 +95,7 @@ namespace TelleRa.Communication
         ClientEndTransaction = 4007,
         ClientDBQueryRequest = 4008,
         ClientItemEntryRequest = 4009,
+        GetSingleValue = 4010,
         /// <summary>
         /// Monitor and software update codes start at 4100, away from the transaction codes.
         /// </summary>
@@ -107,6 +108,16 @@ namespace TelleRa.Communication
         /// </summary>
         DesktopGetPendingMessageSummary = 5002,
         DesktopClearPendingActions = 5003,
-        DesktopClearPendingMessagesForUser = 5004
+        DesktopClearPendingMessagesForUser = 5004,
+
+        /// <summary>
+        /// Messages between users go to a server's message address.
+        /// </summary>
+        ClientSubscribeMessage = 6000,
+        ClientUnsubscribeMessage = 6001,
+        SendMessage = 6002,
+        DeleteMessages = 6003,
+        LoadClientMessages = 6004,
+        LoadClientNotifications = 6005
     }
 }

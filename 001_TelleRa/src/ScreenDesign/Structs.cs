@@ -25,7 +25,8 @@ namespace TelleRa.ScreenDesign
         [Description("None")] None = 0,
         [Description("Left")] Left = 1,
         [Description("Top")] Top = 2,
-        [Description("Right")] Right = 3
+        [Description("Right")] Right = 3,
+        [Description("Bottom")] Below = 4
     }
 
 

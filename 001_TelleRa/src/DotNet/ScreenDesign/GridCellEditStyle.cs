@@ -31,9 +31,14 @@ namespace TelleRa.DotNet.ScreenDesign
         [global::System.ComponentModel.Description("Checkbox")]
         GridEditCheckbox = 4,
         /// <summary>
-        /// Value 5, the highest defined.
+        /// Value 5.
         /// </summary>
         [global::System.ComponentModel.Description("FunctionButton")]
         GridEditFunctionButton = 5,
+        /// <summary>
+        /// Value 6, the highest defined: a picture that acts as a button.
+        /// </summary>
+        [global::System.ComponentModel.Description("PictureButton")]
+        ButtonPicture = 6,
     }
 }
