@@ -193,7 +193,7 @@ namespace TelleRa.DotNet.Database
 namespace TelleRa.DotNet.AppRuntime
 {
     /// <summary>
-    /// Owns one native result blob; IsPictureType throws once the wrapper has been disposed.
+    /// Owns one native result blob; IsPictureType throws when the blob holds no data.
     /// </summary>
     public unsafe partial class ResultBlobValue : TelleRa.DotNet.Serialization.MFISerialize, IDisposable
     {
