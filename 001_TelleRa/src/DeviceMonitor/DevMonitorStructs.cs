@@ -197,6 +197,11 @@ namespace TelleRa.DotNet.DeviceMonitor
         /// </summary>
         [global::System.ComponentModel.Description("Logged In")]
         LoggedIn,
+        /// <summary>
+        /// Soft Reset: the device was reset and reports nothing current
+        /// </summary>
+        [global::System.ComponentModel.Description("Soft Reset")]
+        SoftReset,
     }
     /// <summary>
     /// GPS Result Type 
