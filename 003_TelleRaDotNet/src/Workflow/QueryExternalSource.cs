@@ -86,7 +86,7 @@ namespace TelleRa.DotNet.Workflow
 			for (int i = 0; i < stepsCount; i++)
 				StepNames.Add(Serializer.GetString());
 			if (Serializer.IsAtEnd == false)
-				ExternalConnection = (ExternalDBConnectionInfo)Serializer.GetObject();
+				ExternalConnection = (ExternalDBConnectionInfo)Serializer.GetObject<ExternalDBConnectionInfo>();
 			return;
 		}
 
@@ -99,6 +99,11 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public partial class functionQueryExternalSource : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface, MFFunctionCompare
 	{
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
+		{
+			throw new NotSupportedException();
+		}
+
 		#region Members
 
 		private Bitmap icon;
@@ -176,7 +181,7 @@ namespace TelleRa.DotNet.Workflow
 				// Scheduled-project workflows get their connection rebuilt with the final flag set
 				// to false, and the rewritten config is saved back to the workflow while
 				// validating.
-				if ((int)Workflow.WorkflowType == (int)WorkflowLineType.Procedure_ScheduledProject && config.ExternalConnection.UseDirect)
+				if ((int)Workflow.WorkflowType == (int)WorkflowEventType.Procedure && config.ExternalConnection.UseDirect)
 				{
 					config.ExternalConnection = new ExternalDBConnectionInfo(config.ExternalConnection.Type, config.ExternalConnection.ServerName, config.ExternalConnection.DatabaseName, config.ExternalConnection.ServerLogin, config.ExternalConnection.ServerPassword,
 						config.ExternalConnection.UseWindowsAuthentication, config.ExternalConnection.UseODBC, false);
@@ -210,7 +215,7 @@ namespace TelleRa.DotNet.Workflow
 		}
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target)
 		{
-			if (Change == ChangeType.StepNameChange)
+			if (Change == ChangeType.StepRenamed)
 			{
 				QueryExternalSourceConfig config = QueryExternalSourceConfig.GetConfig(Workflow.Parameters);
 				// A renamed step is updated in the SQL text, in the target step list and inside
