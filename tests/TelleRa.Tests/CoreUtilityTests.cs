@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using TelleRa.DotNet;
+using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Workflow;
 using Xunit;
 
@@ -70,6 +71,29 @@ namespace TelleRa.Tests
 			Assert.Equal(Color.FromArgb(255, 10, 20, 30).ToArgb(), loaded.BackgroundColor.ToArgb());
 			Assert.Equal(Color.Black.ToArgb(), loaded.TextColor.ToArgb());
 			Assert.True(loaded.Bold);
+		}
+
+		[Theory]
+		[InlineData("10", "==", "10.0", ColumnDataType.MF_Double, true)]
+		[InlineData("10", "!=", "9", ColumnDataType.MF_Integer, true)]
+		[InlineData("10", ">", "9", ColumnDataType.MF_Integer, true)]
+		[InlineData("10", ">", "9", ColumnDataType.MF_String, false)]
+		[InlineData("2024-03-01", ">=", "2024-03-01", ColumnDataType.MF_DateTime, true)]
+		[InlineData("2024-02-28", "<", "2024-03-01", ColumnDataType.MF_DateTime, true)]
+		[InlineData("1", "<=", "True", ColumnDataType.MF_Boolean, true)]
+		[InlineData("Main Street", "CONTAINS", "street", ColumnDataType.MF_String, true)]
+		[InlineData("Main Street", "BEGINSWITH", "street", ColumnDataType.MF_String, false)]
+		[InlineData("Main Street", "ENDSWITH", "STREET", ColumnDataType.MF_String, true)]
+		public void OperandCompareBranches(string Value1, string Operator, string Value2, ColumnDataType DataType, bool Expected)
+		{
+			Assert.Equal(Expected, MFOperandCompare.Compare(Value1, Value2, Operator, DataType));
+		}
+
+		[Fact]
+		public void OperandCompareRefusesUnknownOperatorAndShowsCondition()
+		{
+			Assert.ThrowsAny<Exception>(() => MFOperandCompare.Compare("a", "b", "=>", ColumnDataType.MF_String));
+			Assert.Equal("If {S:Qty} >= 5", new MFOperandCompare("{S:Qty}", "5", ">=").TextForm);
 		}
 	}
 }

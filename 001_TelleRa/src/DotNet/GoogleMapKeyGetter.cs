@@ -4,6 +4,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web.Script.Serialization;
+using mff = TelleRa.MFFunctions;
 
 namespace TelleRa.DotNet
 {

@@ -1,3 +1,5 @@
+using mff = TelleRa.MFFunctions;
+
 namespace TelleRa.DotNet
 {
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using mff = TelleRa.MFFunctions;
 
 namespace TelleRa.DotNet
 {
