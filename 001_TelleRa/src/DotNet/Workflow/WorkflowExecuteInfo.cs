@@ -6,7 +6,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// 用于在"TelleRa.Workflow.FunctionObject"中的回调函数中传递的上下文信息。
     /// </summary>
-    public class WorkflowExecuteInfo
+    public partial class WorkflowExecuteInfo
     {
         /// <summary>
         /// Holds a raw pointer to the unmanaged execute info; this wrapper never copies or frees
