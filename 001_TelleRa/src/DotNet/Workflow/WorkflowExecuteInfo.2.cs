@@ -16,7 +16,7 @@ namespace TelleRa.DotNet.Workflow
     public partial class WorkflowExecuteInfo
     {
         DBConnection dbConnection;
-        Dictionary<string, ResultValue> resultValues = new Dictionary<string, ResultValue>();
+        Dictionary<string, ResultValue> resultValues;
         internal Func<RequestType, object, int, object> serverRequest;
         internal Func<Enum, byte[], int, object> clientMonitorRequest;
         internal Action<string> executeFunction;
