@@ -10,12 +10,8 @@ using System.Xml.Serialization;
 using Microsoft.Win32;
 
 using TelleRa.DotNet;
-using TelleRa.DotNet.UI.PropertyEditor;
-using TelleRa.DotNet.UI.ReportViewer;
 using TelleRa.DotNet.Database;
 
-using MFData;
-using MFData.DataUtility;
 
 namespace TelleRa.DotNet.Controls
 {
