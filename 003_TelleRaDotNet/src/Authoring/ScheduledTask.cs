@@ -3,7 +3,6 @@ namespace TelleRa.DotNet.Authoring {
     using System.Collections.Generic;
     using TelleRa.DotNet.Serialization;
     using TelleRa.DotNet.Database;
-    using TelleRa.DotNet.OCI;
     using TelleRa.DotNet.AppRuntime;
     using System.Drawing;
 
@@ -183,7 +182,7 @@ namespace TelleRa.DotNet.Authoring {
                 values.AddString(this.description, "DESCRIPTION");
 
                 if (screenLayout == null) {
-                    values.AddNull(ColumnDataType.Binary, "SCREENLAYOUT");
+                    values.AddNull(ColumnDataType.MF_BlobData, "SCREENLAYOUT");
                 }
                 else {
                     values.AddByteArray(this.screenLayout, "SCREENLAYOUT");

@@ -4,7 +4,7 @@ using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.DeviceMonitor;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 using TelleRa.DotNet.UserInterface;
 using System.Reflection;
 using System.Drawing;
@@ -15,6 +15,10 @@ namespace TelleRa.DotNet.Workflow {
 	/// Windows, iOS and Android. It can also store the exit code in a step.
 	/// </summary>
 	public class functionLaunchExternalApp: MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface {
+		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo) {
+			throw new NotSupportedException();
+		}
+
 		private Bitmap icon;
 
 		#region MFFunctionInterface Members
@@ -34,9 +38,9 @@ namespace TelleRa.DotNet.Workflow {
 			if (LaunchConfig.GetAppPathForPlatform(Platform.Windows).Length > 0)
 				SummaryLabel += LaunchConfig.GetAppPathForPlatform(Platform.Windows) + " on Windows";
 
-			if (LaunchConfig.GetAppPathForPlatform(Platform.IOS).Length > 0) {
+			if (LaunchConfig.GetAppPathForPlatform(Platform.iOS).Length > 0) {
 				if (SummaryLabel.Length > 0) SummaryLabel += ", ";
-				SummaryLabel += LaunchConfig.GetAppPathForPlatform(Platform.IOS) + " on iOS";
+				SummaryLabel += LaunchConfig.GetAppPathForPlatform(Platform.iOS) + " on iOS";
 			}
 
 			if (LaunchConfig.GetAppPathForPlatform(Platform.Android).Length > 0) {
@@ -93,7 +97,7 @@ namespace TelleRa.DotNet.Workflow {
 						throw new WorkflowValidationException("The step \"" + c.ApplicationExitCodeStep + "\" to return the exist code in to is not present.", false);
 				}
 
-				Platform[] pl = new Platform[] { Platform.Windows, Platform.IOS, Platform.Android };
+				Platform[] pl = new Platform[] { Platform.Windows, Platform.iOS, Platform.Android };
 
 				foreach (Platform cp in pl) {
 					if (c.GetAppPathForPlatform(cp).Length > 0) {
@@ -107,7 +111,7 @@ namespace TelleRa.DotNet.Workflow {
 				// The second argument to the exception marks this as a warning, not an error. On
 				// web layouts the step is allowed but does nothing unless it runs in the current
 				// app.
-				if (Workflow.ParentTask.HasWebLayouts && Workflow.WorkflowType != WorkflowExecutionLocation.CurrentApp)
+				if (Workflow.ParentTask.HasWebLayouts && Workflow.WorkflowType != WorkflowEventType.CurrentApp)
 					throw new WorkflowValidationException("Launching external application is not allowed in a browser-based environment.  This function will do nothing on these environments.", true);
 				
 				return true; // returning false will cancel compiling of app
@@ -123,11 +127,11 @@ namespace TelleRa.DotNet.Workflow {
 
 		public void AutoCorrect(ChangeType Change, LibraryWorkflow Workflow, object Source, object Target) {
 			// step renamed
-			Platform[] pl = new Platform[] { Platform.Windows, Platform.IOS, Platform.Android };
+			Platform[] pl = new Platform[] { Platform.Windows, Platform.iOS, Platform.Android };
 
 			// Only step renames are handled. A deleted step stays referenced until validation
 			// reports it.
-			if (Change == ChangeType.StepChanged) {
+			if (Change == ChangeType.StepRenamed) {
 				LaunchExternalAppConfig c = LaunchExternalAppConfig.GetConfig(Workflow.Parameters);
 				if (c.ApplicationExitCodeStep == Source.ToString())
 					c.ApplicationExitCodeStep = Target.ToString();
@@ -166,7 +170,7 @@ namespace TelleRa.DotNet.Workflow {
 			if (c.ApplicationExitCodeStep.Length > 0)
 				References.AddStep(c.ApplicationExitCodeStep);
 
-			Platform[] pl = new Platform[] { Platform.Windows, Platform.IOS, Platform.Android };
+			Platform[] pl = new Platform[] { Platform.Windows, Platform.iOS, Platform.Android };
 
 			foreach (Platform cp in pl) {
 				if (c.GetAppPathForPlatform(cp).Length > 0) {

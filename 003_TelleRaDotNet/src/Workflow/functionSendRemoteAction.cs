@@ -26,7 +26,7 @@ namespace TelleRa.DotNet.Workflow
 
             string target = config.To;
             string summary = "";
-            if(config.ActionType == TelleRa.DotNet.DeviceMonitor.ActionType.Message)
+            if(config.ActionType == TelleRa.DotNet.DeviceMonitor.ActionType.InstantMessage)
                 summary = "Send to " + target + " the message: " + config.Body;
             else
                 summary = "Perform \"" + EnumDescription<TelleRa.DotNet.DeviceMonitor.ActionType>.GetDisplayName( config.ActionType).ToLower() + "\" remote action on user " + target;
@@ -119,14 +119,14 @@ namespace TelleRa.DotNet.Workflow
             object Target)
         {
             // StepDeleted leaves the references unchanged and only re-saves the parameters.
-            if (Change != ChangeType.StepNameChanged &&
+            if (Change != ChangeType.StepRenamed &&
                 Change != ChangeType.StepDeleted)
                 return;
 
             SendRemoteActionConfig parameters =
                 SendRemoteActionConfig.GetConfig(Workflow.Parameters);
 
-            if (Change == ChangeType.StepNameChanged)
+            if (Change == ChangeType.StepRenamed)
             {
                 parameters.Body = AuthoringUtility.UpdateStepReferences(
                     parameters.Body, Source.ToString(), Target.ToString());
