@@ -34,7 +34,7 @@ namespace TelleRa.DotNet.Controls
             ignoreValueChange = false;
             Rectangle r = parent.RectangleToScreen(parent.ClientRectangle);
             Rectangle tl = topLevelParent.RectangleToScreen(topLevelParent.ClientRectangle);
-            if (parent.Style == TelleRa.ScreenDesign.StepStyle.COMBOCALENDAR)
+            if (parent.Style == TelleRa.ScreenDesign.StepStyle.Calendar)
             {
                 cal = new MFCalendar();
                 // Right-aligns the pop-up under the field unless that would run off the window's
@@ -74,7 +74,7 @@ namespace TelleRa.DotNet.Controls
                 bHoldDetach = false;
                 return;
             }
-            else if (parent.Style == TelleRa.ScreenDesign.StepStyle.COMBONUMBERS)
+            else if (parent.Style == TelleRa.ScreenDesign.StepStyle.NumericKeypad)
             {
                 kp = new NumericKeypad();
                 if ((r.Right - kp.Width) < tl.Left)
@@ -101,9 +101,9 @@ namespace TelleRa.DotNet.Controls
                 bHoldDetach = false;
                 return;
             }
-            else if (parent.Style == TelleRa.ScreenDesign.StepStyle.LOOKUP
-                || parent.Style == TelleRa.ScreenDesign.StepStyle.COMBOSTRING
-                || parent.Style == TelleRa.ScreenDesign.StepStyle.COMBOALPHA)
+            else if (parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad
+                || parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad
+                || parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad)
             {
                 ap = new AlphaKeypad();
                 if ((r.Right - ap.Width) < tl.Left)
@@ -203,9 +203,9 @@ namespace TelleRa.DotNet.Controls
             int fullLabelWidth = UI.GetFullPixelsFromInches(parent.LabelWidth);
             // Narrows the list to the input area beside or below the label, but never below 40
             // pixels wide.
-            if (parent.LabelPosition == TelleRa.ScreenDesign.LabelPosition.ABOVE && r.Width - parent.LabelWidth > 25)
+            if (parent.LabelPosition == TelleRa.ScreenDesign.LabelPosition.Top && r.Width - parent.LabelWidth > 25)
                 r = new Rectangle(r.Left, r.Top, r.Width - fullLabelWidth >= 40 ? r.Width - fullLabelWidth : 40, r.Height);
-            else if (parent.LabelPosition == TelleRa.ScreenDesign.LabelPosition.LEFT)
+            else if (parent.LabelPosition == TelleRa.ScreenDesign.LabelPosition.Left)
                 r = new Rectangle(r.Left + fullLabelWidth + 1, r.Top, r.Width - fullLabelWidth - 1 >= 40 ? r.Width - fullLabelWidth - 1 : 40, r.Height);
             if (r.Top + lb.Height > tl.Bottom)
                 r.Offset(0, -1 * (parent.ClientRectangle.Height + lb.Height - 2));
