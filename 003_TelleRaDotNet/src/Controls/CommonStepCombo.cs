@@ -7,7 +7,6 @@ using System.Drawing.Drawing2D;
 
 
 using TelleRa.AppRuntime;
-using TelleRa.Activities;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.UserInterface;
 
@@ -93,8 +92,8 @@ namespace TelleRa.DotNet.Controls
                 return new ResultType[]
                 {   
                     ResultType.Integer, 
-                    ResultType.Real, 
-                    ResultType.Money 
+                    ResultType.Double, 
+                    ResultType.Currency 
                 };
             }
         }
@@ -106,8 +105,8 @@ namespace TelleRa.DotNet.Controls
                 return new ResultType[]
                 {   
                     ResultType.Integer, 
-                    ResultType.Real, 
-                    ResultType.Money, 
+                    ResultType.Double, 
+                    ResultType.Currency, 
                     ResultType.String 
                 };
             }

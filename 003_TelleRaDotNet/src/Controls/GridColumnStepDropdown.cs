@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using TelleRa.DotNet.Authoring;
-using VpeClasses;
 using System.Drawing;
 using TelleRa.DotNet.UserInterface;
 using TelleRa.AppRuntime;
-using TelleRa.DotNet.Authoring.Common;
 
 namespace TelleRa.DotNet.Controls
 {
@@ -57,7 +55,7 @@ namespace TelleRa.DotNet.Controls
             if (content != null) content.SetCustomEntries(CustomEntries);
         }
         /// <summary>
-        /// Each mode applies its own filter. Unselectable lists data-storing steps of plain types,
+        /// Each mode applies its own filter. Off lists data-storing steps of plain types,
         /// and media, grid, object or blob types only when allowed. ListLink lists undeleted
         /// dropdown or radio steps that have a list. FunctionLink lists undeleted function steps.
         /// </summary>
@@ -67,26 +65,26 @@ namespace TelleRa.DotNet.Controls
             if (task == null) return steps;
             foreach (LibraryStep ls in task.Task.LibrarySteps)
             {
-                if (gridLinkMode == GridLinkStepMode.Unselectable)
+                if (gridLinkMode == GridLinkStepMode.Off)
                 {
                     if (ls.CanStoreData)
                     {
                         switch (ls.InputType)
                         {
                             case ResultType.String:
-                            case ResultType.Number:
+                            case ResultType.Integer:
                             case ResultType.Boolean:
                             case ResultType.DateTime:
                             case ResultType.Time:
                             case ResultType.Guid:
                                 steps.Add(ls);
                                 break;
-                            case ResultType.Image:
+                            case ResultType.Photo:
                             case ResultType.File:
-                            case ResultType.Signature:
-                            case ResultType.Audio:
+                            case ResultType.DigitalSignature:
+                            case ResultType.Sound:
                             case ResultType.Video:
-                            case ResultType.DataGrid:
+                            case ResultType.MultiValueGrid:
                             case ResultType.BusinessObject:
                             case ResultType.Blob:
                                 if (allowGridsAndBlobs) steps.Add(ls);
@@ -94,15 +92,15 @@ namespace TelleRa.DotNet.Controls
                         }
                     }
                     else if (allowPropertyControllers && ls.InputType == ResultType.PropertyController) steps.Add(ls);
-                    else if (allowFunctionSteps && ls.InputType == ResultType.FunctionStep) steps.Add(ls);
+                    else if (allowFunctionSteps && ls.InputType == ResultType.Function) steps.Add(ls);
                 }
                 else if (gridLinkMode == GridLinkStepMode.ListLink)
                 {
-                    if ((ls.InputMechanism == ResultInputMechanism.Dropdown || ls.InputMechanism == ResultInputMechanism.RadioList) && (ls.HasList && !ls.IsDeleted)) steps.Add(ls);
+                    if ((ls.InputMechanism == ResultInputMechanism.ComboList || ls.InputMechanism == ResultInputMechanism.RadioButtons) && (ls.HasList && !ls.IsDeleted)) steps.Add(ls);
                 }
                 else if (gridLinkMode == GridLinkStepMode.FunctionLink)
                 {
-                    if (ls.InputType == ResultType.FunctionStep && !ls.IsDeleted) steps.Add(ls);
+                    if (ls.InputType == ResultType.Function && !ls.IsDeleted) steps.Add(ls);
                 }
             }
             return steps;

@@ -105,11 +105,11 @@ namespace TelleRa.DotNet.Controls
                     rt != ResultType.AdHocPartsUsage &&
                     !step.IsDeleted)
                 {
-                    // With numericOnly set, only Number, NumberWithValidation and Timer steps are
+                    // With numericOnly set, only the numeric Integer, Double and Currency steps are
                     // kept.
                     if (!this.numericOnly ||
-                        rt == ResultType.NumberWithValidation ||
-                        rt == ResultType.Number || rt == ResultType.Timer)
+                        rt == ResultType.Double ||
+                        rt == ResultType.Integer || rt == ResultType.Currency)
                     {
                         this.steps.Add(step);
                     }
@@ -183,10 +183,10 @@ namespace TelleRa.DotNet.Controls
 
                     InNewStep = this;
                     TelleRa.DotNet.Authoring.LibraryStep ls = this.task.Task.LibrarySteps.Add();
-                    // A step created from a numeric-only menu starts with a Number input type so
+                    // A step created from a numeric-only menu starts with an Integer input type so
                     // it qualifies for the list.
                     if (this.numericOnly)
-                        ls.InputType = ResultType.Number;
+                        ls.InputType = ResultType.Integer;
                     using (TelleRa.DotNet.Authoring.EditStepForm f = new TelleRa.DotNet.Authoring.EditStepForm(this.task,
                         ls, true, true, false, WorkflowControlFilterType.Step, null))
                     {
