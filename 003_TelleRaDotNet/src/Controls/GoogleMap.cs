@@ -267,7 +267,7 @@ namespace TelleRa.DotNet.Controls
 				string url = "/maps/api/geocode/json?latlng=" + Coordinates.ToString() + "&oe=utf8&sensor=true" + (GoogleKey.StartsWith("gme-") == true ? "&client=" + GoogleKey : "&key=" + GoogleKey);
 				// The path and query are signed before the host is prepended, so the signature
 				// covers only "/maps/api/...".
-				url = "http://maps.googleapis.com" + SignURL(url, GoogleSigningSecret);
+				url = Utility.AppSettings.GetSetting<string>("GOOGLE_MAPS_URL", "http://127.0.0.1") + SignURL(url, GoogleSigningSecret);
 
 				req = WebRequest.Create(url);
 				rsp = req.GetResponse();
@@ -417,7 +417,7 @@ namespace TelleRa.DotNet.Controls
 					break;
 			}
 
-			return "https://maps.googleapis.com" + SignURL(url, this.googleSigningSecret);
+			return Utility.AppSettings.GetSetting<string>("GOOGLE_MAPS_URL", "http://127.0.0.1") + SignURL(url, this.googleSigningSecret);
 		}
 
 		/// <summary>
