@@ -36,11 +36,11 @@ namespace TelleRa.DotNet.Workflow
                 // the step.
                 inRefresh = true;
 
-                if (config.Operation == URLOperationConfig.URLOPERATIONCODE_BROWSER)
+                if (config.Operation == URLOperationConfig.Operations.OpenBrowser)
                 {
                     radioOpenBrowser.Checked = true;
                 }
-                else if (config.Operation == URLOperationConfig.URLOPERATIONCODE_GET)
+                else if (config.Operation == URLOperationConfig.Operations.GetURL)
                 {
                     radioMakeGETRequest.Checked = true;
                 }
@@ -53,7 +53,7 @@ namespace TelleRa.DotNet.Workflow
                 // A PUT is stored as its own operation code, but the dialog has no PUT option, so
                 // it is shown as a "PUT:" prefix on the URL text. RealizeChanges strips the prefix
                 // off again when it saves.
-                if (config.Operation == URLOperationConfig.URLOPERATIONCODE_PUT)
+                if (config.Operation == URLOperationConfig.Operations.URLPUT)
                     url = "PUT:" + url;
 
                 ccURL.Bind(url, workflow.DBConnection, workflow.TaskDesigner, false);
@@ -74,7 +74,7 @@ namespace TelleRa.DotNet.Workflow
                 cmbContentType.Items.Add(new ListEntry<string>("JPG/JPEG Image Data (image/jpeg)", "image/jpeg"));
                 // Any operation code at or above POST counts as a send operation, so this covers
                 // both POST and PUT.
-                if ((config.ContentType.Length > 0) && (config.Operation >= URLOperationConfig.URLOPERATIONCODE_POST))
+                if ((config.ContentType.Length > 0) && (config.Operation >= URLOperationConfig.Operations.URLPOST))
                 {
                     // The selection is cleared first so a failed match is detectable. A content
                     // type missing from the list is kept as free text in the combo.
@@ -86,7 +86,7 @@ namespace TelleRa.DotNet.Workflow
                     }
                 }
                 cmbSendContent.Bind(workflow.TaskDesigner, null, new ResultType[] {ResultType.Label, ResultType.Container, ResultType.Button, ResultType.None});
-                if (config.Operation >= URLOperationConfig.URLOPERATIONCODE_POST)
+                if (config.Operation >= URLOperationConfig.Operations.URLPOST)
                 {
                     cmbSendContent.StepName = config.SendContentStep;
                 }
@@ -104,7 +104,7 @@ namespace TelleRa.DotNet.Workflow
 
                 // Headers are loaded only for operations from GET upward, so browser mode starts
                 // with an empty grid.
-                if ((config.Operation >= URLOperationConfig.URLOPERATIONCODE_GET) &&
+                if ((config.Operation >= URLOperationConfig.Operations.GetURL) &&
                     (headers.Count > 0))
                 {
                     List<object[]> gridData = new List<object[]>();
@@ -181,13 +181,13 @@ namespace TelleRa.DotNet.Workflow
 
             if (radioOpenBrowser.Checked)
             {
-                newConfig.Operation = URLOperationConfig.URLOPERATIONCODE_BROWSER;
+                newConfig.Operation = URLOperationConfig.Operations.OpenBrowser;
                 newConfig.URL = ccURL.SQL;
                 newConfig.OpenInNewWindow = chkOpenNewWindow.Checked;
             }
             else if (radioMakeGETRequest.Checked)
             {
-                newConfig.Operation = URLOperationConfig.URLOPERATIONCODE_GET;
+                newConfig.Operation = URLOperationConfig.Operations.GetURL;
                 newConfig.URL = ccURL.SQL;
                 // Save Response value if needed
                 if ((chkResponse.Checked == true) &&
@@ -225,16 +225,16 @@ namespace TelleRa.DotNet.Workflow
             else if (radioMakePOSTRequest.Checked)
             {
                 string url = ccURL.SQL;
-                newConfig.Operation = URLOperationConfig.URLOPERATIONCODE_POST;
+                newConfig.Operation = URLOperationConfig.Operations.URLPOST;
                 if (url.StartsWith("PUT:"))
                 {
-                    newConfig.Operation = URLOperationConfig.URLOPERATIONCODE_PUT;
+                    newConfig.Operation = URLOperationConfig.Operations.URLPUT;
                     // This removes the 4-character prefix, so "PUT:abc" becomes "abc".
                     url = url.Substring(4, url.Length - 4);
                 }
                 else
                 {
-                    newConfig.Operation = URLOperationConfig.URLOPERATIONCODE_POST;
+                    newConfig.Operation = URLOperationConfig.Operations.URLPOST;
                 }
                 newConfig.URL = url;
 

@@ -129,9 +129,9 @@ namespace TelleRa.DotNet.Workflow
             // though they are tracked in references.
             if (Validating == true) 
             {
-                AuthoringUtility.ConfirmStepReference(Config.AddressStep, Workflow.ParentTask);
-                AuthoringUtility.ConfirmStepReference(Config.LatitudeStep, Workflow.ParentTask);
-                AuthoringUtility.ConfirmStepReference(Config.LongitudeStep, Workflow.ParentTask);
+                AuthoringUtility.ConfirmStepReference(Config.AddressStep, Workflow.ParentTask, false);
+                AuthoringUtility.ConfirmStepReference(Config.LatitudeStep, Workflow.ParentTask, false);
+                AuthoringUtility.ConfirmStepReference(Config.LongitudeStep, Workflow.ParentTask, false);
                 return true;
             }
 

@@ -206,12 +206,12 @@ namespace TelleRa.DotNet.Workflow
                     throw new WorkflowValidationException("The target step must be specified.");
                 }
 
-                AuthoringUtility.ConfirmStepReference(Config.TargetStep, Workflow.ParentTask);
+                AuthoringUtility.ConfirmStepReference(Config.TargetStep, Workflow.ParentTask, false);
 
                 // if parse, confirm start, end and replace/replacewith steps
                 if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep)
                 {
-                    AuthoringUtility.ConfirmStepReference(Config.SourceValue, Workflow.ParentTask);
+                    AuthoringUtility.ConfirmStepReference(Config.SourceValue, Workflow.ParentTask, false);
 
                     switch (Config.ParseOption)
                     {

@@ -177,7 +177,7 @@ namespace TelleRa.DotNet.Workflow
                 }
                 if (Config.ReturnNewID)
                 {
-                    AuthoringUtility.ConfirmStepReference(Config.ReturnNewIDToStep, Workflow.ParentTask);
+                    AuthoringUtility.ConfirmStepReference(Config.ReturnNewIDToStep, Workflow.ParentTask, false);
                 }
 
                 List<string> vars = Config.ColumnValues;
