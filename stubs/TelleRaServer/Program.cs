@@ -17,6 +17,10 @@ namespace TelleRaServer
             string service = args.Length > 1 ? args[1] : "TelleRa";
             string folder = args.Length > 2 ? args[2] : Environment.CurrentDirectory;
 
+            // The server's settings (its registration) are kept apart from the desktop's: on Mono
+            // the application data folder follows XDG_CONFIG_HOME.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.GetFullPath(folder));
+
             StandInServer server = new StandInServer(port, service, folder);
             server.Start();
             Console.WriteLine("TelleRa server stand-in answering at " + server.Prefix + "client.req (Ctrl+C stops it)");

@@ -179,31 +179,33 @@ namespace TelleRaServer
                 case RequestType.CommonApplySystemUpdates:
                     ServerCommon.ApplySoftwareUpdates(MFSerializer.Deserialize<ApplyUpdatesRequest>((byte[])Parameter));
                     return null;
-                case RequestType.ServerCreateAutoLoginToken:
-                    return MFSerializer.Deserialize<ServerAutoLoginTokenRequest>((byte[])Parameter).GenerateToken(ServerCommon.DBConnection);
-                case RequestType.WebCreateAutoLoginToken:
-                    return CreateWebLoginToken(MFSerializer.Deserialize<WebAutoLoginTokenRequest>((byte[])Parameter));
+                case RequestType.ServerExecuteDatabaseCleanup:
+                    CleanDatabase(MFSerializer.Deserialize<DBCleanupRequest>((byte[])Parameter));
+                    return null;
                 default:
                     throw new Exception("The request " + Type + " is not answered by this server.");
             }
         }
 
         /// <summary>
-        /// The user signs in to the server's database with the login and password of the request;
-        /// the token then stands for that sign-in.
+        /// As the database monitor: removes the rows of each named table last changed more than the
+        /// given number of days ago.
         /// </summary>
-        private string CreateWebLoginToken(WebAutoLoginTokenRequest Request)
+        private void CleanDatabase(DBCleanupRequest Request)
         {
-            Server server = ServerCommon.CurrentServer;
-            if (server == null)
+            DBConnection connection = ServerCommon.DBConnection;
+            lock (connection)
             {
-                throw new Exception("The server has not been registered.  Please use the TelleRa Desktop to register this server.");
-            }
-            using (DBConnection user = server.UseConnectionString ?
-                new DBConnection(server.DatabaseType, server.ConnectionString, "", "", "", Request.UserName, Request.UserPassword) :
-                new DBConnection(server.DatabaseType, server.DatabaseServerName, server.DatabaseName, server.ServerLogin, server.ServerPassword, Request.UserName, Request.UserPassword))
-            {
-                return new ServerAutoLoginTokenRequest(user).GenerateToken(ServerCommon.DBConnection);
+                foreach (string table in Request.ItemsToClean.Keys)
+                {
+                    if (!connection.HasObject(table))
+                    {
+                        throw new Exception("The table \"" + table + "\" does not exist in the database.");
+                    }
+                    MFDBValues values = new MFDBValues();
+                    values.AddDateTime(DateTime.Now.ToUniversalTime().AddDays(-Request.ItemsToClean[table]));
+                    connection.ExecuteNonQuery("DELETE FROM " + table + " WHERE LAST_UPDATE<?", values, true);
+                }
             }
         }
 

@@ -148,7 +148,7 @@ namespace TelleRa.DotNet.Communication
                             try
                             {
                                 bool isLicenseDataLoaded = false;
-                                TelleRa.Licensing.SubscriptionValidationReason reason = IsThinClient ? TelleRa.Licensing.SubscriptionValidationReason.ValidatingThinClientServer : TelleRa.Licensing.SubscriptionValidationReason.ValidatingServer;
+                                TelleRa.Licensing.SubscriptionValidationReason reason = IsThinClient ? TelleRa.Licensing.SubscriptionValidationReason.ThinClientServerStartup : TelleRa.Licensing.SubscriptionValidationReason.ServerStartup;
                                 subscriptionValid = license.ValidateSubscription(reason, dbConnection, ref isLicenseDataLoaded, false, true);
                             }
                             catch (Exception ex)

@@ -545,8 +545,8 @@ namespace TelleRa.DotNet.Communication
                 try
                 {
                     MFDBValues sysValues = new MFDBValues();
-                    sysValues.AddNull(ColumnDataType.LongInteger, "SERVERID");
-                    sysValues.AddNull(ColumnDataType.LongInteger, "PROJECTID");
+                    sysValues.AddNull(ColumnDataType.MF_Integer, "SERVERID");
+                    sysValues.AddNull(ColumnDataType.MF_Integer, "PROJECTID");
                     sysValues.AddString(SessionID, "SESSIONID");
                     Connection.Insert("MF_EVENT_QUEUE", sysValues);
                     if (!NotifyServers)
