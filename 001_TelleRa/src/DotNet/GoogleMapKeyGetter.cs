@@ -48,7 +48,7 @@ namespace TelleRa.DotNet
         }
 
         /// <summary>
-        /// Geocodes an address at the maps server named by the GoogleMapsURL setting (this machine
+        /// Geocodes an address at the maps server named by the GOOGLE_MAPS_URL setting (this machine
         /// unless set). Sets Latitude and Longitude and returns the formatted address of the first
         /// result, or null when nothing was found.
         /// </summary>
@@ -59,7 +59,7 @@ namespace TelleRa.DotNet
             using (WebClient client = new WebClient())
             {
                 client.Encoding = Encoding.UTF8;
-                json = client.DownloadString(Utility.AppSettings.GetSetting<string>("GoogleMapsURL", "http://127.0.0.1") + SignGoogleURL(url, SecretSigningKey));
+                json = client.DownloadString(Utility.AppSettings.GetSetting<string>("GOOGLE_MAPS_URL", "http://127.0.0.1") + SignGoogleURL(url, SecretSigningKey));
             }
 
             Dictionary<string, object> response = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(json);
