@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using TelleRa.AppRuntime;
 using TelleRa.Communication;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Database;
@@ -34,7 +33,7 @@ namespace TelleRa.DotNet.Workflow
         public WorkflowEventType EventType { get; internal set; }
         public bool IsBackgroundJob { get; internal set; }
         public TelleRa.Database.ScheduledProjectType ProjectType { get; internal set; }
-        public SessionType SessionType { get; internal set; }
+        public TelleRa.AppRuntime.SessionType SessionType { get; internal set; }
         public string CustomerLicenseKey { get; internal set; }
         public string RunningAppSessionID { get; internal set; }
         public string CurrentRunningAppSessionID { get; internal set; }
@@ -73,7 +72,7 @@ namespace TelleRa.DotNet.Workflow
             resultValues[StepName] = Value;
         }
 
-        public ResultType GetResultType(string StepName)
+        public TelleRa.AppRuntime.ResultType GetResultType(string StepName)
         {
             return resultValues[StepName].ResultType;
         }
