@@ -95,5 +95,15 @@ namespace TelleRa.Tests
 			Assert.ThrowsAny<Exception>(() => MFOperandCompare.Compare("a", "b", "=>", ColumnDataType.MF_String));
 			Assert.Equal("If {S:Qty} >= 5", new MFOperandCompare("{S:Qty}", "5", ">=").TextForm);
 		}
+
+		[Fact]
+		public void RangeCheckRefusesValuesOutsideTheBounds()
+		{
+			TelleRa.DotNet.AppRuntime.ResultValue min = new TelleRa.DotNet.AppRuntime.ResultValue("5", TelleRa.AppRuntime.ResultType.Integer);
+			TelleRa.DotNet.AppRuntime.ResultValue max = new TelleRa.DotNet.AppRuntime.ResultValue("10", TelleRa.AppRuntime.ResultType.Integer);
+			Utility.ValidateRange(new TelleRa.DotNet.AppRuntime.ResultValue("10", TelleRa.AppRuntime.ResultType.Integer), min, max);
+			Assert.ThrowsAny<Exception>(() => Utility.ValidateRange(new TelleRa.DotNet.AppRuntime.ResultValue("4", TelleRa.AppRuntime.ResultType.Integer), min, max));
+			Assert.ThrowsAny<Exception>(() => Utility.ValidateRange(new TelleRa.DotNet.AppRuntime.ResultValue("11", TelleRa.AppRuntime.ResultType.Integer), null, max));
+		}
 	}
 }

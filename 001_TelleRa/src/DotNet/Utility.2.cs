@@ -167,6 +167,21 @@ namespace TelleRa.DotNet
         }
 
         /// <summary>
+        /// Throws when the value lies below MinValue or above MaxValue (a null bound or value is
+        /// not checked). Numbers and dates compare by value, text by its characters.
+        /// </summary>
+        public static void ValidateRange(TelleRa.DotNet.AppRuntime.ResultValue Value, TelleRa.DotNet.AppRuntime.ResultValue MinValue, TelleRa.DotNet.AppRuntime.ResultValue MaxValue)
+        {
+            if (Value == null || Value.IsNull)
+                return;
+            IComparable value = (IComparable)Value.GetValueAsObject();
+            if (MinValue != null && !MinValue.IsNull && value.CompareTo(Convert.ChangeType(MinValue.GetValueAsObject(), value.GetType())) < 0)
+                throw new Exception("The value " + Value + " is less than the minimum of " + MinValue + ".");
+            if (MaxValue != null && !MaxValue.IsNull && value.CompareTo(Convert.ChangeType(MaxValue.GetValueAsObject(), value.GetType())) > 0)
+                throw new Exception("The value " + Value + " is more than the maximum of " + MaxValue + ".");
+        }
+
+        /// <summary>
         /// True when both are null or both hold the same bytes.
         /// </summary>
         public static bool BytesEqual(byte[] Bytes1, byte[] Bytes2)
