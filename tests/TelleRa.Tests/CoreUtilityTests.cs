@@ -73,6 +73,29 @@ namespace TelleRa.Tests
 			Assert.True(loaded.Bold);
 		}
 
+		[Fact]
+		public void WorkflowConfigKeepsEntriesOfMixedValuesAndCriteria()
+		{
+			ChangePropertiesConfig properties = ChangePropertiesConfig.GetConfig(null);
+			properties.AddEntry(TelleRa.Workflow.PropertyType.Visible, "Qty", true);
+			properties.AddEntry(TelleRa.Workflow.PropertyType.BackColor, "Qty", Color.Red);
+			properties.AddEntry(TelleRa.Workflow.PropertyType.Caption, "Name", null);
+			ChangePropertiesConfig loadedProperties = ChangePropertiesConfig.GetConfig(properties.SaveToBytes());
+			Assert.Equal(3, loadedProperties.Count);
+			Assert.Equal(new object[] { TelleRa.Workflow.PropertyType.Visible, "Qty", true }, loadedProperties.GetEntry(0));
+			Assert.Equal(Color.Red.ToArgb(), ((Color)loadedProperties.GetEntry(1)[2]).ToArgb());
+			Assert.Null(loadedProperties.GetEntry(2)[2]);
+
+			PopulateGridConfig grid = PopulateGridConfig.GetConfig(null);
+			grid.QueryMode = PopGrid_QueryMode.Database;
+			grid.SearchCriteria = new MFCriteria(null, "MF_USER", "ID", "==", "{S:ID}");
+			grid.GridColumns.Add("Login");
+			PopulateGridConfig loadedGrid = PopulateGridConfig.GetConfig(grid.SaveToBytes());
+			Assert.Equal("MF_USER", loadedGrid.SearchCriteria.ObjectName);
+			Assert.Equal(new string[] { "Login" }, loadedGrid.GridColumns);
+			Assert.Null(loadedGrid.ExternalConnection);
+		}
+
 		[Theory]
 		[InlineData("10", "==", "10.0", ColumnDataType.MF_Double, true)]
 		[InlineData("10", "!=", "9", ColumnDataType.MF_Integer, true)]
