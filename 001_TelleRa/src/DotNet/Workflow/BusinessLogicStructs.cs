@@ -379,6 +379,8 @@ namespace TelleRa.DotNet.Workflow
         LocalExecuteNext = 134217728,
         [global::System.ComponentModel.Description("Scheduled project procedure")]
         Procedure_ScheduledProject = 268435456,
+        [global::System.ComponentModel.Description("In the current app")]
+        CurrentApp = 536870912,
         /// <summary>
         /// The names below only say where a function may be used; each stands for any event.
         /// </summary>
@@ -416,6 +418,8 @@ namespace TelleRa.DotNet.Workflow
         Waking = AnyEvent,
         Xceed_Next = AnyEvent,
         Xceed_Previous = AnyEvent,
+        NetworkIDChange = AnyEvent,
+        TaskComplete = AnyEvent,
     }
     /// <summary>
     /// Workflow Operation Type Types

@@ -194,6 +194,17 @@ namespace TelleRa.DotNet.Workflow
         {
             return GetConfig<AutoPopulateConfig>(Parameters);
         }
+
+        /// <summary>
+        /// As GetConfig(Parameters), with an empty criteria on the connection when none is set.
+        /// </summary>
+        public static AutoPopulateConfig GetConfig(byte[] Parameters, DBConnection Connection)
+        {
+            AutoPopulateConfig config = GetConfig<AutoPopulateConfig>(Parameters);
+            if (config.criteria == null)
+                config.criteria = new MFCriteria(Connection, "", false);
+            return config;
+        }
     }
 
     /// <summary>
@@ -241,6 +252,17 @@ namespace TelleRa.DotNet.Workflow
         public static UpdateEDConfig GetConfig(byte[] Parameters)
         {
             return GetConfig<UpdateEDConfig>(Parameters);
+        }
+
+        /// <summary>
+        /// As GetConfig(Parameters), with an empty criteria on the connection when none is set.
+        /// </summary>
+        public static UpdateEDConfig GetConfig(byte[] Parameters, DBConnection Connection)
+        {
+            UpdateEDConfig config = GetConfig<UpdateEDConfig>(Parameters);
+            if (config.criteria == null)
+                config.criteria = new MFCriteria(Connection, "", false);
+            return config;
         }
     }
 
