@@ -59,10 +59,10 @@ namespace TelleRa.DotNet.ScreenDesign
         {
             // A List result type always becomes a ListInput (grid) template; every other result
             // type becomes a StepInput, whatever the input mechanism.
-            if (StepInputType == TelleRa.AppRuntime.ResultType.List)
-                this.ControlType = TelleRa.ScreenDesign.ControlType.ListInput;
+            if (StepInputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
+                this.ControlType = TelleRa.ScreenDesign.ControlType.Grid;
             else
-                this.ControlType = TelleRa.ScreenDesign.ControlType.StepInput;
+                this.ControlType = TelleRa.ScreenDesign.ControlType.Step;
 
             this.Size = Size;
             this.InputType = StepInputType;
@@ -92,7 +92,7 @@ namespace TelleRa.DotNet.ScreenDesign
             // ApplyTemplatePropertiesToControl throw.
             switch (this.ControlType)
             {
-                case TelleRa.ScreenDesign.ControlType.StepInput:
+                case TelleRa.ScreenDesign.ControlType.Step:
                     {
                         if (!DesignTimeVersion)
                             return typeof(TelleRa.DotNet.Controls.ClientStep);
@@ -100,7 +100,7 @@ namespace TelleRa.DotNet.ScreenDesign
                             return typeof(TelleRa.DotNet.ScreenDesign.StepControlProxy);
                     }
 
-                case TelleRa.ScreenDesign.ControlType.ListInput:
+                case TelleRa.ScreenDesign.ControlType.Grid:
                     {
                         if (!DesignTimeVersion)
                             return typeof(TelleRa.DotNet.Controls.ClientGrid);
@@ -153,13 +153,13 @@ namespace TelleRa.DotNet.ScreenDesign
                     throw new System.Exception("Cannot apply template properties to control.  Expected control type doesn't match template type.");
             }
 
-            if (this.ControlType == TelleRa.ScreenDesign.ControlType.StepInput)
+            if (this.ControlType == TelleRa.ScreenDesign.ControlType.Step)
             {
                 TelleRa.DotNet.Controls.ClientStep targetStep = (TelleRa.DotNet.Controls.ClientStep)TargetControl;
                 targetStep.Style = this.StepStyle;
                 targetStep.Name = StepName;
             }
-            else if (this.ControlType == TelleRa.ScreenDesign.ControlType.ListInput)
+            else if (this.ControlType == TelleRa.ScreenDesign.ControlType.Grid)
             {
                 TelleRa.DotNet.Controls.ClientGrid clientGrid = (TelleRa.DotNet.Controls.ClientGrid)TargetControl;
 

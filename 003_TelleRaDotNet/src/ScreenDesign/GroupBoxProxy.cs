@@ -147,7 +147,7 @@ namespace TelleRa.DotNet.ScreenDesign
 				// A missing layout counts as a screen form.
 				IsPrintForm =
 					currentLayout != null &&
-					currentLayout.TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.PrinterSpoolFile;
+					currentLayout.TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Print;
 			}
 
 			if (IsPrintForm)

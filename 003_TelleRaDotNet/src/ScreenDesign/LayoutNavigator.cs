@@ -589,7 +589,7 @@ namespace TelleRa.DotNet.ScreenDesign
 			{
 				// The new layout is appended, so it is the last item. The cancel path depends on
 				// that to remove it. It is created with one page, which gets a default name.
-				layouts.Add(ScreenLayoutType.Universal, null, null, "Any Device", false);
+				layouts.Add(ScreenLayoutType.Device, null, null, "Any Device", false);
 				MFScreenLayout newLayout = layouts[layouts.Count - 1];
 				newLayout[0].Name = "Page 1";
 
@@ -634,7 +634,7 @@ namespace TelleRa.DotNet.ScreenDesign
 						RefreshLayouts();
 					// This runs whether or not the dialog returned OK, because only the name
 					// comparison matters. Only layouts targeting PocketPC report name changes.
-					if (oldName != layout.Name && layout.TargetDevice == ScreenLayoutType.PocketPC)
+					if (oldName != layout.Name && layout.TargetDevice == ScreenLayoutType.Print)
 						task.PrintLayoutNameChanged(oldName, layout.Name);
 				}
 			}

@@ -195,53 +195,53 @@ namespace TelleRa.DotNet.ScreenDesign
             // Any style with no case here falls to the default text rather than throwing.
             switch ((int)Style)
             {
-                case (int)StepStyle.FreeText:
+                case (int)StepStyle.TextBox:
                     return "A standard text box that the user can type a value into";
-                case (int)StepStyle.FreeTextMulti:
+                case (int)StepStyle.MultilineTextBox:
                     return "A text box that supports multiple lines";
-                case (int)StepStyle.FreeTextPass:
+                case (int)StepStyle.AlphaKeypad:
                     return "Provides an on-screen keyboard users can use to type the value.";
-                case (int)StepStyle.FreeTextAutoComplete:
+                case (int)StepStyle.ComboBox:
                     return "An input that allows typed values or values in the list";
-                case (int)StepStyle.ListSelect:
+                case (int)StepStyle.ComboList:
                     return "An input that only allows values available in the list";
-                case (int)StepStyle.ListSelectRadio:
+                case (int)StepStyle.CheckBox:
                     return "A standard checkbox selector.  The checkbox images can be customized if desired";
-                case (int)StepStyle.FileSelect:
+                case (int)StepStyle.FileAttachment:
                     return "Allows the user to choose a file from their file system";
-                case (int)StepStyle.Label:
+                case (int)StepStyle.LabelOnly:
                     return "Displays the value of the step as a simple label";
-                case (int)StepStyle.DateSelect:
+                case (int)StepStyle.Calendar:
                     return "Provides a drop-down calendar for the user to select a date/time with";
-                case (int)StepStyle.NumberKeypad:
+                case (int)StepStyle.NumericKeypad:
                     return "Provides an on-screen number pad users can use to enter the value";
-                case (int)StepStyle.ButtonTextOnly:
+                case (int)StepStyle.FunctionButton:
                     return "A standard button to run a function or initiate data capture";
-                case (int)StepStyle.ButtonImageCustom:
+                case (int)StepStyle.ImageFunctionButton:
                     return "A button that allows you to provide your own custom image";
-                case (int)StepStyle.PictureStandard:
+                case (int)StepStyle.ImageOnly:
                     return "Display the value as an image.  Images will be cropped to the step area";
-                case (int)StepStyle.PictureFit:
+                case (int)StepStyle.ImageOnlyStretch:
                     return "Displays the value as an image stretched to fit inside the step area";
-                case (int)StepStyle.PictureFitZoomed:
+                case (int)StepStyle.ImageOnlyZoom:
                     return "Displays the value as an image zoomed to fit inside the step area";
-                case (int)StepStyle.PictureCaputre:
+                case (int)StepStyle.Photograph:
                     return "Allows capture of a photograph with the internal or attached camera";
-                case (int)StepStyle.SignatureCaputre:
+                case (int)StepStyle.DigitalSignature:
                     return "Provides a signature capture pop-up to capture a signature";
-                case (int)StepStyle.SketchPad:
+                case (int)StepStyle.Drawing:
                     return "Provides a sketch pad that users can use to draw images";
-                case (int)StepStyle.MSR:
+                case (int)StepStyle.MagneticStripReader:
                     return "Allows capture of data from a magnetic strip reader";
                 case (int)StepStyle.RFID:
                     return "Allows capture of data from an RFID scanner";
-                case (int)StepStyle.AudioRecord:
+                case (int)StepStyle.Audio:
                     return "Allows for the capture of audio";
                 case (int)StepStyle.Barcode:
                     return "Allows capture of data from a barcode scanner";
-                case (int)StepStyle.FingerPrint:
+                case (int)StepStyle.FingerprintScan:
                     return "Allows capture of data from a fingerprint scanner";
-                case (int)StepStyle.BarcodeGalleryOnly:
+                case (int)StepStyle.BarcodeImage:
                     return "Displays the value as a rendered barcode";
                 default:
                     return "(No description)";
@@ -301,110 +301,110 @@ namespace TelleRa.DotNet.ScreenDesign
             // yields an empty list.
             switch (StepType)
             {
-                case ResultType.InputOnly:
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.String:
+                    cStyles.Add(StepStyle.LabelOnly);
 
-                    cStyles.Add(StepStyle.FreeText);
-                    cStyles.Add(StepStyle.FreeTextMulti);
-                    cStyles.Add(StepStyle.FreeTextPass);
-                    cStyles.Add(StepStyle.FreeTextAutoComplete);
+                    cStyles.Add(StepStyle.TextBox);
+                    cStyles.Add(StepStyle.MultilineTextBox);
+                    cStyles.Add(StepStyle.AlphaKeypad);
+                    cStyles.Add(StepStyle.ComboBox);
 
-                    cStyles.Add(StepStyle.ListSelect);
-                    cStyles.Add(StepStyle.NumberKeypad);
+                    cStyles.Add(StepStyle.ComboList);
+                    cStyles.Add(StepStyle.NumericKeypad);
                     break;
                 case ResultType.Toggle:
                 case ResultType.Integer:
-                case ResultType.Decimal:
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.Double:
+                    cStyles.Add(StepStyle.LabelOnly);
 
-                    cStyles.Add(StepStyle.FreeText);
+                    cStyles.Add(StepStyle.TextBox);
                     if (StepType == ResultType.Toggle)
                     {
-                        cStyles.Add(StepStyle.ListSelectRadio);
+                        cStyles.Add(StepStyle.CheckBox);
                     }
-                    cStyles.Add(StepStyle.NumberKeypad);
-                    cStyles.Add(StepStyle.FreeTextPass);
-                    cStyles.Add(StepStyle.FreeTextAutoComplete);
+                    cStyles.Add(StepStyle.NumericKeypad);
+                    cStyles.Add(StepStyle.AlphaKeypad);
+                    cStyles.Add(StepStyle.ComboBox);
 
-                    cStyles.Add(StepStyle.ListSelect);
+                    cStyles.Add(StepStyle.ComboList);
                     break;
                 case ResultType.DateTime:
-                    cStyles.Add(StepStyle.Label);
+                    cStyles.Add(StepStyle.LabelOnly);
 
-                    cStyles.Add(StepStyle.FreeText);
-                    cStyles.Add(StepStyle.DateSelect);
-                    cStyles.Add(StepStyle.FreeTextPass);
-                    cStyles.Add(StepStyle.FreeTextAutoComplete);
+                    cStyles.Add(StepStyle.TextBox);
+                    cStyles.Add(StepStyle.Calendar);
+                    cStyles.Add(StepStyle.AlphaKeypad);
+                    cStyles.Add(StepStyle.ComboBox);
 
-                    cStyles.Add(StepStyle.ListSelect);
+                    cStyles.Add(StepStyle.ComboList);
                     break;
-                case ResultType.Camera:
-                    cStyles.Add(StepStyle.PictureCaputre);
-                    cStyles.Add(StepStyle.FileSelect);
-                    cStyles.Add(StepStyle.PictureStandard);
-                    cStyles.Add(StepStyle.PictureFit);
-                    cStyles.Add(StepStyle.PictureFitZoomed);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.Photo:
+                    cStyles.Add(StepStyle.Photograph);
+                    cStyles.Add(StepStyle.FileAttachment);
+                    cStyles.Add(StepStyle.ImageOnly);
+                    cStyles.Add(StepStyle.ImageOnlyStretch);
+                    cStyles.Add(StepStyle.ImageOnlyZoom);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
-                case ResultType.Audio:
-                    cStyles.Add(StepStyle.AudioRecord);
-                    cStyles.Add(StepStyle.FileSelect);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.Sound:
+                    cStyles.Add(StepStyle.Audio);
+                    cStyles.Add(StepStyle.FileAttachment);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
-                case ResultType.RFID:
+                case ResultType.RawData:
                     cStyles.Add(StepStyle.RFID);
-                    cStyles.Add(StepStyle.MSR);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                    cStyles.Add(StepStyle.MagneticStripReader);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
                 case ResultType.Barcode:
-                    cStyles.Add(StepStyle.Label);
+                    cStyles.Add(StepStyle.LabelOnly);
 
                     cStyles.Add(StepStyle.Barcode);
-                    cStyles.Add(StepStyle.BarcodeGalleryOnly);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
+                    cStyles.Add(StepStyle.BarcodeImage);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
                     break;
                 case ResultType.File:
-                    cStyles.Add(StepStyle.FileSelect);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                    cStyles.Add(StepStyle.FileAttachment);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
-                case ResultType.Sketch:
-                    cStyles.Add(StepStyle.SketchPad);
-                    cStyles.Add(StepStyle.FileSelect);
-                    cStyles.Add(StepStyle.PictureStandard);
-                    cStyles.Add(StepStyle.PictureFit);
-                    cStyles.Add(StepStyle.PictureFitZoomed);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.Drawing:
+                    cStyles.Add(StepStyle.Drawing);
+                    cStyles.Add(StepStyle.FileAttachment);
+                    cStyles.Add(StepStyle.ImageOnly);
+                    cStyles.Add(StepStyle.ImageOnlyStretch);
+                    cStyles.Add(StepStyle.ImageOnlyZoom);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
-                case ResultType.Signature:
-                    cStyles.Add(StepStyle.SignatureCaputre);
-                    cStyles.Add(StepStyle.FileSelect);
-                    cStyles.Add(StepStyle.PictureStandard);
-                    cStyles.Add(StepStyle.PictureFit);
-                    cStyles.Add(StepStyle.PictureFitZoomed);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.DigitalSignature:
+                    cStyles.Add(StepStyle.DigitalSignature);
+                    cStyles.Add(StepStyle.FileAttachment);
+                    cStyles.Add(StepStyle.ImageOnly);
+                    cStyles.Add(StepStyle.ImageOnlyStretch);
+                    cStyles.Add(StepStyle.ImageOnlyZoom);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
-                case ResultType.Fingerprint:
-                    cStyles.Add(StepStyle.FingerPrint);
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
-                    cStyles.Add(StepStyle.Label);
+                case ResultType.FingerprintData:
+                    cStyles.Add(StepStyle.FingerprintScan);
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
+                    cStyles.Add(StepStyle.LabelOnly);
                     break;
-                case ResultType.NoReturn:
-                    cStyles.Add(StepStyle.ButtonTextOnly);
-                    cStyles.Add(StepStyle.ButtonImageCustom);
+                case ResultType.Function:
+                    cStyles.Add(StepStyle.FunctionButton);
+                    cStyles.Add(StepStyle.ImageFunctionButton);
                     break;
             }
 
@@ -435,8 +435,8 @@ namespace TelleRa.DotNet.ScreenDesign
                 foreach (ResultType type in types.Keys) stepTypes.Add(type);
 
                 // The result keeps the first type's order and drops any style a later type lacks:
-                // for Camera then Audio this leaves FileSelect, ButtonTextOnly, ButtonImageCustom
-                // and Label.
+                // for Photo then Sound this leaves FileAttachment, FunctionButton, ImageFunctionButton
+                // and LabelOnly.
                 List<StepStyle> baseStyles = GetAllowedStyles(stepTypes[0]);
                 for (int i = 1; i < stepTypes.Count; i++)
                 {

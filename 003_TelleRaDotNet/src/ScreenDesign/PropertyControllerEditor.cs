@@ -40,7 +40,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 // Only steps that are not deleted and whose input is a ReadOnlyTable can act as
                 // property controllers, the same filter as in PropertyControllerTypeConverter.
                 foreach (LibraryStep stp in task.LibrarySteps)
-                    if (stp.InputType == ResultType.ReadOnlyTable && !stp.IsDeleted)
+                    if (stp.InputType == ResultType.MultiValueGrid && !stp.IsDeleted)
                         targets.Add(stp);
 
                 if (value == null)

@@ -35,7 +35,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 // Uses the same step filter as PropertyControllerEditor, so the list and the
                 // drop-down offer the same steps.
                 foreach (LibraryStep stp in task.LibrarySteps)
-                    if (stp.InputType == ResultType.ReadOnlyTable && !stp.IsDeleted)
+                    if (stp.InputType == ResultType.MultiValueGrid && !stp.IsDeleted)
                         values.Add(stp.StepName);
             }
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using TelleRa.ScreenDesign;
+using LabelAlignments = TelleRa.ScreenDesign.LabelAlignments;
 using System.Drawing;
 using System.Windows.Forms;
 using TelleRa.DotNet.UserInterface;
@@ -153,10 +154,10 @@ namespace TelleRa.DotNet.ScreenDesign
                     case ShapeStyle.Cylinder:
                         showProps = ";Anchor;Location;Size;ForeColor;PropertyController;BackColor;BackColorBlend;Visible;Style;LineSize;ControlName;Text;Font;Alignment;";
                         break;
-                    case ShapeStyle.ImageButton:
+                    case ShapeStyle.Image:
                         showProps = ";Anchor;Location;Size;ForeColor;PropertyController;BackColor;BackColorBlend;Visible;Style;LineSize;Image;ControlName;Alignment;";
                         break;
-                    case ShapeStyle.Line:
+                    case ShapeStyle.HorizontalLine:
                     case ShapeStyle.VerticalLine:
                         showProps = ";Anchor;Location;Size;ForeColor;PropertyController;Visible;Style;LineSize;ControlName;";
                         break;
@@ -194,7 +195,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 // that is not an IMFDesignerHost.
                 IMFDesignerHost mfHost = (IMFDesignerHost)host;
                 MFScreenLayout layout = mfHost.CurrentLayout;
-                isPrintDevice = layout != null && layout.TargetDevice == ScreenLayoutType.PrintPage;
+                isPrintDevice = layout != null && layout.TargetDevice == ScreenLayoutType.Print;
             }
 
             if (isPrintDevice)

@@ -70,7 +70,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 case StepStyle.LabelOnly:
                 case StepStyle.FieldEditable:
                 case StepStyle.FieldLabel:
-                case StepStyle.InputNumeric:
+                case StepStyle.NumericKeypad:
                 case StepStyle.InputEntryCombo:
                 case StepStyle.FieldLabelLeftStacked:    
                 case StepStyle.FieldLabelRightStacked:    
@@ -87,31 +87,31 @@ namespace TelleRa.DotNet.ScreenDesign
                     allowedProperties = ";HintText;Anchor;LabelCaption;LabelPosition;LabelWidth;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "TabIndex;TabStop;LabelAlignment;Password;ShowFocus;EditAlignment;EditForeColor;EditBackColor;EditBorderColor;";
                     break;
-                case StepStyle.Function:
+                case StepStyle.FunctionButton:
                     allowedProperties = ";Anchor;LabelCaption;LabelPosition;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "Image;TabIndex;TabStop;LabelAlignment;ImageDown;ReadOnly;ShowFocus;";
                     break; 
-                case StepStyle.EntryCombo:
+                case StepStyle.ComboBox:
                     allowedProperties = ";HintText;Anchor;LabelCaption;LabelPosition;LabelWidth;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "TabIndex;TabStop;LabelAlignment;ReadOnly;ShowFocus;EditAlignment;EditForeColor;EditBackColor;EditBorderColor;";
                     break;
-                case StepStyle.Barcode2D:
+                case StepStyle.BarcodeImage:
                     allowedProperties = ";Anchor;BarcodeOptions;Style;Location;Size;Visible;";
                     break;
-                case StepStyle.Image:
-                case StepStyle.ImageSquared:
-                case StepStyle.LocalImage:
+                case StepStyle.ImageOnly:
+                case StepStyle.ImageOnlyStretch:
+                case StepStyle.ImageOnlyZoom:
                     allowedProperties = ";Anchor;Style;Location;Size;BackColor;BackColorBlend;Visible;";
                     break;
                 case StepStyle.ListBox:
                 case StepStyle.ListSearchBox:
                 case StepStyle.MultiDisplay:
-                case StepStyle.InputList:
+                case StepStyle.ComboList:
                 case StepStyle.InputMultiSelect:
                     allowedProperties = ";HintText;Anchor;LabelCaption;LabelPosition;LabelWidth;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "TabIndex;TabStop;ReadOnly;LabelAlignment;ShowFocus;EditAlignment;EditForeColor;EditBackColor;EditBorderColor;";
                     break;
-                case StepStyle.InputMemo:
+                case StepStyle.MultilineTextBox:
                     allowedProperties = ";HintText;Anchor;LabelCaption;LabelPosition;LabelWidth;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "Image;TabIndex;TabStop;ReadOnly;LabelAlignment;ShowFocus;EditAlignment;EditForeColor;EditBackColor;EditBorderColor;";
                     break;
@@ -127,7 +127,7 @@ namespace TelleRa.DotNet.ScreenDesign
                     allowedProperties = ";Anchor;LabelCaption;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "LabelAlignment;ShowFocus;TabIndex;TabStop;AllowHTML;";
                     break;
-                case StepStyle.InputScan:
+                case StepStyle.Barcode:
                     allowedProperties = ";HintText;Anchor;LabelCaption;LabelPosition;LabelWidth;Style;Location;Size;Font;ForeColor;BackColor;BackColorBlend;Visible;Enabled;"
                            + "TabIndex;TabStop;ReadOnly;LabelAlignment;Password;ShowFocus;EditAlignment;EditForeColor;EditBackColor;EditBorderColor;";
                     break;
@@ -220,10 +220,10 @@ namespace TelleRa.DotNet.ScreenDesign
             {
                 // Direct cast: a host that is not an IMFDesignerHost throws InvalidCastException.
                 IMFDesignerHost imfDesigner = (IMFDesignerHost)designer;
-                PrinterStyle = imfDesigner.CurrentLayout.TargetDevice == ScreenLayoutType.PrinterLayout;
+                PrinterStyle = imfDesigner.CurrentLayout.TargetDevice == ScreenLayoutType.Print;
                 // Printer takes precedence; browser only applies when the target is not the
                 // printer layout.
-                isWebDevice = PrinterStyle == false && imfDesigner.CurrentLayout.TargetDevice == ScreenLayoutType.BrowserLayout;
+                isWebDevice = PrinterStyle == false && imfDesigner.CurrentLayout.TargetDevice == ScreenLayoutType.Web;
             }
 
 
@@ -239,7 +239,7 @@ namespace TelleRa.DotNet.ScreenDesign
             // With the label above or below, its width follows the step, so LabelWidth is hidden.
             // This builds a new collection each call and leaves the cached one untouched.
             if (
-                this.LabelPosition == TelleRa.ScreenDesign.LabelPosition.Above
+                this.LabelPosition == TelleRa.ScreenDesign.LabelPosition.Top
                 || this.LabelPosition == TelleRa.ScreenDesign.LabelPosition.Below
                 )
             {
@@ -549,7 +549,7 @@ namespace TelleRa.DotNet.ScreenDesign
 
                 // LabelAsis does not take a label below, so Below becomes Above.
                 if (value == LabelPosition.Below && this.Style == StepStyle.LabelAsis)
-                    value = LabelPosition.Above;
+                    value = LabelPosition.Top;
 
                 // True only when moving between side (Left/Right) and stacked (Above/Below)
                 // placement, the only change that shows or hides LabelWidth and so needs a
@@ -577,7 +577,7 @@ namespace TelleRa.DotNet.ScreenDesign
             base.OnPaint (e);
 			// Image styles get a dashed outline and the control name so an empty image area stays
 			// visible on the design surface.
-			if (this.Style == StepStyle.Image || this.Style == StepStyle.ImageSquared || this.Style == StepStyle.LocalImage)
+			if (this.Style == StepStyle.ImageOnly || this.Style == StepStyle.ImageOnlyStretch || this.Style == StepStyle.ImageOnlyZoom)
 			{
                 using (Pen drawPen = new Pen(System.Drawing.Color.SteelBlue, 1f))
                 {

@@ -337,7 +337,7 @@ namespace TelleRa.DotNet.ScreenDesign {
     private void ApplyPropertiesToControl(LibraryTask Task, object Control) {
       Type type = Control.GetType();
       Dictionary<string, object> gridStyleProperties = null;
-      bool isMFControlGrid = Control is ClientGridProxy || (Control is MFControl && ((MFControl)Control).ControlType == ControlType.Table);
+      bool isMFControlGrid = Control is ClientGridProxy || (Control is MFControl && ((MFControl)Control).ControlType == ControlType.Grid);
       lock (this.styleSettings) {
         BindingFlags bindingFlags = BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.SetProperty;
         foreach (string name in this.styleSettings.Keys) {
@@ -547,7 +547,7 @@ namespace TelleRa.DotNet.ScreenDesign {
           result.Add("BackgroundImage", new NoImage());
           result.Add("Sizable", true);
         }
-        else if (SetType.ControlType == ControlType.Table) {
+        else if (SetType.ControlType == ControlType.Grid) {
           // grid
           result.Add("Font", new Font("Arial", 9));
           result.Add("Size", new Size(120, 90));
@@ -596,7 +596,7 @@ namespace TelleRa.DotNet.ScreenDesign {
             result.Add("Text", "New Label");
             result.Add("Alignment", LabelAlignment.Left);
           }
-          else if (SetType.ShapeType == ShapeStyle.ImageLabel) {
+          else if (SetType.ShapeType == ShapeStyle.Image) {
             result.Add("Size", new Size(200, 21));
             result.Add("BackColor", Color.Transparent);
             result.Add("BackColorBlend", Color.Empty);
@@ -620,9 +620,9 @@ namespace TelleRa.DotNet.ScreenDesign {
           StepStyle stepStyle = SetType.StepStyle;
           result.Add("Font", new Font("Arial", 9));
           result.Add("Size",
-            (stepStyle == StepStyle.Button || stepStyle == StepStyle.SuperButton) ? new Size(100, 28) : new Size(0, 21));
-          result.Add("BackColor", stepStyle == StepStyle.Button ? Color.WhiteSmoke : Color.Transparent);
-          result.Add("BackColorBlend", stepStyle == StepStyle.Button ? Color.Silver : Color.Empty);
+            (stepStyle == StepStyle.FunctionButton || stepStyle == StepStyle.ImageFunctionButton) ? new Size(100, 28) : new Size(0, 21));
+          result.Add("BackColor", stepStyle == StepStyle.FunctionButton ? Color.WhiteSmoke : Color.Transparent);
+          result.Add("BackColorBlend", stepStyle == StepStyle.FunctionButton ? Color.Silver : Color.Empty);
           result.Add("ForeColor", SystemColors.ControlText);
           result.Add("ReadOnly", false);
           result.Add("ShowFocus", true);
@@ -648,7 +648,7 @@ namespace TelleRa.DotNet.ScreenDesign {
           }
           if (allowedProperties.ContainsKey("LabelCaption")) {
             result.Add("LabelCaption", 
-              (stepStyle == StepStyle.Button || stepStyle == StepStyle.SuperButton) ? "Function Button" : "Step");
+              (stepStyle == StepStyle.FunctionButton || stepStyle == StepStyle.ImageFunctionButton) ? "Function Button" : "Step");
           }
           if (allowedProperties.ContainsKey("LabelPosition")) {
             result.Add("LabelPosition", stepStyle == StepStyle.CheckBox ? LabelPosition.Right : LabelPosition.Left);
@@ -666,7 +666,7 @@ namespace TelleRa.DotNet.ScreenDesign {
             result.Add("ImageDown", new NoImage());
           }
           if (allowedProperties.ContainsKey("CornerWidth")) {
-            result.Add("CornerWidth", (stepStyle == StepStyle.Button || stepStyle == StepStyle.SuperButton) ? 0.0625 : 0.0);
+            result.Add("CornerWidth", (stepStyle == StepStyle.FunctionButton || stepStyle == StepStyle.ImageFunctionButton) ? 0.0625 : 0.0);
           }
           if (allowedProperties.ContainsKey("LineSize")) {
             result.Add("LineSize", 0.75);

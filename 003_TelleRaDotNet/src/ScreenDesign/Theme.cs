@@ -51,11 +51,11 @@ namespace TelleRa.DotNet.ScreenDesign
             BTN.AddOrUpdateProperty("CornerWidth", 0.0625);
             BTN.AddOrUpdateProperty("LineSize", 0.75);
             BTN.AddOrUpdateProperty("Size", new Size(100, 28));
-            this.GetOrCreateSet(new SetType(ControlType.Button, StepStyle.SinglePush, ShapeStyle.Rectangle)).AddStyle(BTN);
+            this.GetOrCreateSet(new SetType(ControlType.Step, StepStyle.FunctionButton, ShapeStyle.Rectangle)).AddStyle(BTN);
 
             StyleInfo CB = new StyleInfo("Default Checkbox Style");
-            CB.AddOrUpdateProperty("LabelPosition", LabelPosition.BelowCenter);
-            this.GetOrCreateSet(new SetType(ControlType.Button, StepStyle.Checkbox, ShapeStyle.Rectangle)).AddStyle(CB);
+            CB.AddOrUpdateProperty("LabelPosition", LabelPosition.Below);
+            this.GetOrCreateSet(new SetType(ControlType.Step, StepStyle.CheckBox, ShapeStyle.Rectangle)).AddStyle(CB);
         }
         public string Name
         {

@@ -598,7 +598,7 @@ namespace TelleRa.DotNet.ScreenDesign
 
                 if (designerHost.Task.LibrarySteps.HasStepName(StepName)
                     && designerHost.Task.LibrarySteps[StepName].InputMechanism ==
-                    TelleRa.AppRuntime.ResultInputMechanism.Signature)
+                    TelleRa.AppRuntime.ResultInputMechanism.DigitalSignatureCapture)
                 {
                     return new StepDisplayInfo(TelleRa.DotNet.Authoring.AuthoringUtility.CreateSampleData(designerHost.Task, StepName).ToString());
                 }

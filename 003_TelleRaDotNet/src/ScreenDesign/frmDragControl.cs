@@ -347,13 +347,13 @@ namespace TelleRa.DotNet.ScreenDesign
         {
             switch (InputMechanism)
             {
-                case TelleRa.AppRuntime.ResultInputMechanism.AlphaNumericKeyboard:
+                case TelleRa.AppRuntime.ResultInputMechanism.AlphaKeypad:
                     return TelleRa.DotNet.Utility.ImageStepKeyboard;
-                case TelleRa.AppRuntime.ResultInputMechanism.Audio:
+                case TelleRa.AppRuntime.ResultInputMechanism.AudioRecorder:
                     return TelleRa.DotNet.Utility.ImageStepAudio;
-                case TelleRa.AppRuntime.ResultInputMechanism.Barcode:
+                case TelleRa.AppRuntime.ResultInputMechanism.BarcodeReader:
                     return TelleRa.DotNet.Utility.ImageStepBarcodeScanner;
-                case TelleRa.AppRuntime.ResultInputMechanism.CalendarDatePicker:
+                case TelleRa.AppRuntime.ResultInputMechanism.Calendar:
                     return TelleRa.DotNet.Utility.ImageStepCalendar;
                 case TelleRa.AppRuntime.ResultInputMechanism.Camera:
                     return TelleRa.DotNet.Utility.ImageStepCamera;
@@ -363,27 +363,27 @@ namespace TelleRa.DotNet.ScreenDesign
                     return TelleRa.DotNet.Utility.GetImageResource("TOOL-NEWCOMBOBOX.PNG");
                 case TelleRa.AppRuntime.ResultInputMechanism.ComboList:
                     return TelleRa.DotNet.Utility.GetImageResource("TOOL-NEWCOMBOLIST.PNG");
-                case TelleRa.AppRuntime.ResultInputMechanism.Signature:
+                case TelleRa.AppRuntime.ResultInputMechanism.DigitalSignatureCapture:
                     return TelleRa.DotNet.Utility.ImageStepSignature;
                 case TelleRa.AppRuntime.ResultInputMechanism.FileAttachment:
                     return TelleRa.DotNet.Utility.ImageStepFileAttachment;
                 case TelleRa.AppRuntime.ResultInputMechanism.FingerprintScanner:
                     return TelleRa.DotNet.Utility.ImageStepFingerprintScanner;
-                case TelleRa.AppRuntime.ResultInputMechanism.FunctionStep:
+                case TelleRa.AppRuntime.ResultInputMechanism.FunctionButton:
                     return TelleRa.DotNet.Utility.ImageFunctionStepTool;
                 case TelleRa.AppRuntime.ResultInputMechanism.Grid:
                     return TelleRa.DotNet.Utility.GetImageResource("TOOL-NEWGRID.PNG");
-                case TelleRa.AppRuntime.ResultInputMechanism.MagnetStripScanner:
+                case TelleRa.AppRuntime.ResultInputMechanism.MagneticStripReader:
                     return TelleRa.DotNet.Utility.ImageStepMagStripScanner;
-                case TelleRa.AppRuntime.ResultInputMechanism.MultiLineTextBox:
+                case TelleRa.AppRuntime.ResultInputMechanism.MultilineTextBox:
                     return TelleRa.DotNet.Utility.GetImageResource("TOOL-NEWMULTILINETEXTBOX.PNG");
-                case TelleRa.AppRuntime.ResultInputMechanism.Numeric:
+                case TelleRa.AppRuntime.ResultInputMechanism.NumericKeypad:
                     return TelleRa.DotNet.Utility.ImageStepNumericKeypad;
                 case TelleRa.AppRuntime.ResultInputMechanism.RFIDScanner:
                     return TelleRa.DotNet.Utility.ImageStepRFID;
-                case TelleRa.AppRuntime.ResultInputMechanism.Sketchpad:
+                case TelleRa.AppRuntime.ResultInputMechanism.SketchPad:
                     return TelleRa.DotNet.Utility.ImageStepSketchpad;
-                case TelleRa.AppRuntime.ResultInputMechanism.PlainTextBox:
+                case TelleRa.AppRuntime.ResultInputMechanism.TextBox:
                     return TelleRa.DotNet.Utility.GetImageResource("TOOL-NEWTEXTBOX.PNG");
             }
             return null;

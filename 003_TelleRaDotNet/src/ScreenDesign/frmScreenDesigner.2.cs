@@ -8,16 +8,12 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Linq;
 
-using gartatiaLibrary;
 using TelleRa.DotNet;
 using TelleRa.DotNet.Authoring;
-using TelleRa.DotNet.Base;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Data;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Resources;
 using TelleRa.DotNet.UserInterface;
-using mw = TelleRa.Windows;
 using TelleRa.Help;
 
 namespace TelleRa.DotNet.ScreenDesign

@@ -16,7 +16,6 @@ using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.AppRuntime;
 using TelleRa.ScreenDesign;
-using TelleRa.Design;
 
 namespace TelleRa.DotNet.ScreenDesign
 {
@@ -71,7 +70,7 @@ namespace TelleRa.DotNet.ScreenDesign
                             // For this target device, transparent pixels are replaced with white.
                             // The original bitmap is disposed once the converted copy has replaced
                             // it.
-                            if (layout.TargetDevice == ScreenLayoutType.ActSmart)
+                            if (layout.TargetDevice == ScreenLayoutType.Device)
                             {
                                 Bitmap converted = UI.ChangeBitmapBackground(image, Color.Transparent, Color.White);
                                 image.Dispose();
@@ -211,7 +210,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 // If editing changed the step between grid and non-grid, the control type no
                 // longer fits. A replacement of the right type is built at the same place and
                 // size, and the original is removed.
-                if ((createdControl is ClientGridProxy && step.InputType != ResultType.ClientGrid) || (createdControl is ClientStep && step.InputType == ResultType.ClientGrid))
+                if ((createdControl is ClientGridProxy && step.InputType != ResultType.MultiValueGrid) || (createdControl is ClientStep && step.InputType == ResultType.MultiValueGrid))
                 {
                     Point pt = createdControl.Location;
                     AddStepControl(step, ref pt, createdControl.Size);
@@ -248,7 +247,7 @@ namespace TelleRa.DotNet.ScreenDesign
         private Control AddStepControl(LibraryStep Step, ref Point Location, Size Size)
         {
             Control createdControl;
-            if (Step.InputType == ResultType.ClientGrid)
+            if (Step.InputType == ResultType.MultiValueGrid)
             {
                 createdControl = new ClientGridProxy();
                 // Grid steps get a minimum height of 80. Size is a local copy of the struct, so
@@ -549,7 +548,7 @@ namespace TelleRa.DotNet.ScreenDesign
                         sinput = sinput.Substring(0, sinput.IndexOf('(') - 1);
 
                     System.Drawing.Design.ToolboxItem tbi;
-                    if (step.InputType == ResultType.ClientGrid)
+                    if (step.InputType == ResultType.MultiValueGrid)
                     {
                         tbi = new ToolboxItem(typeof(ClientGridProxy));
                     }
@@ -678,12 +677,12 @@ namespace TelleRa.DotNet.ScreenDesign
                 t.LabelCaption = "Label";
 
                 t.Text = "Label";
-                t.ShapeStyle = ShapeStyle.TransparentRectangle;
+                t.ShapeStyle = ShapeStyle.Label;
                 t.ToolImage = Utility.GetImageResource("TOOL-LABELSHAPE.PNG");
                 toolsTemplates.Add(t);
 
                 // Group Box
-                t = new ControlTemplate(ControlType.Group, new Size(150, 100), "Group Box");
+                t = new ControlTemplate(ControlType.GroupBox, new Size(150, 100), "Group Box");
                 t.LabelCaption = "Group Box";
 
                 t.Text = "Group Box";
@@ -692,7 +691,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 toolsTemplates.Add(t);
 
                 // Group Area
-                t = new ControlTemplate(ControlType.Group, new Size(150, 100), "Group Area");
+                t = new ControlTemplate(ControlType.GroupBox, new Size(150, 100), "Group Area");
                 t.BackColor = Color.White;
                 t.ToolImage = Utility.GetImageResource("TOOL-GROUPAREASHAPE.PNG");
                 toolsTemplates.Add(t);
@@ -759,53 +758,53 @@ namespace TelleRa.DotNet.ScreenDesign
                 newStepTemplates = new List<ControlTemplate>();
 
                 // Text Step
-                ControlTemplate t = new ControlTemplate(ResultType.Character, ResultInputMechanism.TextBox, new Size(100, 21), "Text Step");
+                ControlTemplate t = new ControlTemplate(ResultType.String, ResultInputMechanism.TextBox, new Size(100, 21), "Text Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Number Step
-                t = new ControlTemplate(ResultType.Numeric, ResultInputMechanism.NumberBox, new Size(100, 21), "Number Step");
+                t = new ControlTemplate(ResultType.Integer, ResultInputMechanism.TextBox, new Size(100, 21), "Number Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Date/Time Step
-                t = new ControlTemplate(ResultType.DateAndTime, ResultInputMechanism.DateUpDown, new Size(100, 21), "Date/Time Step");
+                t = new ControlTemplate(ResultType.DateTime, ResultInputMechanism.Calendar, new Size(100, 21), "Date/Time Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Checkbox Step
-                t = new ControlTemplate(ResultType.Numeric, ResultInputMechanism.CheckBox, new Size(100, 21), "Checkbox Step");
+                t = new ControlTemplate(ResultType.Integer, ResultInputMechanism.CheckBox, new Size(100, 21), "Checkbox Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
-                t.LabelPosition = LabelPosition.AfterText;
+                t.LabelPosition = LabelPosition.Right;
                 newStepTemplates.Add(t);
 
                 // Grid Step
-                t = new ControlTemplate(ResultType.ClientGrid, ResultInputMechanism.Grid, new Size(100, 100), "Grid Step");
+                t = new ControlTemplate(ResultType.MultiValueGrid, ResultInputMechanism.Grid, new Size(100, 100), "Grid Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // File Attachment Step
-                t = new ControlTemplate(ResultType.ClientSideStep, ResultInputMechanism.ClientSideFileUpload, new Size(100, 21), "File Attachment Step");
+                t = new ControlTemplate(ResultType.File, ResultInputMechanism.FileAttachment, new Size(100, 21), "File Attachment Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Photo Step
-                t = new ControlTemplate(ResultType.ClientSidePhoto, ResultInputMechanism.ClientSidePhoto, new Size(100, 21), "Photo Capture Step");
+                t = new ControlTemplate(ResultType.Photo, ResultInputMechanism.Camera, new Size(100, 21), "Photo Capture Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Barcode Step
-                t = new ControlTemplate(ResultType.ClientSideBarcode, ResultInputMechanism.ClientSideBarcode, new Size(100, 21), "Barcode Capture Step");
+                t = new ControlTemplate(ResultType.Barcode, ResultInputMechanism.BarcodeReader, new Size(100, 21), "Barcode Capture Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Digital Signature Step
-                t = new ControlTemplate(ResultType.ClientSideSignature, ResultInputMechanism.ClientSideSignature, new Size(100, 21), "Digital Signature Step");
+                t = new ControlTemplate(ResultType.DigitalSignature, ResultInputMechanism.DigitalSignatureCapture, new Size(100, 21), "Digital Signature Step");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 
                 // Function Button Step
-                t = new ControlTemplate(ResultType.EmbeddedJump, ResultInputMechanism.FunctionButton, new Size(75, 21), "Function Button");
+                t = new ControlTemplate(ResultType.Function, ResultInputMechanism.FunctionButton, new Size(75, 21), "Function Button");
                 t.ToolImage = frmDragControl.GetStepTypeImage(t.InputType, t.InputMechanism);
                 newStepTemplates.Add(t);
 

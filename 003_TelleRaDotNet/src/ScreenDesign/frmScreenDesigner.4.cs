@@ -21,9 +21,8 @@ using TelleRa.DotNet.Authoring;
 using TelleRa.ScreenDesign;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Database.Common;
 using TelleRa.DotNet.UserInterface;
-using TelleRa.DotNet.Utility;
+using static TelleRa.DotNet.Utility;
 
 namespace TelleRa.DotNet.ScreenDesign
 {
@@ -102,7 +101,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 List<String> existingControlNames = toView.AllControlNames;
                 // Only one step button or named reference with a given name may exist on a page,
                 // so a duplicate is left out.
-                if (child.ControlType == TelleRa.ScreenDesign.ControlType.StepButton || child.ControlType == TelleRa.ScreenDesign.ControlType.NamedReference) {
+                if (child.ControlType == TelleRa.ScreenDesign.ControlType.Step || child.ControlType == TelleRa.ScreenDesign.ControlType.Grid) {
                     if (existingControlNames.Contains(child.Name)) {
                         duplicatesSkipped = true;
                         continue; //skip this one.
@@ -113,7 +112,7 @@ namespace TelleRa.DotNet.ScreenDesign
                     // would skip the item after each removal.
                     for (int i = (int)child.ChildControls.Count - 1; i >= 0; i--) {
                         MFControl grandChild = child.ChildControls.GetControlByIndex((uint)i);
-                        if (grandChild.ControlType == TelleRa.ScreenDesign.ControlType.StepButton || grandChild.ControlType == TelleRa.ScreenDesign.ControlType.NamedReference) {
+                        if (grandChild.ControlType == TelleRa.ScreenDesign.ControlType.Step || grandChild.ControlType == TelleRa.ScreenDesign.ControlType.Grid) {
                             if (existingControlNames.Contains(grandChild.Name)) {
                                 duplicatesSkipped = true;
                                 child.ChildControls.RemoveAt((uint)i);
@@ -203,7 +202,7 @@ namespace TelleRa.DotNet.ScreenDesign
             LibraryStepCollection libSteps = task.Task.LibrarySteps;
             for (uint i = 0; i < controlsCount; i++) {
                 MFControl c = Controls.GetControlByIndex(i);
-                if (c.ControlType == TelleRa.ScreenDesign.ControlType.StepButton || c.ControlType == TelleRa.ScreenDesign.ControlType.NamedReference) {
+                if (c.ControlType == TelleRa.ScreenDesign.ControlType.Step || c.ControlType == TelleRa.ScreenDesign.ControlType.Grid) {
                     // The stored name is replaced with the library's own spelling of the step
                     // name.
                     if (libSteps.HasStepName(c.Name)) {
@@ -213,7 +212,7 @@ namespace TelleRa.DotNet.ScreenDesign
                         // shape named "InvalidStep_" plus the old name, so the author can find it
                         // and remove it.
                         c = new MFControl(new ShapeProxy() {
-                            Style = ShapeStyle.SelectionRectangle,
+                            Style = ShapeStyle.Rectangle,
                             ForeColor = Color.Maroon,
                             Bounds = new Rectangle(c.Left, c.Top, c.Width, c.Height),
                             BackColor = Color.Pink,
@@ -233,16 +232,16 @@ namespace TelleRa.DotNet.ScreenDesign
             TelleRa.ScreenDesign.ControlType t = (Control == null) ? Template.ControlType : Control.ControlType;
             Control c;
             switch (t) {
-                case TelleRa.ScreenDesign.ControlType.StepButton:
+                case TelleRa.ScreenDesign.ControlType.Step:
                     c = new TelleRa.DotNet.ScreenDesign.StepControlProxy();
                     break;
-                case TelleRa.ScreenDesign.ControlType.LibraryShape:
+                case TelleRa.ScreenDesign.ControlType.Shape:
                     c = new TelleRa.DotNet.ScreenDesign.ShapeProxy();
                     break;
                 case TelleRa.ScreenDesign.ControlType.GroupBox:
                     c = new TelleRa.DotNet.ScreenDesign.GroupBoxProxy();
                     break;
-                case TelleRa.ScreenDesign.ControlType.NamedReference:
+                case TelleRa.ScreenDesign.ControlType.Grid:
                     c = new TelleRa.DotNet.ScreenDesign.ClientGridProxy();
                     break;
                 default:

@@ -7,8 +7,6 @@ using System.Web;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.UserInterface;
-using TelleRa.DotNet.UserInterface.Themes;
-using TelleRa.DotNet.XMethodLibrary;
 using System.ComponentModel.Design;
 using TelleRa.DotNet.ScreenDesign;
 

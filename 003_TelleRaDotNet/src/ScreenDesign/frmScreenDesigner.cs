@@ -8,13 +8,10 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
-using TelleRa.DotNet.Authoring.Serialization;
 using TelleRa.DotNet;
 using TelleRa.DotNet.Authoring;
-using TelleRa.DotNet.Translation;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.Workflow;
-using TelleRa.DotNet.LookupEngine;
 using TelleRa.DotNet.Controls;
 
 namespace TelleRa.DotNet.ScreenDesign
@@ -627,7 +624,7 @@ namespace TelleRa.DotNet.ScreenDesign
                             thisDesc = "During step validation";
                         }
                         else if (aDoInOrder[n] == WorkflowEventType.AfterCompletion &&
-                            Step.InputType == ResultType.Button)
+                            Step.InputType == ResultType.Function)
                         {
                             thisDesc = "When the button is pressed";
                         }

@@ -76,13 +76,13 @@ namespace TelleRa.DotNet.ScreenDesign {
          // return combined keys from: totally identical, press effect, disabled, focus, screen label
          // the overwhelming size of the totally identical group means the others are treated as subgroups to it
          // the dialog box itself indicates what is actually supported based on the set type
-         Dictionary<string, object> dict = StyleInfo.GetSupportedProperties(new SetType(ControlType.Button, StepStyle.TotallyIdentical, ShapeStyle.Rectangle));
+         Dictionary<string, object> dict = StyleInfo.GetSupportedProperties(new SetType(ControlType.Step, StepStyle.TotallyIdentical, ShapeStyle.Rectangle));
          List<SetType> subSets = new List<SetType>();
          subSets.AddRange(new SetType[] {
-                          new SetType(ControlType.Button, StepStyle.PressEffect, ShapeStyle.Rectangle),
-                          new SetType(ControlType.Button, StepStyle.Disabled, ShapeStyle.Rectangle),
-                          new SetType(ControlType.Button, StepStyle.Focus, ShapeStyle.Rectangle),
-                          new SetType(ControlType.ScreenLabel, StepStyle.TotallyIdentical, ShapeStyle.Rectangle),
+                          new SetType(ControlType.Step, StepStyle.PressEffect, ShapeStyle.Rectangle),
+                          new SetType(ControlType.Step, StepStyle.Disabled, ShapeStyle.Rectangle),
+                          new SetType(ControlType.Step, StepStyle.Focus, ShapeStyle.Rectangle),
+                          new SetType(ControlType.Shape, StepStyle.TotallyIdentical, ShapeStyle.Rectangle),
                           });
          Dictionary<string, object> subSetDict;
          foreach(SetType subSet in subSets) {
@@ -332,7 +332,7 @@ namespace TelleRa.DotNet.ScreenDesign {
                   List<ListEntry<LabelPosition>> labelPositionList = new List<ListEntry<LabelPosition>>();
                   labelPositionList.Add(new ListEntry<LabelPosition>(LabelPosition.Left.ToString(), LabelPosition.Left));
                   labelPositionList.Add(new ListEntry<LabelPosition>(LabelPosition.Right.ToString(), LabelPosition.Right));
-                  labelPositionList.Add(new ListEntry<LabelPosition>(LabelPosition.Above.ToString(), LabelPosition.Above));
+                  labelPositionList.Add(new ListEntry<LabelPosition>(LabelPosition.Top.ToString(), LabelPosition.Top));
                   labelPositionList.Add(new ListEntry<LabelPosition>(LabelPosition.Below.ToString(), LabelPosition.Below));
                   labelPositionEditor = new GridComboColumnEditor<LabelPosition>(false, labelPositionList, true);
                   }
