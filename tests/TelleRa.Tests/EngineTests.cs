@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.AppRuntime;
@@ -26,11 +27,12 @@ namespace TelleRa.Tests
 		private Dictionary<string, ResultValue> values = new Dictionary<string, ResultValue>(StringComparer.OrdinalIgnoreCase);
 		private List<KeyValuePair<string, byte[]>> lines = new List<KeyValuePair<string, byte[]>>();
 		private MarkHost host = new MarkHost();
+		private DBConnection connection;
 
 		// The runtime builds the execute info of a running app; without it the test builds it the same way.
 		private void Run()
 		{
-			WorkflowExecuteInfo info = (WorkflowExecuteInfo)Activator.CreateInstance(typeof(WorkflowExecuteInfo), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { (DBConnection)null, values }, null);
+			WorkflowExecuteInfo info = (WorkflowExecuteInfo)Activator.CreateInstance(typeof(WorkflowExecuteInfo), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { connection, values }, null);
 			new WorkflowEngine(host, null).Execute(info, lines);
 		}
 
@@ -148,6 +150,55 @@ namespace TelleRa.Tests
 			Assert.Contains("line 2", failure.Message);
 			Assert.Equal(1.0, values["Total"].GetValueAsObject());
 			Assert.Equal(0, host.Runs);
+		}
+
+		[Fact]
+		public void EnterpriseDataCreatedThenUpdatedAndReadBack()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "TelleRaEngineTests-" + Guid.NewGuid().ToString("N") + ".db");
+			try
+			{
+				using (connection = new DBConnection(TelleRa.Database.DBType.SQLite, file, "", "", "", "admin", "secret"))
+				{
+					connection.ExecuteNonQuery("CREATE TABLE CUSTOMER (ID INTEGER PRIMARY KEY AUTOINCREMENT, NAME VARCHAR(50), CITY VARCHAR(50))", null, false);
+					values["Name"] = new ResultValue("Ada", ResultType.String);
+					values["City"] = new ResultValue("Paris", ResultType.String);
+					values["ID"] = new ResultValue(null, ResultType.Integer);
+					values["Found"] = new ResultValue(null, ResultType.String);
+					values["Count"] = new ResultValue(null, ResultType.Integer);
+
+					UpdateEDConfig update = UpdateEDConfig.GetConfig(null);
+					update.Criteria = new MFCriteria(connection, "CUSTOMER", "NAME", "==", "{S:Name}");
+					update.InsertIfNotFound = true;
+					update.ReturnNewID = true;
+					update.ReturnNewIDToStep = "ID";
+					update.SetColumnMappings(new List<string> { "NAME", "CITY" }, new List<string> { "{S:Name}", "{S:City}" });
+					AutoPopulateConfig populate = AutoPopulateConfig.GetConfig(null);
+					populate.Criteria = new MFCriteria(connection, "CUSTOMER", "NAME", "BEGINSWITH", "A");
+					populate.SetColumnMappings(new List<string> { "CITY" }, new List<string> { "Found" });
+					DBQueryConfig query = DBQueryConfig.GetConfig(null);
+					query.SQLStatement = "SELECT COUNT(*) FROM CUSTOMER WHERE CITY='{S:City}'";
+					query.ReturnType = ReturnType.SingleRecord;
+					query.StepNames = new List<string> { "Count" };
+					Add("*UPD", update);
+					Add("*ATP", populate);
+					Add("*DBQ", query);
+
+					Run();
+					Assert.Equal(1L, values["ID"].GetValueAsObject());
+					Assert.Equal("Paris", values["Found"].GetValueAsObject());
+					Assert.Equal(1L, values["Count"].GetValueAsObject());
+
+					values["City"] = new ResultValue("Rome", ResultType.String);
+					Run();
+					Assert.Equal("Rome", values["Found"].GetValueAsObject());
+					Assert.Equal(1L, connection.ExecuteSingleValue("SELECT COUNT(*) FROM CUSTOMER", null, false));
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
 		}
 	}
 }
