@@ -80,7 +80,7 @@ namespace TelleRa.DotNet.Workflow
             switch (Lines[Line].Key)
             {
                 case "*IF":
-                    while (Lines[Line].Key != "*ELS" && !IsEnd(Lines[Line].Key, ifEnd) && !IsTrue(Info, IfConfig.GetConfig(Lines[Line].Value)))
+                    while (Lines[Line].Key != "*ELS" && !IsOneOf(Lines[Line].Key, ifEnd) && !IsTrue(Info, IfConfig.GetConfig(Lines[Line].Value)))
                         Line = FindBranch(Lines, Line);
                     return GoTo(Line + 1);
                 case "*ELF":
@@ -125,9 +125,9 @@ namespace TelleRa.DotNet.Workflow
             return new WorkflowOperation(WorkflowOperationType.GotoLine, Line);
         }
 
-        static bool IsEnd(string FunctionID, string[] EndIDs)
+        static bool IsOneOf(string FunctionID, string[] IDs)
         {
-            return Array.IndexOf(EndIDs, FunctionID) >= 0;
+            return Array.IndexOf(IDs, FunctionID) >= 0;
         }
 
         /// <summary>
@@ -141,9 +141,9 @@ namespace TelleRa.DotNet.Workflow
                 string id = Lines[i].Key;
                 if (id == "*IF")
                     depth++;
-                else if (depth == 0 && (id == "*ELF" || id == "*ELS" || IsEnd(id, ifEnd)))
+                else if (depth == 0 && (id == "*ELF" || id == "*ELS" || IsOneOf(id, ifEnd)))
                     return i;
-                else if (IsEnd(id, ifEnd))
+                else if (IsOneOf(id, ifEnd))
                     depth--;
             }
             throw new WorkflowException("The If has no End If.", true);
@@ -157,9 +157,9 @@ namespace TelleRa.DotNet.Workflow
             int depth = 0;
             for (int i = Line + 1; i < Lines.Count; i++)
             {
-                if (IsEnd(Lines[i].Key, StartIDs))
+                if (IsOneOf(Lines[i].Key, StartIDs))
                     depth++;
-                else if (IsEnd(Lines[i].Key, EndIDs) && depth-- == 0)
+                else if (IsOneOf(Lines[i].Key, EndIDs) && depth-- == 0)
                     return i;
             }
             throw new WorkflowException("The block has no end (" + EndIDs[0] + ").", true);
@@ -173,9 +173,9 @@ namespace TelleRa.DotNet.Workflow
             int depth = 0;
             for (int i = Line - 1; i >= 0; i--)
             {
-                if (IsEnd(Lines[i].Key, EndIDs))
+                if (IsOneOf(Lines[i].Key, EndIDs))
                     depth++;
-                else if (IsEnd(Lines[i].Key, StartIDs) && depth-- == 0)
+                else if (IsOneOf(Lines[i].Key, StartIDs) && depth-- == 0)
                     return i;
             }
             throw new WorkflowException("The line is outside the block it belongs to (" + StartIDs[0] + ").", true);
@@ -322,14 +322,15 @@ namespace TelleRa.DotNet.Workflow
         }
 
         /// <summary>
-        /// Compares as numbers, dates or true/false when both values are such, else as text.
+        /// Compares as numbers when both are numbers, as dates when either is a date, as true/false
+        /// when both are such, else as text.
         /// </summary>
         static bool Compare(object Value1, object Value2, string Operator)
         {
             ColumnDataType type = ColumnDataType.MF_String;
             if (IsNumber(Value1) && IsNumber(Value2))
                 type = ColumnDataType.MF_Double;
-            else if (Value1 is DateTime && Value2 is DateTime)
+            else if (Value1 is DateTime || Value2 is DateTime)
                 type = ColumnDataType.MF_DateTime;
             else if (Value1 is bool && Value2 is bool)
                 type = ColumnDataType.MF_Boolean;
