@@ -8,7 +8,7 @@ namespace TelleRa.DotNet.AppRuntime
      /// The results of one run of an app: the value of each step that has one, who made them,
      /// when, for which app and where they are sent.
      /// </summary>
-     public class Resultset : MFISerialize, IDisposable
+     public partial class Resultset : MFISerialize, IDisposable
      {
           /// <summary>
           /// Native result set owned by this wrapper. It is null after disposal.

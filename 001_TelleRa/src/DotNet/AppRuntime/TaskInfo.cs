@@ -10,7 +10,7 @@ namespace TelleRa.DotNet.AppRuntime
     /// A deployed app as its results are read back: its name, the library app it came from and
     /// its steps in order.
     /// </summary>
-    public class TaskInfo : IDisposable
+    public partial class TaskInfo : IDisposable
     {
         // Native TaskInfo
         internal unsafe TelleRa.AppRuntime.TaskInfo* taskInfo = null;
@@ -30,12 +30,14 @@ namespace TelleRa.DotNet.AppRuntime
             MFRecords task = Connection.ExecuteReader("SELECT NAME,LIBRARYTASKID,LIBRARYTASKVERSION FROM MF_SCHEDULED_TASK WHERE ID=?", values).GetAsRecords();
             if (task.RecordCount == 0)
                 throw new Exception("The app with the ID " + ScheduledTaskID + " does not exist.");
+            connection = Connection;
+            scheduledTaskID = ScheduledTaskID;
             taskName = task[0].GetString("NAME");
             libraryTaskID = task[0].GetInt64("LIBRARYTASKID");
             libraryTaskVersion = task[0].GetInt64("LIBRARYTASKVERSION");
             values = new MFDBValues();
             values.AddInt64(ScheduledTaskID, "TASKID");
-            MFRecords records = Connection.ExecuteReader("SELECT NAME,INPUTTYPE,ATTRIBUTES FROM MF_SCHEDULED_STEP WHERE " + (AllowDeleted ? "" : "DELETED_BY<0 AND ") + "TASKID=? ORDER BY ORDINAL ASC", values).GetAsRecords();
+            MFRecords records = Connection.ExecuteReader("SELECT ID,REPORTCOLUMNNAME,INPUTTYPE,INPUTMECHANISM,ATTRIBUTES FROM MF_SCHEDULED_STEP WHERE " + (AllowDeleted ? "" : "DELETED_BY<0 AND ") + "TASKID=? ORDER BY ORDINAL ASC", values).GetAsRecords();
             for (int i = 0; i < records.RecordCount; i++)
                 steps.Add(records[i]);
         }
@@ -47,7 +49,7 @@ namespace TelleRa.DotNet.AppRuntime
 
         public string GetStepName(uint Index)
         {
-            return steps[(int)Index].GetString("NAME");
+            return steps[(int)Index].GetString("REPORTCOLUMNNAME");
         }
 
         public bool HasStepName(string StepName)
@@ -76,7 +78,7 @@ namespace TelleRa.DotNet.AppRuntime
         private MFRecord FindStep(string StepName)
         {
             foreach (MFRecord step in steps)
-                if (string.Equals(step.GetString("NAME"), StepName, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(step.GetString("REPORTCOLUMNNAME"), StepName, StringComparison.OrdinalIgnoreCase))
                     return step;
             return null;
         }

@@ -8,7 +8,7 @@ namespace TelleRa.DotNet.ScreenDesign
 	/// The pointer is internal for use elsewhere in the assembly. After DeleteObject it is zero,
 	/// and any further call skips the release.
 	/// </summary>
-	public class PageDisplayInfo : IDisposable
+	public partial class PageDisplayInfo : IDisposable
 	{
 		//Private Functions
 		unsafe private void CleanUp()

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using TelleRa.AppRuntime;
+using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Database;
+using TelleRa.DotNet.Serialization;
+using TelleRa.DotNet.Workflow;
+using Xunit;
+
+namespace TelleRa.Tests
+{
+	public class RuntimeTests : IDisposable
+	{
+		private string file = Path.Combine(Path.GetTempPath(), "TelleRaRuntimeTests-" + Guid.NewGuid().ToString("N") + ".db");
+		private DBConnection connection;
+		private long taskID;
+
+		/// <summary>
+		/// A deployed app as publishing leaves it: a text step "Customer", a numeric step
+		/// "Quantity", and on Quantity's change: If {S:Quantity} &gt;= 100, set Customer to
+		/// "{S:Customer} (wholesale)", End If.
+		/// </summary>
+		public RuntimeTests()
+		{
+			connection = new DBConnection(TelleRa.Database.DBType.SQLite, file, "", "", "", "admin", "secret");
+			MFDBValues values = new MFDBValues();
+			values.AddString("Order", "NAME", false);
+			values.AddInt64(1, "LIBRARYTASKID");
+			values.AddInt64(3, "LIBRARYTASKVERSION");
+			taskID = connection.Insert("MF_SCHEDULED_TASK", values);
+			AddStep("Customer", ResultType.String, ResultInputMechanism.TextBox, 0);
+			long quantity = AddStep("Quantity", ResultType.Integer, ResultInputMechanism.NumericKeypad, 1);
+
+			IfConfig condition = IfConfig.GetConfig(null);
+			condition.Operand1.Add("{S:Quantity}");
+			condition.Operator.Add(">=");
+			condition.Operand2.Add("100");
+			SetStepValueConfig setValue = SetStepValueConfig.GetConfig(null);
+			setValue.TargetStep = "{S:Customer}";
+			setValue.Option = TelleRa.Workflow.SetStepValueTypes.ValueOption.DesignatedValue;
+			setValue.SourceValue = "{S:Customer} (wholesale)";
+			AddLine(quantity, "*IF", condition.SaveToBytes(), 0);
+			AddLine(quantity, "*SSV", setValue.SaveToBytes(), 1);
+			AddLine(quantity, "*EIF", null, 2);
+		}
+
+		private long AddStep(string Name, ResultType Type, ResultInputMechanism InputMechanism, int Ordinal)
+		{
+			MFDBValues values = new MFDBValues();
+			values.AddString(Name + "?", "NAME", false);
+			values.AddString(Name, "REPORTCOLUMNNAME", false);
+			values.AddInt64(taskID, "TASKID");
+			values.AddInt32(Ordinal, "ORDINAL");
+			values.AddInt32((int)Type, "INPUTTYPE");
+			values.AddInt32((int)InputMechanism, "INPUTMECHANISM");
+			values.AddByteArray(new StepAttributesBase().SaveToBytes(), "ATTRIBUTES");
+			return connection.Insert("MF_SCHEDULED_STEP", values);
+		}
+
+		private void AddLine(long StepID, string FunctionID, byte[] Parameters, int Order)
+		{
+			MFDBValues values = new MFDBValues();
+			values.AddInt64(StepID, "STEPID");
+			values.AddInt32((int)WorkflowEventType.AfterStepValueChange, "WORKFLOWTYPE");
+			values.AddString(FunctionID, "FUNCTIONID", false);
+			values.AddByteArray(Parameters, "PARAMETERS");
+			values.AddInt32(Order, "EVALUATIONORDER");
+			connection.Insert("MF_SCHEDULED_WORKFLOW", values);
+		}
+
+		public void Dispose()
+		{
+			connection.Dispose();
+			if (File.Exists(file))
+				File.Delete(file);
+		}
+
+		[Fact]
+		public void AppRunsItsWorkflowAndSavesAResultRow()
+		{
+			Client client = new Client(connection, null, null);
+			string session = client.StartApp(new TaskInfo(connection, taskID, false));
+			client.SetStepValue(session, "Customer", new ResultValue("Ann", ResultType.String));
+			client.SetStepValue(session, "Quantity", new ResultValue("150", ResultType.String));
+			Assert.Equal("Ann (wholesale)", client.GetStepDisplayInfo(session, "Customer").DisplayText);
+
+			long id = client.SaveAndCloseApp(session);
+			MFDBValues values = new MFDBValues();
+			values.AddInt64(id, "ID");
+			MFRecords row = connection.ExecuteReader("SELECT SESSIONID,TASKID,DATA FROM MF_RESULTSET WHERE ID=?", values).GetAsRecords();
+			Assert.Equal(session, row[0].GetString("SESSIONID"));
+			Resultset results = MFSerializer.Deserialize<Resultset>(row[0].GetByteArray("DATA"));
+			Assert.Equal(taskID, results.ScheduledTaskID);
+			Assert.Equal(150L, results.GetResultValue("Quantity").GetValueAsObject());
+			Assert.Equal("Ann (wholesale)", results.GetResultValue("Customer").GetValueAsObject());
+			Assert.Null(client.CurrentSessionID);
+		}
+
+		[Fact]
+		public void FalseConditionSkipsTheLineAndABadNumberIsRefused()
+		{
+			Client client = new Client(connection, null, null);
+			string session = client.StartApp(new TaskInfo(connection, taskID, false));
+			client.SetStepValue(session, "Customer", new ResultValue("Bob", ResultType.String));
+			client.SetStepValue(session, "Quantity", new ResultValue("99", ResultType.String));
+			Assert.Equal("Bob", client.GetStepEditValue(session, "Customer"));
+
+			Assert.ThrowsAny<Exception>(() => client.SetStepValue(session, "Quantity", new ResultValue("many", ResultType.String)));
+			Assert.Equal(99L, client.GetStepEditValue(session, "Quantity"));
+		}
+	}
+}
