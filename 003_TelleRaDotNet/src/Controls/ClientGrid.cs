@@ -330,7 +330,7 @@ namespace TelleRa.DotNet.Controls {
 			if (this._Parent == null || this._IsDesignMode) {
 				return;
 			}
-			if (ChangeType == TaskChangeType.Add) {
+			if (ChangeType == TaskChangeType.GridRowAdded) {
 				// An added row only needs the count raised. A full redraw is made when the details
 				// say all data changed. Otherwise the Delete, Value and Select checks below still
 				// run.
@@ -340,17 +340,17 @@ namespace TelleRa.DotNet.Controls {
 					return;
 				}
 			}
-			if (ChangeType == TaskChangeType.Reset) {
+			if (ChangeType == TaskChangeType.StepValueChanged) {
 				StepDisplayInfo ip = this._Parent.GetStepDisplayValue(this._SessionID, this._StepName);
 				SetupGrid(ip.GridRowCount, ip.GridCurrentSelectedRow, ip.GridDataRevision);
 				System.GC.KeepAlive(ip);
 				return;
 			}
-			if (ChangeType == TaskChangeType.Delete || ChangeType == TaskChangeType.Value) {
+			if (ChangeType == TaskChangeType.GridRowRemoved || ChangeType == TaskChangeType.GridDataChanged) {
 				// Value changes and broad deletes reload the row count, the selection and the
 				// revision from the parent. Only a delete that names a row or cell repaints just
 				// that area.
-				if (ChangeType == TaskChangeType.Value || GridChangeDetails == null || GridChangeDetails.AllData) {
+				if (ChangeType == TaskChangeType.GridDataChanged || GridChangeDetails == null || GridChangeDetails.AllData) {
 					StepDisplayInfo ip = this._Parent.GetStepDisplayValue(this._SessionID, this._StepName);
 					SetupGrid(ip.GridRowCount, ip.GridCurrentSelectedRow, ip.GridDataRevision);
 					System.GC.KeepAlive(ip);
@@ -364,7 +364,7 @@ namespace TelleRa.DotNet.Controls {
 				}
 				if (!rect.IsEmpty) Invalidate(rect);
 			}
-			if (ChangeType == TaskChangeType.Select) {
+			if (ChangeType == TaskChangeType.GridCurrentRowChanged) {
 				if (this.Visible) {
 					Rectangle oldRect = GetDataRowRectOnScreen(this._CurrentRow, true);
 					if (!oldRect.IsEmpty) this.Invalidate(oldRect);
@@ -534,7 +534,7 @@ namespace TelleRa.DotNet.Controls {
 				}
 				bool pressed = !_FunctionCellDown.IsEmpty && _FunctionCellDown.Y == Row && _FunctionCellDown.X == Col;
 				DrawGridDisplayInfo(g, Font, gdi, pressed, DisplayRectangle, _Style);
-				if (_Style != null && _Style.ShowCellFocus && this.ContainsFocus && this._CurrentCol == Col && this._CurrentRow == Row && gdi.EditStyle != GridCellEditStyle.NotEditable) {
+				if (_Style != null && _Style.ShowCellFocus && this.ContainsFocus && this._CurrentCol == Col && this._CurrentRow == Row && gdi.EditStyle != GridCellEditStyle.GridEditNone) {
 					DrawFocus(g, DisplayRectangle, gdi.EditStyle);
 				}
 			} catch {
@@ -553,7 +553,7 @@ namespace TelleRa.DotNet.Controls {
 			}
 			// On pick-list cells a drop-down arrow button is drawn at the right edge. The focus
 			// rectangle is then narrowed to end before it.
-			if (EditStyle == GridCellEditStyle.PickList || EditStyle == GridCellEditStyle.PickDropDown) {
+			if (EditStyle == GridCellEditStyle.GridEditDropDownList || EditStyle == GridCellEditStyle.GridEditComboBox) {
 				System.Drawing.Bitmap pic = Utility.ImageDropDownArrow;
 				int imageWidth = Convert.ToInt32(0.125 * UI.CurrentDPI.Width);
 				// A cell narrower than the arrow shrinks the arrow to fit. A cell 4 pixels wide or
@@ -648,24 +648,24 @@ namespace TelleRa.DotNet.Controls {
 			// an edit.
 			if (Row == 0) {
 				if (_Style.AllowSorting && Column > 0) {
-					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.ColumnSort, 0, (uint) Column, null));
+					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.UserSort, 0, (uint) Column, null));
 				}
 				return;
 			}
 
 			GridColumnDefinition col = _Definition[Column - 1];
 			GridColumnStyle style = _Style.GetGridColumnStyle((uint) (Column - 1));
-			if (col.InputMechanism == ResultInputMechanism.Function || col.InputMechanism == ResultInputMechanism.ExpressionFunction) {
+			if (col.InputMechanism == ResultInputMechanism.FunctionButton) {
 				GridDisplayInfo info = _Parent.GetGridCellDisplayInfo(this._SessionID, _StepName, _Style, Row, Column);
 				if (info == null) return;
 				// Clicks on function cells that are not image buttons only select the row.
-				if (info.EditStyle != GridCellEditStyle.ButtonImage && info.EditStyle != GridCellEditStyle.ButtonPicture) {
-					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.Selection, (uint) Row, 0, null));
+				if (info.EditStyle != GridCellEditStyle.GridEditFunctionButton && info.EditStyle != GridCellEditStyle.ButtonPicture) {
+					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.CurrentRowChange, (uint) Row, 0, null));
 				} else {
 					StringFormat fmt = ConvertAlignmentToStringFormat(style.Alignment);
 					Rectangle cellRect = GetCellRectOnScreen(Row, Column);
 					cellRect.Inflate(-1 * Convert.ToInt32(UI.CurrentDPI.Width * 0.02083), -1 * Convert.ToInt32(UI.CurrentDPI.Height * 0.02083));
-					if (info.EditStyle == GridCellEditStyle.ButtonImage && info.ButtonImage != null) {
+					if (info.EditStyle == GridCellEditStyle.GridEditFunctionButton && info.ButtonImage != null) {
 						cellRect = TelleRa.DotNet.UserInterface.UI.DrawPictureZoomed(null, info.ButtonImage, cellRect, fmt.Alignment, fmt.LineAlignment, 1.0f, false);
 					} else if (info.EditStyle == GridCellEditStyle.ButtonPicture) {
 						cellRect = GetImageAreaRectangle(info, cellRect);
@@ -673,9 +673,9 @@ namespace TelleRa.DotNet.Controls {
 					// A click outside the image, or on a read-only or hidden column, selects the
 					// row instead of running the function.
 					if (!style.ReadOnly && !style.Hidden && cellRect.Contains(MouseX, MouseY)) {
-						_Parent.GridActionRequest(this._SessionID, _StepName, new GridActionRequest(info.EditStyle == GridCellEditStyle.ButtonPicture ? GridActionRequestType.PictureInImage : GridActionRequestType.PictureButtonClick, (uint) Row, (uint) Column, null));
+						_Parent.GridActionRequest(this._SessionID, _StepName, new GridActionRequest(info.EditStyle == GridCellEditStyle.ButtonPicture ? GridActionRequestType.PictureInImage : GridActionRequestType.FunctionButtonClick, (uint) Row, (uint) Column, null));
 					} else {
-						_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.Selection, (uint) Row, 0, null));
+						_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.CurrentRowChange, (uint) Row, 0, null));
 					}
 				}
 				return;
@@ -687,7 +687,7 @@ namespace TelleRa.DotNet.Controls {
 			if (Column != this._CurrentCol || Row != this._CurrentRow) {
 				this.CurrentColumn = Column;
 				if (Row != this._CurrentRow) {
-					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.Selection, (uint) Row, 0, null));
+					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.CurrentRowChange, (uint) Row, 0, null));
 				}
 			} else {
 				this.EditCell(Row, Column);
@@ -700,7 +700,7 @@ namespace TelleRa.DotNet.Controls {
 		/// </summary>
 		public override void RowPositionChangeRequest(int Row, int NewRowPosition) {
 			this.FinishEditing(true);
-			if (_Parent != null) _Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.ExternalReposition, (uint) Row, 0, new ResultValue(NewRowPosition, ResultType.Integer)));
+			if (_Parent != null) _Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.RowPositionChange, (uint) Row, 0, new ResultValue(NewRowPosition, ResultType.Integer)));
 		}
 
 		/// <summary>
@@ -730,7 +730,7 @@ namespace TelleRa.DotNet.Controls {
 			GridColumnDefinition d = _Definition[Column - 1];
 			GridColumnStyle s = _Style.GetGridColumnStyle((uint) (Column - 1));
 			// Only these data types get an editor. Read-only and hidden columns never do.
-			if (s.ReadOnly || s.Hidden || (d.DataType != ResultType.String && d.DataType != ResultType.Integer && d.DataType != ResultType.Double && d.DataType != ResultType.LargeString && d.DataType != ResultType.Instruction && d.DataType != ResultType.Function)) {
+			if (s.ReadOnly || s.Hidden || (d.DataType != ResultType.String && d.DataType != ResultType.Integer && d.DataType != ResultType.Double && d.DataType != ResultType.Function)) {
 				return;
 			}
 			GridDisplayInfo gdi = _Parent.GetGridCellDisplayInfo(this._SessionID, this._StepName, this._Style, Row, Column);
@@ -739,7 +739,7 @@ namespace TelleRa.DotNet.Controls {
 			// The editor leaves out the grid-line pixels, so the lines stay visible around it.
 			rect = new Rectangle(rect.Left, rect.Top, rect.Width - (_Style.ShowVerticalGridLines ? 1 : 0), rect.Height - (_Style.ShowHorizontalGridLines ? 1 : 0));
 			switch (d.InputMechanism) {
-				case ResultInputMechanism.TextField:
+				case ResultInputMechanism.TextBox:
 					this._Editor = new TextBox();
 					_Editor.Text = (gdi.EditValue == null ? "" : gdi.EditValue.ToString());
 					_Editor.Font = Font;
@@ -752,10 +752,10 @@ namespace TelleRa.DotNet.Controls {
 					}
 					((TextBox)_Editor).Multiline = true;
 					break;
-				case ResultInputMechanism.PickListFromStep :
-				case ResultInputMechanism.UserEntryFromStep :
+				case ResultInputMechanism.ComboList :
+				case ResultInputMechanism.ComboBox :
 					this._Editor = new ComboBox();
-					((ComboBox) _Editor).DropDownStyle = (d.InputMechanism == ResultInputMechanism.PickListFromStep ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown);
+					((ComboBox) _Editor).DropDownStyle = (d.InputMechanism == ResultInputMechanism.ComboList ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown);
 					RunningListEntry selected = null;
 					List<RunningListEntry> listItems = _Parent.GetStepListValues(this._SessionID, d.LinkStepName);
 					try {
@@ -773,16 +773,15 @@ namespace TelleRa.DotNet.Controls {
 					}
 					if (selected != null) {
 						((ComboBox) _Editor).SelectedItem = selected;
-					} else if (d.InputMechanism == ResultInputMechanism.UserEntryFromStep) {
+					} else if (d.InputMechanism == ResultInputMechanism.ComboBox) {
 						_Editor.Text = gdi.TextContent;
 					}
 					((ComboBox) _Editor).SelectedIndexChanged += new EventHandler(editor_SelectedIndexChanged);
 					break;
-				case ResultInputMechanism.Function :
-				case ResultInputMechanism.ExpressionFunction :
+				case ResultInputMechanism.FunctionButton :
 					// Function cells open no editor: the action is sent and the click is replayed.
 					// The replay calls CellClicked, which runs FinishEditing first.
-					if (_Parent != null) _Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(gdi.EditStyle == GridCellEditStyle.ButtonPicture ? GridActionRequestType.PictureInImage : GridActionRequestType.PictureButtonClick, (uint) Row, (uint) Column, null));
+					if (_Parent != null) _Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(gdi.EditStyle == GridCellEditStyle.ButtonPicture ? GridActionRequestType.PictureInImage : GridActionRequestType.FunctionButtonClick, (uint) Row, (uint) Column, null));
 					bool isCancel = false;
 					CellClicked(Row, Column, rect.Left, rect.Top, ref isCancel);
 					return;
@@ -922,7 +921,7 @@ namespace TelleRa.DotNet.Controls {
 					// value is still sent on commit.
 					if (selected != null) {
 						obj = selected.Value;
-					} else if (d.InputMechanism == ResultInputMechanism.UserEntryFromStep) {
+					} else if (d.InputMechanism == ResultInputMechanism.ComboBox) {
 						obj = tempEditor.Text;
 					}
 					((ComboBox) tempEditor).Items.Clear();
@@ -939,7 +938,7 @@ namespace TelleRa.DotNet.Controls {
 					// _Definition[column - 1] gives the column type. The request is sent only
 					// after the editor is gone, so a reply that rebinds or repaints the grid finds
 					// no edit open.
-					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.ValueChange, row, column, new ResultValue(obj, _Definition[((int) column) - 1].DataType)));
+					_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.GridCellEdit, row, column, new ResultValue(obj, _Definition[((int) column) - 1].DataType)));
 				}
 			} catch {
 				;
@@ -1082,13 +1081,13 @@ namespace TelleRa.DotNet.Controls {
 					// - 1.
 					if (e.KeyCode == Keys.Up && _CurrentRow > 1) {
 						if (_Parent != null) {
-							_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.Selection, (uint) (_CurrentRow - 1), 0, null));
+							_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.CurrentRowChange, (uint) (_CurrentRow - 1), 0, null));
 							e.Handled = true;
 							return;
 						}
 					} else if (e.KeyCode == Keys.Down && _CurrentRow < this.TotalRows - 1) {
 						if (_Parent != null) {
-							_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.Selection, (uint) (_CurrentRow + 1), 0, null));
+							_Parent.GridActionRequest(this._SessionID, this._StepName, new GridActionRequest(GridActionRequestType.CurrentRowChange, (uint) (_CurrentRow + 1), 0, null));
 							e.Handled = true;
 							return;
 						}

@@ -310,8 +310,8 @@ namespace TelleRa.DotNet.Controls
 		/// <param name="GridChangeDetails">For grids, the added and deleted rows.</param>
 		public void NotifyStepValueChanged(String StepName, TelleRa.AppRuntime.TaskChangeType ChangeType, GridChangeInfo GridChangeDetails)
 		{
-			// A change of type None is dropped and is not forwarded to the page view.
-			if (currentViewHost != null && ChangeType != TelleRa.AppRuntime.TaskChangeType.None)
+			// A BeforeStepValueChange notice carries nothing to show; it is not forwarded to the page view.
+			if (currentViewHost != null && ChangeType != TelleRa.AppRuntime.TaskChangeType.BeforeStepValueChange)
 				currentViewHost.NotifyStepValueChanged(StepName, ChangeType, GridChangeDetails);
 		}
 
@@ -673,7 +673,7 @@ namespace TelleRa.DotNet.Controls
 				// Strings are always sent as Text results; other values use the result type the
 				// runtime declares for the step.
 				if (Value is String)
-					StepValue = new ResultValue(Value, TelleRa.AppRuntime.ResultType.Text);
+					StepValue = new ResultValue(Value, TelleRa.AppRuntime.ResultType.String);
 				else
 					StepValue = new ResultValue(Value, client.GetStepResultType(SessionID, StepName));
 					client.SetStepValue(SessionID, StepName, StepValue);
