@@ -109,5 +109,44 @@ namespace TelleRa.Tests
 			Assert.ThrowsAny<Exception>(() => client.SetStepValue(session, "Quantity", new ResultValue("many", ResultType.String)));
 			Assert.Equal(99L, client.GetStepEditValue(session, "Quantity"));
 		}
+			private class MessageHost : IClientNotificationHost
+		{
+			public List<ClientInstantMessage> Received = new List<ClientInstantMessage>();
+
+			public void MessageReceived(string SwitchToConversation, ClientInstantMessage NewMessage) { Received.Add(NewMessage); }
+			public void StatusUpdate(string Message, int PercentComplete) { }
+			public PromptResponseType PromptUser(string Message, string TitleBar, PromptButtonType Buttons, PromptIconType PromptIconType) { return PromptResponseType.ResponseOK; }
+			public void UserOperationStarting() { }
+			public void UserOperationEnded() { }
+			public void CurrentClientScreenChanged() { }
+			public void CurrentAppStepValueChanged(string StepName, TaskChangeType ChangeType, GridChangeInfo GridChangeDetails) { }
+			public void CurrentStepChanged(string StepName) { }
+			public void CurrentAppStepPropertyChanged(string StepName, string PropertyName) { }
+			public void CurrentAppScreenChanged() { }
+			public void ProjectsChanged() { }
+			public void RunningAppsChanged() { }
+			public void ClientLogsChanged() { }
+			public void SyncStateChange(SyncButtonState CurrentState, string SyncMessage, double SyncProgress) { }
+			public void ClientPreferencesChanged() { }
+			public void ClientExited() { }
+			public void ServerChangeCompleted(string NewServerID) { }
+		}
+
+		[Fact]
+		public void MessageReachesItsRecipientsOnce()
+		{
+			MessageHost host = new MessageHost();
+			Client client = new Client(connection, host, null);
+			Assert.Contains("admin", client.GetMessageUsers().Keys);
+			client.SendMessage(new List<string> { "admin", "bob" }, "Hello");
+			client.CheckMessages();
+
+			Assert.Single(host.Received);
+			Assert.Equal("Hello", host.Received[0].Message);
+			Assert.Equal("admin;bob", host.Received[0].ConversationID);
+			MFDBValues values = new MFDBValues();
+			values.AddString("bob", "RECIPIENT", false);
+			Assert.Equal(1L, connection.ExecuteSingleValue("SELECT COUNT(*) FROM MF_MESSAGE WHERE DELETED_BY<0 AND RECIPIENT=?", values, false));
+		}
 	}
 }
