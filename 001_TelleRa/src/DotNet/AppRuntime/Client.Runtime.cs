@@ -462,9 +462,7 @@ namespace TelleRa.DotNet.AppRuntime
 			ResultValue value = new ResultValue(given, step.Type);
 			if (given != null && value.IsNull)
 				throw new Exception("\"" + given + "\" is not a valid value for the step \"" + step.Name + "\".");
-			if (!value.IsNull && ((step.Attributes.MinValue != null && !step.Attributes.MinValue.IsNull && Comparer<object>.Default.Compare(value.GetValueAsObject(), new ResultValue(step.Attributes.MinValue.GetValueAsObject(), step.Type).GetValueAsObject()) < 0) ||
-				(step.Attributes.MaxValue != null && !step.Attributes.MaxValue.IsNull && Comparer<object>.Default.Compare(value.GetValueAsObject(), new ResultValue(step.Attributes.MaxValue.GetValueAsObject(), step.Type).GetValueAsObject()) > 0)))
-				throw new Exception("The value of the step \"" + step.Name + "\" must be between " + step.Attributes.MinValue + " and " + step.Attributes.MaxValue + ".");
+			Utility.ValidateRange(value, step.Attributes.MinValue, step.Attributes.MaxValue);
 			SetValue(app, step, value);
 			NotifyValueChanged(app, step.Name, TaskChangeType.StepValueChanged, null);
 			RunWorkflow(app, step.Workflow, WorkflowEventType.AfterStepValueChange, step.Name);
