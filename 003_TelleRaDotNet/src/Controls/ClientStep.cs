@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Design;
 using System.Windows.Forms;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.UserInterface;
 using TelleRa.ScreenDesign;
 using LabelAlignment = TelleRa.ScreenDesign.LabelAlignments.LabelAlignment;
+using MFControl = TelleRa.DotNet.ScreenDesign.MFControl;
+using StepDisplayInfo = TelleRa.DotNet.ScreenDesign.StepDisplayInfo;
 
 namespace TelleRa.DotNet.Controls
 {
@@ -595,13 +596,6 @@ namespace TelleRa.DotNet.Controls
 		{
 			get { return editAlignment; }
 			set { editAlignment = value; EnsureSetup(); }
-		}
-
-		[Editor(typeof(MFFontEditor), typeof(UITypeEditor))]
-		public override Font Font
-		{
-			get { return base.Font; }
-			set { base.Font = value; }
 		}
 
 		public Bitmap Image

@@ -159,28 +159,28 @@ namespace TelleRa.DotNet.Controls
                 if (stepName != null && stepName.Length > 0)
                 {
                     LibraryStep libraryStep = task.Task.LibrarySteps[stepName];
-                    if (libraryStep.InputType == ResultType.StepButton)
+                    if (libraryStep.InputType == ResultType.Function)
                     {
                         cmbWorkflowEvent.Items.Add(
                             new EnumDescription<WorkflowEventType>(WorkflowEventType.Execute, "when the function is executed")
                             );
                     }
-                    else if (libraryStep.InputType == ResultType.DynamicTable)
+                    else if (libraryStep.InputType == ResultType.MultiValueGrid)
                     {
                         cmbWorkflowEvent.Items.Add(
-                            new EnumDescription<WorkflowEventType>(WorkflowEventType.CurrentRowChange, "when the current row changes")
+                            new EnumDescription<WorkflowEventType>(WorkflowEventType.GridRowChange, "when the current row changes")
                             );
                         cmbWorkflowEvent.Items.Add(
-                            new EnumDescription<WorkflowEventType>(WorkflowEventType.AfterCellEdit, "after the user edits a cell in the grid")
+                            new EnumDescription<WorkflowEventType>(WorkflowEventType.GridCellEdited, "after the user edits a cell in the grid")
                             );
                     }
                     else
                     {
                         cmbWorkflowEvent.Items.Add(
-                            new EnumDescription<WorkflowEventType>(WorkflowEventType.Validate, "during step validation")
+                            new EnumDescription<WorkflowEventType>(WorkflowEventType.BeforeStepValueChanged, "during step validation")
                             );
                         cmbWorkflowEvent.Items.Add(
-                            new EnumDescription<WorkflowEventType>(WorkflowEventType.AfterInput, "after the step's value has been changed")
+                            new EnumDescription<WorkflowEventType>(WorkflowEventType.AfterStepValueChange, "after the step's value has been changed")
                             );
 
                         // Ordinary steps open on the after-input event; other step kinds and the
@@ -191,10 +191,10 @@ namespace TelleRa.DotNet.Controls
                 else
                 {
                     cmbWorkflowEvent.Items.Add(
-                        new EnumDescription<WorkflowEventType>(WorkflowEventType.ReceiveData, "after results have been received on the server or in a background job")
+                        new EnumDescription<WorkflowEventType>(WorkflowEventType.ServerWorkflow, "after results have been received on the server or in a background job")
                         );
                     cmbWorkflowEvent.Items.Add(
-                        new EnumDescription<WorkflowEventType>(WorkflowEventType.AppStart, "after the app starts")
+                        new EnumDescription<WorkflowEventType>(WorkflowEventType.TaskStart, "after the app starts")
                         );
                 }
 
@@ -639,7 +639,7 @@ namespace TelleRa.DotNet.Controls
                             WorkflowEventType currentEvent =
                                 ((EnumDescription<WorkflowEventType>)cmbWorkflowEvent.SelectedItem).Value;
 
-                            if (lineFunction.SupportedEvent == WorkflowEventType.All ||
+                            if (lineFunction.SupportedEvent == WorkflowEventType.AnyEvent ||
                                 (lineFunction.SupportedEvent & currentEvent) == currentEvent)
                             {
                                 LibraryWorkflow newLWF =
@@ -852,7 +852,7 @@ namespace TelleRa.DotNet.Controls
                 // A function is offered when it supports every flag of the current event, or all
                 // events. Paste uses the same test to decide whether a line may be pasted.
                 if ((functionInterface.SupportedEvent & workflowEvent) == workflowEvent ||
-                    functionInterface.SupportedEvent == WorkflowEventType.All)
+                    functionInterface.SupportedEvent == WorkflowEventType.AnyEvent)
                 {
                     ToolStripMenuItem functionCategory = new ToolStripMenuItem();
                     // One category item per category name; its functions go under it, and its
@@ -1400,7 +1400,7 @@ namespace TelleRa.DotNet.Controls
             Rectangle nameRect = new Rectangle(Bounds.Left + 2, Bounds.Top, Bounds.Width - 2, Bounds.Height);
             // Value 128 and AppStart get an icon; the text then starts after the icon width plus 8
             // px.
-            if ((int)Event.Value == 128 || Event.Value == WorkflowEventType.AppStart)
+            if ((int)Event.Value == 128 || Event.Value == WorkflowEventType.TaskStart)
             {
                 Bitmap image = (int)Event.Value == 128 ? GraphicCache.ImageServerWorkflow : GraphicCache.ImageAppStart;
                 Rectangle pictureLocation = nameRect;

@@ -172,7 +172,7 @@ namespace TelleRa.DotNet.Controls
         }
         catch (Exception ex)
         {
-          TelleRa.DotNet.Controls.Err.ShowError((System.Windows.Forms.Form)Parent, "Error displaying value for blob value \"" + src + "\": " + ex.Message);
+          TelleRa.DotNet.Err.ShowError((System.Windows.Forms.Form)Parent, "Error displaying value for blob value \"" + src + "\": " + ex.Message);
         }
         finally
         {
