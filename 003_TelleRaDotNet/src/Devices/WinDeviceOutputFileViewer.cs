@@ -6,6 +6,7 @@ using System.Data;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.UserInterface;
+using TelleRa.DotNet.Controls.Dialogs;
 using TelleRa.DotNet.DeviceManager;
 using TelleRa.DeviceManager;
 

@@ -61,7 +61,7 @@ namespace TelleRa.DotNet.Devices
                 panel1.Enabled = false;
                 menuStrip1.Enabled = false;
 
-                string command = e.ClickedItem.GetCommandName();
+                string command = MFToolStripUtility.GetCommandName(e.ClickedItem);
 
                 // The item text itself is stored. StartCapture splits it on 'x' and parses each
                 // side, so every size item must keep the "W x H" form.
@@ -91,7 +91,7 @@ namespace TelleRa.DotNet.Devices
                 panel1.Enabled = false;
                 menuStrip1.Enabled = false;
 
-                string command = e.ClickedItem.GetCommandName();
+                string command = MFToolStripUtility.GetCommandName(e.ClickedItem);
 
                 App.SetSetting("DS_CAMERA_FRAME_RATE", Convert.ToDouble(e.ClickedItem.Tag));
 
@@ -157,7 +157,7 @@ namespace TelleRa.DotNet.Devices
 
         void cameraToolStripMenuItem_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
-            string command = e.ClickedItem.GetCommandName();
+            string command = MFToolStripUtility.GetCommandName(e.ClickedItem);
             try
             {
                 panel1.Enabled = false;
