@@ -1,12 +1,64 @@
 using System;
 using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
 using TelleRa.BarcodeMaker;
+using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Devices;
 using Xunit;
 
 namespace TelleRa.Tests
 {
 	public class DevicesTests
 	{
+		static void Mouse(Control Target, string Event, int X, int Y)
+		{
+			MethodInfo raise = typeof(Control).GetMethod("On" + Event, BindingFlags.Instance | BindingFlags.NonPublic);
+			raise.Invoke(Target, new object[] { new MouseEventArgs(MouseButtons.Left, 1, X, Y, 0) });
+		}
+
+		[Fact]
+		public void SignatureDrawnByMouseSavedAsPictureValue()
+		{
+			using (Form parent = new Form())
+			{
+				parent.CreateControl();
+				WinDeviceInputSignatureCapture device = new WinDeviceInputSignatureCapture(parent);
+
+				// While the capture dialog is up: one stroke from (20,30) to (120,70), then OK.
+				Timer signer = new Timer();
+				signer.Interval = 100;
+				signer.Tick += delegate
+				{
+					foreach (Form open in Application.OpenForms)
+					{
+						if (!(open is frmSignatureCapture)) continue;
+						signer.Stop();
+						Control pad = open.Controls.Find("pnlSignature", true)[0];
+						Mouse(pad, "MouseDown", 20, 30);
+						Mouse(pad, "MouseMove", 70, 50);
+						Mouse(pad, "MouseMove", 120, 70);
+						Mouse(pad, "MouseUp", 120, 70);
+						((Button)open.Controls.Find("btnOK", true)[0]).PerformClick();
+						return;
+					}
+				};
+				signer.Start();
+
+				ResultValue value = null;
+				Assert.True(device.InputGetData(ref value, TelleRa.AppRuntime.ResultType.DigitalSignature));
+
+				ResultBlobValue picture = (ResultBlobValue)value.GetValueAsObject();
+				Assert.True(picture.IsPictureType);
+				using (Bitmap signature = picture.GetAsBitmap())
+				{
+					Assert.Equal(101, signature.Width);
+					Assert.Equal(41, signature.Height);
+					Assert.Equal(Color.Black.ToArgb(), signature.GetPixel(50, 20).ToArgb());
+				}
+			}
+		}
+
 		[Fact]
 		public void BarcodeMadeAndDecodedToTheSameText()
 		{
