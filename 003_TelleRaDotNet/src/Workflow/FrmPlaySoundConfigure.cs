@@ -57,7 +57,7 @@ namespace TelleRa.DotNet.Workflow
 			PlaySoundConfig config = PlaySoundConfig.GetConfig(Workflow.Parameters);
 
 			// Bind the step to the combo box; audio results only; no initial value
-			cmbStep.Bind(workflow.TaskDesigner, new ResultType[] { ResultType.Audio }, null);
+			cmbStep.Bind(workflow.TaskDesigner, new ResultType[] { ResultType.Sound }, null);
 
 			// Initialize based on configuration
 			cmbBuiltIn.SelectedIndex = 0;

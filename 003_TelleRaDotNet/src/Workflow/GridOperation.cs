@@ -46,7 +46,7 @@ namespace TelleRa.DotNet.Workflow
             }
             //2. Confirm expected type of step
             LibraryStep Step = Task.LibrarySteps[GridStep];
-            if (Step.InputType != ResultType.Grid)
+            if (Step.InputType != ResultType.MultiValueGrid)
             {
                 throw new Exception("The step \"" + GridStep + "\" is configured to host the marker settings but it is not a grid.");
             }
@@ -87,11 +87,11 @@ namespace TelleRa.DotNet.Workflow
                 throw new Exception("The image is not set to a valid photo, drawing, or file attachment column in the grid.");
             }
             // A null LatColumn is skipped here, which is how the ForDevices case passes.
-            if (LatColumn != null && Grid[LatColumn].DataType != ResultType.Decimal && Grid[LatColumn].DataType != ResultType.Text)
+            if (LatColumn != null && Grid[LatColumn].DataType != ResultType.Double && Grid[LatColumn].DataType != ResultType.String)
             {
                 throw new Exception("The latitude is not set to a decimal or text column in the grid.");
             }
-            if (LongColumn != null && Grid[LongColumn].DataType != ResultType.Decimal && Grid[LongColumn].DataType != ResultType.Text)
+            if (LongColumn != null && Grid[LongColumn].DataType != ResultType.Double && Grid[LongColumn].DataType != ResultType.String)
             {
                 throw new Exception("The longitude is not set to a decimal or text column in the grid.");
             }

@@ -225,7 +225,7 @@ namespace TelleRa.DotNet.Workflow
 							}
 							break;
 						case MFPropertyType.GridStyle:
-							if (StepResultType != ResultType.Grid)
+							if (StepResultType != ResultType.MultiValueGrid)
 								throw new Exception("Grid Style is not a valid dynamic property for the step on row " + (i + 1).ToString() + ".  Grid Style is a property of a mult-value grid step and can only be used on those types of steps.");
 							if ((NewValue is GridStyle) || (NewValue == null))
 							{
@@ -446,7 +446,7 @@ namespace TelleRa.DotNet.Workflow
 				#region Handle multi-value grids
 				// Multi-value grids get only GridStyle beyond Visible and Action; RealizeChanges
 				// also rejects GridStyle for any other input type.
-				if (InputType == ResultType.Grid)
+				if (InputType == ResultType.MultiValueGrid)
 				{
 					Results.Add(new ListEntry<TelleRa.Workflow.PropertyType>(EnumDescription<TelleRa.Workflow.PropertyType>.GetDisplayName(TelleRa.Workflow.PropertyType.GridStyle), TelleRa.Workflow.PropertyType.GridStyle));
 				}
@@ -602,7 +602,7 @@ namespace TelleRa.DotNet.Workflow
 										}
 										else
 										{
-											if (AssociatedStep.InputType == ResultType.Grid)
+											if (AssociatedStep.InputType == ResultType.MultiValueGrid)
 											{
 												Err.ShowError(this, "The step \"" + AssociatedStep.stepName + "\" has no grid definition defined.  A grid style cannot be created until the grid has been defined.");
 											}

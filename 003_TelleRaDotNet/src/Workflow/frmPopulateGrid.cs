@@ -55,7 +55,7 @@ namespace TelleRa.DotNet.Workflow
 			this.workflow = Workflow;
 			this.config = PopulateGridConfig.GetConfig(Workflow.Parameters);
 
-            cmbGridStep.Bind(Workflow.TaskDesigner, new ResultType[] {ResultType.ucGrid}, null);
+            cmbGridStep.Bind(Workflow.TaskDesigner, new ResultType[] {ResultType.MultiValueGrid}, null);
 			externalConnectionSummary.EnableConnectionHistory(Workflow.DBConnection);
 
 			columnEditor = new GridComboColumnEditor<string>(false, new List<ListEntry<string>>(), false);

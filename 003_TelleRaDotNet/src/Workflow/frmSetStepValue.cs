@@ -201,8 +201,8 @@ namespace TelleRa.DotNet.Workflow
 
 			// Both step lists offer only steps with Action, File or Text results. They are bound
 			// before Load so RefreshScreen can select saved names.
-			cmbTargetStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.Text }); ;
-			cmbSourceStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.Text }); ;
+			cmbTargetStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.String }); ;
+			cmbSourceStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.String }); ;
 
 			ccTextValue.Bind("", null, workflow.TaskDesigner);
         }
@@ -397,7 +397,7 @@ namespace TelleRa.DotNet.Workflow
                         // When the target step takes a Number input, the element field shows
                         // "(All)" and is disabled. RealizeChanges then saves ParseElement as "1",
                         // so "(All)" itself is never stored.
-                        if (cmbTargetStep.StepName != null && workflow.TaskDesigner.Task.LibrarySteps[cmbTargetStep.StepName].InputType == ResultType.Number) //make sure the expected input is text
+                        if (cmbTargetStep.StepName != null && workflow.TaskDesigner.Task.LibrarySteps[cmbTargetStep.StepName].InputType == ResultType.Integer) //make sure the expected input is text
                         {
                             txtElementNumber.Text = "(All)";
                             txtElementNumber.Enabled = false;

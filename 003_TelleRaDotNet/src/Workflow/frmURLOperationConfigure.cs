@@ -58,7 +58,7 @@ namespace TelleRa.DotNet.Workflow
 
                 ccURL.Bind(url, workflow.DBConnection, workflow.TaskDesigner, false);
                 chkResponse.Checked = config.ReturnResponse;
-                cmbResponseStep.Bind(workflow.TaskDesigner, new ResultType[] {ResultType.UTF8String, ResultType.Picture, ResultType.StepData}, null);
+                cmbResponseStep.Bind(workflow.TaskDesigner, new ResultType[] {ResultType.String, ResultType.Photo, ResultType.StepData}, null);
                 if (config.ReturnResponse == true)
                 {
                     // The response step is restored only when the response is returned.
@@ -334,16 +334,16 @@ namespace TelleRa.DotNet.Workflow
                 ResultType inputType = workflow.TaskDesigner.Task.LibrarySteps[cmbSendContent.StepName].InputType;
                 switch (inputType)
                 {
-                    case ResultType.UTF8String:
+                    case ResultType.String:
                     case ResultType.AppEvent:
                     case ResultType.Anything:
-                    case ResultType.Date:
+                    case ResultType.DateTime:
                     case ResultType.DropDownList:
-                    case ResultType.Number:
+                    case ResultType.Integer:
                         contentType = "text/plain";
                         break;
                     case ResultType.PNGImage:
-                    case ResultType.Picture:
+                    case ResultType.Photo:
                     case ResultType.ScreenShot:
                         contentType = "image/png";
                         break;
@@ -354,7 +354,7 @@ namespace TelleRa.DotNet.Workflow
                         contentType = "application/octet-stream";
                         break;
                     case ResultType.NVPList:
-                    case ResultType.Audio:
+                    case ResultType.Sound:
                         contentType = null;
                         break;
                 }

@@ -1205,7 +1205,7 @@ namespace TelleRa.DotNet.Workflow
                                 grid.SetRowValue(rowIndex, svisibleColumnIndex + 1, new ResultValue(gmm.Visible, ResultType.Integer));
                             
                             if (scolorColumnIndex > -1)
-                                grid.SetRowValue(rowIndex, scolorColumnIndex + 1, new ResultValue(ColorTranslator.ToHtml(gmm.Color), ResultType.Text));
+                                grid.SetRowValue(rowIndex, scolorColumnIndex + 1, new ResultValue(ColorTranslator.ToHtml(gmm.Color), ResultType.String));
                             
                             if (sstyleColumnIndex > -1)
                                 grid.SetRowValue(rowIndex, sstyleColumnIndex + 1, new ResultValue(Convert.ToInt32(gmm.Style), ResultType.Integer));
@@ -1225,26 +1225,26 @@ namespace TelleRa.DotNet.Workflow
                             devices.SetRowValue(rowIndex, dvisibleColumnIndex + 1, new ResultValue(gmm.Visible, ResultType.Integer));
                         
                         if (rowIndex > -1 && dcolorColumnIndex > -1)
-                            devices.SetRowValue(rowIndex, dcolorColumnIndex + 1, new ResultValue(ColorTranslator.ToHtml(gmm.Color), ResultType.Text));
+                            devices.SetRowValue(rowIndex, dcolorColumnIndex + 1, new ResultValue(ColorTranslator.ToHtml(gmm.Color), ResultType.String));
                         
                         if (rowIndex > -1 && dstyleColumnIndex > -1)
                             devices.SetRowValue(rowIndex, dstyleColumnIndex + 1, new ResultValue(Convert.ToInt32(gmm.Style), ResultType.Integer));
 
                         if (rowIndex > -1 && dlatColumnIndex > -1)
-                            devices.SetRowValue(rowIndex, dlatColumnIndex + 1, new ResultValue(gmm.Coordinates.Latitude, ResultType.Float));
+                            devices.SetRowValue(rowIndex, dlatColumnIndex + 1, new ResultValue(gmm.Coordinates.Latitude, ResultType.Double));
 
                         if (rowIndex > -1 && dlngColumnIndex > -1)
-                            devices.SetRowValue(rowIndex, dlngColumnIndex + 1, new ResultValue(gmm.Coordinates.Longitude, ResultType.Float));
+                            devices.SetRowValue(rowIndex, dlngColumnIndex + 1, new ResultValue(gmm.Coordinates.Longitude, ResultType.Double));
                     }
                 }
                 catch { }
             }
 
             if (grid != null)
-                executeInfo.SetResultValue(config.StaticMarkerSettings.GridStep, new ResultValue(grid, ResultType.ResultGrid));
+                executeInfo.SetResultValue(config.StaticMarkerSettings.GridStep, new ResultValue(grid, ResultType.MultiValueGrid));
 
             if (devices != null)
-                executeInfo.SetResultValue(config.DeviceMarkerSettings.GridStep, new ResultValue(devices, ResultType.ResultGrid));
+                executeInfo.SetResultValue(config.DeviceMarkerSettings.GridStep, new ResultValue(devices, ResultType.MultiValueGrid));
         }
 
         /// <summary>
@@ -1293,7 +1293,7 @@ namespace TelleRa.DotNet.Workflow
 
                         if (skeyColumnIndex > -1)
                         {
-                            grid.SetRowValue(x, skeyColumnIndex + 1, new ResultValue(key, ResultType.Text));
+                            grid.SetRowValue(x, skeyColumnIndex + 1, new ResultValue(key, ResultType.String));
                             gridChanged = true;
                         }
                     }
@@ -1365,7 +1365,7 @@ namespace TelleRa.DotNet.Workflow
                 googleMap.UpdateMarkers(markers);
 
                 if (gridChanged)
-                    executeInfo.SetResultValue(config.StaticMarkerSettings.GridStep, new ResultValue(grid, ResultType.ResultGrid));
+                    executeInfo.SetResultValue(config.StaticMarkerSettings.GridStep, new ResultValue(grid, ResultType.MultiValueGrid));
             }
 
             if (config.DeviceMarkerSettings != null && dkeyColumnIndex > -1)

@@ -301,7 +301,7 @@ namespace TelleRa.DotNet.Workflow
                     if (propertyType == PropertyType.GridStyle)
                     {
                         LibraryStep gridInputStep = Workflow.ParentTask.LibrarySteps[stepName];
-                        if (gridInputStep.InputType != ResultType.Grid)
+                        if (gridInputStep.InputType != ResultType.MultiValueGrid)
                         {
                             throw new WorkflowValidationException("The step configured to adjust the grid style on is not valid and needs to be corrected.", false);
                         }

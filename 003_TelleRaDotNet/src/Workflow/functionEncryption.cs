@@ -169,8 +169,8 @@ namespace TelleRa.DotNet.Workflow
                         case ResultType.Any:
                         case ResultType.Unspecified:
                         case ResultType.String:
-                        case ResultType.Number:
-                        case ResultType.Decimal:
+                        case ResultType.Integer:
+                        case ResultType.Double:
                         case ResultType.Date:
                         case ResultType.DateTime:
                         case ResultType.Boolean:
@@ -189,8 +189,8 @@ namespace TelleRa.DotNet.Workflow
                         case ResultType.Any:
                         case ResultType.Unspecified:
                         case ResultType.String:
-                        case ResultType.Number:
-                        case ResultType.Decimal:
+                        case ResultType.Integer:
+                        case ResultType.Double:
                         case ResultType.Date:
                         case ResultType.DateTime:
                         case ResultType.Boolean:
@@ -214,8 +214,8 @@ namespace TelleRa.DotNet.Workflow
                         case ResultType.Any:
                         case ResultType.Unspecified:
                         case ResultType.String:
-                        case ResultType.Number:
-                        case ResultType.Decimal:
+                        case ResultType.Integer:
+                        case ResultType.Double:
                         case ResultType.Date:
                         case ResultType.DateTime:
                         case ResultType.Boolean:

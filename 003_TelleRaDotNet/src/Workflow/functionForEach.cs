@@ -145,7 +145,7 @@ namespace TelleRa.DotNet.Workflow
                     // wrapped as WorkflowValidationException.
                     throw new Exception("The grid step referred to (\"" + config.GridStep + "\") is no longer in the app.");
                 }
-                else if (Workflow.ParentTask.LibrarySteps[config.GridStep].InputType != ResultType.MultiGrid)
+                else if (Workflow.ParentTask.LibrarySteps[config.GridStep].InputType != ResultType.MultiValueGrid)
                 {
                     throw new Exception("The step referred to (\"" + config.GridStep + "\") is not a multi-value grid.");
                 }

@@ -105,7 +105,7 @@ namespace TelleRa.DotNet.Workflow
                                 return "Return the text between the values \"" + GetDelimiterText(Config.StartDelimiter) + "\" and \"" + GetDelimiterText(Config.EndDelimiter) + "\" into " + Utility.MakeStepName(Config.TargetStep);
                             }
                         case SetStepValueTypes.ParseOption.ReturnItem:
-                            if (Workflow.ParentTask != null && Workflow.ParentTask.LibrarySteps.HasStepName(Config.TargetStep) && Workflow.ParentTask.LibrarySteps[Config.TargetStep].InputType == ResultType.Grid)
+                            if (Workflow.ParentTask != null && Workflow.ParentTask.LibrarySteps.HasStepName(Config.TargetStep) && Workflow.ParentTask.LibrarySteps[Config.TargetStep].InputType == ResultType.MultiValueGrid)
                             {
                                 return "Return all elements delimited with \"" + GetDelimiterText(Config.ParseDelimiter) + "\" into grid step " + Utility.MakeStepName(Config.TargetStep);
                             }
