@@ -66,7 +66,7 @@ namespace TelleRa.DotNet.Authoring
 
             // Populate the input type combo (the null and path types are filtered out)
             EnumDescription<TelleRa.AppRuntime.ResultType>.PopulateEnumToCombo(cbInputType,
-                TelleRa.AppRuntime.ResultType.Null, TelleRa.AppRuntime.ResultType.Path);
+                new TelleRa.AppRuntime.ResultType[] { TelleRa.AppRuntime.ResultType.Null, TelleRa.AppRuntime.ResultType.Path });
             EnumDescription<TelleRa.AppRuntime.ResultInputMechanism>.PopulateEnumToCombo(cbInputMech);
 
             // Set members
