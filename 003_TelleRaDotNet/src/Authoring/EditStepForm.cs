@@ -141,7 +141,7 @@ namespace TelleRa.DotNet.Authoring
             {
                 case ResultType.String:
                     lst.Add(ResultInputMechanism.Password);
-                    lst.Add(ResultInputMechanism.None);
+                    lst.Add(ResultInputMechanism.NotSpecified);
                     lst.Add(ResultInputMechanism.MultilineTextBox);
                     lst.Add(ResultInputMechanism.ComboBox);
                     lst.Add(ResultInputMechanism.ComboList);
@@ -149,7 +149,7 @@ namespace TelleRa.DotNet.Authoring
                     break;
                 case ResultType.Integer:
                     lst.Add(ResultInputMechanism.TextBox);
-                    lst.Add(ResultInputMechanism.None);
+                    lst.Add(ResultInputMechanism.NotSpecified);
                     lst.Add(ResultInputMechanism.ComboBox);
                     lst.Add(ResultInputMechanism.ComboList);
                     lst.Add(ResultInputMechanism.External_XML);
@@ -157,13 +157,13 @@ namespace TelleRa.DotNet.Authoring
                 case ResultType.Double:
                 case ResultType.Currency:
                     lst.Add(ResultInputMechanism.TextBox);
-                    lst.Add(ResultInputMechanism.None);
+                    lst.Add(ResultInputMechanism.NotSpecified);
                     lst.Add(ResultInputMechanism.ComboBox);
                     lst.Add(ResultInputMechanism.ComboList);
                     break;
                 case ResultType.DateTime:
                     lst.Add(ResultInputMechanism.Calendar);
-                    lst.Add(ResultInputMechanism.None);
+                    lst.Add(ResultInputMechanism.NotSpecified);
                     lst.Add(ResultInputMechanism.ComboBox);
                     lst.Add(ResultInputMechanism.ComboList);
                     break;
@@ -729,7 +729,7 @@ namespace TelleRa.DotNet.Authoring
         }
 
         /// <summary>
-        /// Falls back to None when the selection cannot be read.
+        /// Falls back to NotSpecified when the selection cannot be read.
         /// </summary>
         private ResultInputMechanism CurrentInputMechanism
         {
@@ -741,7 +741,7 @@ namespace TelleRa.DotNet.Authoring
                 }
                 catch
                 {
-                    return ResultInputMechanism.None;
+                    return ResultInputMechanism.NotSpecified;
                 }
             }
         }

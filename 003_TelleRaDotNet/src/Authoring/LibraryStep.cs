@@ -77,7 +77,7 @@ namespace TelleRa.DotNet.Authoring
             else ordinal = 0;
 
             inputType = ResultType.String;
-            inputMechanism = ResultInputMechanism.TextBox;
+            inputMechanism = ResultInputMechanism.NotSpecified;
 
             defaultPrompt = "";
             // The default name goes through the StepName setter, so it is cleaned up and given a
