@@ -73,6 +73,29 @@ namespace TelleRa.Tests
 			Assert.True(loaded.Bold);
 		}
 
+		[Fact]
+		public void WorkflowConfigKeepsEntriesOfMixedValuesAndCriteria()
+		{
+			ChangePropertiesConfig properties = ChangePropertiesConfig.GetConfig(null);
+			properties.AddEntry(TelleRa.Workflow.PropertyType.Visible, "Qty", true);
+			properties.AddEntry(TelleRa.Workflow.PropertyType.BackColor, "Qty", Color.Red);
+			properties.AddEntry(TelleRa.Workflow.PropertyType.Caption, "Name", null);
+			ChangePropertiesConfig loadedProperties = ChangePropertiesConfig.GetConfig(properties.SaveToBytes());
+			Assert.Equal(3, loadedProperties.Count);
+			Assert.Equal(new object[] { TelleRa.Workflow.PropertyType.Visible, "Qty", true }, loadedProperties.GetEntry(0));
+			Assert.Equal(Color.Red.ToArgb(), ((Color)loadedProperties.GetEntry(1)[2]).ToArgb());
+			Assert.Null(loadedProperties.GetEntry(2)[2]);
+
+			PopulateGridConfig grid = PopulateGridConfig.GetConfig(null);
+			grid.QueryMode = PopGrid_QueryMode.Database;
+			grid.SearchCriteria = new MFCriteria(null, "MF_USER", "ID", "==", "{S:ID}");
+			grid.GridColumns.Add("Login");
+			PopulateGridConfig loadedGrid = PopulateGridConfig.GetConfig(grid.SaveToBytes());
+			Assert.Equal("MF_USER", loadedGrid.SearchCriteria.ObjectName);
+			Assert.Equal(new string[] { "Login" }, loadedGrid.GridColumns);
+			Assert.Null(loadedGrid.ExternalConnection);
+		}
+
 		[Theory]
 		[InlineData("10", "==", "10.0", ColumnDataType.MF_Double, true)]
 		[InlineData("10", "!=", "9", ColumnDataType.MF_Integer, true)]
@@ -94,6 +117,16 @@ namespace TelleRa.Tests
 		{
 			Assert.ThrowsAny<Exception>(() => MFOperandCompare.Compare("a", "b", "=>", ColumnDataType.MF_String));
 			Assert.Equal("If {S:Qty} >= 5", new MFOperandCompare("{S:Qty}", "5", ">=").TextForm);
+		}
+
+		[Fact]
+		public void RangeCheckRefusesValuesOutsideTheBounds()
+		{
+			TelleRa.DotNet.AppRuntime.ResultValue min = new TelleRa.DotNet.AppRuntime.ResultValue("5", TelleRa.AppRuntime.ResultType.Integer);
+			TelleRa.DotNet.AppRuntime.ResultValue max = new TelleRa.DotNet.AppRuntime.ResultValue("10", TelleRa.AppRuntime.ResultType.Integer);
+			Utility.ValidateRange(new TelleRa.DotNet.AppRuntime.ResultValue("10", TelleRa.AppRuntime.ResultType.Integer), min, max);
+			Assert.ThrowsAny<Exception>(() => Utility.ValidateRange(new TelleRa.DotNet.AppRuntime.ResultValue("4", TelleRa.AppRuntime.ResultType.Integer), min, max));
+			Assert.ThrowsAny<Exception>(() => Utility.ValidateRange(new TelleRa.DotNet.AppRuntime.ResultValue("11", TelleRa.AppRuntime.ResultType.Integer), null, max));
 		}
 	}
 }
