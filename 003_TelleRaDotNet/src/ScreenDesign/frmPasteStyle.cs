@@ -107,10 +107,10 @@ namespace TelleRa.DotNet.ScreenDesign
 					case TelleRa.ScreenDesign.ControlType.Step:
 						chkStyle.Text = "Step Style";
 						break;
-					case TelleRa.ScreenDesign.ControlType.Tool:
+					case TelleRa.ScreenDesign.ControlType.Shape:
 						chkStyle.Text = "Tool Style";
 						break;
-					case TelleRa.ScreenDesign.ControlType.Panel:
+					case TelleRa.ScreenDesign.ControlType.GroupBox:
 						chkStyle.Enabled = false; //no panel style
 						break;
 
@@ -236,7 +236,7 @@ namespace TelleRa.DotNet.ScreenDesign
 					{
 						if(targetControl is ClientStep || targetControl is Shape)
 						{
-							if(pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Step || pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Tool)
+							if(pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Step || pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Shape)
 								props["Image"].SetValue(targetControl, pasteFrom.Image == null ? null : pasteFrom.Image);
 						}
 						
@@ -306,7 +306,7 @@ namespace TelleRa.DotNet.ScreenDesign
 								((ClientGrid)targetControl).GridStyle = gs;
 							}
 						}
-						else if(targetControl is Shape && pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Tool)
+						else if(targetControl is Shape && pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Shape)
 						{
 							((Shape)targetControl).Style = pasteFrom.ShapeStyle;
 							((Shape)targetControl).LineWidth = pasteFrom.LineWidth;
@@ -324,7 +324,7 @@ namespace TelleRa.DotNet.ScreenDesign
 					}
 					else if(targetControl is ClientGrid && pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Grid)
 						((ClientGrid)targetControl).GridStyle = mfcSettings.GridStyle;
-					else if(targetControl is Shape && pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Tool)
+					else if(targetControl is Shape && pasteFrom.ControlType == TelleRa.ScreenDesign.ControlType.Shape)
 					{
 						((Shape)targetControl).Style = mfcSettings.ShapeStyle;
 						((Shape)targetControl).LineWidth = mfcSettings.LineWidth;
