@@ -70,7 +70,7 @@ namespace TelleRa.DotNet
             {
                 // For timestamp steps "[NOW]" is kept as an untyped marker because it cannot be
                 // parsed as a timestamp.
-                if((StepDataType == ResultType.TimeStamp) && (DefaultValue != null) && (DefaultValue.ToString() == "[NOW]"))
+                if((StepDataType == ResultType.DateTime) && (DefaultValue != null) && (DefaultValue.ToString() == "[NOW]"))
                 {
                     baseAttributes.DefaultValue = new ResultValue(DefaultValue, ResultType.Undefined);
                 }
@@ -141,7 +141,7 @@ namespace TelleRa.DotNet
                     // The default must be one of the list values only for list-input steps whose
                     // list is static; dynamic, grid and custom query lists cannot be checked
                     // offline.
-                    if((parent.InputMechanism == ResultInputMechanism.List) && (List.ListType == ListType.Static) && (!IsValidListValue(baseAttributes.DefaultValue.GetValueAsObject())))
+                    if((parent.InputMechanism == ResultInputMechanism.ComboList) && (List.ListType == ListType.Static) && (!IsValidListValue(baseAttributes.DefaultValue.GetValueAsObject())))
                     {
                         throw new Exception("The specified default value (" + baseAttributes.DefaultValue + ") does not appear as a valid value in the step's defined list.");
                     }
@@ -405,7 +405,7 @@ namespace TelleRa.DotNet
             }
 
             // Now, let's check if the step is a multi-value and if there are any references to this step in the input's prompt.
-            if((parent != null) && (parent.InputType == ResultType.MultiValue) && (OldStepName != null) && (NewStepName != null))
+            if((parent != null) && (parent.InputType == ResultType.MultiValueGrid) && (OldStepName != null) && (NewStepName != null))
             {
                 string Prompt = parent.DefaultPrompt;
                 if(Prompt.IndexOf("{S:") >= 0)
@@ -606,7 +606,7 @@ namespace TelleRa.DotNet
                 {
                     try
                     {
-                        if((parent.InputType == ResultType.TimeStamp) && (value != null) && (value.ToString() == "[NOW]"))
+                        if((parent.InputType == ResultType.DateTime) && (value != null) && (value.ToString() == "[NOW]"))
                         {
                             baseAttributes.DefaultValue = new ResultValue(value, ResultType.Undefined);
                         }
