@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
+using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.Serialization;
 using TelleRa.DotNet.Workflow;
 using Xunit;
@@ -109,9 +111,10 @@ namespace TelleRa.Tests
 			Assert.ThrowsAny<Exception>(() => client.SetStepValue(session, "Quantity", new ResultValue("many", ResultType.String)));
 			Assert.Equal(99L, client.GetStepEditValue(session, "Quantity"));
 		}
-			private class MessageHost : IClientNotificationHost
+			private class TestHost : IClientNotificationHost
 		{
 			public List<ClientInstantMessage> Received = new List<ClientInstantMessage>();
+			public int ScreenChanges;
 
 			public void MessageReceived(string SwitchToConversation, ClientInstantMessage NewMessage) { Received.Add(NewMessage); }
 			public void StatusUpdate(string Message, int PercentComplete) { }
@@ -122,7 +125,7 @@ namespace TelleRa.Tests
 			public void CurrentAppStepValueChanged(string StepName, TaskChangeType ChangeType, GridChangeInfo GridChangeDetails) { }
 			public void CurrentStepChanged(string StepName) { }
 			public void CurrentAppStepPropertyChanged(string StepName, string PropertyName) { }
-			public void CurrentAppScreenChanged() { }
+			public void CurrentAppScreenChanged() { ScreenChanges++; }
 			public void ProjectsChanged() { }
 			public void RunningAppsChanged() { }
 			public void ClientLogsChanged() { }
@@ -133,9 +136,35 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void NextStepOnAnotherPageTurnsThePage()
+		{
+			MFScreenLayoutCollection layouts = new MFScreenLayoutCollection();
+			layouts.Add(TelleRa.ScreenDesign.ScreenLayoutType.Device, null, new List<string> { "Desktop" }, "Desktop", false);
+			layouts[0].AddPage();
+			foreach (string step in new string[] { "Customer", "Quantity" })
+			{
+				ClientStep control = new ClientStep();
+				control.Name = step;
+				layouts[0][step == "Customer" ? 0u : 1u][0].ReplaceControls(new List<MFControl> { new MFControl(control) });
+			}
+			MFDBValues values = new MFDBValues();
+			values.AddByteArray(layouts.SaveToBytes(), "SCREENLAYOUT");
+			connection.Update("MF_SCHEDULED_TASK", values, taskID);
+
+			TestHost host = new TestHost();
+			Client client = new Client(connection, host, null);
+			string session = client.StartApp(new TaskInfo(connection, taskID, false));
+			Assert.True(client.GetCurrentAppDisplay(640, 480).PageView.Controls.HasControl("Customer"));
+			int shown = host.ScreenChanges;
+			client.NextStepChangeRequest(session, false);
+			Assert.Equal(shown + 1, host.ScreenChanges);
+			Assert.True(client.GetCurrentAppDisplay(640, 480).PageView.Controls.HasControl("Quantity"));
+		}
+
+		[Fact]
 		public void MessageReachesItsRecipientsOnce()
 		{
-			MessageHost host = new MessageHost();
+			TestHost host = new TestHost();
 			Client client = new Client(connection, host, null);
 			Assert.Contains("admin", client.GetMessageUsers().Keys);
 			client.SendMessage(new List<string> { "admin", "bob" }, "Hello");
