@@ -74,6 +74,7 @@ namespace TelleRa.DotNet.AppRuntime
 			public List<WorkflowLine> TaskWorkflow = new List<WorkflowLine>();
 			public MFScreenLayout Layout;
 			public int CurrentPage;
+			public int PreviousPage;
 			public string CurrentStep;
 			public int GridDataRevision;
 			public Dictionary<string, Dictionary<string, object>> Properties = new Dictionary<string, Dictionary<string, object>>(StringComparer.OrdinalIgnoreCase);
@@ -534,7 +535,10 @@ namespace TelleRa.DotNet.AppRuntime
 			int page = App.GetPageIndex(StepName);
 			bool pageChanged = page >= 0 && page != App.CurrentPage;
 			if (pageChanged)
+			{
+				App.PreviousPage = App.CurrentPage;
 				App.CurrentPage = page;
+			}
 			if (notificationHost != null && App == currentApp)
 			{
 				if (pageChanged)
@@ -560,6 +564,7 @@ namespace TelleRa.DotNet.AppRuntime
 						}
 					if (App.CurrentPage != i)
 					{
+						App.PreviousPage = App.CurrentPage;
 						App.CurrentPage = (int)i;
 						if (notificationHost != null && App == currentApp)
 							notificationHost.CurrentAppScreenChanged();
