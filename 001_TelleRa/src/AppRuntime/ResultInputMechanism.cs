@@ -70,6 +70,54 @@ namespace TelleRa.AppRuntime
         Grid = 1010,
         //#EnumValue RFIDScanner : "RFID Scanner"
         [Description("RFID Scanner")]
-        RFIDScanner = 1011
+        RFIDScanner = 1011,
+        //#EnumValue NotSpecified : "Not Specified"
+        [Description("Not Specified")]
+        NotSpecified = -1,
+        //#EnumValue Password : "Password Text Box"
+        [Description("Password Text Box")]
+        Password = 9,
+        //#EnumValue Slider : "Slider"
+        [Description("Slider")]
+        Slider = 10,
+        //#EnumValue Slider_Dotted : "Dotted Slider"
+        [Description("Dotted Slider")]
+        Slider_Dotted = 11,
+        //#EnumValue Lookup_Multiple : "Multiple Selection Lookup"
+        [Description("Multiple Selection Lookup")]
+        Lookup_Multiple = 12,
+        //#EnumValue Popup_Calculator : "Pop-up Calculator"
+        [Description("Pop-up Calculator")]
+        Popup_Calculator = 20,
+        //#EnumValue Popup_Timespan : "Pop-up Timespan"
+        [Description("Pop-up Timespan")]
+        Popup_Timespan = 21,
+        //#EnumValue Popup_Gauge : "Pop-up Gauge"
+        [Description("Pop-up Gauge")]
+        Popup_Gauge = 22,
+        //#EnumValue Offline : "Offline"
+        [Description("Offline")]
+        Offline = 30,
+        //#EnumValue VideoRecorder : "Video Recorder"
+        [Description("Video Recorder")]
+        VideoRecorder = 1012,
+        //#EnumValue Slide_Show : "Picture Slide Show"
+        [Description("Picture Slide Show")]
+        Slide_Show = 1013,
+        //#EnumValue Zoom_Picture : "Zoomable Picture"
+        [Description("Zoomable Picture")]
+        Zoom_Picture = 1014,
+        //#EnumValue GPSReceiver : "GPS Receiver"
+        [Description("GPS Receiver")]
+        GPSReceiver = 1015,
+        //#EnumValue MapPicker : "Map Picker"
+        [Description("Map Picker")]
+        MapPicker = 1016,
+        //#EnumValue External_CSV : "External CSV File"
+        [Description("External CSV File")]
+        External_CSV = 1017,
+        //#EnumValue External_XML : "External XML File"
+        [Description("External XML File")]
+        External_XML = 1018
     }
 }

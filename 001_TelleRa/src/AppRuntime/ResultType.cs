@@ -52,6 +52,106 @@ namespace TelleRa.AppRuntime
         [Description("Function")]
         Function = 9998,
         [Description("User Comment")]
-        UserComment = 9999
+        UserComment = 9999,
+        [Description("Null")]
+        Null = -1,
+        [Description("Unspecified")]
+        Unspecified = -2,
+        [Description("Unknown")]
+        Unknown = -3,
+        [Description("Any Type")]
+        Any = -4,
+        [Description("Email Address")]
+        EmailAddress = 1,
+        [Description("Phone Number")]
+        PhoneNumber = 2,
+        [Description("Path")]
+        Path = 3,
+        [Description("GUID")]
+        Guid = 4,
+        [Description("Identifier")]
+        Identifier = 5,
+        [Description("Drop-down List")]
+        DropDownList = 6,
+        [Description("Radio Buttons")]
+        RadioButtons = 7,
+        [Description("Label")]
+        Label = 8,
+        [Description("Date")]
+        Date = 11,
+        [Description("Time of Day")]
+        TimeOfDay = 12,
+        [Description("Hours")]
+        Hours = 13,
+        [Description("Minutes")]
+        Minutes = 14,
+        [Description("GPS Coordinate")]
+        GPSCoordinate = 20,
+        [Description("Geocode Result")]
+        GeoCodeResult = 21,
+        [Description("Yes/No")]
+        Boolean = 50,
+        [Description("Toggle")]
+        Toggle = 51,
+        [Description("Percentage")]
+        Percentage = 103,
+        [Description("Image")]
+        Image = 1001,
+        [Description("Video Clip")]
+        Video = 1002,
+        [Description("Screen Shot")]
+        ScreenShot = 1008,
+        [Description("PNG Image")]
+        PNGImage = 1009,
+        [Description("Binary Data")]
+        Blob = 1010,
+        [Description("Grid Single Value")]
+        GridSingleValue = 8001,
+        [Description("Table")]
+        Table = 8002,
+        [Description("Bar Graph")]
+        BarGraph = 8003,
+        [Description("Name/Value List")]
+        NVPList = 8004,
+        [Description("Playlist")]
+        Playlist = 8005,
+        [Description("Data Import")]
+        DataImport = 8006,
+        [Description("Business Object")]
+        BusinessObject = 8007,
+        [Description("Step Data")]
+        StepData = 8008,
+        [Description("User Object Block")]
+        UserObjectBlock = 8009,
+        [Description("Page")]
+        Page = 9980,
+        [Description("Container")]
+        Container = 9981,
+        [Description("Shape")]
+        ShapeControl = 9982,
+        [Description("Reserved")]
+        Reserved = 9983,
+        [Description("Action")]
+        Action = 9984,
+        [Description("App Event")]
+        AppEvent = 9985,
+        [Description("Process Code")]
+        ProcessCodeStep = 9986,
+        [Description("Process Code Reset")]
+        ProcessCodeReset = 9987,
+        [Description("Ad Hoc Parts Usage")]
+        AdHocPartsUsage = 9988,
+        [Description("Temporary Text Variable")]
+        VarTempString = 9989,
+        [Description("Temporary Number Variable")]
+        VarTempNumeric = 9990,
+        [Description("Scalar Variable")]
+        ScalarVariable = 9991,
+        [Description("Manual")]
+        Manual = 9992,
+        [Description("Step")]
+        Step = 9993,
+        [Description("Filtered")]
+        Filtered = 9994
     }
 }

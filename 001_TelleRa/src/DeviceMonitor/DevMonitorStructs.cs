@@ -291,6 +291,17 @@ namespace TelleRa.DotNet.DeviceMonitor
         Return,
     }
     /// <summary>
+    /// Messages sent to the device monitor
+    /// </summary>
+    public enum DeviceMonitorCommMessages : byte
+    {
+        /// <summary>
+        /// Statistics of every device, or of those changed after a date
+        /// </summary>
+        [global::System.ComponentModel.Description("Request Statistics")]
+        REQUEST_STATISTICS = 0,
+    }
+    /// <summary>
     /// Device sub platform form factor:  Desktop, Tablet/Pad, or Handheld/Phone
     /// </summary>
     public enum SubPlatform : byte

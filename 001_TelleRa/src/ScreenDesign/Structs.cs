@@ -35,7 +35,10 @@ namespace TelleRa.ScreenDesign
     {
         [Description("Device")] Device = 0,
         [Description("Print")] Print = 1,
-        [Description("Web")] Web = 2
+        [Description("Web")] Web = 2,
+        [Description("Windows")] Windows = 3,
+        [Description("Portrait")] Portrait = 4,
+        [Description("Landscape Only")] LandscapeAll = 5
     }
 
 
@@ -49,7 +52,10 @@ namespace TelleRa.ScreenDesign
         [Description("Horizontal Line")] HorizontalLine = 1,
         [Description("Vertical Line")] VerticalLine = 2,
         [Description("Image")] Image = 3,
-        [Description("Label")] Label = 4
+        [Description("Label")] Label = 4,
+        [Description("Circle")] Circle = 5,
+        [Description("Rounded Rectangle")] RoundedRectangle = 6,
+        [Description("Cylinder")] Cylinder = 7
     }
 
 
@@ -86,6 +92,35 @@ namespace TelleRa.ScreenDesign
         [Description("Drop-down Keyboard")] AlphaKeypad = 20,
         [Description("Barcode Image")] BarcodeImage = 21,
         [Description("RFID Capture")] RFID = 22,
-        [Description("Image Display (Zoom)")] ImageOnlyZoom = 23
+        [Description("Image Display (Zoom)")] ImageOnlyZoom = 23,
+        [Description("Normal")] Normal = 24,
+        [Description("Multiple Choice Box")] MultipleChoice = 25,
+        [Description("Printer List")] PrinterList = 26,
+        [Description("Printer List Caption")] PrinterListCaption = 27,
+        [Description("Attachment Button")] Startbox = 28,
+        [Description("Small Up-Down")] Client_DefaultSmallUpDown = 29,
+        [Description("Small Calculator")] Client_DefaultSmallCalculator = 30,
+        [Description("Small Picture Slide Show")] Client_DefaultSmallPictureSlideShow = 31,
+        [Description("Small Timespan")] Client_DefaultSmallTimespan = 32,
+        [Description("Middle Pop-up")] Client_DefaultMiddlePopup = 33,
+        [Description("Small Gauge")] Client_DefaultSmallGauge = 34,
+        [Description("Data")] Data = 35,
+        [Description("Stored Data")] Store_Data = 36,
+        [Description("Disabled")] Disabled = 37,
+        [Description("Focus")] Focus = 38,
+        [Description("Press Effect")] PressEffect = 39,
+        [Description("Identical")] TotallyIdentical = 40,
+        [Description("Editable Field")] FieldEditable = 41,
+        [Description("Field Label")] FieldLabel = 42,
+        [Description("Entry Combo Box")] InputEntryCombo = 43,
+        [Description("Field Label (Left, Stacked)")] FieldLabelLeftStacked = 44,
+        [Description("Field Label (Right, Stacked)")] FieldLabelRightStacked = 45,
+        [Description("List Box")] ListBox = 46,
+        [Description("List Search Box")] ListSearchBox = 47,
+        [Description("Multiple Value Display")] MultiDisplay = 48,
+        [Description("Multiple Selection")] InputMultiSelect = 49,
+        [Description("Square Button")] Square = 50,
+        [Description("Oval Button")] Oval = 51,
+        [Description("Label (As Is)")] LabelAsis = 52
     }
 }

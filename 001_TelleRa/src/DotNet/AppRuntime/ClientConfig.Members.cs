@@ -11,12 +11,12 @@ namespace TelleRa.DotNet.AppRuntime
 	{
 		private string clientMonitorExternalURL;
 		private double clientVersion;
-		private int clientMonitoringInterval;
+		private uint clientMonitoringInterval;
 		private int autoLogoffInterval;
 		private bool includeGPS;
 		private List<string> disabledCommands;
 
-		public ClientConfig(string ClientMonitorExternalURL, double ClientVersion, int ClientMonitoringInterval, int AutoLogoffInterval, bool IncludeGPS, List<string> DisabledCommands)
+		public ClientConfig(string ClientMonitorExternalURL, double ClientVersion, uint ClientMonitoringInterval, int AutoLogoffInterval, bool IncludeGPS, List<string> DisabledCommands)
 		{
 			clientMonitorExternalURL = ClientMonitorExternalURL;
 			clientVersion = ClientVersion;
@@ -28,7 +28,7 @@ namespace TelleRa.DotNet.AppRuntime
 
 		public string ClientMonitorExternalURL { get { return clientMonitorExternalURL; } }
 		public double ClientVersion { get { return clientVersion; } }
-		public int ClientMonitoringInterval { get { return clientMonitoringInterval; } set { clientMonitoringInterval = value; } }
+		public uint ClientMonitoringInterval { get { return clientMonitoringInterval; } set { clientMonitoringInterval = value; } }
 		public int AutoLogoffInterval { get { return autoLogoffInterval; } set { autoLogoffInterval = value; } }
 		public bool IncludeGPS { get { return includeGPS; } set { includeGPS = value; } }
 		public List<string> DisabledCommands { get { return new List<string>(disabledCommands); } }
@@ -47,7 +47,7 @@ namespace TelleRa.DotNet.AppRuntime
 			Serializer.PushByte(1);	//Version
 			Serializer.PushString(clientMonitorExternalURL);
 			Serializer.PushDouble(clientVersion);
-			Serializer.PushInt32(clientMonitoringInterval);
+			Serializer.PushInt32((int)clientMonitoringInterval);
 			Serializer.PushInt32(autoLogoffInterval);
 			Serializer.PushBoolean(includeGPS);
 			Serializer.PushListSequentially(disabledCommands);
@@ -58,7 +58,7 @@ namespace TelleRa.DotNet.AppRuntime
 			byte version = Serializer.GetByte();
 			clientMonitorExternalURL = Serializer.GetString();
 			clientVersion = Serializer.GetDouble();
-			clientMonitoringInterval = Serializer.GetInt32();
+			clientMonitoringInterval = (uint)Serializer.GetInt32();
 			autoLogoffInterval = Serializer.GetInt32();
 			includeGPS = Serializer.GetBoolean();
 			disabledCommands = Serializer.GetListSequentially<string>();

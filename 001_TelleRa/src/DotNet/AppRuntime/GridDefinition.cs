@@ -25,6 +25,15 @@ namespace TelleRa.DotNet.AppRuntime
 			get { return columns[Index]; }
 		}
 
+		public GridColumnDefinition this[string ColumnName]
+		{
+			get
+			{
+				int index = GetColumnIndex(ColumnName);
+				return index > 0 ? columns[index - 1] : null;
+			}
+		}
+
 		public void AddColumn(GridColumnDefinition Column)
 		{
 			columns.Add(Column);

@@ -51,6 +51,7 @@ namespace TelleRa.DotNet.AppRuntime
 			switch (Type)
 			{
 				case ResultType.DateTime:
+				case ResultType.Date:
 					return ResultValueType.DateTime;
 				case ResultType.Integer:
 					return ResultValueType.Int64;
@@ -63,6 +64,8 @@ namespace TelleRa.DotNet.AppRuntime
 				case ResultType.Photo:
 				case ResultType.DigitalSignature:
 				case ResultType.FingerprintData:
+				case ResultType.Video:
+				case ResultType.Blob:
 					return ResultValueType.Blob;
 				case ResultType.MultiValueGrid:
 					return ResultValueType.Grid;

@@ -174,5 +174,15 @@ namespace TelleRa.DotNet.Database
           {
                Connection.Dispose();
           }
+
+          public List<string> GetStepReferences()
+          {
+               List<string> steps = new List<string>();
+               foreach (string text in new string[] { serverName, databaseName, serverLogin, serverPassword, customConnectionString })
+                    foreach (string step in Utility.GetStepReferences(text))
+                         if (!steps.Contains(step))
+                              steps.Add(step);
+               return steps;
+          }
      }
 }

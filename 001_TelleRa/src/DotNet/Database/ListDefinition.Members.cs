@@ -95,10 +95,10 @@ namespace TelleRa.DotNet.Database
 
 		public ListType ListType { get { return listType; } }
 		public string TableName { get { return source; } }
-		public string GridStepName { get { return source; } }
-		public string DisplayNameColumn { get { return displayNameColumn; } }
-		public string DatabaseValueColumn { get { return databaseValueColumn; } }
-		public string SQL { get { return sql; } }
+		public string GridStepName { get { return source; } set { source = value; } }
+		public string DisplayNameColumn { get { return displayNameColumn; } set { displayNameColumn = value; } }
+		public string DatabaseValueColumn { get { return databaseValueColumn; } set { databaseValueColumn = value; } }
+		public string SQL { get { return sql; } set { sql = value; } }
 
 		public int FilterCount { get { return filterColumns.Count; } }
 		public string GetFilterColumn(int Index) { return filterColumns[Index]; }

@@ -82,6 +82,23 @@ namespace TelleRa.DotNet.Database
                return columns[(int)Index];
           }
 
+          public string GetOperator(uint Index)
+          {
+               return operators[(int)Index];
+          }
+
+          public string GetValue(uint Index)
+          {
+               return values[(int)Index];
+          }
+
+          public void AddCondition(string ColumnName, string Operator, string Value)
+          {
+               columns.Add(ColumnName);
+               operators.Add(Operator);
+               values.Add(Value);
+          }
+
           /// <summary>
           /// True when nothing narrows the selection: no condition and no custom query.
           /// </summary>
@@ -98,6 +115,21 @@ namespace TelleRa.DotNet.Database
                     if (values[i] != null)
                          values[i] = values[i].Replace(oldReference, newReference);
                customSQL = customSQL.Replace(oldReference, newReference);
+          }
+
+          /// <summary>
+          /// The step references ("{S:Step Name}") in the condition values and the custom query.
+          /// </summary>
+          public List<string> GetStepReferences()
+          {
+               List<string> steps = new List<string>();
+               List<string> texts = new List<string>(values);
+               texts.Add(customSQL);
+               foreach (string text in texts)
+                    foreach (string step in Utility.GetStepReferences(text))
+                         if (!steps.Contains(step))
+                              steps.Add(step);
+               return steps;
           }
      }
 }

@@ -11,14 +11,14 @@ namespace TelleRa.DotNet.ScreenDesign
 	public unsafe partial class PrintOutputControl
 	{
 		/// <summary>
-		/// The printed text of a grid: the header row first, then a row per data row.
+		/// The printed cells of a grid: the header row first, then a row per data row.
 		/// </summary>
-		internal List<string[]> gridRows = new List<string[]>();
+		internal List<GridDisplayInfo[]> gridRows = new List<GridDisplayInfo[]>();
 
 		public double X { get; internal set; }
-		public double Y { get; internal set; }
+		public double Y { get; set; }
 		public double Width { get; internal set; }
-		public double Height { get; internal set; }
+		public double Height { get; set; }
 		public ControlType ControlType { get; internal set; }
 		public StepStyle StepStyle { get; internal set; }
 		public ShapeStyle ShapeStyle { get; internal set; }
@@ -42,9 +42,9 @@ namespace TelleRa.DotNet.ScreenDesign
 		}
 
 		/// <summary>
-		/// The text of a grid cell; row 0 is the header, and columns count from 1.
+		/// What a grid cell prints; row 0 is the header, and columns count from 1.
 		/// </summary>
-		public string GetGridPrintValue(uint Row, uint Column)
+		public GridDisplayInfo GetGridPrintValue(uint Row, uint Column)
 		{
 			return gridRows[(int)Row][(int)Column - 1];
 		}
