@@ -157,5 +157,13 @@ namespace TelleRa.Tests
 				Assert.False(licence.CanSaveProject(connection, -1, new System.Collections.Generic.List<long> { 1 }));
 			}
 		}
+
+		[Fact]
+		public void CriteriaListsEachStepReferenceOnce()
+		{
+			MFCriteria criteria = new MFCriteria(null, "MF_USER", "LOGIN", "==", "{S:Login}");
+			criteria.AddCondition("ID", ">", "{S:First}{S:Login}");
+			Assert.Equal(new string[] { "Login", "First" }, criteria.GetStepReferences());
+		}
 	}
 }
