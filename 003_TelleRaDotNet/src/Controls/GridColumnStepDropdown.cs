@@ -75,11 +75,11 @@ namespace TelleRa.DotNet.Controls
                             case ResultType.Integer:
                             case ResultType.Boolean:
                             case ResultType.DateTime:
-                            case ResultType.Time:
+                            case ResultType.TimeOfDay:
                             case ResultType.Guid:
                                 steps.Add(ls);
                                 break;
-                            case ResultType.Photo:
+                            case ResultType.Image:
                             case ResultType.File:
                             case ResultType.DigitalSignature:
                             case ResultType.Sound:
