@@ -72,7 +72,7 @@ namespace TelleRa.DotNet
                 // parsed as a timestamp.
                 if((StepDataType == ResultType.DateTime) && (DefaultValue != null) && (DefaultValue.ToString() == "[NOW]"))
                 {
-                    baseAttributes.DefaultValue = new ResultValue(DefaultValue, ResultType.Undefined);
+                    baseAttributes.DefaultValue = new ResultValue(DefaultValue, ResultType.Unspecified);
                 }
                 else
                 {
@@ -608,7 +608,7 @@ namespace TelleRa.DotNet
                     {
                         if((parent.InputType == ResultType.DateTime) && (value != null) && (value.ToString() == "[NOW]"))
                         {
-                            baseAttributes.DefaultValue = new ResultValue(value, ResultType.Undefined);
+                            baseAttributes.DefaultValue = new ResultValue(value, ResultType.Unspecified);
                         }
                         else
                         {
