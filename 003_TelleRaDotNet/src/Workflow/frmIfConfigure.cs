@@ -156,7 +156,7 @@ namespace TelleRa.DotNet.Workflow {
       operand2.AddCustomValue("", "");
       if (step1 != null) {
         if (step1.HasList) {
-          if (step1.ListDefinition.ListType == TelleRa.Database.ListType.Custom) {
+          if (step1.ListDefinition.ListType == TelleRa.Database.ListType.Static) {
             for (int i = 0; i < step1.ListDefinition.Count; i++) {
               object dbvalue = step1.ListDefinition.GetDatabaseValue(i);
               string displayName = step1.ListDefinition.GetDisplayName(i);

@@ -216,7 +216,7 @@ namespace TelleRa.DotNet.Workflow
 				{
 					// Client checkbox columns are left out of the choices because they cannot be
 					// filled from query data.
-					if(gridDefinition[i].DataType != ResultType.ucClientCheckbox)
+					if(gridDefinition[i].DataType != ResultType.Toggle)
 					{
 						gridColumns.Add(new ListEntry<string>(gridDefinition[i].ColumnName, gridDefinition[i].ColumnName));
 					}

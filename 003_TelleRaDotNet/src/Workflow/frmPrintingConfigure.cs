@@ -48,7 +48,7 @@ namespace TelleRa.DotNet.Workflow
 				return names;
 			MFScreenLayoutCollection layouts = MFScreenLayoutCollection.LoadFromBytes(Workflow.ParentTask.ScreenLayout);
 			for (uint i = 0; i < layouts.Count; i++)
-				if (layouts[i].TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Printer)
+				if (layouts[i].TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Print)
 					names.Add(layouts[i].Name);
 			return names;
 		}

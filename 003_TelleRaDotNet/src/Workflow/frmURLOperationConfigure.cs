@@ -85,7 +85,7 @@ namespace TelleRa.DotNet.Workflow
                         cmbContentType.Text = config.ContentType;
                     }
                 }
-                cmbSendContent.Bind(workflow.TaskDesigner, null, new ResultType[] {ResultType.Label, ResultType.Container, ResultType.Button, ResultType.None});
+                cmbSendContent.Bind(workflow.TaskDesigner, null, new ResultType[] {ResultType.Label, ResultType.Container, ResultType.Action, ResultType.Null});
                 if (config.Operation >= URLOperationConfig.Operations.URLPOST)
                 {
                     cmbSendContent.StepName = config.SendContentStep;
@@ -336,7 +336,7 @@ namespace TelleRa.DotNet.Workflow
                 {
                     case ResultType.String:
                     case ResultType.AppEvent:
-                    case ResultType.Anything:
+                    case ResultType.Any:
                     case ResultType.DateTime:
                     case ResultType.DropDownList:
                     case ResultType.Integer:
@@ -347,7 +347,7 @@ namespace TelleRa.DotNet.Workflow
                     case ResultType.ScreenShot:
                         contentType = "image/png";
                         break;
-                    case ResultType.Binary:
+                    case ResultType.Blob:
                     case ResultType.GeoCodeResult:
                     case ResultType.Playlist:
                     case ResultType.StepData:

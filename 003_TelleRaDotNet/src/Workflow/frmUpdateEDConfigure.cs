@@ -157,7 +157,7 @@ namespace TelleRa.DotNet.Workflow
             {
                 // The new-ID step list offers only steps whose type matches the object's key type.
                 // With no object, the list is empty.
-                if (oi.UsesGUIDPrimaryKey) types = new ResultType[] { ResultType.GUID};
+                if (oi.UsesGUIDPrimaryKey) types = new ResultType[] { ResultType.Guid};
                 else types = new ResultType[] { ResultType.Integer};
                 for (int i = 0, count = oi.ColumnCount; i < count; i++)
                 {

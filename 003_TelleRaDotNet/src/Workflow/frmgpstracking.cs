@@ -332,7 +332,7 @@ namespace TelleRa.DotNet.Workflow
                 // (rounded to 11) does not. DeviceIDs must be unique or Add throws.
                 lock (stats) { foreach (DeviceStatistics ds in stats) if (ds != null
                                                                               && ds.LastStatus != DeviceStatus.SoftReset
-                                                                              && ds.GPSState == GPSState.Active
+                                                                              && ds.GPSState == GPSState.Available
                                                                               //ensure we don't go off in the future somehow
                                                                               && Convert.ToInt32((DateTime.Now.ToUniversalTime() - ds.LastGPSCapturedDate).TotalMinutes) >= 0
                                                                               //if too old, don't show it
@@ -812,10 +812,10 @@ namespace TelleRa.DotNet.Workflow
                 lblNoGPSLicense.Visible = false;
                 lblGPSError.Visible = false;
             }
-            else if (GoogleError.ErrorType == GoogleKeyGetterErrorType.ConcurrentUsesReached)
+            else if (GoogleError.ErrorType == GoogleKeyGetterErrorType.MaxedOut)
                 lblMaxedOut.Visible = true;
             
-            else if (GoogleError.ErrorType == GoogleKeyGetterErrorType.NoGooglePermission)
+            else if (GoogleError.ErrorType == GoogleKeyGetterErrorType.NotLicensed)
                 lblNoGPSLicense.Visible = true;
 
             else

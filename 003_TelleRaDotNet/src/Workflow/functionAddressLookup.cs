@@ -50,7 +50,7 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                return WorkflowEventType.AfterStepInput;
+                return WorkflowEventType.AfterStepValueChange;
             }
         }
 

@@ -79,7 +79,7 @@ namespace TelleRa.DotNet.Workflow
             {
                 // Flags are OR-combined, so the step may be attached to input and record-output
                 // events and their UI-check variants.
-                return WorkflowEventType.AfterStepInput | WorkflowEventType.AfterStepInput_UICheck | WorkflowEventType.AfterRecordOutput | WorkflowEventType.AfterRecordOutput_UICheck;
+                return WorkflowEventType.AfterStepValueChange | WorkflowEventType.AfterStepInput_UICheck | WorkflowEventType.AfterRecordOutput | WorkflowEventType.AfterRecordOutput_UICheck;
             }
         }
 

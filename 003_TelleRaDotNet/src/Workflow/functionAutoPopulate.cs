@@ -60,7 +60,7 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                return WorkflowEventType.AfterStepInput;
+                return WorkflowEventType.AfterStepValueChange;
             }
         }
 

@@ -35,7 +35,7 @@ namespace TelleRa.DotNet.Workflow
         {
             get
             {
-                return WorkflowEventType.AfterStepInput;
+                return WorkflowEventType.AfterStepValueChange;
             }
         }
 

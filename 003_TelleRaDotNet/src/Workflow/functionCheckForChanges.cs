@@ -22,7 +22,7 @@ namespace TelleRa.DotNet.Workflow
         {
             // This only makes sense in the context of workflow attached to a background job.  Other types of workflow
             // do not have a pre-set schedule, and therefore do not allow them to check for task data changes.
-            if (ExecutionInfo.ProjectType != ScheduledProjectType.BackgroundJob)
+            if (ExecutionInfo.ProjectType != ScheduledProjectType.Background)
             {
                 throw new WorkflowException("The Check For Changes function can only be used in the workflow of a Background Job.  Please review the Online Help for additional information.", false);
             }
@@ -36,7 +36,7 @@ namespace TelleRa.DotNet.Workflow
                 tableNames = config.TableNames == null ? "" : config.TableNames;
                 tableNames = ExecutionInfo.ConvertStepReferencesOnText(tableNames, false);
 
-                RequestType requestType = RequestType.CheckTableForChanges;
+                RequestType requestType = RequestType.ServerCheckForDBChanges;
                 // Returns once the request is queued; the response is an event id, and only
                 // waiting until finished requires a string id.
                 object response = ExecutionInfo.ServerRequest(requestType, tableNames, 30);
@@ -55,7 +55,7 @@ namespace TelleRa.DotNet.Workflow
 
                     while (true)
                     {
-                        requestType = RequestType.CheckTableForChangesStatus;
+                        requestType = RequestType.ServerGetDBMonitorEventStatus;
                         response = ExecutionInfo.ServerRequest(requestType, requestID, 30);
 
                         // Process the result received

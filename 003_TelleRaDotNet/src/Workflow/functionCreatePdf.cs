@@ -89,7 +89,7 @@ namespace TelleRa.DotNet.Workflow
                     {
                         // A screen layout with the right name is not enough; it must also target
                         // the printer.
-                        if (screenLayouts[i].Name == createPdfConfig.PrintLayoutName && screenLayouts[i].TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Printer)
+                        if (screenLayouts[i].Name == createPdfConfig.PrintLayoutName && screenLayouts[i].TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Print)
                         {
                             foundScreenLayout = true;
                             break;

@@ -41,7 +41,7 @@ namespace TelleRa.DotNet.Workflow
                 byte[] Buffer = MFSerializer.Serialize(req);
                 // The start request returns an event id as a string; it is needed only when
                 // waiting.
-                object objResponse = ExecutionInfo.ServerRequest(RequestType.DynData_Request, Buffer, 30);
+                object objResponse = ExecutionInfo.ServerRequest(RequestType.ServerExecuteDynamicDataEntry, Buffer, 30);
                 if (config.WaitUntilFinished)
                 {
                     if (objResponse == null || !(objResponse is string))
@@ -51,7 +51,7 @@ namespace TelleRa.DotNet.Workflow
                     DateTime StartTime = DateTime.Now;
                     while (true)
                     {
-                        objResponse = ExecutionInfo.ServerRequest(RequestType.DynData_Request_Status, EventGUID, 30);
+                        objResponse = ExecutionInfo.ServerRequest(RequestType.ServerGetDBMonitorEventStatus, EventGUID, 30);
                         // Status may come back as a 32- or 64-bit integer; anything else is
                         // rejected.
                         if (objResponse == null || !(objResponse is int || objResponse is Int64))
