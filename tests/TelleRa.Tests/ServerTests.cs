@@ -1,0 +1,122 @@
+using System;
+using System.Diagnostics;
+using Process = System.Diagnostics.Process;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using TelleRa.Communication;
+using TelleRa.DotNet;
+using TelleRa.DotNet.Communication;
+using TelleRa.DotNet.Database;
+using TelleRa.DotNet.Serialization;
+using Xunit;
+
+namespace TelleRa.Tests
+{
+	public class ServerTests : IDisposable
+	{
+		private string folder = Path.Combine(Path.GetTempPath(), "TelleRaServerTests-" + Guid.NewGuid().ToString("N"));
+		private Process standIn;
+
+		private string DatabaseFile
+		{
+			get { return Path.Combine(folder, "repository.db"); }
+		}
+
+		private DBConnection Open()
+		{
+			return new DBConnection(TelleRa.Database.DBType.SQLite, DatabaseFile, "", "", "", "admin", "secret");
+		}
+
+		/// <summary>
+		/// Starts the server stand-in as its own process on a free port of 127.0.0.1 and returns a
+		/// server entry pointing at it.
+		/// </summary>
+		private Server StartStandIn()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelleRaServer.exe") + "\" " + port + " TelleRa \"" + Path.Combine(folder, "server") + "\"");
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			standIn = Process.Start(start);
+			Assert.Contains("answering at", standIn.StandardOutput.ReadLine());
+
+			string address = "127.0.0.1:" + port;
+			return new Server(false, "Local", address, "TelleRa", false, TelleRa.Database.DBType.SQLite, DatabaseFile, "", "", "",
+				"admin", "secret", false, null, false, address, "TelleRa");
+		}
+
+		public void Dispose()
+		{
+			if (standIn != null)
+			{
+				standIn.Kill();
+				standIn.WaitForExit();
+			}
+			if (Directory.Exists(folder))
+				Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void RegistrationRefusedWhenTheLicenceAllowsNoServer()
+		{
+			Directory.CreateDirectory(folder);
+			using (DBConnection connection = Open())
+			using (ServerManager manager = new ServerManager(connection))
+			{
+				Server server = new Server(false, "Local", "127.0.0.1:1", "TelleRa", false, TelleRa.Database.DBType.SQLite, DatabaseFile, "", "", "",
+					"admin", "secret", false, null, false, "127.0.0.1:1", "TelleRa");
+				Exception refused = Assert.Throws<Exception>(() => manager.RegisterServer(server, null, null, null));
+				Assert.StartsWith("A new server cannot be added.  This system is only licensed to contain 0 server(s).", refused.Message);
+				Assert.Equal(0, manager.Count);
+			}
+		}
+
+		[Fact]
+		public void ServerRegisteredByTheServerIsStoredButNotListedBeyondTheLicence()
+		{
+			Server server = StartStandIn();
+			Server registered = MFSerializer.Deserialize<Server>((byte[])server.SendServerRequest(RequestType.CommonRegisterServer, MFSerializer.Serialize(server)));
+			Assert.True(registered.ServerID >= 0);
+
+			using (DBConnection connection = Open())
+			{
+				Assert.True(connection.IsRecordInDatabase("MF_SERVER", registered.ServerID));
+				using (ServerManager manager = new ServerManager(connection))
+				{
+					Assert.Equal(0, manager.Count);
+					Assert.Null(manager.GetByServerID(registered.ServerID));
+				}
+			}
+		}
+
+		[Fact]
+		public void StatusAnsweredByTheServerOverHttp()
+		{
+			Server server = StartStandIn();
+			ServerStatus status = server.GetStatus(false, false, true);
+			Assert.False(status.IsRunning);
+			Assert.Equal(Utility.CurrentVersion, server.ServerVersion);
+			Assert.True(server.VerifyConnectivity(false, false));
+			Exception notRunning = Assert.Throws<Exception>(() => server.VerifyConnectivity(true, true));
+			Assert.Contains("currently not running", notRunning.Message);
+		}
+
+		[Fact]
+		public void AutoLoginTokenAuthorizedOnceOnly()
+		{
+			Directory.CreateDirectory(folder);
+			using (DBConnection connection = Open())
+			{
+				string token = new ServerAutoLoginTokenRequest(connection).GenerateToken(connection);
+				Assert.True(ServerAutoLoginTokenRequest.AuthorizeToken(Uri.UnescapeDataString(token)));
+				Exception refused = Assert.Throws<Exception>(() => ServerAutoLoginTokenRequest.AuthorizeToken(Uri.UnescapeDataString(token)));
+				Assert.StartsWith("There is no valid authorization token.", refused.Message);
+			}
+		}
+	}
+}
