@@ -117,8 +117,8 @@ namespace TelleRa.DotNet.ScreenDesign
                 }
 
                 Bitmap groupImage = null;
-                TelleRa.AppRuntime.ResultType resultType = TelleRa.AppRuntime.ResultType.UnKnownStepType;
-                TelleRa.AppRuntime.ResultInputMechanism inputMechanism = TelleRa.AppRuntime.ResultInputMechanism.NoInputRequired;
+                TelleRa.AppRuntime.ResultType resultType = TelleRa.AppRuntime.ResultType.Unknown;
+                TelleRa.AppRuntime.ResultInputMechanism inputMechanism = TelleRa.AppRuntime.ResultInputMechanism.NotSpecified;
                 // A description of the form "type:mechanism:text" supplies the step icon and the
                 // shown text. With any other part count the whole string is shown, and the default
                 // mechanism yields no icon. A failed number conversion is ignored and leaves no
@@ -339,7 +339,7 @@ namespace TelleRa.DotNet.ScreenDesign
         }
 
         /// <summary>
-        /// Returns null for any mechanism not listed, including NoInputRequired. DrawControl then
+        /// Returns null for any mechanism not listed, including NotSpecified. DrawControl then
         /// draws no icon. InputType does not affect the result.
         /// </summary>
         public static Bitmap GetStepTypeImage(TelleRa.AppRuntime.ResultType InputType,
