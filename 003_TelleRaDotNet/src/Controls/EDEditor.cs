@@ -238,11 +238,11 @@ namespace TelleRa.DotNet.Controls
 
 		private void CreateColumnEditor(ColumnEntry ForColumn, pnlED AttachToPanel, int TabIndex)
 		{
-			StepStyle sty = StepStyle.TextEdit;
+			StepStyle sty = StepStyle.TextBox;
 			int autoHeight = 0;
 			switch (ForColumn.ColumnInfo.InputMechanism)
 			{
-				case ColumnInputMechanism.ComboBox: sty = StepStyle.TextEdit; break;
+				case ColumnInputMechanism.ComboBox: sty = StepStyle.TextBox; break;
 				case ColumnInputMechanism.MultipleChoiceBox:
 				{
 					sty = StepStyle.MultipleChoice;
@@ -255,12 +255,12 @@ namespace TelleRa.DotNet.Controls
 				case ColumnInputMechanism.PrinterListCaption: sty = StepStyle.PrinterListCaption; break;
 				case ColumnInputMechanism.RevealButton:
 				{
-					sty = StepStyle.Checkbox;
+					sty = StepStyle.CheckBox;
 					autoHeight = Convert.ToInt32(0.1875d * UI.CurrentDPI.Height);
 				}
 				break;
-				case ColumnInputMechanism.TextBox: sty = StepStyle.Textarea; break;
-				case ColumnInputMechanism.AttachmentButton: sty = StepStyle.Startbox; break;
+				case ColumnInputMechanism.TextBox: sty = StepStyle.MultilineTextBox; break;
+				case ColumnInputMechanism.FileAttachment: sty = StepStyle.Startbox; break;
 			}
 
 			int top = 0;
@@ -301,7 +301,7 @@ namespace TelleRa.DotNet.Controls
 			ClientStep cs = new ClientStep();
 			// A length limit is applied only to string columns, and not to the printer-caption
 			// style.
-			if (ForColumn.ColumnInfo.DataType == ColumnDataType.String
+			if (ForColumn.ColumnInfo.DataType == ColumnDataType.MF_String
 				&& ForColumn.ColumnInfo.InputMechanism != ColumnInputMechanism.PrinterListCaption)
 			{
 				cs.MaxLength = ForColumn.ColumnInfo.DataSize;
@@ -482,7 +482,7 @@ namespace TelleRa.DotNet.Controls
 			String fileExtension = fi.Extension.Replace(".", "");
 
 			// The column type is checked before the file is opened.
-			if (TargetItem[TargetDataColumn].ColumnInfo.DataType != ColumnDataType.Blob)
+			if (TargetItem[TargetDataColumn].ColumnInfo.DataType != ColumnDataType.MF_BlobData)
 				throw new Exception("The column \"" + TargetDataColumn + "\" is not a blob column and cannot have a file attachment loaded into it.");
 
 			byte[] values = new byte[fi.Length];
@@ -577,7 +577,7 @@ namespace TelleRa.DotNet.Controls
 		/// </summary>
 		public void ButtonClick(string SessionID, string StepName)
 		{
-			if (item.ObjectInfo[StepName].InputMechanism == ColumnInputMechanism.AttachmentButton)
+			if (item.ObjectInfo[StepName].InputMechanism == ColumnInputMechanism.FileAttachment)
 			{
 				using (OpenFileDialog ofd = new OpenFileDialog())
 				{
@@ -769,7 +769,7 @@ namespace TelleRa.DotNet.Controls
 				string ss = (Value == null ? "" : Value.ToString());
 				// Non-empty text never reaches a blob, which changes only through
 				// LoadFileAttachment. Empty text passes and is stored as null below.
-				if (ci.DataType == ColumnDataType.Blob && ss.Length > 0)
+				if (ci.DataType == ColumnDataType.MF_BlobData && ss.Length > 0)
 					return; // no updates
 				if (ci.List != null && ci.List.Count > 0)
 				{
@@ -781,8 +781,8 @@ namespace TelleRa.DotNet.Controls
 				}
 				try
 				{
-					if (ce.ColumnInfo.DataType == ColumnDataType.String ||
-						ce.ColumnInfo.DataType == ColumnDataType.Text)
+					if (ce.ColumnInfo.DataType == ColumnDataType.MF_String ||
+						ce.ColumnInfo.DataType == ColumnDataType.MF_Text)
 					{
 						// A null text column stays null when left empty, instead of becoming "".
 						if (ss.Length == 0 && ce.Value == null)
@@ -823,7 +823,7 @@ namespace TelleRa.DotNet.Controls
 		public object GetStepEditValue(string SessionID, string StepName)
 		{
 			if (item.ObjectInfo.HasColumn(StepName)
-				&& item.ObjectInfo[StepName].DataType != ColumnDataType.Blob)
+				&& item.ObjectInfo[StepName].DataType != ColumnDataType.MF_BlobData)
 				return item[StepName].Value;
 			return null;
 		}

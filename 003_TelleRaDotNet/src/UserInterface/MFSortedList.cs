@@ -64,6 +64,11 @@ namespace TelleRa.DotNet
             get { return new List<V>(items.Values); }
         }
 
+        public IEnumerator<V> GetEnumerator()
+        {
+            return items.Values.GetEnumerator();
+        }
+
         public void Dispose()
         {
             items.Clear();
