@@ -75,19 +75,26 @@ namespace TelleRa.DotNet.Workflow
             switch (Config.Option)
             {
                 case TelleRa.Workflow.SetStepValueTypes.ValueOption.DesignatedValue:
+                case TelleRa.Workflow.SetStepValueTypes.ValueOption.User:
                     return "Set " + Utility.MakeStepName(Config.TargetStep) + " to" + (Config.SourceValue.Length == 0 ? " blank" : ": " + Config.SourceValue);
                 case TelleRa.Workflow.SetStepValueTypes.ValueOption.ParsedStep:
+                case TelleRa.Workflow.SetStepValueTypes.ValueOption.Step:
                     switch (Config.ParseOption)
                     {
                         case SetStepValueTypes.ParseOption.CopyValue:
+                        case SetStepValueTypes.ParseOption.Normal:
                             return "Copy the value from " + Utility.MakeStepName(Config.SourceValue) + " into " + Utility.MakeStepName(Config.TargetStep);
                         case SetStepValueTypes.ParseOption.GetLeft:
+                        case SetStepValueTypes.ParseOption.Length:
+                        case SetStepValueTypes.ParseOption.Characters:
                             return "Return the left " + Config.ParseLength + " characters in " + Utility.MakeStepName(Config.SourceValue) + " and put into " + Utility.MakeStepName(Config.TargetStep);
                         case SetStepValueTypes.ParseOption.GetRight:
                             return "Return the right " + Config.ParseLength + " characters in " + Utility.MakeStepName(Config.SourceValue) + " and put into " + Utility.MakeStepName(Config.TargetStep);
                         case SetStepValueTypes.ParseOption.GetMiddle:
+                        case SetStepValueTypes.ParseOption.Middle:
                             return "Return text starting at character " + Config.ParseStart + ", length " + Config.ParseLength + " and put into " + Utility.MakeStepName(Config.TargetStep);
                         case SetStepValueTypes.ParseOption.BetweenString:
+                        case SetStepValueTypes.ParseOption.Found:
                             if (Config.StartDelimiter.Length == 0 && Config.EndDelimiter.Length > 0)
                             {
                                 return "Return the text before the value \"" + GetDelimiterText(Config.EndDelimiter) + "\" into " + Utility.MakeStepName(Config.TargetStep);
@@ -105,6 +112,7 @@ namespace TelleRa.DotNet.Workflow
                                 return "Return the text between the values \"" + GetDelimiterText(Config.StartDelimiter) + "\" and \"" + GetDelimiterText(Config.EndDelimiter) + "\" into " + Utility.MakeStepName(Config.TargetStep);
                             }
                         case SetStepValueTypes.ParseOption.ReturnItem:
+                        case SetStepValueTypes.ParseOption.Delimited:
                             if (Workflow.ParentTask != null && Workflow.ParentTask.LibrarySteps.HasStepName(Config.TargetStep) && Workflow.ParentTask.LibrarySteps[Config.TargetStep].InputType == ResultType.MultiValueGrid)
                             {
                                 return "Return all elements delimited with \"" + GetDelimiterText(Config.ParseDelimiter) + "\" into grid step " + Utility.MakeStepName(Config.TargetStep);
@@ -114,6 +122,7 @@ namespace TelleRa.DotNet.Workflow
                                 return "Return element " + Config.ParseElement + " from \"" + Config.ParseDelimiter.Replace("\r\n", "(CRLF)").Replace("\r", "(CR)").Replace("\t", "(tab)").Replace("\n", "(LF)").Replace("\f", "(FF)") + "\" delimited text and put into " + Utility.MakeStepName(Config.TargetStep);
                             }
                         case SetStepValueTypes.ParseOption.ReplaceText:
+                        case SetStepValueTypes.ParseOption.Replace:
                             return "Replace all occurrences of \"" + GetDelimiterText(Config.Replace) + "\" with \"" + GetDelimiterText(Config.ReplaceWith) + "\" in " + Utility.MakeStepName(Config.SourceValue) + " and put result into " + Utility.MakeStepName(Config.TargetStep);
                         case SetStepValueTypes.ParseOption.FormatValue:
                             return "Copy the formatted value from " + Utility.MakeStepName(Config.SourceValue) + " into " + Utility.MakeStepName(Config.TargetStep);
@@ -131,6 +140,7 @@ namespace TelleRa.DotNet.Workflow
                             return "Parse the value from " + Utility.MakeStepName(Config.SourceValue) + " into " + Utility.MakeStepName(Config.TargetStep);
                     }
                 case SetStepValueTypes.ValueOption.DeviceVariable:
+                case SetStepValueTypes.ValueOption.PredefinedValue:
                     return "Set " + Utility.MakeStepName(Config.TargetStep) + " to " + EnumDescription<SetStepValueTypes.PredefinedValue>.GetDisplayName(Config.PredefinedValue);
                 default:
                     return "";
@@ -209,13 +219,15 @@ namespace TelleRa.DotNet.Workflow
                 AuthoringUtility.ConfirmStepReference(Config.TargetStep, Workflow.ParentTask, false);
 
                 // if parse, confirm start, end and replace/replacewith steps
-                if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep)
+                if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep || Config.Option == SetStepValueTypes.ValueOption.Step)
                 {
                     AuthoringUtility.ConfirmStepReference(Config.SourceValue, Workflow.ParentTask, false);
 
                     switch (Config.ParseOption)
                     {
                         case SetStepValueTypes.ParseOption.GetLeft:
+                        case SetStepValueTypes.ParseOption.Length:
+                        case SetStepValueTypes.ParseOption.Characters:
                         case SetStepValueTypes.ParseOption.GetRight:
                             if (Config.ParseLength == null || Config.ParseLength.Length == 0)
                             {
@@ -227,6 +239,7 @@ namespace TelleRa.DotNet.Workflow
                             }
                             break;
                         case SetStepValueTypes.ParseOption.GetMiddle:
+                        case SetStepValueTypes.ParseOption.Middle:
                             if (string.IsNullOrEmpty(Config.ParseStart))
                             {
                                 throw new WorkflowValidationException("The parsing option to get characters from the middle is missing the starting character.");
@@ -239,6 +252,7 @@ namespace TelleRa.DotNet.Workflow
                             AuthoringUtility.ConfirmStepReferences(Config.ParseLength, Workflow.ParentTask, true);
                             break;
                         case SetStepValueTypes.ParseOption.ReplaceText:
+                        case SetStepValueTypes.ParseOption.Replace:
                             if (string.IsNullOrEmpty(Config.Replace))
                             {
                                 throw new WorkflowValidationException("The parsing option to replace has nothing configured to replace.");
@@ -247,6 +261,7 @@ namespace TelleRa.DotNet.Workflow
                             AuthoringUtility.ConfirmStepReferences(Config.ReplaceWith, Workflow.ParentTask, true);
                             break;
                         case SetStepValueTypes.ParseOption.ReturnItem:
+                        case SetStepValueTypes.ParseOption.Delimited:
                             if (Config.ParseElement == null || Config.ParseElement.Length == 0)
                             {
                                 throw new WorkflowValidationException("The parsing option to extract an element from delimited text is missing the element to extract.");
@@ -257,6 +272,7 @@ namespace TelleRa.DotNet.Workflow
                             }
                             break;
                         case SetStepValueTypes.ParseOption.BetweenString:
+                        case SetStepValueTypes.ParseOption.Found:
                             if (Config.StartDelimiter.Length == 0 && Config.EndDelimiter.Length == 0)
                             {
                                 // They didn't specify anything. This will always be blank.
@@ -267,7 +283,7 @@ namespace TelleRa.DotNet.Workflow
                             break;
                     }    // finish switch
                 }
-                else if (Config.Option == SetStepValueTypes.ValueOption.DesignatedValue)
+                else if (Config.Option == SetStepValueTypes.ValueOption.DesignatedValue || Config.Option == SetStepValueTypes.ValueOption.User)
                 {
                     AuthoringUtility.ConfirmStepReferences(Config.SourceValue, Workflow.ParentTask, true);
                 }
@@ -302,7 +318,7 @@ namespace TelleRa.DotNet.Workflow
                     Config.TargetStep = Target.ToString();
                 }
 
-                if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep)
+                if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep || Config.Option == SetStepValueTypes.ValueOption.Step)
                 {
                     if (Config.SourceValue == Source.ToString())
                     {
@@ -349,7 +365,7 @@ namespace TelleRa.DotNet.Workflow
                         Config.ReplaceWith = "{S:" + Target.ToString() + "}";
                     }
                 }
-                else if (Config.Option == SetStepValueTypes.ValueOption.DesignatedValue)
+                else if (Config.Option == SetStepValueTypes.ValueOption.DesignatedValue || Config.Option == SetStepValueTypes.ValueOption.User)
                 {
                     // Have to do this because there could be multiple variables in this value.
                     Config.SourceValue = Config.SourceValue.Replace("{S:" + Source.ToString() + "}", "{S:" + Target.ToString() + "}");
@@ -375,12 +391,12 @@ namespace TelleRa.DotNet.Workflow
 
             // if source is designated value, the value of the step could infact have steps in it
             // Provided value as well, so need to get those references
-            if (Config.Option == SetStepValueTypes.ValueOption.DesignatedValue)
+            if (Config.Option == SetStepValueTypes.ValueOption.DesignatedValue || Config.Option == SetStepValueTypes.ValueOption.User)
             {
                 References.AddSteps(Utility.GetStepReferences(Config.SourceValue));
             }
             // if source is parse, the source and the start/end could be steps
-            else if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep)
+            else if (Config.Option == SetStepValueTypes.ValueOption.ParsedStep || Config.Option == SetStepValueTypes.ValueOption.Step)
             {
                 References.AddStep(Config.SourceValue);
 
