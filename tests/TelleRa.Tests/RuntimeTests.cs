@@ -12,6 +12,8 @@ using Xunit;
 
 namespace TelleRa.Tests
 {
+	using Client = TelleRa.DotNet.AppRuntime.Client;
+
 	public class RuntimeTests : IDisposable
 	{
 		private string file = Path.Combine(Path.GetTempPath(), "TelleRaRuntimeTests-" + Guid.NewGuid().ToString("N") + ".db");
