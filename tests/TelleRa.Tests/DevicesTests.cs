@@ -1,9 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using TelleRa.BarcodeMaker;
 using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Devices;
 using Xunit;
 
@@ -56,6 +60,49 @@ namespace TelleRa.Tests
 					Assert.Equal(41, signature.Height);
 					Assert.Equal(Color.Black.ToArgb(), signature.GetPixel(50, 20).ToArgb());
 				}
+			}
+		}
+
+		[Fact]
+		public void DeviceListBuiltAndLicensedPluginRefused()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "TelleRaDevicesTests-" + Guid.NewGuid().ToString("N"));
+			string database = folder + ".db";
+			string documents = TelleRa.DotNet.Utility.DocumentsPath;
+			Directory.CreateDirectory(Path.Combine(folder, "Plugins"));
+			try
+			{
+				// A driver assembly with a free device and one that needs a licence SKU.
+				string device = "public class {0} : TelleRa.DotNet.DeviceManager.MFIDevice{1} {{ public string UniqueID {{ get {{ return \"{0}\"; }} }} public string Name {{ get {{ return \"{0}\"; }} }}"
+					+ " public string VersionAndAuthor {{ get {{ return \"1\"; }} }} public TelleRa.DeviceManager.IODeviceType DeviceType {{ get {{ return TelleRa.DeviceManager.IODeviceType.OutputPrinter; }} }}"
+					+ " public bool IsAvailableAndReady {{ get {{ return true; }} }} public object OutputSendData(object P) {{ return null; }} {2}"
+					+ " public bool InputGetData(ref TelleRa.DotNet.AppRuntime.ResultValue V, TelleRa.AppRuntime.ResultType T) {{ return false; }} }}\n";
+				CompilerParameters options = new CompilerParameters(new string[] { typeof(TelleRa.AppRuntime.ResultType).Assembly.Location, typeof(WindowsDeviceHost).Assembly.Location },
+					Path.Combine(folder, "Plugins", "MFTestDriver.dll"));
+				CompilerResults built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options,
+					string.Format(device, "FreeDevice", "", "") + string.Format(device, "LicensedDevice", ", TelleRa.DotNet.Workflow.MFLicensedPluginInterface", "public string LicensedProductSKU { get { return \"TEST-DEVICE-SKU\"; } }"));
+				Assert.False(built.Errors.HasErrors);
+
+				TelleRa.DotNet.Utility.ChangeDocumentsPath(folder);
+				using (DBConnection connection = new DBConnection(TelleRa.Database.DBType.SQLite, database, "", "", "", "admin", "secret"))
+				using (Form parent = new Form())
+				{
+					WindowsDeviceHost host = new WindowsDeviceHost(connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, parent);
+					List<string> devices = host.GetDeviceList();
+
+					Assert.Contains("FreeDevice", devices);
+					Assert.Contains("MF_WINDEVICE_INPUT_SIGNATURECAPTURE", devices);
+					Assert.DoesNotContain("LicensedDevice", devices);
+					Assert.Contains(host.DeviceLoadErrors, e => e.Contains("LicensedDevice") && e.Contains("licensed plugin"));
+					Assert.Equal("FreeDevice", host.CreateDevice("FreeDevice", null).UniqueID);
+					Assert.Throws<Exception>(() => host.CreateDevice("LicensedDevice", null));
+				}
+			}
+			finally
+			{
+				TelleRa.DotNet.Utility.ChangeDocumentsPath(documents);
+				File.Delete(database);
+				Directory.Delete(folder, true);
 			}
 		}
 
