@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using TelleRa.DotNet;
 using TelleRa.DotNet.Authoring;
+using TelleRa.Help;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -30,6 +35,41 @@ namespace TelleRa.Tests
 			Assert.True(schedule.IsItTimeToRun(null, null));
 			Assert.False(schedule.IsItTimeToRun(DateTime.Now.AddMinutes(-10), DateTime.Now));
 			Assert.True(schedule.IsItTimeToRun(DateTime.Now.AddMinutes(-31), DateTime.Now));
+		}
+
+		[Fact]
+		public void HelpTopicIsAskedOfTheHelpSiteTheSettingNames()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string site = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(site + "/");
+			listener.Start();
+			string asked = null;
+			listener.BeginGetContext(delegate(IAsyncResult Request)
+			{
+				HttpListenerContext context = listener.EndGetContext(Request);
+				asked = context.Request.RawUrl;
+				byte[] answer = Encoding.UTF8.GetBytes(site + "/topic.html");
+				context.Response.OutputStream.Write(answer, 0, answer.Length);
+				context.Response.Close();
+			}, null);
+			Utility.AppSettings.SetSetting("HelpSiteURL", site);
+			try
+			{
+				using (frmHelp help = new frmHelp("", "", "MF_TOPIC", IntPtr.Zero, null))
+				{
+					help.GetHelp();
+				}
+				Assert.StartsWith("/gethelp.aspx?ID=MF_TOPIC&", asked);
+			}
+			finally
+			{
+				listener.Stop();
+				Utility.AppSettings.RemoveSetting("HelpSiteURL");
+			}
 		}
 	}
 }
