@@ -55,7 +55,7 @@ namespace TelleRa.DotNet.Workflow
 			this.workflow = Workflow;
 			this.config = PopulateGridConfig.GetConfig(Workflow.Parameters);
 
-            cmbGridStep.Bind(Workflow.TaskDesigner, new ResultType[] {ResultType.ucGrid}, null);
+            cmbGridStep.Bind(Workflow.TaskDesigner, new ResultType[] {ResultType.MultiValueGrid}, null);
 			externalConnectionSummary.EnableConnectionHistory(Workflow.DBConnection);
 
 			columnEditor = new GridComboColumnEditor<string>(false, new List<ListEntry<string>>(), false);
@@ -216,7 +216,7 @@ namespace TelleRa.DotNet.Workflow
 				{
 					// Client checkbox columns are left out of the choices because they cannot be
 					// filled from query data.
-					if(gridDefinition[i].DataType != ResultType.ucClientCheckbox)
+					if(gridDefinition[i].DataType != ResultType.Toggle)
 					{
 						gridColumns.Add(new ListEntry<string>(gridDefinition[i].ColumnName, gridDefinition[i].ColumnName));
 					}

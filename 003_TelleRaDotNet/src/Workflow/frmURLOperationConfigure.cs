@@ -58,7 +58,7 @@ namespace TelleRa.DotNet.Workflow
 
                 ccURL.Bind(url, workflow.DBConnection, workflow.TaskDesigner, false);
                 chkResponse.Checked = config.ReturnResponse;
-                cmbResponseStep.Bind(workflow.TaskDesigner, new ResultType[] {ResultType.UTF8String, ResultType.Picture, ResultType.StepData}, null);
+                cmbResponseStep.Bind(workflow.TaskDesigner, new ResultType[] {ResultType.String, ResultType.Photo, ResultType.StepData}, null);
                 if (config.ReturnResponse == true)
                 {
                     // The response step is restored only when the response is returned.
@@ -85,7 +85,7 @@ namespace TelleRa.DotNet.Workflow
                         cmbContentType.Text = config.ContentType;
                     }
                 }
-                cmbSendContent.Bind(workflow.TaskDesigner, null, new ResultType[] {ResultType.Label, ResultType.Container, ResultType.Button, ResultType.None});
+                cmbSendContent.Bind(workflow.TaskDesigner, null, new ResultType[] {ResultType.Label, ResultType.Container, ResultType.Action, ResultType.Null});
                 if (config.Operation >= URLOperationConfig.Operations.URLPOST)
                 {
                     cmbSendContent.StepName = config.SendContentStep;
@@ -334,27 +334,27 @@ namespace TelleRa.DotNet.Workflow
                 ResultType inputType = workflow.TaskDesigner.Task.LibrarySteps[cmbSendContent.StepName].InputType;
                 switch (inputType)
                 {
-                    case ResultType.UTF8String:
+                    case ResultType.String:
                     case ResultType.AppEvent:
-                    case ResultType.Anything:
-                    case ResultType.Date:
+                    case ResultType.Any:
+                    case ResultType.DateTime:
                     case ResultType.DropDownList:
-                    case ResultType.Number:
+                    case ResultType.Integer:
                         contentType = "text/plain";
                         break;
                     case ResultType.PNGImage:
-                    case ResultType.Picture:
+                    case ResultType.Photo:
                     case ResultType.ScreenShot:
                         contentType = "image/png";
                         break;
-                    case ResultType.Binary:
+                    case ResultType.Blob:
                     case ResultType.GeoCodeResult:
                     case ResultType.Playlist:
                     case ResultType.StepData:
                         contentType = "application/octet-stream";
                         break;
                     case ResultType.NVPList:
-                    case ResultType.Audio:
+                    case ResultType.Sound:
                         contentType = null;
                         break;
                 }
