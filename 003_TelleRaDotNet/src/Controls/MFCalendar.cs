@@ -248,6 +248,12 @@ namespace TelleRa.DotNet.Controls {
 
         public MFCalendar()
         {
+            // The days come first: measuring the font creates the window, and on some runtimes
+            // (Mono) that already raises a resize, which lays the days out.
+            for (int y = 0; y < 7; y++)
+                for (int x = 0; x < 7; x++)
+                    days[y, x] = new DayRect((y == 0) ? DayRectType.WeekdayHeader : DayRectType.Normal);
+
             if (font == null) {
                 font = new Font("Arial", 12, FontStyle.Regular);
                 fontBold = new Font("Arial", 12, FontStyle.Bold);
@@ -278,10 +284,6 @@ namespace TelleRa.DotNet.Controls {
                 downIcon = Utility.GetImageResource("ARROWDOWN.PNG");
                 nowIcon = Utility.ImageStepCalendar;
             }
-
-            for (int y = 0; y < 7; y++)
-                for (int x = 0; x < 7; x++)
-                    days[y, x] = new DayRect((y == 0) ? DayRectType.WeekdayHeader : DayRectType.Normal);
 
             int TodaySize = fontHeight + hpad + (pad * 2);
             this.Width = (TodaySize * 7) + (pad * 2);

@@ -457,7 +457,7 @@ namespace TelleRa.DotNet.Controls
         	this.tableResultset.Controls.Add(this.label5, 0, 4);
         	this.tableResultset.Controls.Add(this.txtMasterDBID, 1, 3);
         	this.tableResultset.Controls.Add(this.txtServerURLs, 1, 4);
-        	this.tableResultset.Controls.Add(this.chkShowAllSteps, 1, 10);
+        	this.tableResultset.Controls.Add(this.chkShowAllSteps, 0, 10);
         	this.tableResultset.Controls.Add(this.label6, 0, 9);
         	this.tableResultset.Controls.Add(this.lblSize, 1, 9);
         	this.tableResultset.Dock = System.Windows.Forms.DockStyle.Top;

@@ -8,7 +8,11 @@ namespace TelleRa.DotNet.Controls {
     /// An owner-drawn list whose row height follows the font, so rows fit text in any host font.
     /// </summary>
     public class StepPickerListBox : ListBox {
-        private int itemHeight;
+        /// <summary>
+        /// Starts at the list box default, since measuring the font creates the window, which on
+        /// some runtimes (Mono) already reads the item height.
+        /// </summary>
+        private int itemHeight = 13;
 
         public StepPickerListBox() {
             DrawMode = DrawMode.OwnerDrawFixed;
