@@ -51,6 +51,14 @@ namespace TelleRa.Client
 			ToolStripMenuItem file = new ToolStripMenuItem("&File");
 			file.DropDownItems.Add("E&xit", null, delegate { main.Close(); });
 			menu.Items.Add(file);
+			ToolStripMenuItem view = new ToolStripMenuItem("&View");
+			view.DropDownItems.Add("Saved &Result Sets...", null, delegate
+			{
+				frmSavedResultsets resultsets = new frmSavedResultsets(Connection);
+				resultsets.MdiParent = main;
+				resultsets.Show();
+			});
+			menu.Items.Add(view);
 			main.MainMenuStrip = menu;
 			main.Controls.Add(menu);
 			return main;
