@@ -9,6 +9,9 @@ using TelleRa.BarcodeMaker;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Devices;
+using TelleRa.DotNet.ScreenDesign;
+using TelleRa.DotNet.Serialization;
+using TelleRa.DotNet.Workflow;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -104,6 +107,56 @@ namespace TelleRa.Tests
 				File.Delete(database);
 				Directory.Delete(folder, true);
 			}
+		}
+
+		// The print job a print layout gives: one page with a label and a barcode step (its members
+		// are set by the runtime, so through reflection here).
+		static PrintOutputInfo PrintJob(bool KeepOpen)
+		{
+			CreatePdfConfig config = CreatePdfConfig.GetConfig(null);
+			config.FileName = "Layout";
+			config.KeepOpen = KeepOpen;
+			PrintOutputInfo info = new PrintOutputInfo();
+			Set(info, "Context", config.SaveToBytes());
+			Set(info, "PageWidth", 8.5);
+			Set(info, "PageHeight", 11.0);
+
+			List<PrintOutputControl> page = new List<PrintOutputControl>();
+			foreach (string value in new string[] { "Label", "12345" })
+			{
+				PrintOutputControl control = new PrintOutputControl();
+				Set(control, "ControlType", value == "Label" ? TelleRa.ScreenDesign.ControlType.Shape : TelleRa.ScreenDesign.ControlType.Step);
+				Set(control, "ShapeStyle", TelleRa.ScreenDesign.ShapeStyle.Label);
+				Set(control, "StepStyle", TelleRa.ScreenDesign.StepStyle.Barcode);
+				Set(control, "BarcodeOptions", "Format=CODE_128");
+				Set(control, "StringPrintValue", value);
+				Set(control, "Font", new Font(FontFamily.GenericSansSerif, 10));
+				Set(control, "X", 1.0);
+				Set(control, "Width", 3.0);
+				control.Y = page.Count * 2 + 1.0;
+				control.Height = 1.0;
+				page.Add(control);
+			}
+			typeof(PrintOutputInfo).GetField("pages", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(info, new List<List<PrintOutputControl>> { page });
+			return info;
+		}
+
+		static void Set(object Target, string Property, object Value)
+		{
+			Target.GetType().GetProperty(Property).SetValue(Target, Value);
+		}
+
+		[Fact]
+		public void PdfWrittenFromPrintLayoutsReadBack()
+		{
+			WinDeviceOutputPdf writer = new WinDeviceOutputPdf(null);
+			// A kept-open document takes the pages of later calls; the closing call returns it.
+			Assert.Null(writer.OutputSendData(PrintJob(true)));
+			ResultBlobValue pdf = MFSerializer.Deserialize<ResultBlobValue>((byte[])writer.OutputSendData(PrintJob(false)));
+
+			Assert.Equal("Layout.PDF", pdf.FullFileName);
+			PdfSharp.Pdf.PdfDocument read = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(pdf.GetData()), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+			Assert.Equal(2, read.PageCount);
 		}
 
 		[Fact]
