@@ -204,9 +204,17 @@ namespace TelleRa.DotNet.Controls
 		{
 			get
 			{
-				return style == StepStyle.ComboBox || style == StepStyle.ComboList || style == StepStyle.Calendar
+				return style == StepStyle.ComboBox || IsListStyle || style == StepStyle.Calendar
 					|| style == StepStyle.NumericKeypad || style == StepStyle.AlphaKeypad;
 			}
+		}
+
+		/// <summary>
+		/// Styles whose value is picked from the step's list and not typed.
+		/// </summary>
+		private bool IsListStyle
+		{
+			get { return style == StepStyle.ComboList || style == StepStyle.MultipleChoice || style == StepStyle.PrinterList; }
 		}
 
 		private void ShowDropDown()
@@ -217,7 +225,7 @@ namespace TelleRa.DotNet.Controls
 			if (handler == null || !handler.InputEnabled)
 				return;
 			List<RunningListEntry> items = null;
-			if (style == StepStyle.ComboBox || style == StepStyle.ComboList)
+			if (style == StepStyle.ComboBox || IsListStyle)
 				items = handler.GetStepListValues(sessionID, stepName);
 			dropDown = new ComboDropDown(items != null ? items : new List<RunningListEntry>(), handler.GetStepEditValue(sessionID, stepName), this);
 		}
@@ -235,7 +243,7 @@ namespace TelleRa.DotNet.Controls
 			txt.Visible = editable;
 			txt.Multiline = (style == StepStyle.MultilineTextBox);
 			txt.ScrollBars = txt.Multiline ? ScrollBars.Vertical : ScrollBars.None;
-			txt.ReadOnly = readOnly || style == StepStyle.ComboList;
+			txt.ReadOnly = readOnly || IsListStyle;
 			txt.UseSystemPasswordChar = password;
 			txt.MaxLength = maxLength;
 			txt.BackColor = editBackColor;
@@ -255,7 +263,7 @@ namespace TelleRa.DotNet.Controls
 			get
 			{
 				return style == StepStyle.TextBox || style == StepStyle.MultilineTextBox || style == StepStyle.ComboBox
-					|| style == StepStyle.ComboList || style == StepStyle.Calendar || style == StepStyle.NumericKeypad
+					|| IsListStyle || style == StepStyle.Calendar || style == StepStyle.NumericKeypad
 					|| style == StepStyle.AlphaKeypad || style == StepStyle.Barcode || style == StepStyle.MagneticStripReader
 					|| style == StepStyle.RFID || style == StepStyle.FingerprintScan;
 			}
@@ -386,7 +394,7 @@ namespace TelleRa.DotNet.Controls
 			else if (!IsTextStyle)
 			{
 				// Labels show the value; attachments, pictures and signatures show it as a link.
-				bool link = style != StepStyle.LabelOnly;
+				bool link = style != StepStyle.LabelOnly && style != StepStyle.LabelAsis && style != StepStyle.PrinterListCaption;
 				Font f = link ? new Font(Font, FontStyle.Underline) : Font;
 				g.DrawString(displayText, f, GraphicCache.GetBrush(link ? GraphicCache.LinkTextColor : editForeColor), edit, GraphicCache.LeftCenterFormat);
 				if (link)
@@ -546,7 +554,7 @@ namespace TelleRa.DotNet.Controls
 				handler.SetStepValue(sessionID, stepName, !isChecked);
 				NotifyStepValueChanged(sessionID, stepName);
 			}
-			else if (style != StepStyle.LabelOnly && style != StepStyle.ImageOnly && style != StepStyle.ImageOnlyStretch && style != StepStyle.ImageOnlyZoom && style != StepStyle.BarcodeImage)
+			else if (style != StepStyle.LabelOnly && style != StepStyle.LabelAsis && style != StepStyle.PrinterListCaption && style != StepStyle.ImageOnly && style != StepStyle.ImageOnlyStretch && style != StepStyle.ImageOnlyZoom && style != StepStyle.BarcodeImage)
 				handler.LinkClick(sessionID, stepName);
 		}
 
