@@ -1,17 +1,116 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using TelleRa.AppRuntime;
 using TelleRa.DotNet;
 using TelleRa.DotNet.Authoring;
+using TelleRa.DotNet.Database;
+using TelleRa.DotNet.Workflow;
 using TelleRa.Help;
 using Xunit;
 
 namespace TelleRa.Tests
 {
-	public class AuthoringTests
+	public class AuthoringTests : IDisposable
 	{
+		private List<string> files = new List<string>();
+
+		public void Dispose()
+		{
+			foreach (string file in files)
+				if (File.Exists(file))
+					File.Delete(file);
+		}
+
+		private string NewDatabaseFile()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "TelleRaAuthoringTests-" + Guid.NewGuid().ToString("N") + ".db");
+			files.Add(file);
+			return file;
+		}
+
+		private DBConnection Open(string File)
+		{
+			return new DBConnection(TelleRa.Database.DBType.SQLite, File, "", "", "", "admin", "secret");
+		}
+
+		private LibraryTask NewApp(DBConnection Connection, string Name)
+		{
+			LibraryTask app = new LibraryTask(Connection);
+			app.Name = Name;
+			app.LibrarySteps.Add().StepName = "Name";
+			app.LibrarySteps.Add().StepName = "Age";
+			app.LibrarySteps["Age"].InputType = ResultType.Integer;
+			app.Save();
+			return app;
+		}
+
+		[Fact]
+		public void AppReopenedAndValidatedReportsADuplicateStepName()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				List<string> messages = new List<string>();
+				WorkflowDesignTimeEngine engine = new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages);
+				LibraryTask app = NewApp(connection, "Visit");
+				LibraryTask reopened = new LibraryTask(connection, app.ID);
+				Assert.Equal(new[] { "Name", "Age" }, new[] { reopened.LibrarySteps[0].StepName, reopened.LibrarySteps[1].StepName });
+				Assert.Empty(new TaskDesigner(reopened, engine).ValidateTask());
+
+				MFDBValues values = new MFDBValues();
+				values.AddString("Name", "REPORTCOLUMNNAME", false);
+				connection.Update("MF_LIBRARY_STEP", values, reopened.LibrarySteps[1].ID);
+				AutoCorrectException refused = Assert.Throws<AutoCorrectException>(() => new TaskDesigner(new LibraryTask(connection, app.ID), engine).ValidateTask());
+				Assert.Contains("used more than once", refused.Message);
+			}
+		}
+
+		[Fact]
+		public void RenamedStepIsCorrectedInItsWorkflowLine()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				List<string> messages = new List<string>();
+				LibraryTask app = NewApp(connection, "Visit");
+				// The designer follows the app's step changes and corrects its workflow lines.
+				TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages));
+				LibraryWorkflow line = app.Workflow.Add();
+				line.FunctionID = "*JMP";
+				JumpToStepConfig jump = JumpToStepConfig.GetConfig(null);
+				jump.Target = "Age";
+				line.Parameters = jump.SaveToBytes();
+
+				app.LibrarySteps["Age"].StepName = "YearsOld";
+
+				Assert.Equal("YearsOld", JumpToStepConfig.GetConfig(app.Workflow[0].Parameters).Target);
+			}
+		}
+
+		[Fact]
+		public void ActiveProjectRefusedPastTheUnlicensedDeployedAppLimit()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				LibraryTask app = NewApp(connection, "Visit");
+				ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+				project.Name = "Rounds";
+				project.Save();
+				project.ScheduledTasks.Add(app, true);
+				project.Save(true, true);
+				Assert.Equal(1, project.ScheduledTasks.Count);
+
+				Assert.Throws<Exception>(() => ScheduledProject.UpdateStatus(connection, new List<long> { project.ID }, true));
+				project.Active = true;
+				Assert.Throws<Exception>(() => project.Save(true, true));
+				MFDBValues values = new MFDBValues();
+				values.AddInt64(project.ID, "ID");
+				Assert.Equal(0L, connection.SelectSingleInt64("SELECT STATUS FROM MF_SCHEDULED_PROJECT WHERE ID=?", values, -1));
+			}
+		}
+
 		[Fact]
 		public void WeeklyScheduleRunsNextAtTheFollowingSlot()
 		{

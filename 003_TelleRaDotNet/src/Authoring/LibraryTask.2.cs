@@ -22,7 +22,7 @@ namespace TelleRa.DotNet.Authoring
 
     #region Deployment Task change events
     /// <summary>
-    /// Byte-backed; values run 0 to 7 in declaration order, so inserting a member renumbers the
+    /// Byte-backed; values run 0 to 8 in declaration order, so inserting a member renumbers the
     /// ones after it.
     /// </summary>
     public enum LibraryStepChange : byte

@@ -111,7 +111,7 @@ namespace TelleRa.DotNet.Authoring
 		/// </summary>
 		public ScheduledStep GetByID(long ScheduledStepID)
 		{
-			foreach (ScheduledStep step in listSteps.Values)
+			foreach (ScheduledStep step in listSteps)
 			{
 				if (step.ID == ScheduledStepID)
 				{
@@ -169,7 +169,7 @@ namespace TelleRa.DotNet.Authoring
 			dbConnection = null;
 			parent = null;
 			// Steps are disposed with the collection; it cannot be used afterwards.
-			foreach (ScheduledStep step in listSteps.Values)
+			foreach (ScheduledStep step in listSteps)
 			{
 				step.Dispose();
 			}
