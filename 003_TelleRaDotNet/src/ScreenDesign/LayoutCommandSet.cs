@@ -21,6 +21,7 @@ namespace TelleRa.DotNet.ScreenDesign
         private ISelectionService selectionService;
         private MenuCommand tabOrderCommand;
         private int nextTabIndex;
+        private object lastPicked;
 
         private LayoutCommandSet(IDesignerHost Host)
         {
@@ -274,7 +275,8 @@ namespace TelleRa.DotNet.ScreenDesign
 
         /// <summary>
         /// Switches tab order mode. While it is on, each control picked gets the next tab
-        /// index, starting at 0.
+        /// index, starting at 0; the mode starts with the page selected, so the first control
+        /// picked counts too.
         /// </summary>
         private void OnTabOrder(object sender, EventArgs e)
         {
@@ -282,6 +284,8 @@ namespace TelleRa.DotNet.ScreenDesign
             if (tabOrderCommand.Checked)
             {
                 nextTabIndex = 0;
+                selectionService.SetSelectedComponents(new object[] { host.RootComponent }, SelectionTypes.Replace);
+                lastPicked = host.RootComponent;
                 selectionService.SelectionChanged += new EventHandler(selectionService_SelectionChanged);
             }
             else
@@ -293,10 +297,11 @@ namespace TelleRa.DotNet.ScreenDesign
         private void selectionService_SelectionChanged(object sender, EventArgs e)
         {
             Control picked = selectionService.PrimarySelection as Control;
-            if (picked == null || picked == host.RootComponent || selectionService.SelectionCount != 1)
+            if (picked == null || picked == lastPicked || picked == host.RootComponent)
             {
                 return;
             }
+            lastPicked = picked;
             DesignerTransaction transaction = host.CreateTransaction("Tab Order");
             try
             {
