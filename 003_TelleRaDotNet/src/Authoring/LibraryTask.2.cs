@@ -35,7 +35,6 @@ namespace TelleRa.DotNet.Authoring
         DefaultPromptChanged,
         InputTypeChanged,
         GroupAssignmentChanged,
-        CollectionChanged,
     }
 
     // this will allow us to share info about what has changed in our step

@@ -162,7 +162,7 @@ namespace TelleRa.DotNet.Controls
                     if (libraryStep.InputType == ResultType.Function)
                     {
                         cmbWorkflowEvent.Items.Add(
-                            new EnumDescription<WorkflowEventType>(WorkflowEventType.Execute, "when the function is executed")
+                            new EnumDescription<WorkflowEventType>(WorkflowEventType.AfterStepValueChange, "when the function is executed")
                             );
                     }
                     else if (libraryStep.InputType == ResultType.MultiValueGrid)
@@ -292,7 +292,7 @@ namespace TelleRa.DotNet.Controls
                     RefreshFilterValueList();
                 }
             }
-            else if (ChangeType == LibraryStepChange.CollectionChanged)
+            else if (ChangeType == LibraryStepChange.StepAdded)
             {
                 if (pnlFind.Visible)
                 {

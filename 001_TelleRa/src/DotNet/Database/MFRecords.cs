@@ -149,6 +149,8 @@ namespace TelleRa.DotNet.Database
 
 		internal static DateTime ToDateTime(object Value)
 		{
+			if (Value == null || Value is DBNull)
+				return Utility.NullDate;
 			if (Value is string)
 				return DateTime.Parse((string)Value, CultureInfo.InvariantCulture);
 			return Convert.ToDateTime(Value, CultureInfo.InvariantCulture);

@@ -335,44 +335,12 @@ namespace TelleRa.DotNet.Workflow
         /// The lowest event value
         /// </summary>
         FIRST = 1,
-        [global::System.ComponentModel.Description("When a function is executed")]
-        Execute = 8,
-        [global::System.ComponentModel.Description("Run")]
-        Run = 16,
-        [global::System.ComponentModel.Description("On a command")]
-        OnCommand = 512,
-        [global::System.ComponentModel.Description("On a batch of results")]
-        OnResultBatch = 1024,
-        [global::System.ComponentModel.Description("Before parsing")]
-        PreParse = 2048,
-        [global::System.ComponentModel.Description("Before a result")]
-        PreResult = 4096,
-        [global::System.ComponentModel.Description("Before a step")]
-        PreStep = 8192,
-        [global::System.ComponentModel.Description("Before")]
-        Before = 16384,
         [global::System.ComponentModel.Description("During validation")]
         DuringValidation = 32768,
         [global::System.ComponentModel.Description("After completion")]
         AfterCompletion = 65536,
-        [global::System.ComponentModel.Description("At the end of a step")]
-        EndStep = 131072,
-        [global::System.ComponentModel.Description("On leaving the app")]
-        ExitTask = 262144,
-        [global::System.ComponentModel.Description("Function step key pressed")]
-        FunctionStepKeyPressed = 524288,
-        [global::System.ComponentModel.Description("Grid cell link pushed")]
-        GridCellLinkPushed = 1048576,
-        [global::System.ComponentModel.Description("Grid action button pushed")]
-        GridActionButtonPushed = 2097152,
-        [global::System.ComponentModel.Description("On focus")]
-        OnFocus = 4194304,
-        [global::System.ComponentModel.Description("On item change")]
-        OnItemChange = 8388608,
         [global::System.ComponentModel.Description("Initial device resource login")]
         InitialDeviceResourceLogin = 16777216,
-        [global::System.ComponentModel.Description("Authoring")]
-        Authoring = 33554432,
         [global::System.ComponentModel.Description("Foreign entry")]
         ForeignEntry = 67108864,
         [global::System.ComponentModel.Description("Local execute next")]
