@@ -141,11 +141,28 @@ namespace TelleRa.DotNet
             // GlobalMemoryStatusEx requires dwLength to be set first, or the call does not fill
             // the buffer.
             v.dwLength = (uint)Marshal.SizeOf(v);
-            GlobalMemoryStatusEx(ref v);
+            try
+            {
+                GlobalMemoryStatusEx(ref v);
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                // No kernel32 (Mono on Linux): the figures come from /proc/meminfo.
+                v.ullTotalPhys = ReadMemInfo("MemTotal:");
+                v.ullAvailPhys = ReadMemInfo("MemAvailable:");
+            }
 
             FreeMemory = v.ullAvailPhys;
             TotalMemory = v.ullTotalPhys;
 
+        }
+
+        private static long ReadMemInfo(string Name)
+        {
+            foreach (string line in System.IO.File.ReadAllLines("/proc/meminfo"))
+                if (line.StartsWith(Name))
+                    return long.Parse(line.Substring(Name.Length).Trim().Split(' ')[0]) * 1024;
+            return 0;
         }
 
         public static void GetVirtualMemory(ref long FreeVirtualMemory, ref long TotalVirtualMemory)

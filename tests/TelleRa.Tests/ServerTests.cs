@@ -118,5 +118,23 @@ namespace TelleRa.Tests
 				Assert.StartsWith("There is no valid authorization token.", refused.Message);
 			}
 		}
+
+		[Fact]
+		public void MonitorStateSerializedAndMerged()
+		{
+			Server server = StartStandIn();
+			ServerMonitorState state = ServerMonitorState.LoadFromBytes((byte[])ServerRequest.SendServerRequest(RequestType.CommonGetFullServerState,
+				server.InternalRequestURL, Utility.NullDate, 10));
+			Assert.Equal(25, state.TotalSyncChannels);
+			// The monitor's own request is the busy channel.
+			Assert.Equal(1, state.TotalSyncChannelsInUse);
+			Assert.Equal(4, state.PercentSyncChannelsInUse);
+
+			ServerMonitorState fewerChannels = new ServerMonitorState(0, 0, 0, 0, null, null);
+			ServerMonitorState merged = ServerMonitorState.LoadFromBytes(state.SaveToBytes());
+			merged.MergeMonitorState(fewerChannels);
+			Assert.Equal(0, merged.TotalSyncChannelsInUse);
+			Assert.Equal(0, merged.PercentSyncChannelsInUse);
+		}
 	}
 }

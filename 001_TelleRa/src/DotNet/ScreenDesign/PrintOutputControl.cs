@@ -38,7 +38,7 @@ namespace TelleRa.DotNet.ScreenDesign
 
 		public uint GridValueRowCount
 		{
-			get { return (uint)System.Math.Max(0, gridRows.Count - 1); }
+			get { return (uint)gridRows.Count; }
 		}
 
 		/// <summary>
