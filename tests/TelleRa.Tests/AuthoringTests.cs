@@ -170,5 +170,32 @@ namespace TelleRa.Tests
 				Utility.AppSettings.RemoveSetting("HelpSiteURL");
 			}
 		}
+
+		[Fact]
+		public void PublishedPackageImportsIntoASecondDatabase()
+		{
+			string package = NewDatabaseFile() + ".pkg";
+			files.Add(package);
+			using (DBConnection source = Open(NewDatabaseFile()))
+			using (DBConnection target = Open(NewDatabaseFile()))
+			{
+				LibraryTask app = NewApp(source, "Visit");
+				ScheduledProject project = new ScheduledProject(source, TelleRa.Database.ScheduledProjectType.Deployment);
+				project.Name = "Rounds";
+				project.Save();
+				project.ScheduledTasks.Add(app, true);
+				project.Save(true, true);
+				new PublishPackage(source, new List<long> { project.ID }, true, null, null).SaveToFile(source, package, null, null);
+
+				List<ObjectDefinition> altered = new List<ObjectDefinition>();
+				List<ScheduledProject> imported = PublishPackage.ImportFromFile(target, package, null, null, ref altered);
+
+				Assert.Equal("Rounds", imported[0].Name);
+				Assert.False(imported[0].Active);
+				long libraryID = -1;
+				Assert.True(LibraryTask.FindDuplicateTask(target, -1, "Visit", ref libraryID));
+				Assert.Equal(2, new LibraryTask(target, libraryID).LibrarySteps.Count);
+			}
+		}
 	}
 }
