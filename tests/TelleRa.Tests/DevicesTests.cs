@@ -16,6 +16,8 @@ using Xunit;
 
 namespace TelleRa.Tests
 {
+	using Client = TelleRa.DotNet.AppRuntime.Client;
+
 	public class DevicesTests
 	{
 		static void Mouse(Control Target, string Event, int X, int Y)
@@ -157,6 +159,81 @@ namespace TelleRa.Tests
 			Assert.Equal("Layout.PDF", pdf.FullFileName);
 			PdfSharp.Pdf.PdfDocument read = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(pdf.GetData()), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
 			Assert.Equal(2, read.PageCount);
+		}
+
+		static long AddStep(DBConnection Connection, long TaskID, string Name, TelleRa.AppRuntime.ResultType Type, TelleRa.AppRuntime.ResultInputMechanism InputMechanism)
+		{
+			MFDBValues values = new MFDBValues();
+			values.AddString(Name, "NAME", false);
+			values.AddString(Name, "REPORTCOLUMNNAME", false);
+			values.AddInt64(TaskID, "TASKID");
+			values.AddInt32((int)Type, "INPUTTYPE");
+			values.AddInt32((int)InputMechanism, "INPUTMECHANISM");
+			values.AddByteArray(new StepAttributesBase().SaveToBytes(), "ATTRIBUTES");
+			return Connection.Insert("MF_SCHEDULED_STEP", values);
+		}
+
+		[Fact]
+		public void RunningAppsCreatePdfLineFillsItsStep()
+		{
+			string database = Path.Combine(Path.GetTempPath(), "TelleRaDevicesTests-" + Guid.NewGuid().ToString("N") + ".db");
+			try
+			{
+				using (DBConnection connection = new DBConnection(TelleRa.Database.DBType.SQLite, database, "", "", "", "admin", "secret"))
+				using (Form parent = new Form())
+				{
+					// A deployed app: a text step printed on both pages of the print layout
+					// "Invoice", a file step, and a function step whose line makes the PDF.
+					MFScreenLayoutCollection layouts = new MFScreenLayoutCollection();
+					layouts.Add(TelleRa.ScreenDesign.ScreenLayoutType.Print, null, new List<string>(), "Invoice", false);
+					layouts[0].PortraitWidth = 816;
+					layouts[0].PortraitHeight = 1056;
+					layouts[0].AddPage();
+					for (uint page = 0; page < 2; page++)
+					{
+						TelleRa.DotNet.Controls.ClientStep step = new TelleRa.DotNet.Controls.ClientStep();
+						step.Name = "Customer";
+						step.SetBounds(96, 96, 300, 24);
+						layouts[0][page][0].ReplaceControls(new List<MFControl> { new MFControl(step) });
+					}
+					MFDBValues values = new MFDBValues();
+					values.AddString("Order", "NAME", false);
+					values.AddInt64(1, "LIBRARYTASKID");
+					values.AddInt64(1, "LIBRARYTASKVERSION");
+					values.AddByteArray(layouts.SaveToBytes(), "SCREENLAYOUT");
+					long task = connection.Insert("MF_SCHEDULED_TASK", values);
+					AddStep(connection, task, "Customer", TelleRa.AppRuntime.ResultType.String, TelleRa.AppRuntime.ResultInputMechanism.TextBox);
+					AddStep(connection, task, "Document", TelleRa.AppRuntime.ResultType.File, TelleRa.AppRuntime.ResultInputMechanism.FileAttachment);
+					long button = AddStep(connection, task, "Make PDF", TelleRa.AppRuntime.ResultType.Function, TelleRa.AppRuntime.ResultInputMechanism.FunctionButton);
+					CreatePdfConfig config = CreatePdfConfig.GetConfig(null);
+					config.PrintLayoutName = "Invoice";
+					config.StepName = "Document";
+					config.FileName = "Invoice {S:Customer}";
+					values = new MFDBValues();
+					values.AddInt64(button, "STEPID");
+					values.AddInt32((int)WorkflowEventType.AfterStepValueChange, "WORKFLOWTYPE");
+					values.AddString("{9E5B9EBD-C268-475c-A84E-F7DA70650E60}", "FUNCTIONID", false);
+					values.AddByteArray(config.SaveToBytes(), "PARAMETERS");
+					values.AddInt32(0, "EVALUATIONORDER");
+					connection.Insert("MF_SCHEDULED_WORKFLOW", values);
+
+					using (Client client = new Client(connection, null, null, new WindowsDeviceHost(connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, parent)))
+					{
+						string session = client.StartApp(new TaskInfo(connection, task, false));
+						client.SetStepValue(session, "Customer", new ResultValue("Ann", TelleRa.AppRuntime.ResultType.String));
+						client.FunctionStepPressed(session, "Make PDF");
+
+						ResultBlobValue pdf = (ResultBlobValue)client.GetStepEditValue(session, "Document");
+						Assert.Equal("Invoice Ann.PDF", pdf.FullFileName);
+						PdfSharp.Pdf.PdfDocument read = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(pdf.GetData()), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+						Assert.Equal(2, read.PageCount);
+					}
+				}
+			}
+			finally
+			{
+				File.Delete(database);
+			}
 		}
 
 		[Fact]

@@ -354,9 +354,10 @@ namespace TelleRa.DotNet.Devices
             ret.Add("MF_WINDEVICE_OUTPUT_FILEVIEWER");
             ret.Add("MF_WINDEVICE_OUTPUT_PRINTER");
             ret.Add("MF_WINDEVICE_OUTPUT_AUDIOPLAYER");
-            if (sessionType == SessionType.WebClient)
+            if (sessionType == SessionType.WebClient || sessionType == SessionType.ThickClient)
             {
-                // The PDF output device is listed only for ASP.NET sessions.
+                // The PDF output device is listed for ASP.NET sessions and, as the desktop
+                // client's own PDF writer is not part of this build, for Windows Forms ones.
                 ret.Add("MF_WINDEVICE_OUTPUT_PDF");
             }
             return ret;

@@ -3,10 +3,13 @@ namespace TelleRa.DotNet.AppRuntime
 	public partial class Client
 	{
 		/// <summary>
-		/// Releases the native client and its host handlers.
+		/// Releases the native client, its host handlers and its devices.
 		/// </summary>
 		private unsafe void ReleaseCOMObjects()
 		{
+			if (deviceManager != null)
+				deviceManager.Dispose();
+			deviceManager = null;
 			NativeHeap.Delete(client);
 			NativeHeap.Delete(notificationHandler);
 			NativeHeap.Delete(workflowEngineHostHandler);

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.Database;
+using TelleRa.DotNet.DeviceManager;
 using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.Serialization;
 using TelleRa.DotNet.Workflow;
@@ -21,6 +22,7 @@ namespace TelleRa.DotNet.AppRuntime
 		private DBConnection connection;
 		private IClientNotificationHost notificationHost;
 		private IWorkflowEngineHost workflowEngineHost;
+		private MFDeviceManager deviceManager;
 		private Dictionary<string, RunningApp> runningApps = new Dictionary<string, RunningApp>();
 		private RunningApp currentApp;
 
@@ -33,6 +35,17 @@ namespace TelleRa.DotNet.AppRuntime
 			connection = Connection;
 			notificationHost = NotificationHost;
 			workflowEngineHost = WorkflowEngineHost;
+		}
+
+		/// <summary>
+		/// A runtime whose apps use the devices DeviceEngineHost (may be null) creates: printer,
+		/// PDF writer, audio player and the others it lists.
+		/// </summary>
+		public Client(DBConnection Connection, IClientNotificationHost NotificationHost, IWorkflowEngineHost WorkflowEngineHost, IDeviceEngineHost DeviceEngineHost)
+			: this(Connection, NotificationHost, WorkflowEngineHost)
+		{
+			if (DeviceEngineHost != null)
+				deviceManager = new MFDeviceManager(DeviceEngineHost);
 		}
 
 		#region Running apps
@@ -72,6 +85,7 @@ namespace TelleRa.DotNet.AppRuntime
 			public Dictionary<string, ResultValue> Values = new Dictionary<string, ResultValue>(StringComparer.OrdinalIgnoreCase);
 			public List<string> Answered = new List<string>();
 			public List<WorkflowLine> TaskWorkflow = new List<WorkflowLine>();
+			public MFScreenLayoutCollection Layouts;
 			public MFScreenLayout Layout;
 			public int CurrentPage;
 			public int PreviousPage;
@@ -162,7 +176,10 @@ namespace TelleRa.DotNet.AppRuntime
 
 			MFDBValues values = new MFDBValues();
 			values.AddInt64(App.ScheduledTaskID, "ID");
-			app.Layout = ChooseLayout(App.connection.ExecuteSingleValue("SELECT SCREENLAYOUT FROM MF_SCHEDULED_TASK WHERE ID=?", values, true) as byte[]);
+			byte[] layouts = App.connection.ExecuteSingleValue("SELECT SCREENLAYOUT FROM MF_SCHEDULED_TASK WHERE ID=?", values, true) as byte[];
+			app.Layout = ChooseLayout(layouts);
+			if (layouts != null && layouts.Length > 0)
+				app.Layouts = MFScreenLayoutCollection.LoadFromBytes(layouts);
 			foreach (RunningStep step in app.Steps)
 			{
 				if (app.GetPageIndex(step.Name) >= 0)
@@ -488,16 +505,44 @@ namespace TelleRa.DotNet.AppRuntime
 		}
 
 		/// <summary>
-		/// A step's link was clicked: a file the step holds opens.
+		/// A step's link was clicked: a file the step holds opens; an empty step that takes its
+		/// input from a device (file, camera, signature, sketch, sound) reads it from that device.
 		/// </summary>
 		public void StepLinkPressed(string SessionID, string StepName)
 		{
 			ResultBlobValue file = GetStepEditValue(SessionID, StepName) as ResultBlobValue;
 			if (file == null || file.Length == 0)
+			{
+				ReadFromDevice(GetApp(SessionID), GetApp(SessionID).GetStep(StepName));
 				return;
+			}
 			string path = Path.Combine(Path.GetTempPath(), file.FullFileName);
 			file.SaveToFile(path);
 			Utility.OpenDocument(path, null);
+		}
+
+		private static readonly Dictionary<ResultInputMechanism, TelleRa.DeviceManager.IODeviceType> inputDevices = new Dictionary<ResultInputMechanism, TelleRa.DeviceManager.IODeviceType>
+		{
+			{ ResultInputMechanism.FileAttachment, TelleRa.DeviceManager.IODeviceType.InputFileAttachment },
+			{ ResultInputMechanism.Camera, TelleRa.DeviceManager.IODeviceType.InputCamera },
+			{ ResultInputMechanism.DigitalSignatureCapture, TelleRa.DeviceManager.IODeviceType.InputSignatureCapture },
+			{ ResultInputMechanism.SketchPad, TelleRa.DeviceManager.IODeviceType.InputSketchPad },
+			{ ResultInputMechanism.AudioRecorder, TelleRa.DeviceManager.IODeviceType.InputAudio },
+		};
+
+		/// <summary>
+		/// The value the step's input device gives (none when the user cancels) is kept and the
+		/// step's workflow run.
+		/// </summary>
+		private void ReadFromDevice(RunningApp App, RunningStep Step)
+		{
+			TelleRa.DeviceManager.IODeviceType device;
+			ResultValue value = null;
+			if (deviceManager == null || !inputDevices.TryGetValue(Step.InputMechanism, out device) || !deviceManager.RequestInputRead(ref value, Step.Type, device) || value == null)
+				return;
+			SetValue(App, Step, value);
+			NotifyValueChanged(App, Step.Name, TaskChangeType.StepValueChanged, null);
+			RunWorkflow(App, Step.Workflow, WorkflowEventType.AfterStepValueChange, Step.Name);
 		}
 
 		/// <summary>

@@ -9,7 +9,8 @@ namespace TelleRa.DotNet.AppRuntime
 	/// <summary>
 	/// Running an app's workflow on its events through the workflow engine, with what only the
 	/// running app can do (prompts, jumps, step properties, app and system operations, its own
-	/// predefined values, other function steps) handed to the engine's functions.
+	/// predefined values, other function steps, its devices and layouts) handed to the engine's
+	/// functions.
 	/// </summary>
 	public partial class Client
 	{
@@ -43,6 +44,8 @@ namespace TelleRa.DotNet.AppRuntime
 			info.appOperation = delegate(AppOperationConfig Config) { return AppOperation(App, Config.OperationType); };
 			info.systemOperation = delegate(SystemOperationType Operation) { SystemOperation(App, Operation); };
 			info.predefinedValue = delegate(SetStepValueTypes.PredefinedValue Value) { return GetPredefinedValue(App, Value); };
+			info.deviceManager = deviceManager;
+			info.screenLayouts = App.Layouts;
 
 			Dictionary<string, ResultValue> before = new Dictionary<string, ResultValue>(App.Values, StringComparer.OrdinalIgnoreCase);
 			if (notificationHost != null)

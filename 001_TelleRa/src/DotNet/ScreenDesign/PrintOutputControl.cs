@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
+using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Workflow;
 using TelleRa.ScreenDesign;
 using TelleRa.ScreenDesign.LabelAlignments;
 
@@ -35,6 +39,58 @@ namespace TelleRa.DotNet.ScreenDesign
 		public string StringPrintValue { get; internal set; } = "";
 		public Bitmap ImagePrintValue { get; internal set; }
 		public string BarcodeOptions { get; internal set; }
+
+		public PrintOutputControl()
+		{
+		}
+
+		/// <summary>
+		/// A layout element placed inside a group box at (Left, Top), printing what it shows in
+		/// the running app: a label or group box its text, a step its value, a grid its rows.
+		/// </summary>
+		internal PrintOutputControl(MFControl Control, int Left, int Top, WorkflowExecuteInfo Info)
+		{
+			X = (Left + Control.Left) / 96.0;
+			Y = (Top + Control.Top) / 96.0;
+			Width = Control.Width / 96.0;
+			Height = Control.Height / 96.0;
+			ControlType = Control.ControlType;
+			StepStyle = Control.StepStyle;
+			ShapeStyle = Control.ShapeStyle;
+			LabelAlignment = Control.Alignment;
+			LineWidth = Control.LineWidth;
+			CornerWidth = Control.CornerWidth;
+			ForeColor = Control.ForeColor;
+			BackColor = Control.BackColor;
+			BackColorBlend = Control.BackColorBlend;
+			Font = Control.Font;
+			Image = Control.Image;
+			ImageDown = Control.ImageDown;
+			GridStyle = Control.GridStyle;
+			if (ControlType != ControlType.Step && ControlType != ControlType.Grid)
+			{
+				StringPrintValue = Info.ConvertStepReferencesOnText(Control.Text ?? "", true);
+				return;
+			}
+			ResultValue value = Info.GetResultValue(Control.Name);
+			object data = value == null ? null : value.GetValueAsObject();
+			ResultGrid grid = data as ResultGrid;
+			ResultBlobValue blob = data as ResultBlobValue;
+			if (grid != null && GridStyle != null)
+			{
+				for (uint row = 0; row <= grid.Count; row++)
+				{
+					GridDisplayInfo[] cells = new GridDisplayInfo[GridStyle.ColumnCount];
+					for (uint column = 1; column <= cells.Length; column++)
+						cells[column - 1] = GridStyle.GetDisplayInfo(grid, row, column);
+					gridRows.Add(cells);
+				}
+			}
+			else if (blob != null && blob.IsPictureType)
+				ImagePrintValue = blob.GetAsBitmap();
+			else
+				StringPrintValue = Convert.ToString(data, CultureInfo.CurrentCulture);
+		}
 
 		public uint GridValueRowCount
 		{

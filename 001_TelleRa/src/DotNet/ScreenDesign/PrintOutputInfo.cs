@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TelleRa.DotNet.Workflow;
 
 namespace TelleRa.DotNet.ScreenDesign
 {
@@ -22,6 +23,40 @@ namespace TelleRa.DotNet.ScreenDesign
 		public double PageWidth { get; internal set; }
 		public double PageHeight { get; internal set; }
 		public byte[] Context { get; internal set; }
+
+		public PrintOutputInfo()
+		{
+		}
+
+		/// <summary>
+		/// The pages of a print layout (its first view, sized at 96 dots an inch) showing the
+		/// running app's values.
+		/// </summary>
+		internal PrintOutputInfo(MFScreenLayout Layout, WorkflowExecuteInfo Info)
+		{
+			PageWidth = Layout.PortraitWidth / 96.0;
+			PageHeight = Layout.PortraitHeight / 96.0;
+			for (uint i = 0; i < Layout.PageCount; i++)
+			{
+				List<PrintOutputControl> page = new List<PrintOutputControl>();
+				AddControls(page, Layout[i][0].Controls, 0, 0, Info);
+				pages.Add(page);
+			}
+		}
+
+		/// <summary>
+		/// A group box's elements come before it, so that they print on top of it.
+		/// </summary>
+		static void AddControls(List<PrintOutputControl> Page, MFControls Controls, int Left, int Top, WorkflowExecuteInfo Info)
+		{
+			for (uint i = 0; i < Controls.Count; i++)
+			{
+				MFControl control = Controls.GetControlByIndex(i);
+				if (control.ChildControls != null)
+					AddControls(Page, control.ChildControls, Left + control.Left, Top + control.Top, Info);
+				Page.Add(new PrintOutputControl(control, Left, Top, Info));
+			}
+		}
 
 		public uint PageCount
 		{

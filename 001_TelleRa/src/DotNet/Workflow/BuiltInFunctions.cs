@@ -7,6 +7,8 @@ using System.Net.Sockets;
 using System.Text;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Database;
+using TelleRa.DotNet.DeviceManager;
+using TelleRa.DotNet.ScreenDesign;
 using TelleRa.DotNet.Serialization;
 using TelleRa.Workflow;
 using TelleRa.Workflow.DateTimeOperationTypes;
@@ -40,6 +42,9 @@ namespace TelleRa.DotNet.Workflow
             { "*EWF", ExecuteFunction },
             { "{3C6CF31D-B630-4b0c-B71D-8E7FBD7B1A36}", SystemOperation },
             { "*JMP", JumpToStep },
+            { "{E8FA6C0C-3EDA-4428-B94B-37BB745BFC4E}", Printing },
+            { "{9E5B9EBD-C268-475c-A84E-F7DA70650E60}", CreatePdf },
+            { "{86348625-6E60-4ace-B9F9-F384E102FA85}", PlaySound },
         };
 
         internal static bool Has(string FunctionID)
@@ -400,6 +405,84 @@ namespace TelleRa.DotNet.Workflow
             if (Info.jumpToStep == null)
                 throw new WorkflowException("Jumps need a running app.", true);
             Info.jumpToStep(config.JumpType, config.JumpType == 0 ? Utility.ConvertStepName(config.Target) : config.Target);
+            return null;
+        }
+
+        #endregion
+
+        #region Devices
+
+        static object SendToDevice(WorkflowExecuteInfo Info, object Parameters, TelleRa.DeviceManager.IODeviceType DeviceType, string UniqueDeviceID)
+        {
+            if (Info.deviceManager == null)
+                throw new WorkflowException("This client has no devices.", true);
+            return Info.deviceManager.RequestOutputSend(Parameters, DeviceType, UniqueDeviceID);
+        }
+
+        /// <summary>
+        /// The app's print layout of that name with the app's values.
+        /// </summary>
+        static PrintOutputInfo GetPrintOutput(WorkflowExecuteInfo Info, string LayoutName)
+        {
+            for (uint i = 0; Info.screenLayouts != null && i < Info.screenLayouts.Count; i++)
+                if (Info.screenLayouts[i].TargetDevice == TelleRa.ScreenDesign.ScreenLayoutType.Print && Info.screenLayouts[i].Name == LayoutName)
+                    return new PrintOutputInfo(Info.screenLayouts[i], Info);
+            throw new WorkflowException("The app has no print layout \"" + LayoutName + "\".", true);
+        }
+
+        /// <summary>
+        /// Prints the layout, or hands the printer its page setup (from the line or chosen by the
+        /// user), which it keeps for the prints that follow.
+        /// </summary>
+        static WorkflowOperation Printing(WorkflowExecuteInfo Info)
+        {
+            PrintingConfig config = PrintingConfig.GetConfig(Info.Parameters);
+            PrintOutputInfo output = config.DoPrint ? GetPrintOutput(Info, config.PrintLayoutName) : new PrintOutputInfo();
+            output.DoPrint = config.DoPrint;
+            output.ShowPrintSettings = config.ShowPrintSettings;
+            output.Landscape = config.Landscape;
+            output.MarginLeft = config.MarginLeft;
+            output.MarginRight = config.MarginRight;
+            output.MarginTop = config.MarginTop;
+            output.MarginBottom = config.MarginBottom;
+            SendToDevice(Info, output, TelleRa.DeviceManager.IODeviceType.OutputPrinter, null);
+            return null;
+        }
+
+        /// <summary>
+        /// Adds the layout's pages to the PDF on the PDF writer (a printer device); unless it is kept
+        /// open, the finished file goes into the step. The file name and passwords may hold step
+        /// references.
+        /// </summary>
+        static WorkflowOperation CreatePdf(WorkflowExecuteInfo Info)
+        {
+            CreatePdfConfig config = CreatePdfConfig.GetConfig(Info.Parameters);
+            config.FileName = Info.ConvertStepReferencesOnText(config.FileName, false);
+            config.UserPassword = Info.ConvertStepReferencesOnText(config.UserPassword, false);
+            config.OwnerPassword = Info.ConvertStepReferencesOnText(config.OwnerPassword, false);
+            PrintOutputInfo output = GetPrintOutput(Info, config.PrintLayoutName);
+            output.Context = config.SaveToBytes();
+            byte[] pdf = SendToDevice(Info, output, TelleRa.DeviceManager.IODeviceType.OutputPrinter, "MF_WINDEVICE_OUTPUT_PDF") as byte[];
+            if (pdf != null)
+                SetValue(Info, config.StepName, MFSerializer.Deserialize<ResultBlobValue>(pdf));
+            return null;
+        }
+
+        /// <summary>
+        /// A built-in sound plays as the system's sound of that name; an attached sound or a
+        /// step's sound plays on the audio player.
+        /// </summary>
+        static WorkflowOperation PlaySound(WorkflowExecuteInfo Info)
+        {
+            PlaySoundConfig config = PlaySoundConfig.GetConfig(Info.Parameters);
+            if (config.PlayType == 0)
+            {
+                System.Media.SystemSound[] sounds = { System.Media.SystemSounds.Beep, System.Media.SystemSounds.Hand, System.Media.SystemSounds.Question, System.Media.SystemSounds.Exclamation };
+                sounds[config.BuiltInSoundType < sounds.Length ? config.BuiltInSoundType : 0].Play();
+                return null;
+            }
+            ResultBlobValue sound = config.PlayType == 2 ? GetStep(Info, Utility.ConvertStepName(config.SourceStep)).GetValueAsObject() as ResultBlobValue : config.SoundData;
+            SendToDevice(Info, new object[] { false, sound }, TelleRa.DeviceManager.IODeviceType.OutputAudioPlayer, null);
             return null;
         }
 

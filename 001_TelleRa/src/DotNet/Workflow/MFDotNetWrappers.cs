@@ -721,8 +721,9 @@ namespace TelleRa.DotNet.DeviceManager
 
         private void DisposeManaged()
         {
-            // Both disposal paths clear the pointer and do nothing else, so calling either twice
-            // has no further effect.
+            // Both disposal paths clear the pointer; the managed one also has the host destroy
+            // the devices, so calling either twice has no further effect.
+            DestroyDevices();
             deviceManager = (TelleRa.DeviceManager.MFDeviceManager*)0;
         }
 

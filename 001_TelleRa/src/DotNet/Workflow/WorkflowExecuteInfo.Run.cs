@@ -1,6 +1,8 @@
 using System;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Database;
+using TelleRa.DotNet.DeviceManager;
+using TelleRa.DotNet.ScreenDesign;
 using TelleRa.Workflow;
 
 namespace TelleRa.DotNet.Workflow
@@ -8,7 +10,7 @@ namespace TelleRa.DotNet.Workflow
     /// <summary>
     /// What the built-in functions ask of the running app, handed over by the runtime that runs
     /// the workflow: a prompt to the user, a jump, a step property, an app or system operation, and
-    /// the predefined values only the running app knows.
+    /// the predefined values only the running app knows, its devices and its layouts.
     /// </summary>
     public partial class WorkflowExecuteInfo
     {
@@ -18,6 +20,8 @@ namespace TelleRa.DotNet.Workflow
         internal Func<AppOperationConfig, WorkflowOperation> appOperation;
         internal Action<SystemOperationType> systemOperation;
         internal Func<SetStepValueTypes.PredefinedValue, object> predefinedValue;
+        internal MFDeviceManager deviceManager;
+        internal MFScreenLayoutCollection screenLayouts;
 
         internal DBConnection Connection
         {
