@@ -14,7 +14,7 @@ namespace TelleRa.Client
 	/// an MFMDIFormBase whose menu opens the top-level screens on that connection.
 	/// Command line: [database file] [user login] [password].
 	/// </summary>
-	public static class Program
+	public static partial class Program
 	{
 		[STAThread]
 		public static void Main(string[] args)
@@ -47,10 +47,31 @@ namespace TelleRa.Client
 		{
 			MFMDIFormBase main = new MFMDIFormBase();
 			main.Text = "TelleRa - " + Connection.UserLogin;
+			TelleRa.DotNet.AppRuntime.Client messages = new TelleRa.DotNet.AppRuntime.Client(Connection, new MessageHost(main), null);
+			Timer messageCheck = new Timer();
+			messageCheck.Interval = 60000;
+			messageCheck.Tick += delegate { messages.CheckMessages(); };
+			main.Load += delegate { messages.CheckMessages(); messageCheck.Start(); };
+			main.FormClosed += delegate { messageCheck.Dispose(); messages.Dispose(); };
+
 			MenuStrip menu = new MenuStrip();
 			ToolStripMenuItem file = new ToolStripMenuItem("&File");
 			file.DropDownItems.Add("E&xit", null, delegate { main.Close(); });
-			menu.Items.Add(file);
+			ToolStripMenuItem apps = new ToolStripMenuItem("&Apps");
+			apps.DropDownItems.Add("&Run an app...", null, delegate { Try(main, delegate { RunApp(main, Connection, messages); }); });
+			apps.DropDownItems.Add("App &library", null, delegate { Try(main, delegate { ShowChild(main, CreateLibraryWindow(main, Connection)); }); });
+			apps.DropDownItems.Add("R&esult sets", null, delegate { Try(main, delegate { ShowChild(main, CreateResultsWindow(main, Connection)); }); });
+			ToolStripMenuItem projects = new ToolStripMenuItem("&Projects");
+			projects.DropDownItems.Add("&Projects", null, delegate { Try(main, delegate { ShowChild(main, CreateProjectsWindow(Connection)); }); });
+			projects.DropDownItems.Add("Pre&view a package...", null, delegate { Try(main, delegate { PreviewPackage(main, Connection); }); });
+			projects.DropDownItems.Add("&Import a package...", null, delegate { Try(main, delegate { ImportPackage(main, Connection); }); });
+			ToolStripMenuItem servers = new ToolStripMenuItem("&Servers");
+			servers.DropDownItems.Add("&Servers", null, delegate { Try(main, delegate { ShowChild(main, CreateServersWindow(main, Connection)); }); });
+			ToolStripMenuItem messaging = new ToolStripMenuItem("&Messages");
+			messaging.DropDownItems.Add("&Send a message...", null, delegate { Try(main, delegate { SendMessage(main, messages); }); });
+			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
+			help.DropDownItems.Add("&Help", null, delegate { Try(main, delegate { ShowHelp(main, Connection); }); });
+			menu.Items.AddRange(new ToolStripItem[] { file, apps, projects, servers, messaging, help });
 			main.MainMenuStrip = menu;
 			main.Controls.Add(menu);
 			return main;

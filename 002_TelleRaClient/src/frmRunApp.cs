@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using TelleRa.AppRuntime;
+using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Controls;
+using TelleRa.DotNet.Database;
+using TelleRa.DotNet.Workflow;
+
+namespace TelleRa.Client
+{
+	/// <summary>
+	/// A deployed app running in a window of its own: its pages in a RunningAppHost, Save keeps
+	/// the results, Cancel drops them. The runtime's notifications come here and are passed on to
+	/// the host on the window's thread.
+	/// </summary>
+	public class frmRunApp : Form, IClientNotificationHost
+	{
+		private RunningAppHost runningAppHost = new RunningAppHost();
+		private FlowLayoutPanel pnlButtons = new FlowLayoutPanel();
+		private Button btnSave = new Button();
+		private Button btnCancel = new Button();
+		private TelleRa.DotNet.AppRuntime.Client client;
+		private string session;
+
+		public frmRunApp(DBConnection Connection, long ScheduledTaskID, string Name)
+		{
+			this.Text = Name;
+			this.Size = new Size(640, 520);
+			this.runningAppHost.Name = "runningAppHost";
+			this.runningAppHost.Dock = DockStyle.Fill;
+			this.btnSave.Name = "btnSave";
+			this.btnSave.Text = "&Save";
+			this.btnSave.Click += delegate { this.client.SaveAndCloseApp(this.session); this.session = null; this.Close(); };
+			this.btnCancel.Text = "&Cancel";
+			this.btnCancel.Click += delegate { this.client.CloseApp(this.session); this.session = null; this.Close(); };
+			this.pnlButtons.Dock = DockStyle.Bottom;
+			this.pnlButtons.AutoSize = true;
+			this.pnlButtons.FlowDirection = FlowDirection.RightToLeft;
+			this.pnlButtons.Controls.AddRange(new Control[] { this.btnCancel, this.btnSave });
+			this.Controls.Add(this.runningAppHost);
+			this.Controls.Add(this.pnlButtons);
+
+			List<string> loadErrors = new List<string>();
+			this.client = new TelleRa.DotNet.AppRuntime.Client(Connection, this, new WindowsClientWorkflowEngine(ref loadErrors));
+			this.session = this.client.StartApp(new TaskInfo(Connection, ScheduledTaskID, false));
+			this.runningAppHost.Bind(this.client);
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			if (this.session != null)
+				this.client.CloseApp(this.session);
+			this.runningAppHost.Unbind();
+			this.client.Dispose();
+			base.OnFormClosed(e);
+		}
+
+		private void OnWindowThread(MethodInvoker Call)
+		{
+			if (this.InvokeRequired)
+				this.Invoke(Call);
+			else
+				Call();
+		}
+
+		public void CurrentAppScreenChanged()
+		{
+			this.OnWindowThread(delegate { this.runningAppHost.Bind(this.client); });
+		}
+
+		public void CurrentStepChanged(string StepName)
+		{
+			this.OnWindowThread(delegate { this.runningAppHost.NotifyCurrentStepChanged(StepName); });
+		}
+
+		public void CurrentAppStepValueChanged(string StepName, TaskChangeType ChangeType, GridChangeInfo GridChangeDetails)
+		{
+			this.OnWindowThread(delegate { this.runningAppHost.NotifyStepValueChanged(StepName, ChangeType, GridChangeDetails); });
+		}
+
+		public void CurrentAppStepPropertyChanged(string StepName, string PropertyName)
+		{
+			this.OnWindowThread(delegate { this.runningAppHost.NotifyStepPropertyChanged(StepName, PropertyName); });
+		}
+
+		public PromptResponseType PromptUser(string Message, string TitleBar, PromptButtonType Buttons, PromptIconType PromptIconType)
+		{
+			return Program.PromptUser(this, Message, TitleBar, Buttons, PromptIconType);
+		}
+
+		public void MessageReceived(string SwitchToConversation, ClientInstantMessage NewMessage)
+		{
+			this.OnWindowThread(delegate { Program.ShowMessage(this, NewMessage); });
+		}
+
+		public void StatusUpdate(string Message, int PercentComplete) { }
+		public void UserOperationStarting() { }
+		public void UserOperationEnded() { }
+		public void CurrentClientScreenChanged() { }
+		public void ProjectsChanged() { }
+		public void RunningAppsChanged() { }
+		public void ClientLogsChanged() { }
+		public void SyncStateChange(SyncButtonState CurrentState, string SyncMessage, double SyncProgress) { }
+		public void ClientPreferencesChanged() { }
+		public void ClientExited() { }
+		public void ServerChangeCompleted(string NewServerID) { }
+	}
+}
