@@ -47,6 +47,8 @@ namespace TelleRa.Client
 			window.AddItemButton("&Edit step", delegate(long Index) { this.EditStep(window, this.designer.Task.LibrarySteps[(int)Index], false); });
 			window.AddButton("Screen &designer", delegate
 			{
+				if (this.designer.Task.ScreenLayout == null)
+					AuthoringUtility.CreateScreenLayouts(this.designer.Task);
 				using (frmScreenDesigner screens = new frmScreenDesigner(this.designer, this))
 					screens.ShowDialog(window);
 			});
