@@ -8,7 +8,6 @@ using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Communication;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
-using TelleRa.DotNet.Serialization;
 using TelleRa.DotNet.ServerMonitoring;
 using TelleRa.Help;
 
@@ -240,30 +239,6 @@ namespace TelleRa.Client
 			});
 			servers.FormClosed += delegate { manager.Dispose(); };
 			return servers;
-		}
-
-		public static frmList CreateResultsWindow(Form Main, DBConnection Connection)
-		{
-			frmList results = new frmList("Result sets", delegate
-			{
-				return Entries(Connection, "SELECT R.ID,T.NAME,R.CREATE_DATE FROM MF_RESULTSET R LEFT JOIN MF_SCHEDULED_TASK T ON T.ID=R.TASKID WHERE R.DELETED_BY<0 ORDER BY R.ID DESC", delegate(MFRecord Record)
-				{
-					return Record.GetString("NAME") + " - " + Record.GetDateTime("CREATE_DATE").ToString("g");
-				});
-			});
-			results.AddItemButton("&Open", delegate(long ID)
-			{
-				MFDBValues values = new MFDBValues();
-				values.AddInt64(ID, "ID");
-				ResultsetViewer viewer = new ResultsetViewer();
-				viewer.Dock = DockStyle.Fill;
-				viewer.Bind(MFSerializer.Deserialize<Resultset>((byte[])Connection.ExecuteSingleValue("SELECT DATA FROM MF_RESULTSET WHERE ID=?", values, false)), Connection);
-				Form window = new Form();
-				window.Text = "Result set " + ID;
-				window.Controls.Add(viewer);
-				ShowChild(Main, window);
-			});
-			return results;
 		}
 
 		public static void ShowHelp(Form Main, DBConnection Connection)

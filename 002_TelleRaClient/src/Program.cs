@@ -60,7 +60,6 @@ namespace TelleRa.Client
 			ToolStripMenuItem apps = new ToolStripMenuItem("&Apps");
 			apps.DropDownItems.Add("&Run an app...", null, delegate { Try(main, delegate { RunApp(main, Connection, messages); }); });
 			apps.DropDownItems.Add("App &library", null, delegate { Try(main, delegate { ShowChild(main, CreateLibraryWindow(main, Connection)); }); });
-			apps.DropDownItems.Add("R&esult sets", null, delegate { Try(main, delegate { ShowChild(main, CreateResultsWindow(main, Connection)); }); });
 			ToolStripMenuItem projects = new ToolStripMenuItem("&Projects");
 			projects.DropDownItems.Add("&Projects", null, delegate { Try(main, delegate { ShowChild(main, CreateProjectsWindow(Connection)); }); });
 			projects.DropDownItems.Add("Pre&view a package...", null, delegate { Try(main, delegate { PreviewPackage(main, Connection); }); });
@@ -71,7 +70,16 @@ namespace TelleRa.Client
 			messaging.DropDownItems.Add("&Send a message...", null, delegate { Try(main, delegate { SendMessage(main, messages); }); });
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
 			help.DropDownItems.Add("&Help", null, delegate { Try(main, delegate { ShowHelp(main, Connection); }); });
-			menu.Items.AddRange(new ToolStripItem[] { file, apps, projects, servers, messaging, help });
+			menu.Items.AddRange(new ToolStripItem[] { file, apps, projects, servers, messaging });
+			ToolStripMenuItem view = new ToolStripMenuItem("&View");
+			view.DropDownItems.Add("Saved &Result Sets...", null, delegate
+			{
+				frmSavedResultsets resultsets = new frmSavedResultsets(Connection);
+				resultsets.MdiParent = main;
+				resultsets.Show();
+			});
+			menu.Items.Add(view);
+			menu.Items.Add(help);
 			main.MainMenuStrip = menu;
 			main.Controls.Add(menu);
 			return main;

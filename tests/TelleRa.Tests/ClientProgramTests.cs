@@ -111,8 +111,6 @@ namespace TelleRa.Tests
 			MFRecords rows = connection.ExecuteReader("SELECT DATA FROM MF_RESULTSET", null).GetAsRecords();
 			Assert.Equal(1, rows.RecordCount);
 			Assert.Equal("Ann", MFSerializer.Deserialize<Resultset>(rows[0].GetByteArray("DATA")).GetResultValue("Customer").GetValueAsObject());
-			using (frmList results = Program.CreateResultsWindow(null, connection))
-				Assert.StartsWith("Order - ", List(results).Items[0].ToString());
 		}
 
 		[Fact]
