@@ -197,5 +197,23 @@ namespace TelleRa.Tests
 				Assert.Equal(2, new LibraryTask(target, libraryID).LibrarySteps.Count);
 			}
 		}
+
+		[Fact]
+		public void StepEditorOpensOnAStepWithItsInputType()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				List<string> messages = new List<string>();
+				LibraryTask app = NewApp(connection, "Visit");
+				using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+				using (EditStepForm form = new EditStepForm(designer, app.LibrarySteps["Age"], false, false, false, TelleRa.DotNet.Controls.WorkflowControlFilterType.Step, null))
+				{
+					form.Show();
+					System.Windows.Forms.ComboBox inputType = (System.Windows.Forms.ComboBox)form.Controls.Find("cbInputType", true)[0];
+					Assert.Equal(ResultType.Integer, ((EnumDescription<ResultType>)inputType.SelectedItem).Value);
+					form.Close();
+				}
+			}
+		}
 	}
 }
