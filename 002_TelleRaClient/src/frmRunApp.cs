@@ -43,7 +43,8 @@ namespace TelleRa.Client
 			this.Controls.Add(this.pnlButtons);
 
 			List<string> loadErrors = new List<string>();
-			this.client = new TelleRa.DotNet.AppRuntime.Client(Connection, this, new WindowsClientWorkflowEngine(ref loadErrors));
+			this.client = new TelleRa.DotNet.AppRuntime.Client(Connection, this, new WindowsClientWorkflowEngine(ref loadErrors),
+				new TelleRa.DotNet.Devices.WindowsDeviceHost(Connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, this));
 			this.session = this.client.StartApp(new TaskInfo(Connection, ScheduledTaskID, false));
 			this.runningAppHost.Bind(this.client);
 		}
