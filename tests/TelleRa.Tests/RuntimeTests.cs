@@ -62,11 +62,11 @@ namespace TelleRa.Tests
 			return connection.Insert("MF_SCHEDULED_STEP", values);
 		}
 
-		private void AddLine(long StepID, string FunctionID, byte[] Parameters, int Order)
+		private void AddLine(long StepID, string FunctionID, byte[] Parameters, int Order, WorkflowEventType EventType = WorkflowEventType.AfterStepValueChange)
 		{
 			MFDBValues values = new MFDBValues();
 			values.AddInt64(StepID, "STEPID");
-			values.AddInt32((int)WorkflowEventType.AfterStepValueChange, "WORKFLOWTYPE");
+			values.AddInt32((int)EventType, "WORKFLOWTYPE");
 			values.AddString(FunctionID, "FUNCTIONID", false);
 			values.AddByteArray(Parameters, "PARAMETERS");
 			values.AddInt32(Order, "EVALUATIONORDER");
@@ -178,6 +178,24 @@ namespace TelleRa.Tests
 			MFDBValues values = new MFDBValues();
 			values.AddString("bob", "RECIPIENT", false);
 			Assert.Equal(1L, connection.ExecuteSingleValue("SELECT COUNT(*) FROM MF_MESSAGE WHERE DELETED_BY<0 AND RECIPIENT=?", values, false));
+		}
+
+		[Fact]
+		public void BeforeChangeLinesRunBeforeTheValueIsKept()
+		{
+			SetStepValueConfig setValue = SetStepValueConfig.GetConfig(null);
+			setValue.TargetStep = "{S:Customer}";
+			setValue.Option = TelleRa.Workflow.SetStepValueTypes.ValueOption.DesignatedValue;
+			setValue.SourceValue = "was {S:Quantity}";
+			long quantity = Convert.ToInt64(connection.ExecuteSingleValue("SELECT ID FROM MF_SCHEDULED_STEP WHERE REPORTCOLUMNNAME='Quantity'", null, true));
+			AddLine(quantity, "*SSV", setValue.SaveToBytes(), 3, WorkflowEventType.BeforeStepValueChanged);
+
+			Client client = new Client(connection, null, null);
+			string session = client.StartApp(new TaskInfo(connection, taskID, false));
+			client.SetStepValue(session, "Quantity", new ResultValue("5", ResultType.String));
+			client.SetStepValue(session, "Quantity", new ResultValue("7", ResultType.String));
+			Assert.Equal("was 5", client.GetStepDisplayInfo(session, "Customer").DisplayText);
+			Assert.Equal(7L, client.GetStepEditValue(session, "Quantity"));
 		}
 	}
 }

@@ -465,8 +465,8 @@ namespace TelleRa.DotNet.AppRuntime
 
 		/// <summary>
 		/// A value typed or chosen for the step: converted to the step's type (an empty text
-		/// clears it), checked against its minimum and maximum, then kept and the step's workflow
-		/// run. A value the step refuses throws.
+		/// clears it), checked against its minimum and maximum, the step's before-change lines
+		/// run, then kept and its after-change lines run. A value the step refuses throws.
 		/// </summary>
 		public void SetStepValue(string SessionID, string StepName, ResultValue Value)
 		{
@@ -481,6 +481,7 @@ namespace TelleRa.DotNet.AppRuntime
 			if (given != null && value.IsNull)
 				throw new Exception("\"" + given + "\" is not a valid value for the step \"" + step.Name + "\".");
 			Utility.ValidateRange(value, step.Attributes.MinValue, step.Attributes.MaxValue);
+			RunWorkflow(app, step.Workflow, WorkflowEventType.BeforeStepValueChanged, step.Name);
 			SetValue(app, step, value);
 			NotifyValueChanged(app, step.Name, TaskChangeType.StepValueChanged, null);
 			RunWorkflow(app, step.Workflow, WorkflowEventType.AfterStepValueChange, step.Name);
