@@ -132,7 +132,6 @@ namespace TelleRa.DotNet.Controls
 		}
 
 	}
-}
 
 	[ToolboxItem(false)]
     public class MFAnchorChooser : Control
@@ -481,3 +480,4 @@ namespace TelleRa.DotNet.Controls
 
 
     }
+}

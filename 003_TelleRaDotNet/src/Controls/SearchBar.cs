@@ -359,8 +359,8 @@ namespace TelleRa.DotNet.Controls
                 txtHeight = measurer.MeasureString("Xj", Font).ToSize().Height + 1;
             }
 
-            // Four pixels plus padding around the text. Setting Height may raise OnResize and
-            // re-enter SetSize. It settles because the same height is computed again.
+            // Four pixels plus padding around the text. Setting Height may raise OnResize, which
+            // does not re-enter SetSize: a docked bar's layout can undo the height each time.
             this.Height = txtHeight + 4 + this.Padding.Top + this.Padding.Bottom;
 
             if (txt != null)
@@ -376,10 +376,22 @@ namespace TelleRa.DotNet.Controls
         }
 
 
+        private bool inSetSize;
+
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
-            SetSize();
+            if (inSetSize)
+                return;
+            inSetSize = true;
+            try
+            {
+                SetSize();
+            }
+            finally
+            {
+                inSetSize = false;
+            }
         }
 
 
