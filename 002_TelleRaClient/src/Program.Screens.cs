@@ -148,6 +148,16 @@ namespace TelleRa.Client
 				project.ScheduledTasks.Add(new LibraryTask(Connection, app, passwords), true);
 				project.Save(false, true);
 			});
+			projects.AddItemButton("&Freshen...", delegate(long ID)
+			{
+				ScheduledProject project = new ScheduledProject(Connection, ID);
+				List<ListEntry<long>> apps = new List<ListEntry<long>>();
+				foreach (ScheduledTask task in project.FindTasksToFreshen())
+					apps.Add(new ListEntry<long>(task.Name, task.ID));
+				long app = frmList.Choose(projects, "Apps with a newer version", apps);
+				if (app >= 0)
+					project.FreshenTasks(new List<long> { app }, null);
+			});
 			projects.AddItemButton("A&ctivate", delegate(long ID) { ScheduledProject.UpdateStatus(Connection, new List<long> { ID }, true); });
 			projects.AddItemButton("D&eactivate", delegate(long ID) { ScheduledProject.UpdateStatus(Connection, new List<long> { ID }, false); });
 			projects.AddItemButton("&Delete", delegate(long ID)

@@ -212,5 +212,68 @@ namespace TelleRa.Tests
 				Assert.Equal("Sales", List(projects).Items[0].ToString());
 			}
 		}
+
+		[Fact]
+		public void AppRefusedByTheLicenceIsNotDeployedOnAnActiveProject()
+		{
+			CreateDeployedApp();
+			using (frmList projects = Program.CreateProjectsWindow(connection))
+			{
+				projects.Show();
+				Timer answers = Answer(delegate(Form input)
+				{
+					input.Controls.Find("txtValue", true)[0].Text = "Audit";
+					((Button)input.Controls.Find("btnOK", true)[0]).PerformClick();
+				});
+				Click(projects, "&New");
+				answers.Dispose();
+				List(projects).SelectedIndex = 0;
+				Click(projects, "A&ctivate");
+				string refusal = null;
+				answers = Answer(delegate(Form choose)
+				{
+					List(choose).SelectedIndex = 0;
+					Click(choose, "OK");
+				}, delegate(Form message)
+				{
+					refusal = message.Text;
+					message.Close();
+				});
+				Click(projects, "Add &app");
+				answers.Dispose();
+				Assert.Equal("Projects", refusal);
+				Assert.Equal("Audit (active)", List(projects).Items[0].ToString());
+			}
+			using (TelleRa.DotNet.AppRuntime.Client client = new TelleRa.DotNet.AppRuntime.Client(connection, null, null))
+				Assert.Empty(client.GetDeployedApps());
+			Assert.Equal(1L, connection.SelectSingleInt64("SELECT COUNT(*) FROM MF_SCHEDULED_TASK", null, -1));
+		}
+
+		[Fact]
+		public void AppChangedInTheLibraryIsFreshenedOnItsProject()
+		{
+			CreateDeployedApp();
+			LibraryTask app = new LibraryTask(connection, connection.SelectSingleInt64("SELECT ID FROM MF_LIBRARY_TASK", null, -1));
+			app.LibrarySteps.Add().StepName = "Phone";
+			app.Save();
+			using (frmList projects = Program.CreateProjectsWindow(connection))
+			{
+				projects.Show();
+				List(projects).SelectedIndex = 0;
+				string listed = null;
+				Timer answer = Answer(delegate(Form choose)
+				{
+					listed = string.Join(",", List(choose).Items.Cast<object>());
+					List(choose).SelectedIndex = 0;
+					Click(choose, "OK");
+				});
+				Click(projects, "&Freshen...");
+				answer.Dispose();
+				Assert.Equal("Order", listed);
+			}
+			ScheduledTask task = new ScheduledProject(connection, connection.SelectSingleInt64("SELECT ID FROM MF_SCHEDULED_PROJECT", null, -1)).ScheduledTasks[0];
+			Assert.Equal(new LibraryTask(connection, app.ID).TaskVersionNumber, task.LibraryTaskVersion);
+			Assert.Equal(2, task.ScheduledSteps.Count);
+		}
 	}
 }

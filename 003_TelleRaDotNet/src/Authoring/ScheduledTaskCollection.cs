@@ -110,6 +110,18 @@ namespace TelleRa.DotNet.Authoring
             // SaveToProject needs a real project ID, so unsaved projects are rejected before any
             // database work.
             if (parent.ID < 0) throw new MFException(MFErrors.InvalidOperationOnNewItem, "Save the ScheduledProject before attempting to add library tasks to it.");
+            // SaveToProject writes the task at once, which deploys it on an active project, so the
+            // license's deployed app limit is checked before, as the project's Save checks it.
+            if (parent.Active)
+            {
+                List<long> libTaskIDs = new List<long> { LibraryTask.ID };
+                foreach (ScheduledTask task in listTasks)
+                    if (!task.IsDeleted)
+                        libTaskIDs.Add(task.LibraryTaskID);
+                if (!dbConnection.LicenseInfo.CanSaveProject(dbConnection, parent.ID, libTaskIDs))
+                    throw new Exception("The app \"" + LibraryTask.Name + "\" cannot be added because the app deployment limit on your license would be exceeded.  You can have a maximum of "
+                        + dbConnection.LicenseInfo.DeployedAppLimitCount + " unique app(s) deployed across your active projects.");
+            }
             try
             {
                 long taskID = LibraryTask.SaveToProject(parent.ID, CreateHistoryRecord);
