@@ -1946,6 +1946,7 @@ namespace TelleRa.DotNet.Authoring
                         case TelleRa.AppRuntime.ResultType.Drawing:
                         case TelleRa.AppRuntime.ResultType.Photo:
                         case TelleRa.AppRuntime.ResultType.File:
+                        case TelleRa.AppRuntime.ResultType.DigitalSignature:
                             CS.Style = TelleRa.ScreenDesign.StepStyle.FileAttachment;
                             CS.LabelAlignment = TelleRa.ScreenDesign.LabelAlignments.LabelAlignment.Center;
                             CS.Height = Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * 1.5);
