@@ -237,6 +237,96 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void RunningAppsSketchIsDrawnOnAgainAndFilledPhotoShown()
+		{
+			string database = Path.Combine(Path.GetTempPath(), "TelleRaDevicesTests-" + Guid.NewGuid().ToString("N") + ".db");
+			try
+			{
+				using (DBConnection connection = new DBConnection(TelleRa.Database.DBType.SQLite, database, "", "", "", "admin", "secret"))
+				{
+					// An app with a sketch step and a photo step that starts with a picture, deployed in a project.
+					TelleRa.DotNet.Authoring.LibraryTask app = new TelleRa.DotNet.Authoring.LibraryTask(connection);
+					app.Name = "Visit";
+					TelleRa.DotNet.Authoring.LibraryStep step = app.LibrarySteps.Add();
+					step.StepName = "Sketch";
+					step.InputType = TelleRa.AppRuntime.ResultType.Drawing;
+					step.InputMechanism = TelleRa.AppRuntime.ResultInputMechanism.SketchPad;
+					step = app.LibrarySteps.Add();
+					step.StepName = "Photo";
+					step.InputType = TelleRa.AppRuntime.ResultType.Photo;
+					step.InputMechanism = TelleRa.AppRuntime.ResultInputMechanism.Camera;
+					step.Attributes.DefaultValue = new ResultBlobValue(new Bitmap(40, 30), "Photo");
+					app.Save();
+					TelleRa.DotNet.Authoring.ScheduledProject project = new TelleRa.DotNet.Authoring.ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+					project.Name = "Field";
+					project.Save(false, true);
+					long task = app.SaveToProject(project.ID, false);
+
+					using (TelleRa.Client.frmRunApp form = new TelleRa.Client.frmRunApp(connection, task, "Visit"))
+					{
+						form.Show();
+						Application.DoEvents();
+						TelleRa.DotNet.Controls.RunningAppHost host = (TelleRa.DotNet.Controls.RunningAppHost)form.Controls.Find("runningAppHost", true)[0];
+						string session = ((TelleRa.DotNet.Controls.ClientStep)form.Controls.Find("Sketch", true)[0]).SessionID;
+
+						// Each sketch pad shown: its starting picture kept, a stroke (at y 20, then 60) and OK;
+						// the picture viewer shown is closed.
+						List<Form> seen = new List<Form>();
+						List<Bitmap> seeds = new List<Bitmap>();
+						Timer answer = new Timer();
+						answer.Interval = 100;
+						answer.Tick += delegate
+						{
+							foreach (Form open in Application.OpenForms)
+							{
+								if (!open.Visible || seen.Contains(open)) continue;
+								if (open is TelleRa.DotNet.Controls.Dialogs.frmDisplayPicture)
+								{
+									seen.Add(open);
+									open.Close();
+									return;
+								}
+								frmSketchpadCapture pad = open as frmSketchpadCapture;
+								if (pad == null) continue;
+								seen.Add(pad);
+								seeds.Add(pad.GetBitmap());
+								Control panel = pad.Controls.Find("pnlSketch", true)[0];
+								int y = seeds.Count * 40 - 20;
+								Mouse(panel, "MouseDown", 10, y);
+								Mouse(panel, "MouseMove", 60, y);
+								Mouse(panel, "MouseMove", 110, y);
+								Mouse(panel, "MouseUp", 110, y);
+								((Button)pad.Controls.Find("btnOK", true)[0]).PerformClick();
+								return;
+							}
+						};
+						answer.Start();
+						host.LinkClick(session, "Sketch");
+						host.LinkClick(session, "Sketch");
+						host.LinkClick(session, "Photo");
+						answer.Dispose();
+
+						Assert.Null(seeds[0]);
+						Assert.NotNull(seeds[1]);
+						Assert.IsType<TelleRa.DotNet.Controls.Dialogs.frmDisplayPicture>(seen[2]);
+						((Button)form.Controls.Find("btnSave", true)[0]).PerformClick();
+					}
+					Resultset results = MFSerializer.Deserialize<Resultset>(connection.ExecuteReader("SELECT DATA FROM MF_RESULTSET", null).GetAsRecords()[0].GetByteArray("DATA"));
+					using (Bitmap drawing = ((ResultBlobValue)results.GetResultValue("Sketch").GetValueAsObject()).GetAsBitmap())
+					{
+						Assert.Equal(Color.Black.ToArgb(), drawing.GetPixel(60, 20).ToArgb());
+						Assert.Equal(Color.Black.ToArgb(), drawing.GetPixel(60, 60).ToArgb());
+					}
+					Assert.True(((ResultBlobValue)results.GetResultValue("Photo").GetValueAsObject()).IsPictureType);
+				}
+			}
+			finally
+			{
+				File.Delete(database);
+			}
+		}
+
+		[Fact]
 		public void BarcodeMadeAndDecodedToTheSameText()
 		{
 			string options = MFBarcodeMaker.ValidateOptions("Format=CODE_128;Margin=4");

@@ -273,10 +273,9 @@ namespace TelleRa.DotNet.Devices
 
             // check to see if we have an existing picture, and if so, pass it to the drawer
             System.Drawing.Bitmap startPicture = null;
-            // Value itself must not be null. A non-null String value is read as a stored blob, and
-            // the cast requires it to be a ResultBlobValue. Only picture blobs seed the pad;
-            // anything else starts it blank.
-            if (Value.ValueType == TelleRa.AppRuntime.ResultValueType.String && Value.IsNull == false)
+            // Value itself must not be null. A non-null blob value that is a picture seeds the
+            // pad; anything else starts it blank.
+            if (Value.ValueType == TelleRa.AppRuntime.ResultValueType.Blob && Value.IsNull == false)
             {
                 // get a picture from this input value
                 ResultBlobValue tmpImage = (ResultBlobValue)Value.GetValueAsObject();

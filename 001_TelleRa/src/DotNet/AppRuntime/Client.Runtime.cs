@@ -506,20 +506,20 @@ namespace TelleRa.DotNet.AppRuntime
 		}
 
 		/// <summary>
-		/// A step's link was clicked: a file the step holds opens; an empty step that takes its
-		/// input from a device (file, camera, signature, sketch, sound) reads it from that device.
+		/// A step's link was clicked: the file viewer device shows a file the step holds; an empty
+		/// step that takes its input from a device (file, camera, signature, sketch, sound), or a
+		/// sketch step, reads it from that device.
 		/// </summary>
 		public void StepLinkPressed(string SessionID, string StepName)
 		{
 			ResultBlobValue file = GetStepEditValue(SessionID, StepName) as ResultBlobValue;
-			if (file == null || file.Length == 0)
+			if (file == null || file.Length == 0 || GetApp(SessionID).GetStep(StepName).InputMechanism == ResultInputMechanism.SketchPad)
 			{
 				ReadFromDevice(GetApp(SessionID), GetApp(SessionID).GetStep(StepName));
 				return;
 			}
-			string path = Path.Combine(Path.GetTempPath(), file.FullFileName);
-			file.SaveToFile(path);
-			Utility.OpenDocument(path, null);
+			if (deviceManager != null)
+				deviceManager.RequestOutputSend(GetApp(SessionID).Values[GetApp(SessionID).GetStep(StepName).Name], TelleRa.DeviceManager.IODeviceType.OutputFileViewer, null);
 		}
 
 		private static readonly Dictionary<ResultInputMechanism, TelleRa.DeviceManager.IODeviceType> inputDevices = new Dictionary<ResultInputMechanism, TelleRa.DeviceManager.IODeviceType>
@@ -538,7 +538,7 @@ namespace TelleRa.DotNet.AppRuntime
 		private void ReadFromDevice(RunningApp App, RunningStep Step)
 		{
 			TelleRa.DeviceManager.IODeviceType device;
-			ResultValue value = null;
+			ResultValue value = App.Values[Step.Name];
 			if (deviceManager == null || !inputDevices.TryGetValue(Step.InputMechanism, out device) || !deviceManager.RequestInputRead(ref value, Step.Type, device) || value == null)
 				return;
 			SetValue(App, Step, value);
