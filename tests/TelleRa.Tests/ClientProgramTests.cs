@@ -35,7 +35,7 @@ namespace TelleRa.Tests
 		/// Answers the dialogs the code under test opens: each new form is handed to the next
 		/// answer, on a timer, while the code waits in its modal loop.
 		/// </summary>
-		private static Timer Answer(params Action<Form>[] Answers)
+		internal static Timer Answer(params Action<Form>[] Answers)
 		{
 			Queue<Action<Form>> answers = new Queue<Action<Form>>(Answers);
 			List<Form> seen = Application.OpenForms.Cast<Form>().ToList();

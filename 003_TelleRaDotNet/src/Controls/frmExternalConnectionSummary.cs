@@ -172,7 +172,8 @@ namespace TelleRa.DotNet.Controls
 			bool odbc = chkODBC.Enabled && chkODBC.Checked;
 			txtServer.Enabled = ExternalDBConnectionInfo.AllowServer(type, odbc);
 			btnBrowse.Visible = ExternalDBConnectionInfo.FileBasedDatabase(type);
-			txtDatabase.Enabled = ExternalDBConnectionInfo.AllowDatabase(type, odbc);
+			// An ODBC data source is named (its DSN) in the database box.
+			txtDatabase.Enabled = ExternalDBConnectionInfo.AllowDatabase(type, odbc) || type == ExternalDBType.ExternalODBC;
 			chkWindowsAuth.Enabled = ExternalDBConnectionInfo.AllowWindowsAuthentication(type, odbc);
 			bool windowsAuth = chkWindowsAuth.Enabled && chkWindowsAuth.Checked;
 			txtLogin.Enabled = !windowsAuth;

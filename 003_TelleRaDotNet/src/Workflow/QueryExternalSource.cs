@@ -4,8 +4,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Database;
+using TelleRa.DotNet.Licensing;
 using TelleRa.DotNet.Serialization;
 
 namespace TelleRa.DotNet.Workflow
@@ -99,9 +101,23 @@ namespace TelleRa.DotNet.Workflow
 	/// </summary>
 	public partial class functionQueryExternalSource : MFFunctionInterface, MFFunctionReferences, MFFunctionPeekConfigurationInterface, MFFunctionCompare
 	{
+		/// <summary>
+		/// Runs the query on the external data source; as Database Query does, the column values
+		/// of the first record it returns go into the steps in order.
+		/// </summary>
 		public WorkflowOperation Execute(WorkflowExecuteInfo ExecutionInfo)
 		{
-			throw new NotSupportedException();
+			// An advanced workflow pack function: it runs only where the designer offers it.
+			if (!ExecutionInfo.LicenseInfo.IsFeatureAvailable(SKUS.AdvancedWorkflowPack))
+				throw new WorkflowException("The Query An External Data Source workflow cannot be used because you're not licensed for the Advanced Workflow Pack.", true);
+			QueryExternalSourceConfig config = QueryExternalSourceConfig.GetConfig(ExecutionInfo.Parameters);
+			MFRecords records = ExecutionInfo.ExecuteExternalQuery(config.ExternalConnection, config.SQLStatement);
+			for (int i = 0; config.ReturnType != ReturnType.None && i < config.StepNames.Count; i++)
+			{
+				object value = records.RecordCount == 0 || i >= records[0].ColumnCount ? null : records[0][i];
+				ExecutionInfo.SetResultValue(config.StepNames[i], new ResultValue(value is DBNull ? null : value, ExecutionInfo.GetResultType(config.StepNames[i])));
+			}
+			return null;
 		}
 
 		#region Members

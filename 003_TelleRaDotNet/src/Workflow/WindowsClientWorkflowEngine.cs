@@ -22,6 +22,9 @@ namespace TelleRa.DotNet.Workflow
 			// The GPS map is registered first. A plugin that reports the same ID replaces it,
 			// because the loop below assigns by index.
 			additionalFunctions.Add(GPSViewTrackingMap.UniqueID, GPSViewTrackingMap);
+			// Query External Source runs here too; it refuses itself where the advanced pack is not licensed.
+			functionQueryExternalSource queryExternalSource = new functionQueryExternalSource();
+			additionalFunctions.Add(queryExternalSource.UniqueID, queryExternalSource);
 			
 			// Load the additional functions, just for the client
 			Dictionary<string, MFFunctionInterface> ClientFunctions =

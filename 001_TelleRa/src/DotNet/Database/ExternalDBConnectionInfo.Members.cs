@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
 using System.Data.Odbc;
 using System.Data.OleDb;
+using System.Reflection;
 using TelleRa.DotNet.Serialization;
 
 namespace TelleRa.DotNet.Database
@@ -32,7 +34,8 @@ namespace TelleRa.DotNet.Database
                serverLogin = ServerLogin ?? "";
                serverPassword = ServerPassword ?? "";
                useWindowsAuthentication = UseWindowsAuthentication;
-               useODBC = UseODBC;
+               // An ODBC data source is reached through ODBC whatever the option says.
+               useODBC = UseODBC || Type == ExternalDBType.ExternalODBC;
                useDirect = UseDirect;
           }
 
@@ -104,9 +107,10 @@ namespace TelleRa.DotNet.Database
                {
                     if (customConnectionString.Length > 0)
                          return false;
-                    if (type == ExternalDBType.ExternalCustom || type == ExternalDBType.ExternalNone || type == ExternalDBType.ExternalODBC)
+                    if (type == ExternalDBType.ExternalCustom || type == ExternalDBType.ExternalNone)
                          return true;
-                    return (AllowServer(type, useODBC) && serverName.Length == 0) || (AllowDatabase(type, useODBC) && databaseName.Length == 0);
+                    // An ODBC data source is named (its DSN) where the others name their database.
+                    return (AllowServer(type, useODBC) && serverName.Length == 0) || ((AllowDatabase(type, useODBC) || type == ExternalDBType.ExternalODBC) && databaseName.Length == 0);
                }
           }
 
@@ -144,6 +148,8 @@ namespace TelleRa.DotNet.Database
                          return (useODBC ? "Driver={Microsoft Access Driver (*.mdb)};Dbq=" : "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=") + serverName + ";" + login;
                     case ExternalDBType.ExternalDB2:
                          return (useODBC ? "Driver={IBM DB2 ODBC DRIVER};Hostname=" + serverName + ";Database=" : "Provider=IBMDADB2;Hostname=" + serverName + ";Data Source=") + databaseName + ";" + login;
+                    case ExternalDBType.ExternalODBC:
+                         return "DSN=" + databaseName + ";" + login;
                }
                return "";
           }
@@ -173,6 +179,76 @@ namespace TelleRa.DotNet.Database
           private void ReleaseDBConnection(DbConnection Connection)
           {
                Connection.Dispose();
+          }
+
+          /// <summary>
+          /// A schema collection of the open connection, "Tables" or "Views". Mono's System.Data
+          /// ships without the description of the ODBC collections, so over ODBC the rows come
+          /// from the driver's SQLTables as GetSchema itself reads them (TABLE_CAT, TABLE_SCHEM,
+          /// TABLE_NAME, TABLE_TYPE, REMARKS).
+          /// </summary>
+          private static DataTable GetSchema(DbConnection Connection, string CollectionName)
+          {
+               if (!(Connection is OdbcConnection))
+                    return Connection.GetSchema(CollectionName);
+               MethodInfo catalog = typeof(OdbcCommand).GetMethod("ExecuteReaderFromSQLMethod", BindingFlags.Instance | BindingFlags.NonPublic);
+               object[] arguments = { null, null, null, CollectionName == "Views" ? "VIEW" : "TABLE" };
+               DataSet schema = new DataSet();
+               schema.EnforceConstraints = false;
+               using (OdbcCommand command = ((OdbcConnection)Connection).CreateCommand())
+               using (DbDataReader reader = (DbDataReader)catalog.Invoke(command, new object[] { arguments, Enum.Parse(catalog.GetParameters()[1].ParameterType, "SQLTABLES") }))
+                    schema.Load(reader, LoadOption.OverwriteChanges, CollectionName);
+               return schema.Tables[0];
+          }
+
+          /// <summary>
+          /// A copy whose texts have their step references replaced through Convert.
+          /// </summary>
+          internal ExternalDBConnectionInfo ConvertStepReferences(Func<string, string> Convert)
+          {
+               ExternalDBConnectionInfo converted = new ExternalDBConnectionInfo(type, Convert(serverName), Convert(databaseName), Convert(serverLogin), Convert(serverPassword), useWindowsAuthentication, useODBC, useDirect);
+               converted.customConnectionString = Convert(customConnectionString);
+               return converted;
+          }
+
+          /// <summary>
+          /// Runs the statement on the data source, Values filling its ? parameters in order, and
+          /// returns the records it finds (none for a statement that returns no rows).
+          /// </summary>
+          internal MFRecords ExecuteQuery(string SQL, MFDBValues Values)
+          {
+               DbConnection conn = GetDBConnection();
+               try
+               {
+                    using (DbCommand cmd = conn.CreateCommand())
+                    {
+                         cmd.CommandText = SQL;
+                         foreach (object value in Values.values)
+                         {
+                              DbParameter parameter = cmd.CreateParameter();
+                              parameter.Value = value;
+                              cmd.Parameters.Add(parameter);
+                         }
+                         using (DbDataReader reader = cmd.ExecuteReader())
+                         {
+                              List<string> columns = new List<string>();
+                              for (int i = 0; i < reader.FieldCount; i++)
+                                   columns.Add(reader.GetName(i));
+                              MFRecords records = new MFRecords(columns);
+                              while (reader.Read())
+                              {
+                                   object[] row = new object[columns.Count];
+                                   reader.GetValues(row);
+                                   records.AddRecord(row);
+                              }
+                              return records;
+                         }
+                    }
+               }
+               finally
+               {
+                    ReleaseDBConnection(conn);
+               }
           }
 
           public List<string> GetStepReferences()

@@ -62,7 +62,7 @@ namespace TelleRa.DotNet.Database
 
                     // Index 2 of each "Tables" schema row is taken as the name. An empty schema
                     // yields an empty list, and duplicate names are kept.
-                    schemaTable = conn.GetSchema("Tables");
+                    schemaTable = GetSchema(conn, "Tables");
 
                     for (int r = 0; r < schemaTable.Rows.Count; r++)
                          tables.Add(schemaTable.Rows[r][2].ToString());
@@ -71,7 +71,7 @@ namespace TelleRa.DotNet.Database
                     // the "Tables" collection is listed.
                     if (this.UseODBC)
                     {
-                         schemaTable = conn.GetSchema("Views");
+                         schemaTable = GetSchema(conn, "Views");
                          for (int r = 0; r < schemaTable.Rows.Count; r++)
                               tables.Add(schemaTable.Rows[r][2].ToString());
                     }

@@ -494,7 +494,7 @@ namespace TelleRa.DotNet.Workflow
         /// The SQL with each step reference (with the quotes around it, if any) made a ? parameter
         /// holding the step's value.
         /// </summary>
-        static string ToParameters(WorkflowExecuteInfo Info, string SQL, MFDBValues Values)
+        internal static string ToParameters(WorkflowExecuteInfo Info, string SQL, MFDBValues Values)
         {
             StringBuilder result = new StringBuilder();
             int start = 0, reference;
@@ -811,10 +811,10 @@ namespace TelleRa.DotNet.Workflow
                 MFRecords records;
                 if (config.QueryMode == PopGrid_QueryMode.Database)
                     records = Select(Info, config.SearchCriteria, sourceColumns, config.SortColumn);
+                else if (config.ExternalConnection != null)
+                    records = Info.ExecuteExternalQuery(config.ExternalConnection, config.SQL);
                 else
                 {
-                    if (config.ExternalConnection != null)
-                        throw new WorkflowException("Queries of an external database are not available on this machine.", true);
                     MFDBValues values = new MFDBValues();
                     records = Info.Connection.ExecuteReader(ToParameters(Info, config.SQL, values), values).GetAsRecords();
                 }

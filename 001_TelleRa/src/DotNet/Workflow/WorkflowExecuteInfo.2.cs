@@ -4,6 +4,7 @@ using System.Globalization;
 using TelleRa.Communication;
 using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Database;
+using TelleRa.DotNet.Licensing;
 
 namespace TelleRa.DotNet.Workflow
 {
@@ -48,6 +49,11 @@ namespace TelleRa.DotNet.Workflow
             get { return dbConnection.UserLogin; }
         }
 
+        public LicenseInfo LicenseInfo
+        {
+            get { return dbConnection.LicenseInfo; }
+        }
+
         public T GetSystemSetting<T>(string Name, T Default)
         {
             return dbConnection.SystemPreferences.GetSetting<T>(Name, Default);
@@ -90,6 +96,18 @@ namespace TelleRa.DotNet.Workflow
                 Text = Text.Replace(Utility.MakeStepName(step), Convert.ToString(data, Formatted ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture));
             }
             return Text;
+        }
+
+        /// <summary>
+        /// The records that the query finds on the external data source: each of its step
+        /// references is a ? parameter holding the step's value, as on the repository, and the
+        /// connection's texts take the values of the steps they name.
+        /// </summary>
+        public MFRecords ExecuteExternalQuery(ExternalDBConnectionInfo Connection, string SQL)
+        {
+            MFDBValues values = new MFDBValues();
+            string sql = BuiltInFunctions.ToParameters(this, SQL, values);
+            return Connection.ConvertStepReferences(delegate(string Text) { return ConvertStepReferencesOnText(Text, false); }).ExecuteQuery(sql, values);
         }
 
         /// <summary>
