@@ -11,6 +11,7 @@ using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
+using TelleRa.DotNet.Workflow;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -81,7 +82,12 @@ namespace TelleRa.Tests
 			return AllControls(Window).OfType<ListBox>().Single();
 		}
 
-		private long CreateDeployedApp()
+		/// <summary>
+		/// The app "Order" made in the library and added to the project "Sales": a text step
+		/// "Customer" (at most 20 characters), a whole-number step "Quantity" (at most 100) and,
+		/// when Lines are given, a button step "Go" whose workflow they are (function ID, settings).
+		/// </summary>
+		private long CreateDeployedApp(params object[] Lines)
 		{
 			LibraryTask app = new LibraryTask(connection);
 			app.Name = "Order";
@@ -89,6 +95,21 @@ namespace TelleRa.Tests
 			step.StepName = "Customer";
 			step.InputType = ResultType.String;
 			step.InputMechanism = ResultInputMechanism.TextBox;
+			step.Attributes.MaximumValue = "20";
+			step = app.LibrarySteps.Add();
+			step.StepName = "Quantity";
+			step.InputType = ResultType.Integer;
+			step.InputMechanism = ResultInputMechanism.NumericKeypad;
+			step.Attributes.MaximumValue = "100";
+			if (Lines.Length > 0)
+			{
+				step = app.LibrarySteps.Add();
+				step.StepName = "Go";
+				step.InputType = ResultType.Function;
+				step.InputMechanism = ResultInputMechanism.FunctionButton;
+				for (int i = 0; i < Lines.Length; i += 2)
+					step.LibraryWorkflow.Insert(i / 2, (string)Lines[i], TelleRa.DotNet.Workflow.WorkflowEventType.AfterStepValueChange, (byte[])Lines[i + 1]);
+			}
 			app.Save();
 			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
 			project.Name = "Sales";
@@ -111,6 +132,28 @@ namespace TelleRa.Tests
 			MFRecords rows = connection.ExecuteReader("SELECT DATA FROM MF_RESULTSET", null).GetAsRecords();
 			Assert.Equal(1, rows.RecordCount);
 			Assert.Equal("Ann", MFSerializer.Deserialize<Resultset>(rows[0].GetByteArray("DATA")).GetResultValue("Customer").GetValueAsObject());
+		}
+
+		private static RunningAppHost Host(frmRunApp Form)
+		{
+			return (RunningAppHost)Form.Controls.Find("runningAppHost", true)[0];
+		}
+
+		private static string Session(frmRunApp Form)
+		{
+			return ((ClientStep)Form.Controls.Find("Customer", true).Single()).SessionID;
+		}
+
+		[Fact]
+		public void TextWithinItsMaximumLengthIsKept()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				Host(form).SetStepValue(Session(form), "Customer", "Ann Lee");
+				Assert.Equal("Ann Lee", Host(form).GetStepEditValue(Session(form), "Customer"));
+			}
 		}
 
 		[Fact]

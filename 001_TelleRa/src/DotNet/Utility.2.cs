@@ -168,13 +168,15 @@ namespace TelleRa.DotNet
 
         /// <summary>
         /// Throws when the value lies below MinValue or above MaxValue (a null bound or value is
-        /// not checked). Numbers and dates compare by value, text by its characters.
+        /// not checked). Numbers and dates compare by value; a text's bounds are its length.
         /// </summary>
         public static void ValidateRange(TelleRa.DotNet.AppRuntime.ResultValue Value, TelleRa.DotNet.AppRuntime.ResultValue MinValue, TelleRa.DotNet.AppRuntime.ResultValue MaxValue)
         {
             if (Value == null || Value.IsNull)
                 return;
             IComparable value = (IComparable)Value.GetValueAsObject();
+            if (value is string)
+                value = ((string)value).Length;
             if (MinValue != null && !MinValue.IsNull && value.CompareTo(Convert.ChangeType(MinValue.GetValueAsObject(), value.GetType())) < 0)
                 throw new Exception("The value " + Value + " is less than the minimum of " + MinValue + ".");
             if (MaxValue != null && !MaxValue.IsNull && value.CompareTo(Convert.ChangeType(MaxValue.GetValueAsObject(), value.GetType())) > 0)
