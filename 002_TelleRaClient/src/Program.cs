@@ -31,6 +31,8 @@ namespace TelleRa.Client
 				MessageBox.Show(ex.Message, "TelleRa", MessageBoxButtons.OK, MessageBoxIcon.Stop);
 				return;
 			}
+			// An error raised in a screen is shown; it does not end the program.
+			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { MessageBox.Show(e.Exception.Message, "TelleRa", MessageBoxButtons.OK, MessageBoxIcon.Exclamation); };
 			using (connection)
 				Application.Run(CreateMainWindow(connection));
 		}

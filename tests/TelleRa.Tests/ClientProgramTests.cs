@@ -157,6 +157,27 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void RefusedValueIsShownAndTheAppGoesOn()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				Host(form).SetStepValue(Session(form), "Quantity", "50");
+				string refusal = null;
+				Timer answer = Answer(delegate(Form message)
+				{
+					refusal = string.Join(" ", AllControls(message).Select(control => control.Text));
+					message.Close();
+				});
+				Host(form).SetStepValue(Session(form), "Quantity", "500");
+				answer.Dispose();
+				Assert.Contains("maximum of 100", refusal);
+				Assert.Equal(50L, Host(form).GetStepEditValue(Session(form), "Quantity"));
+			}
+		}
+
+		[Fact]
 		public void MessageGoesToTheTickedUsers()
 		{
 			MFDBValues user = new MFDBValues();

@@ -676,7 +676,15 @@ namespace TelleRa.DotNet.Controls
 					StepValue = new ResultValue(Value, TelleRa.AppRuntime.ResultType.String);
 				else
 					StepValue = new ResultValue(Value, client.GetStepResultType(SessionID, StepName));
+				// A value the step refuses is shown as a message; the app goes on.
+				try
+				{
 					client.SetStepValue(SessionID, StepName, StepValue);
+				}
+				catch (Exception ex)
+				{
+					Err.ShowError(this, ex.Message, MessageBoxIcon.Exclamation);
+				}
 			}
 		}
 
