@@ -32,9 +32,9 @@ namespace TelleRa.Client
 			this.runningAppHost.Dock = DockStyle.Fill;
 			this.btnSave.Name = "btnSave";
 			this.btnSave.Text = "&Save";
-			this.btnSave.Click += delegate { this.client.SaveAndCloseApp(this.session); this.session = null; this.Close(); };
+			this.btnSave.Click += delegate { this.client.SaveAndCloseApp(this.session); };
 			this.btnCancel.Text = "&Cancel";
-			this.btnCancel.Click += delegate { this.client.CloseApp(this.session); this.session = null; this.Close(); };
+			this.btnCancel.Click += delegate { this.client.CloseApp(this.session); };
 			this.pnlButtons.Dock = DockStyle.Bottom;
 			this.pnlButtons.AutoSize = true;
 			this.pnlButtons.FlowDirection = FlowDirection.RightToLeft;
@@ -51,8 +51,10 @@ namespace TelleRa.Client
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
-			if (this.session != null)
-				this.client.CloseApp(this.session);
+			string open = this.session;
+			this.session = null;
+			if (open != null)
+				this.client.CloseApp(open);
 			this.runningAppHost.Unbind();
 			this.client.Dispose();
 			base.OnFormClosed(e);
@@ -101,11 +103,33 @@ namespace TelleRa.Client
 		public void UserOperationEnded() { }
 		public void CurrentClientScreenChanged() { }
 		public void ProjectsChanged() { }
-		public void RunningAppsChanged() { }
 		public void ClientLogsChanged() { }
 		public void SyncStateChange(SyncButtonState CurrentState, string SyncMessage, double SyncProgress) { }
 		public void ClientPreferencesChanged() { }
-		public void ClientExited() { }
 		public void ServerChangeCompleted(string NewServerID) { }
+
+		/// <summary>
+		/// When the runtime ends the window's session (Save, Cancel, an App or System Operation),
+		/// the window shows the app still running or, with none, closes.
+		/// </summary>
+		public void RunningAppsChanged()
+		{
+			this.OnWindowThread(delegate
+			{
+				if (this.session == null)
+					return;
+				this.session = this.client.CurrentSessionID;
+				if (this.session == null)
+					this.Close();
+			});
+		}
+
+		/// <summary>
+		/// Logoff and Exit: the user's only session is the program's, so its main window closes.
+		/// </summary>
+		public void ClientExited()
+		{
+			this.OnWindowThread(delegate { (this.MdiParent ?? this).Close(); });
+		}
 	}
 }

@@ -178,6 +178,21 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void WindowClosesWhenTheAppCancelsItself()
+		{
+			AppOperationConfig cancel = AppOperationConfig.GetConfig(null);
+			cancel.OperationType = AppOperationType.CancelApp;
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp("*TSK", cancel.SaveToBytes()), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				Host(form).ButtonClick(Session(form), "Go");
+				Assert.True(form.IsDisposed || !form.Visible);
+			}
+			Assert.Equal(0, connection.ExecuteReader("SELECT ID FROM MF_RESULTSET", null).GetAsRecords().RecordCount);
+		}
+
+		[Fact]
 		public void MessageGoesToTheTickedUsers()
 		{
 			MFDBValues user = new MFDBValues();
