@@ -174,7 +174,7 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
-		public void RunningAppsCreatePdfLineFillsItsStep()
+		public void RunningAppsCreatePdfLineIsRefusedUnlicensed()
 		{
 			string database = Path.Combine(Path.GetTempPath(), "TelleRaDevicesTests-" + Guid.NewGuid().ToString("N") + ".db");
 			try
@@ -183,7 +183,7 @@ namespace TelleRa.Tests
 				using (Form parent = new Form())
 				{
 					// A deployed app: a text step printed on both pages of the print layout
-					// "Invoice", a file step, and a function step whose line makes the PDF.
+					// "Invoice", a file step, and a function step whose line would make the PDF.
 					MFScreenLayoutCollection layouts = new MFScreenLayoutCollection();
 					layouts.Add(TelleRa.ScreenDesign.ScreenLayoutType.Print, null, new List<string>(), "Invoice", false);
 					layouts[0].PortraitWidth = 816;
@@ -217,16 +217,20 @@ namespace TelleRa.Tests
 					values.AddInt32(0, "EVALUATIONORDER");
 					connection.Insert("MF_SCHEDULED_WORKFLOW", values);
 
-					using (Client client = new Client(connection, null, null, new WindowsDeviceHost(connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, parent)))
+					WindowsDeviceHost host = new WindowsDeviceHost(connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, parent);
+					using (Client client = new Client(connection, null, null, host))
 					{
+						// Unlicensed, the line is refused with the licence's message and makes nothing.
 						string session = client.StartApp(new TaskInfo(connection, task, false));
 						client.SetStepValue(session, "Customer", new ResultValue("Ann", TelleRa.AppRuntime.ResultType.String));
 						client.FunctionStepPressed(session, "Make PDF");
+						Assert.Null(client.GetStepEditValue(session, "Document"));
+						Assert.Contains("Create PDF workflow cannot be used because you're not licensed for the Advanced Workflow Pack",
+							(string)connection.ExecuteSingleValue("SELECT MESSAGE FROM MF_LOG ORDER BY ID DESC", null, true));
 
-						ResultBlobValue pdf = (ResultBlobValue)client.GetStepEditValue(session, "Document");
-						Assert.Equal("Invoice Ann.PDF", pdf.FullFileName);
-						PdfSharp.Pdf.PdfDocument read = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(pdf.GetData()), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
-						Assert.Equal(2, read.PageCount);
+						// Behind the gate: the device host's PDF output, run directly.
+						ResultBlobValue pdf = MFSerializer.Deserialize<ResultBlobValue>((byte[])host.CreateDevice("MF_WINDEVICE_OUTPUT_PDF", null).OutputSendData(PrintJob(false)));
+						Assert.Equal("Layout.PDF", pdf.FullFileName);
 					}
 				}
 			}

@@ -47,6 +47,28 @@ namespace TelleRa.DotNet.Workflow
             { "{86348625-6E60-4ace-B9F9-F384E102FA85}", PlaySound },
         };
 
+        /// <summary>
+        /// The names the built-in functions and the branching lines go by.
+        /// </summary>
+        internal static readonly Dictionary<string, string> names = new Dictionary<string, string>
+        {
+            { "*CMT", "Comment" }, { "*SSV", "Set Step Value" }, { "*CLC", "Calculate" }, { "*DTE", "Date/Time Operation" },
+            { "*MSG", "Popup Message" }, { "MF_LOGMSG", "Log Message" }, { "*TSK", "App Operation" }, { "*ATP", "Auto Populate" },
+            { "*UPD", "Update/Create Enterprise Data" }, { "{7D4D1B30-B144-4cf5-A91B-08882D65E78F}", "Delete Enterprise Data" },
+            { "*DBQ", "Database Query" }, { "*GRD", "Grid Operation" }, { "{A100BE37-B592-4fc0-BB23-C0F9165CE11B}", "Populate Grid" },
+            { "*SSA", "Change Properties" }, { "*EWF", "Execute Function" }, { "{3C6CF31D-B630-4b0c-B71D-8E7FBD7B1A36}", "System Operation" },
+            { "*JMP", "Jump To Step" }, { "{E8FA6C0C-3EDA-4428-B94B-37BB745BFC4E}", "Printing" },
+            { "{9E5B9EBD-C268-475c-A84E-F7DA70650E60}", "Create PDF" }, { "{86348625-6E60-4ace-B9F9-F384E102FA85}", "Play Sound" },
+            { "*IF", "If/Then" }, { "*ELF", "Else If" }, { "*ELS", "Else" }, { "*EIF", "End If" }, { "*GIF", "Go To If" },
+            { "*FOR", "For Each Grid Row" }, { "*GFR", "Go To For Each Grid Row" }, { "*CFR", "Continue To Next Row" },
+            { "{ABB2E5E4-E8EE-4a4d-884C-A0F5E40D1E73}", "Stop Processing For Each" }, { "*END", "Stop" },
+        };
+
+        /// <summary>
+        /// The functions of the Advanced Workflow Pack: they run only where it is licensed.
+        /// </summary>
+        static readonly string[] advancedWorkflowPack = { "{E8FA6C0C-3EDA-4428-B94B-37BB745BFC4E}", "{9E5B9EBD-C268-475c-A84E-F7DA70650E60}", "{86348625-6E60-4ace-B9F9-F384E102FA85}" };
+
         internal static bool Has(string FunctionID)
         {
             return functions.ContainsKey(FunctionID);
@@ -54,6 +76,8 @@ namespace TelleRa.DotNet.Workflow
 
         internal static WorkflowOperation Execute(WorkflowExecuteInfo Info)
         {
+            if (Array.IndexOf(advancedWorkflowPack, Info.FunctionID) >= 0 && !Info.Connection.LicenseInfo.IsFeatureAvailable(Licensing.SKUS.AdvancedWorkflowPack))
+                throw new WorkflowException("The " + names[Info.FunctionID] + " workflow cannot be used because you're not licensed for the Advanced Workflow Pack.", true);
             return functions[Info.FunctionID](Info);
         }
 
