@@ -181,6 +181,21 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void FailedLineIsNamedByItsFunction()
+		{
+			SetStepValueConfig setValue = SetStepValueConfig.GetConfig(null);
+			setValue.TargetStep = "{S:Nobody}";
+			setValue.Option = TelleRa.Workflow.SetStepValueTypes.ValueOption.DesignatedValue;
+			setValue.SourceValue = "x";
+			long quantity = Convert.ToInt64(connection.ExecuteSingleValue("SELECT ID FROM MF_SCHEDULED_STEP WHERE REPORTCOLUMNNAME='Quantity'", null, true));
+			AddLine(quantity, "*SSV", setValue.SaveToBytes(), 3);
+
+			Client client = new Client(connection, null, null);
+			client.SetStepValue(client.StartApp(new TaskInfo(connection, taskID, false)), "Quantity", new ResultValue("5", ResultType.String));
+			Assert.Contains("Set Step Value (workflow line 4): The app has no step \"Nobody\".", (string)connection.ExecuteSingleValue("SELECT MESSAGE FROM MF_LOG ORDER BY ID DESC", null, true));
+		}
+
+		[Fact]
 		public void BeforeChangeLinesRunBeforeTheValueIsKept()
 		{
 			SetStepValueConfig setValue = SetStepValueConfig.GetConfig(null);

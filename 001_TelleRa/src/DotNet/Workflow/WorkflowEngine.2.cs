@@ -160,12 +160,15 @@ namespace TelleRa.DotNet.Workflow
         }
 
         /// <summary>
-        /// The host's name for the function, or a placeholder naming an id no host knows.
+        /// The host's name for the function, a built-in's own name, or a placeholder naming an id
+        /// neither knows.
         /// </summary>
         public string GetDisplayName(string FunctionID)
         {
             if (host != null && host.HasFunctionID(FunctionID))
                 return host.GetDisplayName(FunctionID);
+            if (FunctionID != null && BuiltInFunctions.names.ContainsKey(FunctionID))
+                return BuiltInFunctions.names[FunctionID];
             return "Unknown Function.  (Function ID: " + FunctionID + ")";
         }
 
