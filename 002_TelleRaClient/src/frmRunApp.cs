@@ -110,7 +110,8 @@ namespace TelleRa.Client
 
 		/// <summary>
 		/// When the runtime ends the window's session (Save, Cancel, an App or System Operation),
-		/// the window shows the app still running or, with none, closes.
+		/// the window shows the app still running or, with none, closes. The title is the shown
+		/// app's instance name.
 		/// </summary>
 		public void RunningAppsChanged()
 		{
@@ -121,6 +122,8 @@ namespace TelleRa.Client
 				this.session = this.client.CurrentSessionID;
 				if (this.session == null)
 					this.Close();
+				else
+					this.Text = this.client.GetAppName(this.session);
 			});
 		}
 

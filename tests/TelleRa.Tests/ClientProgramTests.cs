@@ -83,14 +83,25 @@ namespace TelleRa.Tests
 		}
 
 		/// <summary>
-		/// The app "Order" made in the library and added to the project "Sales": a text step
-		/// "Customer" (at most 20 characters), a whole-number step "Quantity" (at most 100) and,
-		/// when Lines are given, a button step "Go" whose workflow they are (function ID, settings).
+		/// The app "Order" made in the library and added to the project "Sales" (see AddApp).
 		/// </summary>
 		private long CreateDeployedApp(params object[] Lines)
 		{
+			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+			project.Name = "Sales";
+			project.Save(false, true);
+			return AddApp("Order", project.ID, Lines);
+		}
+
+		/// <summary>
+		/// An app made in the library and added to the project: a text step "Customer" (at most
+		/// 20 characters), a whole-number step "Quantity" (at most 100) and, when Lines are
+		/// given, a button step "Go" whose workflow they are (function ID, settings).
+		/// </summary>
+		private long AddApp(string Name, long ProjectID, object[] Lines)
+		{
 			LibraryTask app = new LibraryTask(connection);
-			app.Name = "Order";
+			app.Name = Name;
 			LibraryStep step = app.LibrarySteps.Add();
 			step.StepName = "Customer";
 			step.InputType = ResultType.String;
@@ -108,13 +119,20 @@ namespace TelleRa.Tests
 				step.InputType = ResultType.Function;
 				step.InputMechanism = ResultInputMechanism.FunctionButton;
 				for (int i = 0; i < Lines.Length; i += 2)
-					step.LibraryWorkflow.Insert(i / 2, (string)Lines[i], TelleRa.DotNet.Workflow.WorkflowEventType.AfterStepValueChange, (byte[])Lines[i + 1]);
+					step.LibraryWorkflow.Insert(i / 2, (string)Lines[i], WorkflowEventType.AfterStepValueChange, (byte[])Lines[i + 1]);
 			}
 			app.Save();
-			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
-			project.Name = "Sales";
-			project.Save(false, true);
-			return app.SaveToProject(project.ID, false);
+			return app.SaveToProject(ProjectID, false);
+		}
+
+		private static byte[] AppOperation(AppOperationType Operation, string AppName, string Source, string Target)
+		{
+			AppOperationConfig config = AppOperationConfig.GetConfig(null);
+			config.OperationType = Operation;
+			config.AppName = AppName;
+			if (Source != null)
+				config.SetStepReferences(new List<string> { Source }, new List<string> { Target });
+			return config.SaveToBytes();
 		}
 
 		[Fact]
@@ -141,7 +159,7 @@ namespace TelleRa.Tests
 
 		private static string Session(frmRunApp Form)
 		{
-			return ((ClientStep)Form.Controls.Find("Customer", true).Single()).SessionID;
+			return (string)typeof(frmRunApp).GetField("session", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Form);
 		}
 
 		[Fact]
@@ -180,9 +198,7 @@ namespace TelleRa.Tests
 		[Fact]
 		public void WindowClosesWhenTheAppCancelsItself()
 		{
-			AppOperationConfig cancel = AppOperationConfig.GetConfig(null);
-			cancel.OperationType = AppOperationType.CancelApp;
-			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp("*TSK", cancel.SaveToBytes()), "Order"))
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp("*TSK", AppOperation(AppOperationType.CancelApp, "", null, null)), "Order"))
 			{
 				form.Show();
 				Application.DoEvents();
@@ -190,6 +206,33 @@ namespace TelleRa.Tests
 				Assert.True(form.IsDisposed || !form.Visible);
 			}
 			Assert.Equal(0, connection.ExecuteReader("SELECT ID FROM MF_RESULTSET", null).GetAsRecords().RecordCount);
+		}
+
+		[Fact]
+		public void AppStartsAChildThatReturnsItsResultsAndResumesIt()
+		{
+			long order = CreateDeployedApp("*TSK", AppOperation(AppOperationType.ChangeName, "Order {S:Quantity}", null, null),
+				"*TSK", AppOperation(AppOperationType.StartNewApp, "Pick", "{S:Quantity}", "Quantity"));
+			MFDBValues id = new MFDBValues();
+			id.AddInt64(order, "ID");
+			AddApp("Pick", Convert.ToInt64(connection.ExecuteSingleValue("SELECT PROJECTID FROM MF_SCHEDULED_TASK WHERE ID=?", id, true)), new object[] {
+				"*TSK", AppOperation(AppOperationType.ParentResults, "", null, null), "*TSK", AppOperation(AppOperationType.ResumeParent, "", null, null) });
+			using (frmRunApp form = new frmRunApp(connection, order, "Order"))
+			{
+				form.Show();
+				string parent = Session(form);
+				Host(form).SetStepValue(parent, "Quantity", "7");
+				Host(form).ButtonClick(parent, "Go");
+				string child = Session(form);
+				Assert.NotEqual(parent, child);
+				Assert.Equal(7L, Host(form).GetStepEditValue(child, "Quantity"));
+
+				Host(form).SetStepValue(child, "Customer", "Bob");
+				Host(form).ButtonClick(child, "Go");
+				Assert.Equal(parent, Session(form));
+				Assert.Equal("Bob", Host(form).GetStepEditValue(parent, "Customer"));
+				Assert.Equal("Order 7", form.Text);
+			}
 		}
 
 		[Fact]

@@ -91,6 +91,9 @@ namespace TelleRa.DotNet.AppRuntime
 			public int PreviousPage;
 			public string CurrentStep;
 			public int GridDataRevision;
+			public RunningApp Parent;
+			public string Name;
+			public object[] EditedCell;
 			public Dictionary<string, Dictionary<string, object>> Properties = new Dictionary<string, Dictionary<string, object>>(StringComparer.OrdinalIgnoreCase);
 
 			public RunningStep GetStep(string StepName)
@@ -153,6 +156,24 @@ namespace TelleRa.DotNet.AppRuntime
 		/// </summary>
 		public string StartApp(TaskInfo App)
 		{
+			return StartApp(App, null);
+		}
+
+		/// <summary>
+		/// The instance name the app's workflow gave the session, else the app's name.
+		/// </summary>
+		public string GetAppName(string SessionID)
+		{
+			RunningApp app = GetApp(SessionID);
+			return app.Name ?? app.Info.TaskName;
+		}
+
+		/// <summary>
+		/// Starts a session; Prepare (may be null) works on it before it is shown and its App Start
+		/// workflow runs.
+		/// </summary>
+		private string StartApp(TaskInfo App, Action<RunningApp> Prepare)
+		{
 			RunningApp app = new RunningApp();
 			app.Info = App;
 			foreach (MFRecord record in App.StepRecords)
@@ -190,15 +211,22 @@ namespace TelleRa.DotNet.AppRuntime
 				}
 			}
 
+			if (Prepare != null)
+				Prepare(app);
 			runningApps.Add(app.SessionID, app);
-			currentApp = app;
+			ShowApp(app);
+			RunWorkflow(app, app.TaskWorkflow, WorkflowEventType.TaskStart, null);
+			return app.SessionID;
+		}
+
+		private void ShowApp(RunningApp App)
+		{
+			currentApp = App;
 			if (notificationHost != null)
 			{
 				notificationHost.RunningAppsChanged();
 				notificationHost.CurrentAppScreenChanged();
 			}
-			RunWorkflow(app, app.TaskWorkflow, WorkflowEventType.TaskStart, null);
-			return app.SessionID;
 		}
 
 		/// <summary>
@@ -643,6 +671,7 @@ namespace TelleRa.DotNet.AppRuntime
 					RunWorkflow(app, step.Workflow, WorkflowEventType.GridRowChange, step.Name);
 					break;
 				case GridActionRequestType.GridCellEdit:
+					app.EditedCell = new object[] { step.Name, row, column, grid.GetRowValue(row, column) };
 					grid.SetRowValue(row, column, new ResultValue(Request.Value == null ? null : Request.Value.GetValueAsObject(), grid.GridDefinition[column - 1].DataType));
 					grid.CurrentRow = row;
 					app.GridDataRevision++;

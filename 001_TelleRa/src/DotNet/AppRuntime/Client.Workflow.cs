@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TelleRa.AppRuntime;
+using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Workflow;
 using SetStepValueTypes = TelleRa.Workflow.SetStepValueTypes;
 
@@ -41,7 +42,7 @@ namespace TelleRa.DotNet.AppRuntime
 				if (notificationHost != null && App == currentApp)
 					notificationHost.CurrentAppStepPropertyChanged(Step, Property);
 			};
-			info.appOperation = delegate(AppOperationConfig Config) { return AppOperation(App, Config.OperationType); };
+			info.appOperation = delegate(AppOperationConfig Config) { return AppOperation(App, Config); };
 			info.systemOperation = delegate(SystemOperationType Operation) { SystemOperation(App, Operation); };
 			info.predefinedValue = delegate(SetStepValueTypes.PredefinedValue Value) { return GetPredefinedValue(App, Value); };
 			info.deviceManager = deviceManager;
@@ -101,15 +102,136 @@ namespace TelleRa.DotNet.AppRuntime
 			}
 		}
 
-		private WorkflowOperation AppOperation(RunningApp App, AppOperationType Operation)
+		/// <summary>
+		/// An App Operation line on the runtime's own sessions. The app's workflow stops when the
+		/// app is closed or no longer shown; what needs a sync server is refused.
+		/// </summary>
+		private WorkflowOperation AppOperation(RunningApp App, AppOperationConfig Config)
 		{
+			AppOperationType Operation = Config.OperationType;
+			WorkflowExecuteInfo values = new WorkflowExecuteInfo(connection, App.Values);
 			if (Operation == AppOperationType.SaveAndClose)
 				SaveAndCloseApp(App.SessionID);
+			else if (Operation == AppOperationType.CancelApp && Config.SessionIDStep.Length > 0)
+			{
+				string session = Convert.ToString(App.Values[App.GetStep(Utility.ConvertStepName(Config.SessionIDStep)).Name].GetValueAsObject());
+				CloseApp(session);
+				if (session != App.SessionID)
+					return null;
+			}
 			else if (Operation == AppOperationType.CancelApp)
 				CloseApp(App.SessionID);
+			else if (Operation == AppOperationType.ResumeParent)
+				ShowApp(GetParent(App));
+			else if (Operation == AppOperationType.CloseParent)
+			{
+				CloseApp(GetParent(App).SessionID);
+				App.Parent = null;
+				return null;
+			}
+			else if (Operation == AppOperationType.StartNewApp)
+			{
+				TaskInfo app = new TaskInfo(connection, FindApp(App, values.ConvertStepReferencesOnText(Config.AppName, false)), false);
+				string session = StartApp(app, delegate(RunningApp Child)
+				{
+					Child.Parent = App;
+					if (Config.UseAsDefaults)
+						CopyValues(App, Child, Config, true);
+				});
+				if (!Config.UseAsDefaults && runningApps.ContainsKey(session))
+					CopyValues(App, runningApps[session], Config, false);
+				if (Config.SessionIDStep.Length > 0)
+				{
+					RunningStep step = App.GetStep(Utility.ConvertStepName(Config.SessionIDStep));
+					SetValue(App, step, new ResultValue(session, step.Type));
+				}
+				return null;
+			}
+			else if (Operation == AppOperationType.ResumeRunningApp)
+			{
+				RunningApp resumed = Config.AppName.Length == 0 ? GetParent(App) : GetApp(Convert.ToString(BuiltInFunctions.GetValue(values, Config.AppName)));
+				CopyValues(App, resumed, Config, false);
+				ShowApp(resumed);
+			}
+			else if (Operation == AppOperationType.ParentResults)
+			{
+				RunningApp parent = GetParent(App);
+				foreach (RunningStep step in App.Steps)
+					if ((Config.ResultSteps.Count == 0 || Config.ResultSteps.Exists(s => string.Equals(s, step.Name, StringComparison.OrdinalIgnoreCase)))
+						&& App.Info.CanStepStoreData(step.Name) && parent.Info.HasStepName(step.Name))
+						SetValue(parent, parent.GetStep(step.Name), App.Values[step.Name]);
+				return null;
+			}
+			else if (Operation == AppOperationType.ChangeName)
+			{
+				App.Name = values.ConvertStepReferencesOnText(Config.AppName, true);
+				if (notificationHost != null)
+					notificationHost.RunningAppsChanged();
+				return null;
+			}
+			else if (Operation == AppOperationType.GetCellLockedValue)
+			{
+				// The cell edited last gets back the value it held before the edit.
+				if (App.EditedCell == null)
+					throw new WorkflowException("No grid cell has been edited.", true);
+				int row = (int)App.EditedCell[1], column = (int)App.EditedCell[2];
+				((ResultGrid)App.Values[(string)App.EditedCell[0]].GetValueAsObject()).SetRowValue(row, column, (ResultValue)App.EditedCell[3]);
+				App.GridDataRevision++;
+				NotifyValueChanged(App, (string)App.EditedCell[0], TaskChangeType.GridDataChanged, new GridChangeInfo(false, false, (uint)row, (uint)column));
+				return null;
+			}
 			else
 				throw new WorkflowException("The app operation " + Operation + " is not available in this client.", true);
 			return new WorkflowOperation(WorkflowOperationType.StopProcessing);
+		}
+
+		private RunningApp GetParent(RunningApp App)
+		{
+			if (App.Parent == null || !runningApps.ContainsValue(App.Parent))
+				throw new WorkflowException("The app \"" + App.Info.TaskName + "\" was not started by an app that still runs.", true);
+			return App.Parent;
+		}
+
+		/// <summary>
+		/// The app of that name deployed to the user, else the one of that name in the running
+		/// app's own project.
+		/// </summary>
+		private long FindApp(RunningApp App, string Name)
+		{
+			foreach (KeyValuePair<long, string> deployed in GetDeployedApps())
+				if (string.Equals(deployed.Value, Name, StringComparison.OrdinalIgnoreCase))
+					return deployed.Key;
+			MFDBValues values = new MFDBValues();
+			values.AddString(Name, "NAME", false);
+			values.AddInt64(App.Info.ScheduledTaskID, "ID");
+			object id = connection.ExecuteSingleValue("SELECT ID FROM MF_SCHEDULED_TASK WHERE DELETED_BY<0 AND NAME=? AND PROJECTID IN (SELECT PROJECTID FROM MF_SCHEDULED_TASK WHERE ID=?)", values, true);
+			if (id == null)
+				throw new WorkflowException("No app \"" + Name + "\" is deployed to you.", true);
+			return Convert.ToInt64(id);
+		}
+
+		/// <summary>
+		/// Each of the line's source values (a step or text) into its target step of To: as the
+		/// step's default, or as a value given to it.
+		/// </summary>
+		private void CopyValues(RunningApp From, RunningApp To, AppOperationConfig Config, bool AsDefaults)
+		{
+			WorkflowExecuteInfo source = new WorkflowExecuteInfo(connection, From.Values);
+			List<string> sources = Config.SourceSteps, targets = Config.TargetSteps;
+			for (int i = 0; i < targets.Count; i++)
+			{
+				if (targets[i].Length == 0)
+					continue;
+				RunningStep step = To.GetStep(Utility.ConvertStepName(targets[i]));
+				ResultValue value = new ResultValue(BuiltInFunctions.GetValue(source, sources[i]), step.Type);
+				if (AsDefaults)
+					To.Values[step.Name] = value;
+				else
+				{
+					SetValue(To, step, value);
+					NotifyValueChanged(To, step.Name, TaskChangeType.StepValueChanged, null);
+				}
+			}
 		}
 
 		private void SystemOperation(RunningApp App, SystemOperationType Operation)
