@@ -93,9 +93,15 @@ namespace TelleRa.Client
 			return Program.PromptUser(this, Message, TitleBar, Buttons, PromptIconType);
 		}
 
+		/// <summary>
+		/// A message is shown; with none (System Operation Show Messaging) the messenger opens.
+		/// </summary>
 		public void MessageReceived(string SwitchToConversation, ClientInstantMessage NewMessage)
 		{
-			this.OnWindowThread(delegate { Program.ShowMessage(this, NewMessage); });
+			if (NewMessage == null)
+				this.OnWindowThread(delegate { Program.SendMessage(this, this.client); });
+			else
+				this.OnWindowThread(delegate { Program.ShowMessage(this, NewMessage); });
 		}
 
 		public void StatusUpdate(string Message, int PercentComplete) { }

@@ -235,6 +235,38 @@ namespace TelleRa.Tests
 			}
 		}
 
+		private static byte[] Predefined(string Target, TelleRa.Workflow.SetStepValueTypes.PredefinedValue Value)
+		{
+			SetStepValueConfig config = SetStepValueConfig.GetConfig(null);
+			config.TargetStep = Target;
+			config.Option = TelleRa.Workflow.SetStepValueTypes.ValueOption.PredefinedValue;
+			config.PredefinedValue = Value;
+			return config.SaveToBytes();
+		}
+
+		[Fact]
+		public void PredefinedValuesAndCompactingRunInTheApp()
+		{
+			SystemOperationConfig compact = SystemOperationConfig.GetConfig(null);
+			compact.OperationType = SystemOperationType.CompactDatabase;
+			long order = CreateDeployedApp("*SSV", Predefined("{S:Customer}", TelleRa.Workflow.SetStepValueTypes.PredefinedValue.ProjectID),
+				"*SSV", Predefined("{S:Quantity}", TelleRa.Workflow.SetStepValueTypes.PredefinedValue.Appform),
+				"{3C6CF31D-B630-4b0c-B71D-8E7FBD7B1A36}", compact.SaveToBytes());
+			using (frmRunApp form = new frmRunApp(connection, order, "Order"))
+			{
+				form.Show();
+				string shown = null;
+				Timer answer = Answer(delegate(Form message) { shown = message.Text; message.Close(); });
+				Host(form).ButtonClick(Session(form), "Go");
+				answer.Dispose();
+				Assert.Null(shown);
+				MFDBValues id = new MFDBValues();
+				id.AddInt64(order, "ID");
+				Assert.Equal(Convert.ToString(connection.ExecuteSingleValue("SELECT PROJECTID FROM MF_SCHEDULED_TASK WHERE ID=?", id, true)), Host(form).GetStepEditValue(Session(form), "Customer"));
+				Assert.Equal(1L, Host(form).GetStepEditValue(Session(form), "Quantity"));
+			}
+		}
+
 		[Fact]
 		public void MessageGoesToTheTickedUsers()
 		{

@@ -240,11 +240,15 @@ namespace TelleRa.DotNet.AppRuntime
 				CloseApp(App.SessionID);
 			else if ((Operation == SystemOperationType.Logoff || Operation == SystemOperationType.Exit) && notificationHost != null)
 				notificationHost.ClientExited();
+			else if (Operation == SystemOperationType.CompactDatabase)
+				connection.ExecuteNonQuery("VACUUM", null, false);
+			else if (Operation == SystemOperationType.ShowMessaging && notificationHost != null)
+				notificationHost.MessageReceived(null, null);
 			else
 				throw new WorkflowException("The system operation " + Operation + " is not available in this client.", true);
 		}
 
-		private static object GetPredefinedValue(RunningApp App, SetStepValueTypes.PredefinedValue Value)
+		private object GetPredefinedValue(RunningApp App, SetStepValueTypes.PredefinedValue Value)
 		{
 			switch (Value)
 			{
@@ -256,6 +260,18 @@ namespace TelleRa.DotNet.AppRuntime
 					return App.Info.LibraryTaskVersion;
 				case SetStepValueTypes.PredefinedValue.Page:
 					return App.Layout == null ? "" : App.Layout[(uint)App.CurrentPage].Name;
+				case SetStepValueTypes.PredefinedValue.Appform:
+					return App.CurrentPage + 1;
+				case SetStepValueTypes.PredefinedValue.DeviceID:
+					return Utility.DeviceID;
+				case SetStepValueTypes.PredefinedValue.ParentAppInstanceID:
+					return App.Parent == null ? null : App.Parent.SessionID;
+				case SetStepValueTypes.PredefinedValue.RunningAppList:
+					return string.Join(",", runningApps.Keys);
+				case SetStepValueTypes.PredefinedValue.ProjectID:
+					MFDBValues values = new MFDBValues();
+					values.AddInt64(App.Info.ScheduledTaskID, "ID");
+					return connection.ExecuteSingleValue("SELECT PROJECTID FROM MF_SCHEDULED_TASK WHERE ID=?", values, true);
 			}
 			throw new WorkflowException("The value \"" + Value + "\" is not known to this client.", true);
 		}
