@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Communication;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Workflow;
@@ -45,6 +46,24 @@ namespace TelleRa.Client
 			List<string> loadErrors = new List<string>();
 			this.client = new TelleRa.DotNet.AppRuntime.Client(Connection, this, new WindowsClientWorkflowEngine(ref loadErrors),
 				new TelleRa.DotNet.Devices.WindowsDeviceHost(Connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, this));
+			this.client.ServerRequestSender = delegate(TelleRa.Communication.RequestType Request, object Parameters, int Timeout)
+			{
+				using (ServerManager servers = new ServerManager(Connection))
+				{
+					if (servers.Count == 0)
+						throw new Exception("No server is registered in this repository to send the request to.");
+					return servers[0].SendServerRequest(Request, Parameters, Timeout);
+				}
+			};
+			this.client.ClientMonitorRequestSender = delegate(Enum Message, byte[] Parameters, int Timeout)
+			{
+				using (ServerManager servers = new ServerManager(Connection))
+				{
+					if (servers.ClientMonitorInternalURL == null)
+						throw new Exception("No device monitor server is registered in this repository to send the request to.");
+					return ServerRequest.SendServerRequest(TelleRa.Communication.RequestType.DesktopGetStatistics, servers.ClientMonitorInternalURL, Parameters, Timeout);
+				}
+			};
 			this.session = this.client.StartApp(new TaskInfo(Connection, ScheduledTaskID, false));
 			this.runningAppHost.Bind(this.client);
 		}

@@ -268,6 +268,41 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void LineAskingTheServerFailsSayingNoneIsRegistered()
+		{
+			// A workflow plugin whose line asks the server, in the plugins folder the client loads.
+			string folder = Path.Combine(Path.GetTempPath(), "TelleRaClientProgram-" + Guid.NewGuid().ToString("N"));
+			string documents = Utility.DocumentsPath;
+			Directory.CreateDirectory(Path.Combine(folder, "Plugins"));
+			System.CodeDom.Compiler.CompilerParameters options = new System.CodeDom.Compiler.CompilerParameters(new string[] { typeof(ResultType).Assembly.Location,
+				typeof(TelleRa.DotNet.Workflow.WindowsClientWorkflowEngine).Assembly.Location, "System.Drawing.dll" }, Path.Combine(folder, "Plugins", "MFAskFunction.dll"));
+			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, "using TelleRa.DotNet.Workflow; using TelleRa.DotNet.Authoring;"
+				+ " public class Ask : MFFunctionInterface { public string DisplayName { get { return \"Ask\"; } } public string GetConfigSummary(LibraryWorkflow W) { return \"\"; }"
+				+ " public WorkflowEventType SupportedEvent { get { return WorkflowEventType.AfterStepValueChange; } } public string UniqueID { get { return \"ASK\"; } }"
+				+ " public System.Drawing.Bitmap Icon { get { return null; } } public string Category { get { return \"\"; } } public string Description { get { return \"\"; } }"
+				+ " public string Author { get { return \"\"; } } public bool Configure(LibraryWorkflow W, bool V) { return true; } public void AutoCorrect(ChangeType C, LibraryWorkflow W, object S, object T) { }"
+				+ " public WorkflowOperation Execute(WorkflowExecuteInfo I) { I.ServerRequest(TelleRa.Communication.RequestType.ServerCheckForDBChanges, \"\", 5); return null; } }").Errors.HasErrors);
+			Utility.ChangeDocumentsPath(folder);
+			try
+			{
+				using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp("ASK", null), "Order"))
+				{
+					form.Show();
+					Timer answer = Answer(delegate(Form message) { message.Close(); });
+					Host(form).ButtonClick(Session(form), "Go");
+					answer.Dispose();
+					Assert.Contains("Ask (workflow line 1): No server is registered in this repository",
+						(string)connection.ExecuteSingleValue("SELECT MESSAGE FROM MF_LOG ORDER BY ID DESC", null, true));
+				}
+			}
+			finally
+			{
+				Utility.ChangeDocumentsPath(documents);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void MessageGoesToTheTickedUsers()
 		{
 			MFDBValues user = new MFDBValues();

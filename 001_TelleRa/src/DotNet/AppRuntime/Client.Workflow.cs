@@ -16,6 +16,13 @@ namespace TelleRa.DotNet.AppRuntime
 	public partial class Client
 	{
 		/// <summary>
+		/// Where a workflow line's request to the repository's server, and its message to the
+		/// device monitor, are sent; the program sets them. Unset, such a line fails saying so.
+		/// </summary>
+		public Func<TelleRa.Communication.RequestType, object, int, object> ServerRequestSender { get; set; }
+		public Func<Enum, byte[], int, object> ClientMonitorRequestSender { get; set; }
+
+		/// <summary>
 		/// Runs the lines of the workflow that are for EventType. An error stops the run and is
 		/// logged and shown; the steps whose values changed are told to the notification host.
 		/// </summary>
@@ -46,6 +53,8 @@ namespace TelleRa.DotNet.AppRuntime
 			info.systemOperation = delegate(SystemOperationType Operation) { SystemOperation(App, Operation); };
 			info.predefinedValue = delegate(SetStepValueTypes.PredefinedValue Value) { return GetPredefinedValue(App, Value); };
 			info.deviceManager = deviceManager;
+			info.serverRequest = ServerRequestSender ?? delegate { throw new WorkflowException("This client knows no server to send the request to.", true); };
+			info.clientMonitorRequest = ClientMonitorRequestSender ?? delegate { throw new WorkflowException("This client knows no device monitor to send the request to.", true); };
 			info.screenLayouts = App.Layouts;
 
 			Dictionary<string, ResultValue> before = new Dictionary<string, ResultValue>(App.Values, StringComparer.OrdinalIgnoreCase);
