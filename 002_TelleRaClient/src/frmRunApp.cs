@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using TelleRa.AppRuntime;
 using TelleRa.DotNet.AppRuntime;
+using TelleRa.DotNet.Communication;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Workflow;
@@ -32,9 +33,9 @@ namespace TelleRa.Client
 			this.runningAppHost.Dock = DockStyle.Fill;
 			this.btnSave.Name = "btnSave";
 			this.btnSave.Text = "&Save";
-			this.btnSave.Click += delegate { this.client.SaveAndCloseApp(this.session); this.session = null; this.Close(); };
+			this.btnSave.Click += delegate { this.client.SaveAndCloseApp(this.session); };
 			this.btnCancel.Text = "&Cancel";
-			this.btnCancel.Click += delegate { this.client.CloseApp(this.session); this.session = null; this.Close(); };
+			this.btnCancel.Click += delegate { this.client.CloseApp(this.session); };
 			this.pnlButtons.Dock = DockStyle.Bottom;
 			this.pnlButtons.AutoSize = true;
 			this.pnlButtons.FlowDirection = FlowDirection.RightToLeft;
@@ -45,14 +46,34 @@ namespace TelleRa.Client
 			List<string> loadErrors = new List<string>();
 			this.client = new TelleRa.DotNet.AppRuntime.Client(Connection, this, new WindowsClientWorkflowEngine(ref loadErrors),
 				new TelleRa.DotNet.Devices.WindowsDeviceHost(Connection.LicenseInfo, TelleRa.AppRuntime.SessionType.ThickClient, this));
+			this.client.ServerRequestSender = delegate(TelleRa.Communication.RequestType Request, object Parameters, int Timeout)
+			{
+				using (ServerManager servers = new ServerManager(Connection))
+				{
+					if (servers.Count == 0)
+						throw new Exception("No server is registered in this repository to send the request to.");
+					return servers[0].SendServerRequest(Request, Parameters, Timeout);
+				}
+			};
+			this.client.ClientMonitorRequestSender = delegate(Enum Message, byte[] Parameters, int Timeout)
+			{
+				using (ServerManager servers = new ServerManager(Connection))
+				{
+					if (servers.ClientMonitorInternalURL == null)
+						throw new Exception("No device monitor server is registered in this repository to send the request to.");
+					return ServerRequest.SendServerRequest(TelleRa.Communication.RequestType.DesktopGetStatistics, servers.ClientMonitorInternalURL, Parameters, Timeout);
+				}
+			};
 			this.session = this.client.StartApp(new TaskInfo(Connection, ScheduledTaskID, false));
 			this.runningAppHost.Bind(this.client);
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
 		{
-			if (this.session != null)
-				this.client.CloseApp(this.session);
+			string open = this.session;
+			this.session = null;
+			if (open != null)
+				this.client.CloseApp(open);
 			this.runningAppHost.Unbind();
 			this.client.Dispose();
 			base.OnFormClosed(e);
@@ -91,9 +112,15 @@ namespace TelleRa.Client
 			return Program.PromptUser(this, Message, TitleBar, Buttons, PromptIconType);
 		}
 
+		/// <summary>
+		/// A message is shown; with none (System Operation Show Messaging) the messenger opens.
+		/// </summary>
 		public void MessageReceived(string SwitchToConversation, ClientInstantMessage NewMessage)
 		{
-			this.OnWindowThread(delegate { Program.ShowMessage(this, NewMessage); });
+			if (NewMessage == null)
+				this.OnWindowThread(delegate { Program.SendMessage(this, this.client); });
+			else
+				this.OnWindowThread(delegate { Program.ShowMessage(this, NewMessage); });
 		}
 
 		public void StatusUpdate(string Message, int PercentComplete) { }
@@ -101,11 +128,36 @@ namespace TelleRa.Client
 		public void UserOperationEnded() { }
 		public void CurrentClientScreenChanged() { }
 		public void ProjectsChanged() { }
-		public void RunningAppsChanged() { }
 		public void ClientLogsChanged() { }
 		public void SyncStateChange(SyncButtonState CurrentState, string SyncMessage, double SyncProgress) { }
 		public void ClientPreferencesChanged() { }
-		public void ClientExited() { }
 		public void ServerChangeCompleted(string NewServerID) { }
+
+		/// <summary>
+		/// When the runtime ends the window's session (Save, Cancel, an App or System Operation),
+		/// the window shows the app still running or, with none, closes. The title is the shown
+		/// app's instance name.
+		/// </summary>
+		public void RunningAppsChanged()
+		{
+			this.OnWindowThread(delegate
+			{
+				if (this.session == null)
+					return;
+				this.session = this.client.CurrentSessionID;
+				if (this.session == null)
+					this.Close();
+				else
+					this.Text = this.client.GetAppName(this.session);
+			});
+		}
+
+		/// <summary>
+		/// Logoff and Exit: the user's only session is the program's, so its main window closes.
+		/// </summary>
+		public void ClientExited()
+		{
+			this.OnWindowThread(delegate { (this.MdiParent ?? this).Close(); });
+		}
 	}
 }

@@ -11,6 +11,7 @@ using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
+using TelleRa.DotNet.Workflow;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -81,19 +82,57 @@ namespace TelleRa.Tests
 			return AllControls(Window).OfType<ListBox>().Single();
 		}
 
-		private long CreateDeployedApp()
+		/// <summary>
+		/// The app "Order" made in the library and added to the project "Sales" (see AddApp).
+		/// </summary>
+		private long CreateDeployedApp(params object[] Lines)
+		{
+			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+			project.Name = "Sales";
+			project.Save(false, true);
+			return AddApp("Order", project.ID, Lines);
+		}
+
+		/// <summary>
+		/// An app made in the library and added to the project: a text step "Customer" (at most
+		/// 20 characters), a whole-number step "Quantity" (at most 100) and, when Lines are
+		/// given, a button step "Go" whose workflow they are (function ID, settings).
+		/// </summary>
+		private long AddApp(string Name, long ProjectID, object[] Lines)
 		{
 			LibraryTask app = new LibraryTask(connection);
-			app.Name = "Order";
+			app.Name = Name;
 			LibraryStep step = app.LibrarySteps.Add();
 			step.StepName = "Customer";
 			step.InputType = ResultType.String;
 			step.InputMechanism = ResultInputMechanism.TextBox;
+			step.Attributes.MaximumValue = "20";
+			step = app.LibrarySteps.Add();
+			step.StepName = "Quantity";
+			step.InputType = ResultType.Integer;
+			step.InputMechanism = ResultInputMechanism.NumericKeypad;
+			step.Attributes.MaximumValue = "100";
+			if (Lines.Length > 0)
+			{
+				step = app.LibrarySteps.Add();
+				step.StepName = "Go";
+				step.InputType = ResultType.Function;
+				step.InputMechanism = ResultInputMechanism.FunctionButton;
+				for (int i = 0; i < Lines.Length; i += 2)
+					step.LibraryWorkflow.Insert(i / 2, (string)Lines[i], WorkflowEventType.AfterStepValueChange, (byte[])Lines[i + 1]);
+			}
 			app.Save();
-			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
-			project.Name = "Sales";
-			project.Save(false, true);
-			return app.SaveToProject(project.ID, false);
+			return app.SaveToProject(ProjectID, false);
+		}
+
+		private static byte[] AppOperation(AppOperationType Operation, string AppName, string Source, string Target)
+		{
+			AppOperationConfig config = AppOperationConfig.GetConfig(null);
+			config.OperationType = Operation;
+			config.AppName = AppName;
+			if (Source != null)
+				config.SetStepReferences(new List<string> { Source }, new List<string> { Target });
+			return config.SaveToBytes();
 		}
 
 		[Fact]
@@ -111,6 +150,156 @@ namespace TelleRa.Tests
 			MFRecords rows = connection.ExecuteReader("SELECT DATA FROM MF_RESULTSET", null).GetAsRecords();
 			Assert.Equal(1, rows.RecordCount);
 			Assert.Equal("Ann", MFSerializer.Deserialize<Resultset>(rows[0].GetByteArray("DATA")).GetResultValue("Customer").GetValueAsObject());
+		}
+
+		private static RunningAppHost Host(frmRunApp Form)
+		{
+			return (RunningAppHost)Form.Controls.Find("runningAppHost", true)[0];
+		}
+
+		private static string Session(frmRunApp Form)
+		{
+			return (string)typeof(frmRunApp).GetField("session", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Form);
+		}
+
+		[Fact]
+		public void TextWithinItsMaximumLengthIsKept()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				Host(form).SetStepValue(Session(form), "Customer", "Ann Lee");
+				Assert.Equal("Ann Lee", Host(form).GetStepEditValue(Session(form), "Customer"));
+			}
+		}
+
+		[Fact]
+		public void RefusedValueIsShownAndTheAppGoesOn()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				Host(form).SetStepValue(Session(form), "Quantity", "50");
+				string refusal = null;
+				Timer answer = Answer(delegate(Form message)
+				{
+					refusal = string.Join(" ", AllControls(message).Select(control => control.Text));
+					message.Close();
+				});
+				Host(form).SetStepValue(Session(form), "Quantity", "500");
+				answer.Dispose();
+				Assert.Contains("maximum of 100", refusal);
+				Assert.Equal(50L, Host(form).GetStepEditValue(Session(form), "Quantity"));
+			}
+		}
+
+		[Fact]
+		public void WindowClosesWhenTheAppCancelsItself()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp("*TSK", AppOperation(AppOperationType.CancelApp, "", null, null)), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				Host(form).ButtonClick(Session(form), "Go");
+				Assert.True(form.IsDisposed || !form.Visible);
+			}
+			Assert.Equal(0, connection.ExecuteReader("SELECT ID FROM MF_RESULTSET", null).GetAsRecords().RecordCount);
+		}
+
+		[Fact]
+		public void AppStartsAChildThatReturnsItsResultsAndResumesIt()
+		{
+			long order = CreateDeployedApp("*TSK", AppOperation(AppOperationType.ChangeName, "Order {S:Quantity}", null, null),
+				"*TSK", AppOperation(AppOperationType.StartNewApp, "Pick", "{S:Quantity}", "Quantity"));
+			MFDBValues id = new MFDBValues();
+			id.AddInt64(order, "ID");
+			AddApp("Pick", Convert.ToInt64(connection.ExecuteSingleValue("SELECT PROJECTID FROM MF_SCHEDULED_TASK WHERE ID=?", id, true)), new object[] {
+				"*TSK", AppOperation(AppOperationType.ParentResults, "", null, null), "*TSK", AppOperation(AppOperationType.ResumeParent, "", null, null) });
+			using (frmRunApp form = new frmRunApp(connection, order, "Order"))
+			{
+				form.Show();
+				string parent = Session(form);
+				Host(form).SetStepValue(parent, "Quantity", "7");
+				Host(form).ButtonClick(parent, "Go");
+				string child = Session(form);
+				Assert.NotEqual(parent, child);
+				Assert.Equal(7L, Host(form).GetStepEditValue(child, "Quantity"));
+
+				Host(form).SetStepValue(child, "Customer", "Bob");
+				Host(form).ButtonClick(child, "Go");
+				Assert.Equal(parent, Session(form));
+				Assert.Equal("Bob", Host(form).GetStepEditValue(parent, "Customer"));
+				Assert.Equal("Order 7", form.Text);
+			}
+		}
+
+		private static byte[] Predefined(string Target, TelleRa.Workflow.SetStepValueTypes.PredefinedValue Value)
+		{
+			SetStepValueConfig config = SetStepValueConfig.GetConfig(null);
+			config.TargetStep = Target;
+			config.Option = TelleRa.Workflow.SetStepValueTypes.ValueOption.PredefinedValue;
+			config.PredefinedValue = Value;
+			return config.SaveToBytes();
+		}
+
+		[Fact]
+		public void PredefinedValuesAndCompactingRunInTheApp()
+		{
+			SystemOperationConfig compact = SystemOperationConfig.GetConfig(null);
+			compact.OperationType = SystemOperationType.CompactDatabase;
+			long order = CreateDeployedApp("*SSV", Predefined("{S:Customer}", TelleRa.Workflow.SetStepValueTypes.PredefinedValue.ProjectID),
+				"*SSV", Predefined("{S:Quantity}", TelleRa.Workflow.SetStepValueTypes.PredefinedValue.Appform),
+				"{3C6CF31D-B630-4b0c-B71D-8E7FBD7B1A36}", compact.SaveToBytes());
+			using (frmRunApp form = new frmRunApp(connection, order, "Order"))
+			{
+				form.Show();
+				string shown = null;
+				Timer answer = Answer(delegate(Form message) { shown = message.Text; message.Close(); });
+				Host(form).ButtonClick(Session(form), "Go");
+				answer.Dispose();
+				Assert.Null(shown);
+				MFDBValues id = new MFDBValues();
+				id.AddInt64(order, "ID");
+				Assert.Equal(Convert.ToString(connection.ExecuteSingleValue("SELECT PROJECTID FROM MF_SCHEDULED_TASK WHERE ID=?", id, true)), Host(form).GetStepEditValue(Session(form), "Customer"));
+				Assert.Equal(1L, Host(form).GetStepEditValue(Session(form), "Quantity"));
+			}
+		}
+
+		[Fact]
+		public void LineAskingTheServerFailsSayingNoneIsRegistered()
+		{
+			// A workflow plugin whose line asks the server, in the plugins folder the client loads.
+			string folder = Path.Combine(Path.GetTempPath(), "TelleRaClientProgram-" + Guid.NewGuid().ToString("N"));
+			string documents = Utility.DocumentsPath;
+			Directory.CreateDirectory(Path.Combine(folder, "Plugins"));
+			System.CodeDom.Compiler.CompilerParameters options = new System.CodeDom.Compiler.CompilerParameters(new string[] { typeof(ResultType).Assembly.Location,
+				typeof(TelleRa.DotNet.Workflow.WindowsClientWorkflowEngine).Assembly.Location, "System.Drawing.dll" }, Path.Combine(folder, "Plugins", "MFAskFunction.dll"));
+			Assert.False(new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, "using TelleRa.DotNet.Workflow; using TelleRa.DotNet.Authoring;"
+				+ " public class Ask : MFFunctionInterface { public string DisplayName { get { return \"Ask\"; } } public string GetConfigSummary(LibraryWorkflow W) { return \"\"; }"
+				+ " public WorkflowEventType SupportedEvent { get { return WorkflowEventType.AfterStepValueChange; } } public string UniqueID { get { return \"ASK\"; } }"
+				+ " public System.Drawing.Bitmap Icon { get { return null; } } public string Category { get { return \"\"; } } public string Description { get { return \"\"; } }"
+				+ " public string Author { get { return \"\"; } } public bool Configure(LibraryWorkflow W, bool V) { return true; } public void AutoCorrect(ChangeType C, LibraryWorkflow W, object S, object T) { }"
+				+ " public WorkflowOperation Execute(WorkflowExecuteInfo I) { I.ServerRequest(TelleRa.Communication.RequestType.ServerCheckForDBChanges, \"\", 5); return null; } }").Errors.HasErrors);
+			Utility.ChangeDocumentsPath(folder);
+			try
+			{
+				using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp("ASK", null), "Order"))
+				{
+					form.Show();
+					Timer answer = Answer(delegate(Form message) { message.Close(); });
+					Host(form).ButtonClick(Session(form), "Go");
+					answer.Dispose();
+					Assert.Contains("Ask (workflow line 1): No server is registered in this repository",
+						(string)connection.ExecuteSingleValue("SELECT MESSAGE FROM MF_LOG ORDER BY ID DESC", null, true));
+				}
+			}
+			finally
+			{
+				Utility.ChangeDocumentsPath(documents);
+				Directory.Delete(folder, true);
+			}
 		}
 
 		[Fact]
