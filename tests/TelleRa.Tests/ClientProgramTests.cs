@@ -462,7 +462,7 @@ namespace TelleRa.Tests
 			}
 			ScheduledTask task = new ScheduledProject(connection, connection.SelectSingleInt64("SELECT ID FROM MF_SCHEDULED_PROJECT", null, -1)).ScheduledTasks[0];
 			Assert.Equal(new LibraryTask(connection, app.ID).TaskVersionNumber, task.LibraryTaskVersion);
-			Assert.Equal(2, task.ScheduledSteps.Count);
+			Assert.Equal(app.LibrarySteps.Count, task.ScheduledSteps.Count);
 		}
 	}
 }
