@@ -213,7 +213,7 @@ namespace TelleRa.DotNet.Communication
             }
 
             // Remove any that don't exist in the database
-            string logins = "SELECT ID FROM MF_USER WHERE LOGINNAME=? AND DELETED_BY<0 AND MFROLE=" + Convert.ToInt32(UserRoleType.AnonymousUser).ToString();
+            string logins = "SELECT ID FROM MF_USER WHERE LOGINNAME=? AND DELETED_BY<0 AND MFROLE=" + Convert.ToInt32(UserRoleType.ConcurrentLogin).ToString();
             // The loop runs backwards so RemoveAt does not shift the items still to be checked.
             for (int i = this.concurrentLogins.Count - 1; i >= 0; i--)
             {
