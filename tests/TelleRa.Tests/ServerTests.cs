@@ -4,6 +4,7 @@ using Process = System.Diagnostics.Process;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using TelleRa.Communication;
 using TelleRa.DotNet;
 using TelleRa.DotNet.Communication;
@@ -117,6 +118,17 @@ namespace TelleRa.Tests
 				Exception refused = Assert.Throws<Exception>(() => ServerAutoLoginTokenRequest.AuthorizeToken(Uri.UnescapeDataString(token)));
 				Assert.StartsWith("There is no valid authorization token.", refused.Message);
 			}
+		}
+
+		[Fact]
+		public void ServerGoesOnAfterAnUpdateCheckWhileNotRunning()
+		{
+			Server server = StartStandIn();
+			server.NotifyCheckForUpdates();
+			Thread.Sleep(500);
+			// A second check is taken: the first one's thread ended and cleared its mark.
+			server.NotifyCheckForUpdates();
+			Assert.False(server.GetStatus(false, false, true).IsRunning);
 		}
 
 		[Fact]

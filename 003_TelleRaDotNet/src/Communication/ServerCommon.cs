@@ -1023,11 +1023,11 @@ namespace TelleRa.DotNet.Communication
         /// </summary>
         private static void BackgroundDownloadUpdates()
         {
-            // Read before the try block, so a getter failure here ends the thread without logging,
-            // and the finally block still clears downloadingUpdates.
-            MFDotNetDatabase.DBConnection db = DBConnection;
+            // Read inside the try block, so a getter failure (the server not running) is logged
+            // and the finally block clears downloadingUpdates.
             try
             {
+                MFDotNetDatabase.DBConnection db = DBConnection;
                 ClientSoftwareUpdater.DownloadUpdates(ServerSoftwareComponent, db, null);
             }
             catch (Exception ex)
