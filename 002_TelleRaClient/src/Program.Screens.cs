@@ -225,20 +225,21 @@ namespace TelleRa.Client
 					Connection.UserLogin, password, false, null, false, address, "TelleRa"), null, null, null);
 			});
 			servers.AddItemButton("&Unregister", delegate(long ID) { manager.UnregisterServer(manager.GetByServerID(ID)); });
-			servers.AddItemButton("&Monitor", delegate(long ID)
-			{
-				Server server = manager.GetByServerID(ID);
-				ServerMonitor monitor = new ServerMonitor();
-				monitor.Dock = DockStyle.Fill;
-				Form window = new Form();
-				window.Text = "Server monitor - " + server;
-				window.Controls.Add(monitor);
-				window.FormClosed += delegate { monitor.Unbind(); };
-				monitor.Bind(server);
-				ShowChild(Main, window);
-			});
+			servers.AddItemButton("&Monitor", delegate(long ID) { ShowChild(Main, CreateMonitorWindow(manager.GetByServerID(ID))); });
 			servers.FormClosed += delegate { manager.Dispose(); };
 			return servers;
+		}
+
+		public static Form CreateMonitorWindow(Server Server)
+		{
+			ServerMonitor monitor = new ServerMonitor();
+			monitor.Dock = DockStyle.Fill;
+			Form window = new Form();
+			window.Text = "Server monitor - " + Server;
+			window.Controls.Add(monitor);
+			window.FormClosed += delegate { monitor.Unbind(); };
+			monitor.Bind(Server);
+			return window;
 		}
 
 		public static void ShowHelp(Form Main, DBConnection Connection)

@@ -5,9 +5,12 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
+using TelleRa.Client;
 using TelleRa.Communication;
 using TelleRa.DotNet;
 using TelleRa.DotNet.Communication;
+using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
 using Xunit;
@@ -129,6 +132,38 @@ namespace TelleRa.Tests
 			// A second check is taken: the first one's thread ended and cleared its mark.
 			server.NotifyCheckForUpdates();
 			Assert.False(server.GetStatus(false, false, true).IsRunning);
+		}
+
+		[Fact]
+		public void ClosingTheMonitorWindowStopsItAndTheProgramGoesOn()
+		{
+			Server server = StartStandIn();
+			// The monitor thread's exceptions would end the program; the test host only reports them.
+			Exception unhandled = null;
+			UnhandledExceptionEventHandler catcher = delegate(object sender, UnhandledExceptionEventArgs e) { unhandled = (Exception)e.ExceptionObject; };
+			AppDomain.CurrentDomain.UnhandledException += catcher;
+			using (MFMDIFormBase main = new MFMDIFormBase())
+			{
+				main.Show();
+				Form window = Program.CreateMonitorWindow(server);
+				window.MdiParent = main;
+				window.Show();
+				for (int i = 0; i < 30; i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				window.Close();
+				for (int i = 0; i < 30; i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				Assert.True(window.IsDisposed);
+				Assert.Empty(main.MdiChildren);
+			}
+			AppDomain.CurrentDomain.UnhandledException -= catcher;
+			Assert.Null(unhandled);
 		}
 
 		[Fact]

@@ -234,6 +234,11 @@ namespace TelleRa.DotNet.ServerMonitoring
                 {
                     monitorWait.WaitOne(1000);
 
+                    // Woken by DestroyMonitor: leave without touching the controls, whose window
+                    // may be gone already.
+                    if (abortThread)
+                        break;
+
                     // While frozen, monitoring is false, so no request goes to the server; the
                     // grids are still redrawn from the last state every second.
                     if (monitoring)
@@ -271,7 +276,9 @@ namespace TelleRa.DotNet.ServerMonitoring
 
                 catch (Exception ex)
                 {
-                    ShowErrors("Error retrieving server status: " + ex.Message);
+                    // A pass cut short by closing the monitor (its window gone) reports nothing.
+                    if (!abortThread)
+                        ShowErrors("Error retrieving server status: " + ex.Message);
                 }
             }
 
