@@ -242,11 +242,10 @@ namespace TelleRa.Client
 			return window;
 		}
 
-		public static void ShowHelp(Form Main, DBConnection Connection)
+		public static void ShowHelp(Form Main)
 		{
-			MFHelp.InitializeHelp(Connection);
-			MFHelp.ExternalHelp = false;
-			MFHelp.ShowHelp(null, Main);
+			// The help's home topic, as the help window's own Help command asks for it.
+			MFHelp.ShowHelp("MF_ONLINEHELP", Main);
 		}
 	}
 }

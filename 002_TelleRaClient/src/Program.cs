@@ -47,6 +47,8 @@ namespace TelleRa.Client
 		{
 			MFMDIFormBase main = new MFMDIFormBase();
 			main.Text = "TelleRa - " + Connection.UserLogin;
+			TelleRa.Help.MFHelp.InitializeHelp(Connection);
+			TelleRa.Help.MFHelp.ExternalHelp = false;
 			TelleRa.DotNet.AppRuntime.Client messages = new TelleRa.DotNet.AppRuntime.Client(Connection, new MessageHost(main), null);
 			Timer messageCheck = new Timer();
 			messageCheck.Interval = 60000;
@@ -69,7 +71,7 @@ namespace TelleRa.Client
 			ToolStripMenuItem messaging = new ToolStripMenuItem("&Messages");
 			messaging.DropDownItems.Add("&Send a message...", null, delegate { Try(main, delegate { SendMessage(main, messages); }); });
 			ToolStripMenuItem help = new ToolStripMenuItem("&Help");
-			help.DropDownItems.Add("&Help", null, delegate { Try(main, delegate { ShowHelp(main, Connection); }); });
+			help.DropDownItems.Add("&Help", null, delegate { Try(main, delegate { ShowHelp(main); }); });
 			menu.Items.AddRange(new ToolStripItem[] { file, apps, projects, servers, messaging });
 			ToolStripMenuItem view = new ToolStripMenuItem("&View");
 			view.DropDownItems.Add("Saved &Result Sets...", null, delegate
