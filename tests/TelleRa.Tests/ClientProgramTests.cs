@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using TelleRa.AppRuntime;
 using TelleRa.Client;
@@ -11,6 +14,7 @@ using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
+using TelleRa.Help;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -210,6 +214,86 @@ namespace TelleRa.Tests
 				answer.Dispose();
 				Assert.Equal("Projects", refusal);
 				Assert.Equal("Sales", List(projects).Items[0].ToString());
+			}
+		}
+
+		[Fact]
+		public void HelpMenuAndTheStepEditorsHelpButtonAskTheHelpSite()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string site = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			List<string> asked = new List<string>();
+			HttpListener listener = new HttpListener();
+			listener.Prefixes.Add(site + "/");
+			listener.Start();
+			AsyncCallback answer = null;
+			answer = delegate(IAsyncResult Request)
+			{
+				HttpListenerContext context = listener.EndGetContext(Request);
+				lock (asked)
+					asked.Add(context.Request.RawUrl);
+				byte[] topic = Encoding.UTF8.GetBytes("/topic.html");
+				context.Response.OutputStream.Write(topic, 0, topic.Length);
+				context.Response.Close();
+				listener.BeginGetContext(answer, null);
+			};
+			listener.BeginGetContext(answer, null);
+			Func<string, bool> wasAsked = delegate(string Topic)
+			{
+				lock (asked)
+					return asked.Any(url => url.StartsWith("/gethelp.aspx?ID=" + Topic + "&"));
+			};
+			Utility.AppSettings.SetSetting("HelpSiteURL", site);
+			LibraryTask app = new LibraryTask(connection);
+			app.Name = "Order";
+			app.LibrarySteps.Add().StepName = "Customer";
+			app.Save();
+			try
+			{
+				using (MFMDIFormBase main = Program.CreateMainWindow(connection))
+				{
+					main.Show();
+					ToolStripMenuItem help = (ToolStripMenuItem)main.MainMenuStrip.Items.Cast<ToolStripItem>().Single(item => item.Text == "&Help");
+					help.DropDownItems[0].PerformClick();
+					for (int i = 0; i < 100 && !wasAsked("MF_ONLINEHELP"); i++, System.Threading.Thread.Sleep(50))
+						Application.DoEvents();
+					Assert.True(wasAsked("MF_ONLINEHELP"));
+					Application.OpenForms.OfType<frmHelp>().Single().Close();
+
+					// The step editor is modal; its Help opens the help as a dialog over it.
+					frmList window = new AppDesigner(app).CreateWindow();
+					window.Show();
+					List(window).SelectedIndex = 0;
+					Timer answers = Answer(delegate(Form step)
+					{
+						// The help dialog is closed once the site has been asked for the step's topic.
+						Timer closer = new Timer();
+						closer.Tick += delegate
+						{
+							frmHelp shown = Application.OpenForms.OfType<frmHelp>().FirstOrDefault(open => open.Visible);
+							if (shown != null && wasAsked("STEP"))
+								shown.Close();
+						};
+						closer.Start();
+						((Button)step.Controls.Find("btnMFHelp", true)[0]).PerformClick();
+						closer.Dispose();
+						Click(step, "Cancel");
+					});
+					Click(window, "&Edit step");
+					answers.Dispose();
+					Assert.True(wasAsked("STEP"));
+					window.Close();
+					main.Close();
+				}
+			}
+			finally
+			{
+				foreach (frmHelp open in Application.OpenForms.OfType<frmHelp>().ToList())
+					open.Dispose();
+				listener.Stop();
+				Utility.AppSettings.RemoveSetting("HelpSiteURL");
 			}
 		}
 	}

@@ -13,6 +13,7 @@ namespace TelleRa.Help
     public class MFHelp
     {
         private static frmHelp help;
+        private static DBConnection connection;
         private static Process externalHelpProcess = null;
         private static string customerKey = null;
         private static string userLogin = null;
@@ -24,6 +25,7 @@ namespace TelleRa.Help
         {
             // Connection may be null; then no customer key is kept and external help throws when
             // used.
+            connection = Connection;
             help = new frmHelp(Connection);
             if (Connection != null)
             {
@@ -39,6 +41,13 @@ namespace TelleRa.Help
             {
                 ShowHelpExternally(HelpID);
                 return;
+            }
+            if (ParentForm != null && ParentForm.Modal && !help.Enabled)
+            {
+                // On Mono a modal screen disables the help window shown before it, which then can
+                // be neither shown modally nor closed; the modal screen gets a new one.
+                help.Dispose();
+                help = new frmHelp(connection);
             }
             help.ShowHelp(HelpID);
             if (ParentForm != null && ParentForm.Modal)

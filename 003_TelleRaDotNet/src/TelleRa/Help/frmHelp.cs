@@ -125,6 +125,11 @@ namespace TelleRa.Help {
                 this.getHelp = null;
             }
 
+            // the thread marshals to this window, so its handle is made here, on the window's thread
+            if (!this.IsHandleCreated) {
+                this.CreateHandle();
+            }
+
             // get the help in a thread
             this.currentHelpID = HelpID;
             this.getHelp = new System.Threading.Thread(this.GetHelp);
@@ -244,7 +249,9 @@ namespace TelleRa.Help {
                     FormUI.SaveFormSettings(this.userLogin, this);
                 }
 
-                if (e.CloseReason == CloseReason.UserClosing) {
+                // A modal help window closes, so that (on Mono) the screens its dialog disabled are
+                // enabled again; it is only hidden, not disposed.
+                if (e.CloseReason == CloseReason.UserClosing && !this.Modal) {
                     this.Visible = false;
                     e.Cancel = true;
                     return;
