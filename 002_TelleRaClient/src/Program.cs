@@ -35,6 +35,10 @@ namespace TelleRa.Client
 			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { MessageBox.Show(e.Exception.Message, "TelleRa", MessageBoxButtons.OK, MessageBoxIcon.Exclamation); };
 			using (connection)
 				Application.Run(CreateMainWindow(connection));
+			// The windows left (the help window) are disposed while the display is still open;
+			// on Mono their finalizers failed once it was gone.
+			foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
+				open.Dispose();
 		}
 
 		public static DBConnection Connect(string[] args)
