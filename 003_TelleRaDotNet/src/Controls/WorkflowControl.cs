@@ -361,7 +361,7 @@ namespace TelleRa.DotNet.Controls
             cmdDelete.Enabled = task != null && isSelected && ContainsFocus;
             cmdEdit.Enabled = task != null && isSelected && ContainsFocus;
             cmdPaste.Enabled = task != null && ContainsFocus &&
-                Clipboard.GetDataObject().GetDataPresent(typeof(SelectedWorkflow)) && Visible;
+                Clipboard.GetDataObject() != null && Clipboard.GetDataObject().GetDataPresent(typeof(SelectedWorkflow)) && Visible;
             // task is tested first; after Unbind the undo and redo lists are null, and these reads
             // are reached only while a task is bound.
             cmdUndo.Enabled = task != null && ContainsFocus && undo.Count > 0;
@@ -613,7 +613,7 @@ namespace TelleRa.DotNet.Controls
 
                         // The clipboard may have changed since the button was enabled; the buttons
                         // are refreshed and nothing is pasted.
-                        if (!Clipboard.GetDataObject().GetDataPresent(typeof(SelectedWorkflow)))
+                        if (Clipboard.GetDataObject() == null || !Clipboard.GetDataObject().GetDataPresent(typeof(SelectedWorkflow)))
                         {
                             EnableControls();
                             return;
