@@ -199,10 +199,10 @@ namespace TelleRa.DotNet.Workflow
 				cmbReplaceWith.Items.Add(new ListEntry<string>(delimiters[i], delimiterValues[i]));
 			}
 
-			// Both step lists offer only steps with Action, File or Text results. They are bound
+			// Both step lists leave out steps with Action, File or Label (static text) results. They are bound
 			// before Load so RefreshScreen can select saved names.
-			cmbTargetStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.String }); ;
-			cmbSourceStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.String }); ;
+			cmbTargetStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.Label }); ;
+			cmbSourceStep.Bind(workflow.TaskDesigner, null, new TelleRa.AppRuntime.ResultType[] { ResultType.Action, ResultType.File, ResultType.Label }); ;
 
 			ccTextValue.Bind("", null, workflow.TaskDesigner);
         }
