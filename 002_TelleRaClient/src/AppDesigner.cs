@@ -45,6 +45,11 @@ namespace TelleRa.Client
 					step.MarkAsDeleted();
 			});
 			window.AddItemButton("&Edit step", delegate(long Index) { this.EditStep(window, this.designer.Task.LibrarySteps[(int)Index], false); });
+			window.AddItemButton("De&lete step", delegate(long Index)
+			{
+				if (MessageBox.Show(window, "Delete the step?", window.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+					this.designer.Task.LibrarySteps[(int)Index].MarkAsDeleted();
+			});
 			window.AddButton("Screen &designer", delegate
 			{
 				if (this.designer.Task.ScreenLayout == null)
@@ -54,12 +59,34 @@ namespace TelleRa.Client
 			});
 			window.AddButton("&Save", delegate
 			{
-				List<string> problems = new List<string>();
-				foreach (WorkflowValidationException problem in this.designer.ValidateTask())
-					problems.Add(problem.Message);
-				if (problems.Count > 0)
-					throw new Exception("The app was not saved:\r\n" + string.Join("\r\n", problems.ToArray()));
+				// ValidateTask throws the app's errors (the app is not saved) and returns its warnings.
+				List<string> warnings = new List<string>();
+				foreach (WorkflowValidationException warning in this.designer.ValidateTask())
+					warnings.Add(warning.Message);
 				this.SaveTaskRequest();
+				if (warnings.Count > 0)
+					MessageBox.Show(window, "The app was saved with these warnings:\r\n" + string.Join("\r\n", warnings.ToArray()), window.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			});
+			window.AddButton("Save to &file...", delegate
+			{
+				using (SaveFileDialog save = new SaveFileDialog())
+				{
+					save.Filter = "TelleRa app (*.mfapp)|*.mfapp|All files|*.*";
+					if (save.ShowDialog(window) == DialogResult.OK)
+						this.designer.Task.SaveToDisk(save.FileName);
+				}
+			});
+			window.AddButton("Save &version...", delegate
+			{
+				string comment = frmInput.Ask(window, "Save a version", "Comment for this version of the app:", false);
+				if (comment != null)
+					this.designer.Task.SaveToHistory(comment);
+			});
+			window.AddButton("&Password...", delegate
+			{
+				string password = frmInput.Ask(window, "App password", "Password that opening the app asks for (empty for none), kept when the app is saved:", true);
+				if (password != null)
+					this.designer.Task.SetPassword(password);
 			});
 			window.FormClosed += delegate { this.designer.Dispose(); };
 			return window;

@@ -93,6 +93,16 @@ namespace TelleRa.Client
 		public static frmList CreateLibraryWindow(Form Main, DBConnection Connection)
 		{
 			frmList library = new frmList("App library", delegate { return Entries(Connection, "SELECT ID,NAME FROM MF_LIBRARY_TASK WHERE DELETED_BY<0 ORDER BY NAME", null); });
+			Func<long, string, long> chooseVersion = delegate(long ID, string Title)
+			{
+				MFDBValues values = new MFDBValues();
+				values.AddInt64(ID);
+				MFRecords records = Connection.ExecuteReader("SELECT ID,TASKVERSIONNUMBER,USERCOMMENT FROM MF_LIBRARY_TASK_HISTORY WHERE TASKID=? ORDER BY ID", values).GetAsRecords();
+				List<ListEntry<long>> versions = new List<ListEntry<long>>();
+				for (int i = 0; i < records.RecordCount; i++)
+					versions.Add(new ListEntry<long>("Version " + records[i].GetInt64("TASKVERSIONNUMBER") + ": " + records[i].GetString("USERCOMMENT"), records[i].GetInt64("ID")));
+				return frmList.Choose(library, Title, versions);
+			};
 			library.AddButton("&New", delegate
 			{
 				string name = frmInput.Ask(library, "New app", "Name of the app:", false);
@@ -116,6 +126,27 @@ namespace TelleRa.Client
 			{
 				if (MessageBox.Show(library, "Delete the app?", library.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 					new LibraryTask(Connection, ID, passwords).Delete();
+			});
+			library.AddButton("&Load from file...", delegate
+			{
+				using (OpenFileDialog open = new OpenFileDialog())
+				{
+					open.Filter = "TelleRa app (*.mfapp)|*.mfapp|All files|*.*";
+					if (open.ShowDialog(library) == DialogResult.OK)
+						LibraryTask.LoadFromDisk(open.FileName, Connection, passwords).Save();
+				}
+			});
+			library.AddItemButton("Open &version...", delegate(long ID)
+			{
+				long version = chooseVersion(ID, "Open an earlier version as a new app");
+				if (version >= 0)
+					ShowChild(Main, new AppDesigner(LibraryTask.RetrieveFromHistory(Connection, version, passwords)).CreateWindow());
+			});
+			library.AddItemButton("&Roll back...", delegate(long ID)
+			{
+				long version = chooseVersion(ID, "Roll the app back to a version");
+				if (version >= 0)
+					LibraryTask.RollbackFromHistory(Connection, version, passwords, "Rolled back");
 			});
 			return library;
 		}
