@@ -11,6 +11,8 @@ using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
 using TelleRa.DotNet.Serialization;
+using TelleRa.DotNet.Workflow;
+using TelleRa.Workflow;
 using Xunit;
 
 namespace TelleRa.Tests
@@ -81,7 +83,28 @@ namespace TelleRa.Tests
 			return AllControls(Window).OfType<ListBox>().Single();
 		}
 
-		private long CreateDeployedApp()
+		private static Action<Form> Type(string Text)
+		{
+			return delegate(Form input)
+			{
+				input.Controls.Find("txtValue", true)[0].Text = Text;
+				Click(input, "OK");
+			};
+		}
+
+		/// <summary>
+		/// Answers a file dialog (Mono's own form) with the given path.
+		/// </summary>
+		private static Action<Form> ChooseFile(string Path)
+		{
+			return delegate(Form dialog)
+			{
+				AllControls(dialog).OfType<ComboBox>().First(box => box.DropDownStyle == ComboBoxStyle.DropDown).Text = Path;
+				((Button)dialog.AcceptButton).PerformClick();
+			};
+		}
+
+		private LibraryTask CreateApp()
 		{
 			LibraryTask app = new LibraryTask(connection);
 			app.Name = "Order";
@@ -90,6 +113,12 @@ namespace TelleRa.Tests
 			step.InputType = ResultType.String;
 			step.InputMechanism = ResultInputMechanism.TextBox;
 			app.Save();
+			return app;
+		}
+
+		private long CreateDeployedApp()
+		{
+			LibraryTask app = CreateApp();
 			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
 			project.Name = "Sales";
 			project.Save(false, true);
@@ -188,6 +217,232 @@ namespace TelleRa.Tests
 				Click(library, "&Delete");
 				confirm.Dispose();
 				Assert.Empty(List(library).Items);
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void ListAndGridStepsAreDefinedInTheirEditorsAndKeptWithTheSavedApp()
+		{
+			LibraryTask app = CreateApp();
+			LibraryStep size = app.LibrarySteps.Add();
+			size.StepName = "Size";
+			size.DefaultPrompt = "Size";
+			size.InputMechanism = ResultInputMechanism.ComboList;
+			LibraryStep lines = app.LibrarySteps.Add();
+			lines.StepName = "Lines";
+			lines.DefaultPrompt = "Lines";
+			lines.InputType = ResultType.MultiValueGrid;
+			lines.InputMechanism = ResultInputMechanism.Grid;
+			List<string> messages = new List<string>();
+			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+				foreach (LibraryStep step in new LibraryStep[] { size, lines })
+					using (EditStepForm form = new EditStepForm(designer, step, false, false, false, WorkflowControlFilterType.Step, null))
+					{
+						// The step editor, once shown, opens the list or grid editor of a step that has none.
+						Timer define = Answer(delegate(Form editor) { }, delegate(Form definition)
+						{
+							if (definition is EditListDefinitionForm)
+								foreach (string value in new string[] { "Small", "Medium", "Large" })
+								{
+									definition.Controls.Find("txtAddValue", true)[0].Text = value;
+									((MFButton)definition.Controls.Find("btnAdd", true)[0]).PerformClick();
+								}
+							else
+							{
+								GeneralDesktopList columns = (GeneralDesktopList)definition.Controls.Find("gridColumnDefs", true)[0];
+								columns.ChangeCellValue(columns.TotalRows, 1, "Qty");
+							}
+							Click(definition, "OK");
+						});
+						form.Show();
+						Application.DoEvents();
+						define.Dispose();
+						Click(form, "OK");
+					}
+			app.Save();
+
+			LibraryTask reopened = new LibraryTask(connection, app.ID);
+			Assert.Equal(ResultType.String, reopened.LibrarySteps["Customer"].InputType);
+			Assert.Equal(3, reopened.LibrarySteps["Size"].Attributes.ListDefinition.Count);
+			Assert.Equal(2, reopened.LibrarySteps["Lines"].Attributes.GridDefinition.Count);
+		}
+
+		[Fact]
+		public void StepWithWorkflowOpensOnItsWorkflowWithAnEmptyClipboard()
+		{
+			LibraryTask app = CreateApp();
+			app.LibrarySteps[0].LibraryWorkflow.Insert(0, "*CMT", WorkflowEventType.AfterStepValueChange, null);
+			List<string> messages = new List<string>();
+			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+			using (EditStepForm form = new EditStepForm(designer, app.LibrarySteps[0], false, false, false, WorkflowControlFilterType.Step, null))
+			{
+				form.Show();
+				Application.DoEvents();
+				WorkflowControl workflow = (WorkflowControl)form.Controls.Find("workflow", true)[0];
+				Assert.True(workflow.ContainsFocus);
+				Assert.False(AllControls(workflow).OfType<ToolStrip>().SelectMany(bar => bar.Items.OfType<ToolStripButton>()).Single(button => button.Name == "cmdPaste").Enabled);
+			}
+		}
+
+		[Fact]
+		public void SaveKeepsAnAppWithOnlyWarningsAndARefusedAppStaysUsable()
+		{
+			LibraryTask app = CreateApp();
+			LibraryStep lines = app.LibrarySteps.Add();
+			lines.StepName = "Lines";
+			lines.InputType = ResultType.MultiValueGrid;
+			using (frmList window = new AppDesigner(app).CreateWindow())
+			{
+				window.Show();
+				int shown = 0;
+				Timer answer = Answer(delegate(Form message) { shown++; message.Close(); }, delegate(Form message) { shown++; message.Close(); });
+				// A grid step with no grid defined is an error.
+				Click(window, "&Save");
+				Assert.Equal(1, shown);
+				Assert.True(window.Enabled);
+				Assert.Equal(1L, connection.SelectSingleInt64("SELECT COUNT(*) FROM MF_LIBRARY_STEP", null, -1));
+
+				// A compact database line on an app with web layouts (the version 5 layout
+				// header's flag) is a warning.
+				lines.MarkAsDeleted();
+				app.ScreenLayout = new byte[] { 5, 0, 0, 1 };
+				SystemOperationConfig compact = SystemOperationConfig.GetConfig(null);
+				compact.OperationType = SystemOperationType.CompactDatabase;
+				app.Workflow.Insert(0, "{3C6CF31D-B630-4b0c-B71D-8E7FBD7B1A36}", WorkflowEventType.TaskStart, compact.SaveToBytes());
+				Click(window, "&Save");
+				answer.Dispose();
+				Assert.Equal(2, shown);
+			}
+			Assert.Equal(1L, connection.SelectSingleInt64("SELECT COUNT(*) FROM MF_LIBRARY_WORKFLOW", null, -1));
+		}
+
+		[Fact]
+		public void StepDeletedInTheAppWindowIsGoneOnceSaved()
+		{
+			LibraryTask app = CreateApp();
+			app.LibrarySteps.Add().StepName = "Notes";
+			app.Save();
+			using (frmList window = new AppDesigner(new LibraryTask(connection, app.ID)).CreateWindow())
+			{
+				window.Show();
+				List(window).SelectedIndex = 1;
+				Timer confirm = Answer(delegate(Form question) { Click(question, "Yes"); });
+				Click(window, "De&lete step");
+				confirm.Dispose();
+				Click(window, "&Save");
+				Assert.Equal(new[] { "Customer" }, List(window).Items.Cast<object>().Select(item => item.ToString()));
+			}
+			Assert.Equal("Customer", new LibraryTask(connection, app.ID).LibrarySteps.Cast<LibraryStep>().Single().StepName);
+		}
+
+		[Fact]
+		public void AppSavedToAFileIsLoadedIntoASecondRepository()
+		{
+			string appFile = file + ".mfapp";
+			string second = file + "-second.db";
+			// Mono's file dialog opens on the Desktop folder, and notes it when it is missing.
+			Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.GetTempPath());
+			try
+			{
+				using (frmList window = new AppDesigner(CreateApp()).CreateWindow())
+				{
+					window.Show();
+					Timer answer = Answer(ChooseFile(appFile));
+					Click(window, "Save to &file...");
+					answer.Dispose();
+				}
+				using (DBConnection target = new DBConnection(TelleRa.Database.DBType.SQLite, second, "", "", "", "admin", "secret"))
+				using (frmList library = Program.CreateLibraryWindow(null, target))
+				{
+					library.Show();
+					Timer answer = Answer(ChooseFile(appFile));
+					Click(library, "&Load from file...");
+					answer.Dispose();
+					Assert.Equal("Order", List(library).Items.Cast<object>().Single().ToString());
+				}
+			}
+			finally
+			{
+				File.Delete(appFile);
+				File.Delete(second);
+			}
+		}
+
+		[Fact]
+		public void SavedVersionOpensAsANewAppAndTheAppRollsBackToIt()
+		{
+			LibraryTask app = CreateApp();
+			using (MFMDIFormBase main = Program.CreateMainWindow(connection))
+			{
+				main.Show();
+				frmList designer = new AppDesigner(app).CreateWindow();
+				designer.MdiParent = main;
+				designer.Show();
+				Timer answer = Answer(Type("First"));
+				Click(designer, "Save &version...");
+				answer.Dispose();
+				app.LibrarySteps.Add().StepName = "Notes";
+				Click(designer, "&Save");
+
+				frmList library = Program.CreateLibraryWindow(main, connection);
+				library.MdiParent = main;
+				library.Show();
+				List(library).SelectedIndex = 0;
+				Action<Form> first = delegate(Form choose)
+				{
+					Assert.Equal("Version 1: First", List(choose).Items[0].ToString());
+					List(choose).SelectedIndex = 0;
+					Click(choose, "OK");
+				};
+				answer = Answer(first);
+				Click(library, "Open &version...");
+				answer.Dispose();
+				Assert.Equal(new[] { 2, 1 }, main.MdiChildren.Where(child => child.Text == "App - Order").Select(child => List(child).Items.Count));
+
+				answer = Answer(first);
+				Click(library, "&Roll back...");
+				answer.Dispose();
+				main.Close();
+			}
+			Assert.Equal("Customer", new LibraryTask(connection, app.ID).LibrarySteps.Cast<LibraryStep>().Single().StepName);
+		}
+
+		[Fact]
+		public void AppWithAPasswordAsksForItOnOpenAndRefusesAWrongOne()
+		{
+			LibraryTask app = CreateApp();
+			using (MFMDIFormBase main = Program.CreateMainWindow(connection))
+			{
+				main.Show();
+				frmList designer = new AppDesigner(app).CreateWindow();
+				designer.MdiParent = main;
+				designer.Show();
+				Timer answer = Answer(Type("open sesame"));
+				Click(designer, "&Password...");
+				answer.Dispose();
+				Click(designer, "&Save");
+				designer.Close();
+
+				frmList library = Program.CreateLibraryWindow(main, connection);
+				library.MdiParent = main;
+				library.Show();
+				List(library).SelectedIndex = 0;
+				string refusal = null;
+				answer = Answer(Type("guess"), Type("guess"), Type("guess"), delegate(Form message)
+				{
+					refusal = message.Text;
+					message.Close();
+				});
+				Click(library, "&Open");
+				answer.Dispose();
+				Assert.Equal("App library", refusal);
+				Assert.DoesNotContain(main.MdiChildren, child => child.Text == "App - Order");
+
+				answer = Answer(Type("open sesame"));
+				Click(library, "&Open");
+				answer.Dispose();
+				Assert.Contains(main.MdiChildren, child => child.Text == "App - Order");
 				main.Close();
 			}
 		}

@@ -88,6 +88,27 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void SetStepValueDialogOffersTextStepsToCopyOneIntoAnother()
+		{
+			task.LibrarySteps.Add().StepName = "Name";
+			task.LibrarySteps.Add().StepName = "Copy";
+			LibraryWorkflow line = task.Workflow.Insert(0, "*SSV", WorkflowEventType.AfterStepValueChange, null);
+			line.TaskDesigner = designer;
+			using (frmSetStepValue dialog = new frmSetStepValue(line))
+			{
+				CommonStepCombo target = (CommonStepCombo)Field(dialog, "cmbTargetStep");
+				target.StepName = "Copy";
+				Assert.Equal("Copy", target.StepName);
+				((RadioButton)Field(dialog, "chkStepValue")).Checked = true;
+				((CommonStepCombo)Field(dialog, "cmbSourceStep")).StepName = "Name";
+				Call(dialog, "btnOK_Click", dialog, EventArgs.Empty);
+				Assert.Equal(DialogResult.OK, dialog.DialogResult);
+			}
+
+			Assert.Equal("Copy the value from {S:Name} into {S:Copy}", engine["*SSV"].GetConfigSummary(line));
+		}
+
+		[Fact]
 		public void SetStepValueLineConfiguredInItsDialogIsSavedWithTheApp()
 		{
 			LibraryWorkflow line = task.Workflow.Insert(0, "*SSV", WorkflowEventType.AfterStepValueChange, null);
