@@ -530,6 +530,11 @@ namespace TelleRa.DotNet.Controls
     protected override void OnFontChanged(EventArgs e)
     {
       base.OnFontChanged(e);
+      // Before the handle exists there is nothing to hand the font to (OnCreateControl does it);
+      // reading Handle here would make the window before it has its parent window (under Mono
+      // it is then never shown in the form).
+      if (!IsHandleCreated)
+        return;
       IntPtr Hfont = Font.ToHfont();
 
       // This hands the GDI font to the native tab control so its tab measurement uses this font. A
