@@ -286,6 +286,25 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void StepEditorsMoreButtonShowsTheTabsInsideTheEditor()
+		{
+			LibraryTask app = CreateApp();
+			List<string> messages = new List<string>();
+			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+			using (EditStepForm form = new EditStepForm(designer, app.LibrarySteps[0], false, false, false, WorkflowControlFilterType.Step, null))
+			{
+				form.Show();
+				Control tabs = form.Controls.Find("flatTabs", true)[0];
+				Button more = (Button)form.Controls.Find("btnMore", true)[0];
+				for (int i = 0; i < 3 && !tabs.Visible; i++)
+					more.PerformClick();
+				Application.DoEvents();
+				Assert.True(tabs.Visible);
+				Assert.Equal(form.PointToScreen(tabs.Location), tabs.PointToScreen(System.Drawing.Point.Empty));
+			}
+		}
+
+		[Fact]
 		public void SaveKeepsAnAppWithOnlyWarningsAndARefusedAppStaysUsable()
 		{
 			LibraryTask app = CreateApp();
