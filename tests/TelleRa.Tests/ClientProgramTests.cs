@@ -460,6 +460,30 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void GridStepOnTheRunningAppsDefaultPageIsGivenItsDefaultHeight()
+		{
+			LibraryTask app = CreateApp();
+			LibraryStep lines = app.LibrarySteps.Add();
+			lines.StepName = "Lines";
+			lines.InputType = ResultType.MultiValueGrid;
+			lines.InputMechanism = ResultInputMechanism.Grid;
+			lines.Attributes.GridDefinition = new GridDefinition();
+			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Item", ResultType.String, ResultInputMechanism.TextBox, null));
+			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Qty", ResultType.Integer, ResultInputMechanism.TextBox, null));
+			app.Save();
+			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+			project.Name = "Sales";
+			project.Save(false, true);
+			using (frmRunApp form = new frmRunApp(connection, app.SaveToProject(project.ID, false), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				// The layout's default for a grid: 1.5 inches high.
+				Assert.Equal(Convert.ToInt32(TelleRa.DotNet.UserInterface.UI.CurrentDPI.Height * 1.5), form.Controls.Find("Lines", true).Single().Height);
+			}
+		}
+
+		[Fact]
 		public void StepWithWorkflowOpensOnItsWorkflowWithAnEmptyClipboard()
 		{
 			LibraryTask app = CreateApp();

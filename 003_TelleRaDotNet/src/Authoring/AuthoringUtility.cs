@@ -1815,6 +1815,9 @@ namespace TelleRa.DotNet.Authoring
             if (Step.InputType == TelleRa.AppRuntime.ResultType.MultiValueGrid)
             {
                 TargetControl = new TelleRa.DotNet.ScreenDesign.ClientGridProxy();
+                // Under Mono the window made by the grid's font setter gives it 1×1 pixel; the grid
+                // starts empty as on Windows, so the default height below is applied.
+                TargetControl.Size = Size.Empty;
             }
             else
             {
