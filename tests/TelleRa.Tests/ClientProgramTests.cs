@@ -206,6 +206,46 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void TabMovesFromATypedStepToTheNextStepsAndOnToTheNextPage()
+		{
+			// Three push buttons after Customer and Quantity: the default layout has no room for
+			// the third on the first page, so it starts page 2.
+			LibraryTask app = CreateApp();
+			for (int i = 1; i <= 3; i++)
+			{
+				LibraryStep button = app.LibrarySteps.Add();
+				button.StepName = "Button" + i;
+				button.InputType = ResultType.Function;
+				button.InputMechanism = ResultInputMechanism.FunctionButton;
+			}
+			app.Save();
+			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+			project.Name = "Sales";
+			project.Save(false, true);
+			using (frmRunApp form = new frmRunApp(connection, app.SaveToProject(project.ID, false), "Order"))
+			{
+				form.Show();
+				Application.DoEvents();
+				TextBox customer = form.Controls.Find("Customer", true)[0].Controls.OfType<TextBox>().Single();
+				customer.Text = "Ann";
+				customer.Modified = true;
+				// Tab pressed four times, each passed through the window's key processing as its
+				// message loop does.
+				for (int i = 0; i < 4; i++)
+				{
+					Control focused = AllControls(form).Single(control => control.Focused);
+					Message tab = Message.Create(focused.Handle, 0x100, (IntPtr)Keys.Tab, IntPtr.Zero);
+					focused.PreProcessControlMessage(ref tab);
+					Application.DoEvents();
+				}
+				Control button3 = form.Controls.Find("Button3", true)[0];
+				Assert.True(button3.Focused && button3.Parent.Visible);
+				Assert.False(form.Controls.Find("Customer", true)[0].Parent.Visible);
+				Assert.Equal("Ann", Host(form).GetStepEditValue(Session(form), "Customer"));
+			}
+		}
+
+		[Fact]
 		public void RefusedValueIsShownAndTheAppGoesOn()
 		{
 			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(), "Order"))

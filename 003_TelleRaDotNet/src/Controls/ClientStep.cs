@@ -498,6 +498,19 @@ namespace TelleRa.DotNet.Controls
 			return keyData == Keys.Space || keyData == Keys.Return || base.IsInputKey(keyData);
 		}
 
+		/// <summary>
+		/// Tab, and the arrows on a step without an edit box, are dialog keys that never reach
+		/// KeyDown (of the step or its edit box): they go to the handler here, so they move to the
+		/// next step, on the next page too, instead of to the window's buttons.
+		/// </summary>
+		protected override bool ProcessDialogKey(Keys keyData)
+		{
+			KeyEventArgs e = new KeyEventArgs(keyData);
+			if (keyData == Keys.Tab || keyData == (Keys.Tab | Keys.Shift) || keyData == Keys.Up || keyData == Keys.Down)
+				ForwardKeyNavigation(e);
+			return e.Handled || base.ProcessDialogKey(keyData);
+		}
+
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
 			base.OnKeyDown(e);
