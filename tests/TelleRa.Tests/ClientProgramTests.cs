@@ -546,16 +546,18 @@ namespace TelleRa.Tests
 			LibraryTask app = CreateApp();
 			List<string> messages = new List<string>();
 			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+			// The second editor opens after the first was closed expanded, which stores its full size:
+			// it too must open collapsed, so that one More >> shows the tabs.
+			for (int round = 0; round < 2; round++)
 			using (EditStepForm form = new EditStepForm(designer, app.LibrarySteps[0], false, false, false, WorkflowControlFilterType.Step, null))
 			{
 				form.Show();
 				Control tabs = form.Controls.Find("flatTabs", true)[0];
-				Button more = (Button)form.Controls.Find("btnMore", true)[0];
-				for (int i = 0; i < 3 && !tabs.Visible; i++)
-					more.PerformClick();
+				((Button)form.Controls.Find("btnMore", true)[0]).PerformClick();
 				Application.DoEvents();
 				Assert.True(tabs.Visible);
 				Assert.Equal(form.PointToScreen(tabs.Location), tabs.PointToScreen(System.Drawing.Point.Empty));
+				form.Close();
 			}
 		}
 

@@ -96,6 +96,13 @@ namespace TelleRa.DotNet.UserInterface
             if (!Screen.GetWorkingArea(bounds).IntersectsWith(bounds))
                 return;
 
+            // Windows holds the bounds within the form's MaximumSize, Mono does not: without this a
+            // form collapsed in its Load (the step editor) took the stored expanded height.
+            if (Form.MaximumSize.Width > 0)
+                bounds.Width = Math.Min(bounds.Width, Form.MaximumSize.Width);
+            if (Form.MaximumSize.Height > 0)
+                bounds.Height = Math.Min(bounds.Height, Form.MaximumSize.Height);
+
             Form.StartPosition = FormStartPosition.Manual;
             Form.Bounds = bounds;
             if ((FormWindowState)Convert.ToInt32(parts[4]) == FormWindowState.Maximized)
