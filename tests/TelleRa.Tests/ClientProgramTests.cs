@@ -87,6 +87,12 @@ namespace TelleRa.Tests
 			return AllControls(Window).OfType<ListBox>().Single();
 		}
 
+		private static void ShowIn(Form Main, Form Child)
+		{
+			Child.MdiParent = Main;
+			Child.Show();
+		}
+
 		private static Action<Form> Type(string Text)
 		{
 			return delegate(Form input)
@@ -113,10 +119,18 @@ namespace TelleRa.Tests
 		/// </summary>
 		private long CreateDeployedApp(params object[] Lines)
 		{
+			return Deploy(CreateApp("Order", Lines));
+		}
+
+		/// <summary>
+		/// The app added to a new project "Sales": its scheduled task's ID.
+		/// </summary>
+		private long Deploy(LibraryTask App)
+		{
 			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
 			project.Name = "Sales";
 			project.Save(false, true);
-			return AddApp("Order", project.ID, Lines);
+			return App.SaveToProject(project.ID, false);
 		}
 
 		/// <summary>
@@ -219,10 +233,7 @@ namespace TelleRa.Tests
 				button.InputMechanism = ResultInputMechanism.FunctionButton;
 			}
 			app.Save();
-			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
-			project.Name = "Sales";
-			project.Save(false, true);
-			using (frmRunApp form = new frmRunApp(connection, app.SaveToProject(project.ID, false), "Order"))
+			using (frmRunApp form = new frmRunApp(connection, Deploy(app), "Order"))
 			{
 				form.Show();
 				Application.DoEvents();
@@ -437,8 +448,7 @@ namespace TelleRa.Tests
 			{
 				main.Show();
 				frmList library = Program.CreateLibraryWindow(main, connection);
-				library.MdiParent = main;
-				library.Show();
+				ShowIn(main, library);
 				List(library).SelectedIndex = 0;
 				Click(library, "&Open");
 				Form designer = main.MdiChildren.Single(child => child.Text == "App - Order");
@@ -511,10 +521,7 @@ namespace TelleRa.Tests
 			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Item", ResultType.String, ResultInputMechanism.TextBox, null));
 			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Qty", ResultType.Integer, ResultInputMechanism.TextBox, null));
 			app.Save();
-			ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
-			project.Name = "Sales";
-			project.Save(false, true);
-			using (frmRunApp form = new frmRunApp(connection, app.SaveToProject(project.ID, false), "Order"))
+			using (frmRunApp form = new frmRunApp(connection, Deploy(app), "Order"))
 			{
 				form.Show();
 				Application.DoEvents();
@@ -653,8 +660,7 @@ namespace TelleRa.Tests
 			{
 				main.Show();
 				frmList designer = new AppDesigner(app).CreateWindow();
-				designer.MdiParent = main;
-				designer.Show();
+				ShowIn(main, designer);
 				Timer answer = Answer(Type("First"));
 				Click(designer, "Save &version...");
 				answer.Dispose();
@@ -662,8 +668,7 @@ namespace TelleRa.Tests
 				Click(designer, "&Save");
 
 				frmList library = Program.CreateLibraryWindow(main, connection);
-				library.MdiParent = main;
-				library.Show();
+				ShowIn(main, library);
 				List(library).SelectedIndex = 0;
 				Action<Form> first = delegate(Form choose)
 				{
@@ -692,8 +697,7 @@ namespace TelleRa.Tests
 			{
 				main.Show();
 				frmList designer = new AppDesigner(app).CreateWindow();
-				designer.MdiParent = main;
-				designer.Show();
+				ShowIn(main, designer);
 				Timer answer = Answer(Type("open sesame"));
 				Click(designer, "&Password...");
 				answer.Dispose();
@@ -701,8 +705,7 @@ namespace TelleRa.Tests
 				designer.Close();
 
 				frmList library = Program.CreateLibraryWindow(main, connection);
-				library.MdiParent = main;
-				library.Show();
+				ShowIn(main, library);
 				List(library).SelectedIndex = 0;
 				string refusal = null;
 				answer = Answer(Type("guess"), Type("guess"), Type("guess"), delegate(Form message)
