@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -548,6 +549,30 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void WorkflowLineOpensOnDoubleClickAndGoesOnTheDeleteKey()
+		{
+			LibraryTask app = CreateApp();
+			app.LibrarySteps[0].LibraryWorkflow.Insert(0, "*CMT", WorkflowEventType.AfterStepValueChange, null);
+			List<string> messages = new List<string>();
+			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+			using (EditStepForm form = new EditStepForm(designer, app.LibrarySteps[0], false, false, false, WorkflowControlFilterType.Step, null))
+			{
+				form.Show();
+				Application.DoEvents();
+				WorkflowGrid grid = (WorkflowGrid)form.Controls.Find("gridWorkflow", true)[0];
+				grid.CurrentRow = 0;
+				string opened = null;
+				using (Answer(delegate(Form dialog) { opened = dialog.Text; dialog.Close(); }))
+					typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { EventArgs.Empty });
+				Assert.NotNull(opened);
+				grid.Focus();
+				Message delete = Message.Create(grid.Handle, 0x100, (IntPtr)Keys.Delete, IntPtr.Zero);
+				grid.PreProcessMessage(ref delete);
+				Assert.Equal(0, grid.TotalRows);
+			}
+		}
+
+		[Fact]
 		public void StepEditorsMoreButtonShowsTheTabsInsideTheEditor()
 		{
 			LibraryTask app = CreateApp();
@@ -853,7 +878,13 @@ namespace TelleRa.Tests
 					for (int i = 0; i < 100 && !wasAsked("MF_ONLINEHELP"); i++, System.Threading.Thread.Sleep(50))
 						Application.DoEvents();
 					Assert.True(wasAsked("MF_ONLINEHELP"));
-					Application.OpenForms.OfType<frmHelp>().Single().Close();
+					// Escape closes the help window, as its Close button does once the page is asked for.
+					frmHelp helpWindow = Application.OpenForms.OfType<frmHelp>().Single();
+					for (int i = 0; i < 100 && !helpWindow.Controls.Find("toolbar", true)[0].Enabled; i++, System.Threading.Thread.Sleep(50))
+						Application.DoEvents();
+					Message escape = Message.Create(helpWindow.Handle, 0x100, (IntPtr)Keys.Escape, IntPtr.Zero);
+					helpWindow.PreProcessMessage(ref escape);
+					Assert.False(helpWindow.Visible);
 
 					// The step editor is modal; its Help opens the help as a dialog over it.
 					frmList window = new AppDesigner(app).CreateWindow();

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using TelleRa.AppRuntime;
+using TelleRa.DotNet.AppRuntime;
 using TelleRa.DotNet.Authoring;
 using TelleRa.DotNet.Controls;
 using TelleRa.DotNet.Database;
@@ -210,6 +212,25 @@ namespace TelleRa.Tests
 			object chosen = new MFColorEdit().EditValue(pick, pick, Color.White);
 			Assert.True(pick.Closed);
 			Assert.Equal(Color.SteelBlue, chosen);
+		}
+
+		[Fact]
+		public void SavedGridValuesSelectedRowIsCopiedWithCtrlC()
+		{
+			GridDefinition definition = new GridDefinition();
+			definition.AddColumn(new GridColumnDefinition("Fruit", ResultType.String, ResultInputMechanism.TextBox, null));
+			ResultGrid grid = new ResultGrid(definition);
+			grid.AddRow(new ResultValue[] { new ResultValue("Apple", ResultType.String) });
+			Clipboard.SetText("nothing");
+			using (ClientProgramTests.Answer(delegate(Form inspector)
+			{
+				GeneralDesktopList rows = inspector.Controls.OfType<GeneralDesktopList>().Single();
+				rows.CurrentRow = 0;
+				typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(rows, new object[] { new KeyEventArgs(Keys.C | Keys.Control) });
+				inspector.Close();
+			}))
+				frmInspectStepValue.ShowStepValue(null, "Fruit", grid, null);
+			Assert.Contains("Apple", Clipboard.GetText());
 		}
 	}
 }

@@ -1398,7 +1398,7 @@ namespace TelleRa.DotNet.Controls {
             }
             else if (e.KeyCode == Keys.C && e.Control && this.copySelectionContextMenuItem != null) {
                 // Ctrl+C works only while copying is enabled.
-                this.copySelectionContextMenuItem.PerformClick();
+                MFToolStripUtility.PerformClick(this.copySelectionContextMenuItem, this.contextMenu_ItemClicked);
             }
             else {
                 base.OnKeyDown(e);

@@ -603,7 +603,7 @@ namespace TelleRa.DotNet.Controls
                         {
                             // Cut is a copy followed by the Delete command, which takes its own
                             // undo checkpoint, so one Undo brings the cut lines back.
-                            cmdDelete.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdDelete, toolbar_ItemClicked);
                         }
 
                         EnableControls();
@@ -1105,29 +1105,29 @@ namespace TelleRa.DotNet.Controls
                         case Keys.Control | Keys.W:
                             break;
                         case Keys.Control | Keys.C:
-                            cmdCopy.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdCopy, toolbar_ItemClicked);
                             return true;
                         case Keys.Control | Keys.X:
-                            cmdCut.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdCut, toolbar_ItemClicked);
                             return true;
                         case Keys.Control | Keys.V:
-                            cmdPaste.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdPaste, toolbar_ItemClicked);
                             return true;
                         case Keys.Delete:
-                            cmdDelete.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdDelete, toolbar_ItemClicked);
                             return true;
                         case Keys.Control | Keys.Z:
-                            cmdUndo.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdUndo, toolbar_ItemClicked);
                             return true;
                         case Keys.Control | Keys.Y:
-                            cmdRedo.PerformClick();
+                            MFToolStripUtility.PerformClick(cmdRedo, toolbar_ItemClicked);
                             return true;
                     }
                 }
 
                 if (keyData == (Keys.Control | Keys.F))
                 {
-                    cmdFind.PerformClick();
+                    MFToolStripUtility.PerformClick(cmdFind, toolbar_ItemClicked);
                     return true;
                 }
             }
@@ -1317,7 +1317,7 @@ namespace TelleRa.DotNet.Controls
         {
             if (cmdEdit.Enabled)
             {
-                cmdEdit.PerformClick();
+                MFToolStripUtility.PerformClick(cmdEdit, toolbar_ItemClicked);
             }
         }
 

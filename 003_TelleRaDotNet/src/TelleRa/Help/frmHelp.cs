@@ -291,10 +291,10 @@ namespace TelleRa.Help {
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
             if (keyData == Keys.Escape) {
-                this.cmdClose.PerformClick();
+                MFToolStripUtility.PerformClick(this.cmdClose, this.toolbar_ItemClicked);
                 return true;
             } else if (keyData == Keys.F5) {
-                this.cmdRefresh.PerformClick();
+                MFToolStripUtility.PerformClick(this.cmdRefresh, this.toolbar_ItemClicked);
                 return true;
             } else if(keyData == Keys.Tab) {
                 if (this.toolTextFind.TextBox.Focused) {
