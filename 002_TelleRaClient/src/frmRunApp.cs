@@ -68,7 +68,7 @@ namespace TelleRa.Client
 			this.runningAppHost.Bind(this.client);
 		}
 
-		protected override void OnFormClosed(FormClosedEventArgs e)
+		protected override void OnClosed(EventArgs e)
 		{
 			string open = this.session;
 			this.session = null;
@@ -76,7 +76,7 @@ namespace TelleRa.Client
 				this.client.CloseApp(open);
 			this.runningAppHost.Unbind();
 			this.client.Dispose();
-			base.OnFormClosed(e);
+			base.OnClosed(e);
 		}
 
 		private void OnWindowThread(MethodInvoker Call)

@@ -509,8 +509,10 @@ namespace TelleRa.Tests
 			Assert.Equal(2, reopened.LibrarySteps["Lines"].Attributes.GridDefinition.Count);
 		}
 
-		[Fact]
-		public void GridStepOnTheRunningAppsDefaultPageIsGivenItsDefaultHeight()
+		/// <summary>
+		/// The app "Order" (see CreateApp) with a grid step "Lines" (Item, Qty), added to the project.
+		/// </summary>
+		private long CreateDeployedGridApp()
 		{
 			LibraryTask app = CreateApp();
 			LibraryStep lines = app.LibrarySteps.Add();
@@ -521,13 +523,36 @@ namespace TelleRa.Tests
 			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Item", ResultType.String, ResultInputMechanism.TextBox, null));
 			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Qty", ResultType.Integer, ResultInputMechanism.TextBox, null));
 			app.Save();
-			using (frmRunApp form = new frmRunApp(connection, Deploy(app), "Order"))
+			return Deploy(app);
+		}
+
+		[Fact]
+		public void GridStepOnTheRunningAppsDefaultPageIsGivenItsDefaultHeight()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedGridApp(), "Order"))
 			{
 				form.Show();
 				Application.DoEvents();
 				// The layout's default for a grid: 1.5 inches high.
 				Assert.Equal(Convert.ToInt32(TelleRa.DotNet.UserInterface.UI.CurrentDPI.Height * 1.5), form.Controls.Find("Lines", true).Single().Height);
 			}
+		}
+
+		[Fact]
+		public void AppWithAGridStepSavesInTheMainWindow()
+		{
+			using (MFMDIFormBase main = Program.CreateMainWindow(connection))
+			{
+				main.Show();
+				frmRunApp form = new frmRunApp(connection, CreateDeployedGridApp(), "Order");
+				ShowIn(main, form);
+				Application.DoEvents();
+				// Closed inside the main window, the window is disposed unless the close fails.
+				Click(form, "&Save");
+				Assert.True(form.IsDisposed);
+				main.Close();
+			}
+			Assert.Equal(1L, connection.SelectSingleInt64("SELECT COUNT(*) FROM MF_RESULTSET", null, -1));
 		}
 
 		[Fact]
