@@ -384,6 +384,21 @@ namespace TelleRa.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("*C4C", "Check For Database Changes (workflow line 1): The Check For Changes function can only be used in the workflow of a Background Job")]
+		[InlineData("*CCH", "Create Chart (workflow line 1): The Create Chart workflow cannot be used because you're not licensed for the Advanced Workflow Pack")]
+		public void FunctionTheDesignerOffersRunsInTheAppOrIsRefusedUnlicensed(string Function, string Shown)
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(Function, null), "Order"))
+			{
+				form.Show();
+				Timer answer = Answer(delegate(Form message) { message.Close(); });
+				Host(form).ButtonClick(Session(form), "Go");
+				answer.Dispose();
+				Assert.Contains(Shown, (string)connection.ExecuteSingleValue("SELECT MESSAGE FROM MF_LOG ORDER BY ID DESC", null, true));
+			}
+		}
+
 		[Fact]
 		public void MessageGoesToTheTickedUsers()
 		{

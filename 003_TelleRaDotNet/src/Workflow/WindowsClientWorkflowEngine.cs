@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TelleRa.DotNet.Licensing;
 
 namespace TelleRa.DotNet.Workflow
 {
@@ -10,6 +11,8 @@ namespace TelleRa.DotNet.Workflow
 	public class WindowsClientWorkflowEngine : IWorkflowEngineHost
 	{
 		Dictionary<string, MFFunctionInterface> additionalFunctions = new Dictionary<string, MFFunctionInterface>();
+		// The licensed pack (SKU) that a function of one needs, by function ID.
+		Dictionary<string, string> packs = new Dictionary<string, string>();
 
 		public WindowsClientWorkflowEngine(ref List<string> LoadErrors)
 		{
@@ -25,6 +28,11 @@ namespace TelleRa.DotNet.Workflow
 			// Query External Source runs here too; it refuses itself where the advanced pack is not licensed.
 			functionQueryExternalSource queryExternalSource = new functionQueryExternalSource();
 			additionalFunctions.Add(queryExternalSource.UniqueID, queryExternalSource);
+			// The other functions the designer offers; those of a pack are refused in Execute where it is not licensed.
+			Add(null, new functionProcessNow(), new functionCheckForChanges());
+			Add(SKUS.AdvancedWorkflowPack, new functionFileOperation(), new functionLaunchExternalApp(), new functionURLOperation(), new functionGetGPSInfo(), new functionSendRemoteAction(),
+				new functionChangePhoto(), new functionCreateChart(), new functionSendEmail(), new functionGetDeviceStatuses(), new functionEncryption());
+			Add(SKUS.GPSTracking, new functionAddressLookup(), new functionGetMap());
 			
 			// Load the additional functions, just for the client
 			Dictionary<string, MFFunctionInterface> ClientFunctions =
@@ -34,8 +42,21 @@ namespace TelleRa.DotNet.Workflow
 				foreach (string ID in ClientFunctions.Keys)
 					additionalFunctions[ID] = ClientFunctions[ID];
 		}
+		void Add(string Pack, params MFFunctionInterface[] Functions)
+		{
+			foreach (MFFunctionInterface function in Functions)
+			{
+				additionalFunctions.Add(function.UniqueID, function);
+				if (Pack != null)
+					packs.Add(function.UniqueID, Pack);
+			}
+		}
 		public WorkflowOperation Execute(WorkflowExecuteInfo ExecuteInfo)
 		{
+			string pack;
+			if (packs.TryGetValue(ExecuteInfo.FunctionID, out pack) && !ExecuteInfo.LicenseInfo.IsFeatureAvailable(pack))
+				throw new WorkflowException("The " + GetDisplayName(ExecuteInfo.FunctionID) + " workflow cannot be used because you're not licensed for the " +
+					(pack == SKUS.GPSTracking ? "Advanced GPS Pack." : "Advanced Workflow Pack."), true);
 			lock (additionalFunctions)
 				return additionalFunctions[ExecuteInfo.FunctionID].Execute(ExecuteInfo);
 		}
