@@ -385,6 +385,21 @@ namespace TelleRa.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("*C4C", "Check For Database Changes (workflow line 1): The Check For Changes function can only be used in the workflow of a Background Job")]
+		[InlineData("*CCH", "Create Chart (workflow line 1): The Create Chart workflow cannot be used because you're not licensed for the Advanced Workflow Pack")]
+		public void FunctionTheDesignerOffersRunsInTheAppOrIsRefusedUnlicensed(string Function, string Shown)
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedApp(Function, null), "Order"))
+			{
+				form.Show();
+				Timer answer = Answer(delegate(Form message) { message.Close(); });
+				Host(form).ButtonClick(Session(form), "Go");
+				answer.Dispose();
+				Assert.Contains(Shown, (string)connection.ExecuteSingleValue("SELECT MESSAGE FROM MF_LOG ORDER BY ID DESC", null, true));
+			}
+		}
+
 		[Fact]
 		public void MessageGoesToTheTickedUsers()
 		{
@@ -510,8 +525,10 @@ namespace TelleRa.Tests
 			Assert.Equal(2, reopened.LibrarySteps["Lines"].Attributes.GridDefinition.Count);
 		}
 
-		[Fact]
-		public void GridStepOnTheRunningAppsDefaultPageIsGivenItsDefaultHeight()
+		/// <summary>
+		/// The app "Order" (see CreateApp) with a grid step "Lines" (Item, Qty), added to the project.
+		/// </summary>
+		private long CreateDeployedGridApp()
 		{
 			LibraryTask app = CreateApp();
 			LibraryStep lines = app.LibrarySteps.Add();
@@ -522,13 +539,36 @@ namespace TelleRa.Tests
 			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Item", ResultType.String, ResultInputMechanism.TextBox, null));
 			lines.Attributes.GridDefinition.AddColumn(new GridColumnDefinition("Qty", ResultType.Integer, ResultInputMechanism.TextBox, null));
 			app.Save();
-			using (frmRunApp form = new frmRunApp(connection, Deploy(app), "Order"))
+			return Deploy(app);
+		}
+
+		[Fact]
+		public void GridStepOnTheRunningAppsDefaultPageIsGivenItsDefaultHeight()
+		{
+			using (frmRunApp form = new frmRunApp(connection, CreateDeployedGridApp(), "Order"))
 			{
 				form.Show();
 				Application.DoEvents();
 				// The layout's default for a grid: 1.5 inches high.
 				Assert.Equal(Convert.ToInt32(TelleRa.DotNet.UserInterface.UI.CurrentDPI.Height * 1.5), form.Controls.Find("Lines", true).Single().Height);
 			}
+		}
+
+		[Fact]
+		public void AppWithAGridStepSavesInTheMainWindow()
+		{
+			using (MFMDIFormBase main = Program.CreateMainWindow(connection))
+			{
+				main.Show();
+				frmRunApp form = new frmRunApp(connection, CreateDeployedGridApp(), "Order");
+				ShowIn(main, form);
+				Application.DoEvents();
+				// Closed inside the main window, the window is disposed unless the close fails.
+				Click(form, "&Save");
+				Assert.True(form.IsDisposed);
+				main.Close();
+			}
+			Assert.Equal(1L, connection.SelectSingleInt64("SELECT COUNT(*) FROM MF_RESULTSET", null, -1));
 		}
 
 		[Fact]
