@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using TelleRa.BarcodeMaker;
@@ -241,14 +242,21 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
-		public void RunningAppsSketchIsDrawnOnAgainAndFilledPhotoShown()
+		public void RunningAppsSketchIsDrawnOnAgainAndFilledPhotoAndFileShown()
 		{
 			string database = Path.Combine(Path.GetTempPath(), "TelleRaDevicesTests-" + Guid.NewGuid().ToString("N") + ".db");
+			// The desktop's opener, first on the path: one that writes down the file it is handed.
+			string opener = database + ".bin", path = Environment.GetEnvironmentVariable("PATH");
+			Directory.CreateDirectory(opener);
+			File.WriteAllText(Path.Combine(opener, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"$0.tmp\" && mv \"$0.tmp\" \"$0.txt\"\n");
+			System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(opener, "xdg-open")).WaitForExit();
+			Environment.SetEnvironmentVariable("PATH", opener + ":" + path);
 			try
 			{
 				using (DBConnection connection = new DBConnection(TelleRa.Database.DBType.SQLite, database, "", "", "", "admin", "secret"))
 				{
-					// An app with a sketch step and a photo step that starts with a picture, deployed in a project.
+					// An app with a sketch step, a photo step that starts with a picture and a file step
+					// that starts with a file, deployed in a project.
 					TelleRa.DotNet.Authoring.LibraryTask app = new TelleRa.DotNet.Authoring.LibraryTask(connection);
 					app.Name = "Visit";
 					TelleRa.DotNet.Authoring.LibraryStep step = app.LibrarySteps.Add();
@@ -260,7 +268,14 @@ namespace TelleRa.Tests
 					step.InputType = TelleRa.AppRuntime.ResultType.Photo;
 					step.InputMechanism = TelleRa.AppRuntime.ResultInputMechanism.Camera;
 					step.Attributes.DefaultValue = new ResultBlobValue(new Bitmap(40, 30), "Photo");
+					step = app.LibrarySteps.Add();
+					step.StepName = "Document";
+					step.InputType = TelleRa.AppRuntime.ResultType.File;
+					step.InputMechanism = TelleRa.AppRuntime.ResultInputMechanism.FileAttachment;
+					step.Attributes.DefaultValue = new ResultBlobValue("Notes", new byte[] { 0, 1, 2 }, "dat");
 					app.Save();
+					string copy = Path.Combine(Path.GetTempPath(), "TMP_Notes.dat");
+					File.Delete(copy);
 					TelleRa.DotNet.Authoring.ScheduledProject project = new TelleRa.DotNet.Authoring.ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
 					project.Name = "Field";
 					project.Save(false, true);
@@ -273,9 +288,9 @@ namespace TelleRa.Tests
 						TelleRa.DotNet.Controls.RunningAppHost host = (TelleRa.DotNet.Controls.RunningAppHost)form.Controls.Find("runningAppHost", true)[0];
 						string session = ((TelleRa.DotNet.Controls.ClientStep)form.Controls.Find("Sketch", true)[0]).SessionID;
 
-						// Each sketch pad shown: its starting picture kept, a stroke (at y 20, then 60) and OK;
-						// the picture viewer shown is closed.
-						List<Form> seen = new List<Form>();
+						// Each sketch pad shown: its starting picture kept, OK with nothing drawn the first
+						// time, then a stroke (at y 20, then 60) and OK; any other window shown is closed.
+						List<Form> seen = new List<Form>(Application.OpenForms.Cast<Form>());
 						List<Bitmap> seeds = new List<Bitmap>();
 						Timer answer = new Timer();
 						answer.Interval = 100;
@@ -284,35 +299,47 @@ namespace TelleRa.Tests
 							foreach (Form open in Application.OpenForms)
 							{
 								if (!open.Visible || seen.Contains(open)) continue;
-								if (open is TelleRa.DotNet.Controls.Dialogs.frmDisplayPicture)
+								seen.Add(open);
+								frmSketchpadCapture pad = open as frmSketchpadCapture;
+								if (pad == null)
 								{
-									seen.Add(open);
 									open.Close();
 									return;
 								}
-								frmSketchpadCapture pad = open as frmSketchpadCapture;
-								if (pad == null) continue;
-								seen.Add(pad);
 								seeds.Add(pad.GetBitmap());
 								Control panel = pad.Controls.Find("pnlSketch", true)[0];
-								int y = seeds.Count * 40 - 20;
-								Mouse(panel, "MouseDown", 10, y);
-								Mouse(panel, "MouseMove", 60, y);
-								Mouse(panel, "MouseMove", 110, y);
-								Mouse(panel, "MouseUp", 110, y);
+								int y = seeds.Count * 40 - 60;
+								if (y > 0)
+								{
+									Mouse(panel, "MouseDown", 10, y);
+									Mouse(panel, "MouseMove", 60, y);
+									Mouse(panel, "MouseMove", 110, y);
+									Mouse(panel, "MouseUp", 110, y);
+								}
 								((Button)pad.Controls.Find("btnOK", true)[0]).PerformClick();
 								return;
 							}
 						};
 						answer.Start();
+						int before = seen.Count;
+						host.LinkClick(session, "Sketch");
+						Assert.Null(host.GetStepEditValue(session, "Sketch"));
 						host.LinkClick(session, "Sketch");
 						host.LinkClick(session, "Sketch");
 						host.LinkClick(session, "Photo");
+						// The file is written to the temp folder and handed to the desktop's opener.
+						host.LinkClick(session, "Document");
 						answer.Dispose();
 
 						Assert.Null(seeds[0]);
-						Assert.NotNull(seeds[1]);
-						Assert.IsType<TelleRa.DotNet.Controls.Dialogs.frmDisplayPicture>(seen[2]);
+						Assert.Null(seeds[1]);
+						Assert.NotNull(seeds[2]);
+						Assert.IsType<TelleRa.DotNet.Controls.Dialogs.frmDisplayPicture>(seen[before + 3]);
+						Assert.Equal(before + 4, seen.Count);
+						for (int i = 0; i < 50 && !File.Exists(Path.Combine(opener, "xdg-open.txt")); i++)
+							System.Threading.Thread.Sleep(100);
+						Assert.Equal(copy, File.ReadAllText(Path.Combine(opener, "xdg-open.txt")).Trim());
+						Assert.Equal(new byte[] { 0, 1, 2 }, File.ReadAllBytes(copy));
 						((Button)form.Controls.Find("btnSave", true)[0]).PerformClick();
 					}
 					Resultset results = MFSerializer.Deserialize<Resultset>(connection.ExecuteReader("SELECT DATA FROM MF_RESULTSET", null).GetAsRecords()[0].GetByteArray("DATA"));
@@ -326,6 +353,8 @@ namespace TelleRa.Tests
 			}
 			finally
 			{
+				Environment.SetEnvironmentVariable("PATH", path);
+				Directory.Delete(opener, true);
 				File.Delete(database);
 			}
 		}

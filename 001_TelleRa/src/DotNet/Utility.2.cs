@@ -91,11 +91,12 @@ namespace TelleRa.DotNet
         }
 
         /// <summary>
-        /// Opens a file or URL with the program the system associates with it.
+        /// Opens a file or URL with the program the system associates with it: on Unix, where
+        /// Mono's shell execute opens no document, the desktop's opener xdg-open.
         /// </summary>
         public static void OpenDocument(string Document, string Arguments)
         {
-            ProcessStartInfo info = new ProcessStartInfo(Document);
+            ProcessStartInfo info = Environment.OSVersion.Platform == PlatformID.Unix ? new ProcessStartInfo("xdg-open", "\"" + Document + "\"") : new ProcessStartInfo(Document);
             if (Arguments != null)
                 info.Arguments = Arguments;
             info.UseShellExecute = true;

@@ -293,6 +293,8 @@ namespace TelleRa.DotNet.Devices
                 {
                     // if the form returns a successful dialog result, build a new image from it
                     System.Drawing.Bitmap newImage = myForm.GetBitmap();
+                    if (newImage == null)
+                        return false;
 
                     // setup an output value for the returned image
                     ResultBlobValue image = new ResultBlobValue(newImage, "Drawing");
@@ -302,7 +304,7 @@ namespace TelleRa.DotNet.Devices
                 }
                 else
                 {
-                    // Cancel leaves Value as it was.
+                    // Cancel, like OK with nothing drawn on no picture, leaves Value as it was.
                     return false;
                 }
             }

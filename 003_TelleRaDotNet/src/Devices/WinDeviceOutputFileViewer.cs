@@ -81,7 +81,7 @@ public class WinDeviceOutputFileViewer : MFIDevice
                     // C:\docs\report.pdf becomes TMP_report.pdf in the temp folder, and the same
                     // name is overwritten next time.
                     string FileName = "TMP_" + System.IO.Path.GetFileName(Blob.FullFileName);
-                    string FullFileName = System.IO.Path.GetTempPath() + "\\" + FileName;                        
+                    string FullFileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), FileName);                        
 
                     // For other files, try and view the file using whatever associated program is detected - do not delete the file
                     // afterwards either!
