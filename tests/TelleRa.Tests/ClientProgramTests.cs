@@ -572,7 +572,7 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
-		public void StepWithWorkflowOpensOnItsWorkflowWithAnEmptyClipboard()
+		public void StepWithWorkflowOpensOnItsWorkflowWithAnEmptyClipboardAndItsKeysWork()
 		{
 			LibraryTask app = CreateApp();
 			app.LibrarySteps[0].LibraryWorkflow.Insert(0, "*CMT", WorkflowEventType.AfterStepValueChange, null);
@@ -585,20 +585,7 @@ namespace TelleRa.Tests
 				WorkflowControl workflow = (WorkflowControl)form.Controls.Find("workflow", true)[0];
 				Assert.True(workflow.ContainsFocus);
 				Assert.False(AllControls(workflow).OfType<ToolStrip>().SelectMany(bar => bar.Items.OfType<ToolStripButton>()).Single(button => button.Name == "cmdPaste").Enabled);
-			}
-		}
-
-		[Fact]
-		public void WorkflowLineOpensOnDoubleClickAndGoesOnTheDeleteKey()
-		{
-			LibraryTask app = CreateApp();
-			app.LibrarySteps[0].LibraryWorkflow.Insert(0, "*CMT", WorkflowEventType.AfterStepValueChange, null);
-			List<string> messages = new List<string>();
-			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
-			using (EditStepForm form = new EditStepForm(designer, app.LibrarySteps[0], false, false, false, WorkflowControlFilterType.Step, null))
-			{
-				form.Show();
-				Application.DoEvents();
+				// A double-click opens the line's dialog, and the Delete key removes the line.
 				WorkflowGrid grid = (WorkflowGrid)form.Controls.Find("gridWorkflow", true)[0];
 				grid.CurrentRow = 0;
 				string opened = null;
