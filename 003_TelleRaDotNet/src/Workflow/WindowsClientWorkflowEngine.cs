@@ -25,11 +25,9 @@ namespace TelleRa.DotNet.Workflow
 			// The GPS map is registered first. A plugin that reports the same ID replaces it,
 			// because the loop below assigns by index.
 			additionalFunctions.Add(GPSViewTrackingMap.UniqueID, GPSViewTrackingMap);
-			// Query External Source runs here too; it refuses itself where the advanced pack is not licensed.
-			functionQueryExternalSource queryExternalSource = new functionQueryExternalSource();
-			additionalFunctions.Add(queryExternalSource.UniqueID, queryExternalSource);
-			// The other functions the designer offers; those of a pack are refused in Execute where it is not licensed.
-			Add(null, new functionProcessNow(), new functionCheckForChanges());
+			// The other functions the designer offers; those of a pack are refused in Execute where it is not licensed,
+			// but Query External Source refuses itself where the advanced pack is not licensed.
+			Add(null, new functionQueryExternalSource(), new functionProcessNow(), new functionCheckForChanges());
 			Add(SKUS.AdvancedWorkflowPack, new functionFileOperation(), new functionLaunchExternalApp(), new functionURLOperation(), new functionGetGPSInfo(), new functionSendRemoteAction(),
 				new functionChangePhoto(), new functionCreateChart(), new functionSendEmail(), new functionGetDeviceStatuses(), new functionEncryption());
 			Add(SKUS.GPSTracking, new functionAddressLookup(), new functionGetMap());
