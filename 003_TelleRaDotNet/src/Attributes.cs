@@ -353,7 +353,7 @@ namespace TelleRa.DotNet
             int Index = List.FindIndexForValue(DatabaseValue);
             if(Index >= 0)
             {
-                return List.GetDatabaseValue(Index);
+                return List.GetDisplayName(Index);
             }
 
             return null;
