@@ -52,10 +52,10 @@ namespace TelleRa.DotNet.Authoring
             }
 
             // Check to make sure it doesn't start with a number.
-            if (char.IsDigit(MyChar))
+            if (Result.Length > 0 && char.IsDigit(Result[0]))
             {
-                // Example: "1st Step" becomes "MF1stStep". The prefix is chosen from the original
-                // first character, not from what remains after removal.
+                // Example: "1st Step" becomes "MF1stStep". The prefix is chosen from the first
+                // character that remains after removal.
                 Result = "MF" + Result;
             }
             // When every character is removed, for example "!!!" or an empty string, a fixed
@@ -736,7 +736,7 @@ namespace TelleRa.DotNet.Authoring
             string DisplayName = EnumDescription<TelleRa.AppRuntime.ResultType>.GetDisplayName(Step.InputType);
 
             List<string[]> Data = new List<string[]>();
-            Data.Add(new string[] { @"<a name=""Step:" + Step.StepName + @"""><FONT color=blue><B>" + Step.StepName + @"</B></FONT></a>", "<B>" + DisplayName + "</B>" });
+            Data.Add(new string[] { @"<a name=""STEP:" + Step.StepName + @"""><FONT color=blue><B>" + Step.StepName + @"</B></FONT></a>", "<B>" + DisplayName + "</B>" });
             ReturnString = MakeTable(@"sth", Data, new int[] { 50, 50 }, new string[] { null, @"right" }, null);
 
 
@@ -793,10 +793,9 @@ namespace TelleRa.DotNet.Authoring
                         {
                             FilterText += List.GetFilterColumn(i) + " matches " + (DotNet.Utility.IsStep(List.GetFilterValue(i)) ? MakeStep(DotNet.Utility.ConvertStepName(List.GetFilterValue(i)), true) : List.GetFilterValue(i)) + @"<BR>";
                         }
-                        // TrimEnd with "<BR>" strips any trailing '<', 'B', 'R' or '>' characters,
-                        // not the literal tag. A filter value that ends in one of those letters
-                        // loses it.
-                        FilterText = FilterText.TrimEnd("<BR>".ToCharArray());
+                        // The loop always ends with the literal "<BR>" tag, and only that tag is
+                        // removed, so the last filter value stays whole.
+                        FilterText = FilterText.Substring(0, FilterText.Length - "<BR>".Length);
                     }
                     ReturnString += MakeDIV(@"ld", FilterText, null);
                 }
@@ -825,7 +824,7 @@ namespace TelleRa.DotNet.Authoring
                         {
                             FilterText += List.GetFilterColumn(i) + " matches " + (DotNet.Utility.IsStep(List.GetFilterValue(i)) ? MakeStep(DotNet.Utility.ConvertStepName(List.GetFilterValue(i)), true) : List.GetFilterValue(i)) + @"<BR>";
                         }
-                        FilterText = FilterText.TrimEnd("<BR>".ToCharArray());
+                        FilterText = FilterText.Substring(0, FilterText.Length - "<BR>".Length);
                     }
                     ReturnString += MakeDIV(@"ld", FilterText, null);
                 }
@@ -1517,8 +1516,8 @@ namespace TelleRa.DotNet.Authoring
 
         public static void ShowWorkflowConfigImage(LibraryWorkflow Workflow, TaskDesigner TaskDesigner, Point Location)
         {
-            // WorkflowBase is null when the engine lacks the function. Building the title below
-            // dereferences it regardless.
+            // WorkflowBase is null when the engine lacks the function. The title then shows the
+            // function ID instead, and the viewer says that no quick peek is available.
             DotNet.Workflow.MFFunctionInterface WorkflowBase = TaskDesigner.WorkflowDesignEngine.HasFunctionID(Workflow.FunctionID) ? TaskDesigner.WorkflowDesignEngine[Workflow.FunctionID] : null;
             LibraryWorkflowCollection WorkflowCollection = Workflow.Parent;
 
@@ -1541,7 +1540,7 @@ namespace TelleRa.DotNet.Authoring
             }
 
             // EvaluationOrder is zero-based. Example: order 0 is shown as "Line 1".
-            Title += WorkflowBase.DisplayName + @" - Line " + (Convert.ToInt32(Workflow.EvaluationOrder + 1));
+            Title += (WorkflowBase == null ? Workflow.FunctionID : WorkflowBase.DisplayName) + @" - Line " + (Convert.ToInt32(Workflow.EvaluationOrder + 1));
             if (Workflow.Disabled)
                 Title += @" (DISABLED)";
 
@@ -1563,7 +1562,7 @@ namespace TelleRa.DotNet.Authoring
             }
             else
             {
-                Summary = WorkflowBase.GetConfigSummary(Workflow);
+                Summary = WorkflowBase == null ? null : WorkflowBase.GetConfigSummary(Workflow);
             }
 
             frmWorkflowConfigViewer.ShowWorkflowConfig(ConfigImage, Summary, Title, null, Location);
