@@ -239,7 +239,7 @@ namespace TelleRa.DotNet.Authoring
             }
             set
             {
-                processIncrementalChanges = false;
+                processIncrementalChanges = value;
             }
         }
 
@@ -255,7 +255,7 @@ namespace TelleRa.DotNet.Authoring
         {
             DateTime thisWeek = DateTime.Today;
 
-            return thisWeek.Subtract(new TimeSpan((int)thisWeek.DayOfWeek, 0, 0));
+            return thisWeek.Subtract(new TimeSpan((int)thisWeek.DayOfWeek, 0, 0, 0));
         }
 
         /// <summary>
