@@ -395,7 +395,7 @@ namespace TelleRa.DotNet.Authoring
                     // Spaces are removed from entered names. An empty name is replaced by "Column"
                     // followed by the column number.
                     string enteredName = ((NewValue == null || NewValue.ToString().Length == 0) ? ("Column" + Column.ToString()) : NewValue.ToString().Replace(" ", ""));
-                    int index = FindColumnName(enteredName, Column);
+                    int index = FindColumnName(enteredName, Row - 1);
                     if (index == -1)
                     {
                         return enteredName;
