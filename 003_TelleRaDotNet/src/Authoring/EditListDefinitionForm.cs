@@ -689,7 +689,7 @@ namespace TelleRa.DotNet.Authoring
 				{
 					InfoGrid.DrawDefaultBackground(Graphics, DisplayRectangle, Fixed,
 						this.gridFilterValues.BackColor, this.gridFilterValues.FixedBackColorStart, this.gridFilterValues.FixedBackColorEnd);
-					string cellVal = this.gridFilterValues.GetRowDataAt(Row - 1)[Col].ToString();
+					string cellVal = Convert.ToString(this.gridFilterValues.GetRowDataAt(Row - 1)[Col]);
 					if(Col == 2)
 						cellVal = MFOperators.GetDisplayName(cellVal);
 					Graphics.DrawString(cellVal, this.gridFilterValues.Font
