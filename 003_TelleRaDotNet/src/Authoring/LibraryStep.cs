@@ -588,6 +588,7 @@ namespace TelleRa.DotNet.Authoring
             string DefaultValue = null;
             bool RequiredValue = false;
             string FormatValue = "";
+            string OldResultTag = null;
 
             dbConnection = parent.dbConnection;
 
@@ -610,7 +611,7 @@ namespace TelleRa.DotNet.Authoring
                 RequiredValue = Serializer.GetBoolean();
             }
             if (Version < 4)
-                ConvertOldResultTag(Serializer.GetString());
+                OldResultTag = Serializer.GetString();
             stepName = Serializer.GetString();
             
             if (Version < 6)
@@ -677,6 +678,7 @@ namespace TelleRa.DotNet.Authoring
                 attributes = new StepAttributes(InputType, null);
                 attributes.SetPreviousValues(DefaultValue, MinimumValue, MaximumValue, FormatValue, InputType);
             }   //End of pre version 3 comment attributes handling
+            ConvertOldResultTag(OldResultTag);
         }   //End of deserialize constructor
 
         /// <summary>If you serialize this library step, you need to call this method to clean-up it's memory</summary>
