@@ -129,7 +129,7 @@ namespace TelleRa.DotNet.Authoring
 
                 // Mirrors the ActivateDate rule: a deactivate date equal to the activate date is
                 // accepted.
-                if (!Utility.IsNullDate(activateDate) && newValue < activateDate)
+                if (!Utility.IsNullDate(activateDate) && !Utility.IsNullDate(newValue) && newValue < activateDate)
                     throw new MFException(MFErrors.InvalidValue, "The date on which to deactivate cannot occur before the date to activate.");
 
                 deactivateDate = newValue;
@@ -1144,12 +1144,18 @@ namespace TelleRa.DotNet.Authoring
             {
                 tasks = new ScheduledTaskCollection(Serializer);
                 // Versions 5 to 9 wrote a flag byte; when it is not 1 the data, users and dynamic
-                // data collections are never created and stay null.
+                // data collections are created empty.
                 if (Serializer.GetByte() == 1)
                 {
                     data = new ScheduledProjectDataCollection(Serializer);
                     users = new ScheduledProjectUserCollection(Serializer);
                     dynData = new ScheduledProjectDynDataCollection(Serializer);
+                }
+                else
+                {
+                    data = new ScheduledProjectDataCollection(this, false, false);
+                    users = new ScheduledProjectUserCollection(this, false);
+                    dynData = new ScheduledProjectDynDataCollection(this);
                 }
                 maxTaskDate = Serializer.OldGetDate(true);
             }
