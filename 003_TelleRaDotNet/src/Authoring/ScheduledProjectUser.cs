@@ -121,8 +121,9 @@ namespace TelleRa.DotNet.Authoring
 				}
 
 				assignedUserID = value;
-				// Clearing the cached key forces Key to rebuild from the new user ID.
+				// Clearing the cached key and item forces them to rebuild from the new user ID.
 				key = null;
+				item = null;
 
                 try
                 {
