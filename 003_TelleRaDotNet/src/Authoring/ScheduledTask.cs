@@ -577,13 +577,15 @@ namespace TelleRa.DotNet.Authoring {
             // Add the new one and delete the old
             // Add must be done first in case some app logic depends on the old one being there
             ScheduledTask newTask = this.parent.Parent.ScheduledTasks.Add(lt, false);
-            // For a stored task this only sets deletedBy. The parent link stays, and the history
-            // text below still reads it. The row itself is removed when the task is next saved.
+            ScheduledTaskCollection ownerTasks = this.parent;
+            // For a stored task this only sets deletedBy, and the row is removed when the task is
+            // next saved. A new task is detached at once, so the history text below reads the
+            // collection kept above.
             this.MarkAsDeleted();
 
             // Possibly Create a history record of this freshening
             if (CreateHistoryRecord) {
-                lt.SaveToHistory("Freshened on project \"" + this.parent.Parent.Name + "\".  (Replaced version " + this.LibraryTaskVersion + ")");
+                lt.SaveToHistory("Freshened on project \"" + ownerTasks.Parent.Name + "\".  (Replaced version " + this.LibraryTaskVersion + ")");
             }
 
             // Assign the options that were on the deleted task to the new task
@@ -666,7 +668,7 @@ namespace TelleRa.DotNet.Authoring {
                 Serializer.GetInt32(); //Settings Group
             }
 
-            this.projectID = Serializer.GetInt32();
+            this.projectID = (Version < 12) ? Serializer.GetInt32() : Serializer.GetInt64();
 
             if (Version < 10) {
                 // Before version 10, the library link was one string of the form "id.version",
