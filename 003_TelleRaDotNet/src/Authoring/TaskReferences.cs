@@ -125,6 +125,7 @@ namespace TelleRa.DotNet.Authoring
                 list = References.GetObjectsReferenced();
                 foreach (string Object in list)
                 {
+                    AddObject(Object);
                     list2 = References.GetColumnsReferenced(Object);
                     // Merged columns go through AddColumn again, so they are re-checked against
                     // the database connection.
