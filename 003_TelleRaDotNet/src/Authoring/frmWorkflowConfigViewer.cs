@@ -70,6 +70,7 @@ namespace TelleRa.DotNet.Authoring
 				frmWorkflowConfigViewer.singleInstance.labelText = ConfigurationDescription == null
 					? "Quick peek is unavailable for this workflow line."
 					: ConfigurationDescription;
+				frmWorkflowConfigViewer.singleInstance.lblInformation.Invalidate();
 
 				frmWorkflowConfigViewer.singleInstance.picSnapshot.Image = null;
 				frmWorkflowConfigViewer.singleInstance.picSnapshot.Visible = false;
