@@ -132,7 +132,8 @@ namespace TelleRa.DotNet.Communication
 			// Reconnecting happens outside the lock so a slow reconnect does not block other
 			// callers.
 			if (!Entry.Connection.Connected)
-				Entry.Connection.Reconnect();
+				try { Entry.Connection.Reconnect(); }
+				catch { ReleaseConnection(Entry); throw; }
 			return Entry;
 		}
 
