@@ -661,7 +661,7 @@ namespace TelleRa.DotNet.Communication
 				Server svr=parent.GetByServerID(id);
 				string url=(svr==null)?"":svr.ClientRequestURL;
 				if(url.Length>0) urlList.Add(url);
-				if(svr.ServerVersion!=null && (currentVersion==null || Utility.GetVersionAsDouble(svr.ServerVersion)<Utility.GetVersionAsDouble(currentVersion)))
+				if(svr!=null && svr.ServerVersion!=null && (currentVersion==null || Utility.GetVersionAsDouble(svr.ServerVersion)<Utility.GetVersionAsDouble(currentVersion)))
 				{
 					currentVersion=svr.ServerVersion;
 				}
@@ -679,7 +679,7 @@ namespace TelleRa.DotNet.Communication
 				Server svr=parent.GetByServerID(id);
 				string url=(svr==null)?"":svr.ClientRequestURL;
 				if(url.Length>0) sendURLList.Add(url);
-				if(svr.ServerVersion!=null && (currentVersion==null || Utility.GetVersionAsDouble(svr.ServerVersion)<Utility.GetVersionAsDouble(currentVersion)))
+				if(svr!=null && svr.ServerVersion!=null && (currentVersion==null || Utility.GetVersionAsDouble(svr.ServerVersion)<Utility.GetVersionAsDouble(currentVersion)))
 				{
 					currentVersion=svr.ServerVersion;
 				}
