@@ -164,7 +164,7 @@ namespace TelleRa.DotNet.Communication
                     throw new Exception("The load balancing distribution model is currently not set for user criteria.");
                 }
 
-                userCriteria = value;
+                userCriteria = value ?? new List<UserCriteriaDistributionEntry>();
 
                 AutoCorrect();
             }
