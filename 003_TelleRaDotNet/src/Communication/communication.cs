@@ -946,10 +946,10 @@ namespace TelleRa.DotNet.Communication
                         Serializer.PushBoolean(true);
                         Serializer.PushString((string)this.InstanceID);
                     }
-                    else if (this.InstanceID is Int64)
+                    else
                     {
                         Serializer.PushBoolean(false);
-                        Serializer.PushInt64((long)this.InstanceID);
+                        Serializer.PushInt64(Convert.ToInt64(this.InstanceID));
                     }
                 }
                 else
