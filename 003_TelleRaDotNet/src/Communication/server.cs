@@ -172,7 +172,7 @@ namespace TelleRa.DotNet.Communication
                 // These commands must go through the External Client Request URL - 
                 // because they are expected by TelleRa to be going through a proxy
                 case RequestType.GetSingleValue:
-                    Url = this.ClientMessageURL;
+                    Url = this.ClientRequestURL;
                     break;
 
                 // For all others use the internal server URL for efficiency
