@@ -133,11 +133,12 @@ namespace TelleRa.DotNet.Controls
         public string CurrentText = "";
 
         static bool forceHandheld = false;
+        static bool rebuildShared = false;
         /// <summary>
-        /// Setting this after the font exists disposes the shared font and drops the key list. The
-        /// next constructor then rebuilds both with the new font choice. shiftKeys and symbolKeys
+        /// Setting this after the font exists marks the shared font and key lists for replacement.
+        /// The next constructor then rebuilds both with the new font choice. shiftKeys and symbolKeys
         /// are only replaced at that same rebuild, because the constructor rebuilds all three lists
-        /// whenever keys is null.
+        /// whenever keys is null or a rebuild is pending.
         /// </summary>
         public static bool ForceHandheld
         {
@@ -146,10 +147,7 @@ namespace TelleRa.DotNet.Controls
                 forceHandheld = value;
                 if (font != null)
                 {
-                    font.Dispose();
-                    keys.Clear();
-                    keys = null;
-                    font = null;
+                    rebuildShared = true;
                 }
             }
             get
@@ -170,7 +168,7 @@ namespace TelleRa.DotNet.Controls
             SetStyle(ControlStyles.UserPaint, true);
             SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 
-            if (font == null)
+            if (font == null || rebuildShared)
             {
                 if (forceHandheld)
                     font = new Font("Tahoma", 12, FontStyle.Bold);
@@ -210,8 +208,9 @@ namespace TelleRa.DotNet.Controls
             // The key lists are static and shared by every instance. They are built once, with the
             // keySize of the first instance that builds them, so later instances reuse rectangles
             // sized for that keySize.
-            if (keys != null)
+            if (keys != null && !rebuildShared)
                 return;
+            rebuildShared = false;
 
             // Each row must hold at least keysAcross (10) characters; ConvertMapToKeys indexes
             // Map[i][x] up to x = 9 and a shorter row throws IndexOutOfRangeException.
