@@ -130,7 +130,7 @@ namespace TelleRa.DotNet.Controls {
 					throw new Exception ("The design-time sample data was not retrieved due to an unexpected error: " + e.Message);
 				}
 				// With no sample data the grid gets an empty definition and zero rows, but a
-				// default style is still built from the sample data below.
+				// default style is still built from the definition below.
 				if (_FakeData == null) {
 					totalRows = 0;
 					currentRow = 0;
@@ -141,7 +141,7 @@ namespace TelleRa.DotNet.Controls {
 					_Definition = _FakeData.GridDefinition.Clone();
 				}
 				if (Control == null || Control.GridStyle == null) {
-					this._Style = new GridStyle(_FakeData.GridDefinition);
+					this._Style = new GridStyle(_Definition);
 				}
 				else {
 					MFControl.CopyAttributesToControl(Control, this);
@@ -641,7 +641,7 @@ namespace TelleRa.DotNet.Controls {
 			// Committing the open edit happens before the click is handled, so the new value
 			// reaches the parent first.
 			this.FinishEditing(false);
-			if (_Parent == null && _Style == null || _Definition == null || Column <= 0 || Row < 0 || !_Parent.InputEnabled) {
+			if (_Parent == null || _Style == null || _Definition == null || Column <= 0 || Row < 0 || !_Parent.InputEnabled) {
 				return;
 			}
 			// Row 0 is the header. A click there requests a sort on that column and never starts
