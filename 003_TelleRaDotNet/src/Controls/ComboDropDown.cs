@@ -84,7 +84,7 @@ namespace TelleRa.DotNet.Controls
                 // If the keypad would still overflow the right edge, it is centred horizontally in
                 // the window instead.
                 if (r.Right > tl.Right + 2)
-                    r = new Rectangle((tl.Width - kp.Width) / 2, r.Top, kp.Width, kp.Height);
+                    r = new Rectangle(tl.Left + (tl.Width - kp.Width) / 2, r.Top, kp.Width, kp.Height);
                 if (r.Top + kp.Height > tl.Bottom)
                     r.Offset(0, -1 * (parent.ClientRectangle.Height + kp.Height - 2));
                 r = topLevelParent.RectangleToClient(r);
@@ -111,7 +111,7 @@ namespace TelleRa.DotNet.Controls
                 else
                     r = new Rectangle(r.Right - ap.Width + 2, r.Top + r.Height - 1, ap.Width, ap.Height);
                 if (r.Right > tl.Right + 2)
-                    r = new Rectangle((tl.Width - ap.Width) / 2, r.Top, ap.Width, ap.Height);
+                    r = new Rectangle(tl.Left + (tl.Width - ap.Width) / 2, r.Top, ap.Width, ap.Height);
                 if (r.Top + ap.Height > tl.Bottom)
                     r.Offset(0, -1 * (parent.ClientRectangle.Height + ap.Height - 2));
                 r = topLevelParent.RectangleToClient(r);
