@@ -47,7 +47,8 @@ namespace TelleRa.DotNet.Controls
                 // replaces the assigned object, so the caller's object keeps its own flag.
                 if (!showDirect && conn != null && conn.UseDirect)
                     conn = new ExternalDBConnectionInfo(conn.Type, conn.ServerName, conn.DatabaseName,
-                        conn.ServerLogin, conn.ServerPassword, conn.UseWindowsAuthentication, conn.UseODBC, false);
+                        conn.ServerLogin, conn.ServerPassword, conn.UseWindowsAuthentication, conn.UseODBC, false)
+                        { CustomConnectionString = conn.CustomConnectionString };
 
                 if (conn == null || conn.IsMissingData)
                 {
@@ -129,7 +130,8 @@ namespace TelleRa.DotNet.Controls
                 // never shows the direct flag.
                 if (conn != null && !showDirect && conn.UseDirect)
                     conn = new ExternalDBConnectionInfo(conn.Type, conn.ServerName, conn.DatabaseName,
-                        conn.ServerLogin, conn.ServerPassword, conn.UseWindowsAuthentication, conn.UseODBC, false);
+                        conn.ServerLogin, conn.ServerPassword, conn.UseWindowsAuthentication, conn.UseODBC, false)
+                        { CustomConnectionString = conn.CustomConnectionString };
             }
         }
 

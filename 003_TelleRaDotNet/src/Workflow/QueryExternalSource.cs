@@ -200,7 +200,8 @@ namespace TelleRa.DotNet.Workflow
 				if ((int)Workflow.WorkflowType == (int)WorkflowEventType.Procedure_ScheduledProject && config.ExternalConnection.UseDirect)
 				{
 					config.ExternalConnection = new ExternalDBConnectionInfo(config.ExternalConnection.Type, config.ExternalConnection.ServerName, config.ExternalConnection.DatabaseName, config.ExternalConnection.ServerLogin, config.ExternalConnection.ServerPassword,
-						config.ExternalConnection.UseWindowsAuthentication, config.ExternalConnection.UseODBC, false);
+						config.ExternalConnection.UseWindowsAuthentication, config.ExternalConnection.UseODBC, false)
+						{ CustomConnectionString = config.ExternalConnection.CustomConnectionString };
 					Workflow.Parameters = config.SaveToBytes();
 				}
 

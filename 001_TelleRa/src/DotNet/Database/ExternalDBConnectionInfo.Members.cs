@@ -78,7 +78,7 @@ namespace TelleRa.DotNet.Database
           /// The device connects to the database itself rather than through the server.
           /// </summary>
           public bool UseDirect { get { return useDirect; } }
-          public string CustomConnectionString { get { return customConnectionString; } }
+          public string CustomConnectionString { get { return customConnectionString; } set { customConnectionString = value ?? ""; } }
 
           /// <summary>
           /// "Custom connection", or the type with the server (or database) it connects to.
