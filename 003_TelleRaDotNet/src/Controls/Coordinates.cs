@@ -40,7 +40,7 @@ namespace TelleRa.DotNet.Controls
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked(Latitude.GetHashCode() * 397 ^ Longitude.GetHashCode());
         }
 
         public override string ToString()
