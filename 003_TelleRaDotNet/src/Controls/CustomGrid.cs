@@ -1049,7 +1049,7 @@ namespace TelleRa.DotNet.Controls
 
                 using (Graphics Graphics = this.CreateGraphics())
                 {
-                    int fh = Graphics.MeasureString("Xj", value).ToSize().Height;
+                    int fh = Graphics.MeasureString("Xj", value ?? (Parent != null ? Parent.Font : Control.DefaultFont)).ToSize().Height;
 
                     if (defaultFontHeight != fh)
                     {
@@ -1061,7 +1061,7 @@ namespace TelleRa.DotNet.Controls
                         if (dataRowHeight == 0)
                             displayRowHeight = defaultFontHeight + 4;
                         else
-                            displayRowHeight = dataRowHeight;
+                            displayRowHeight = Convert.ToInt32(dataRowHeight * (DisplayDPI.Height / 96));
                     }
                 }
 
