@@ -522,6 +522,8 @@ namespace TelleRa.DotNet.Controls
 						this.txt = value;
 					}
 
+                    this.ResizeForAutoSize();
+                    this.OnTextChanged(EventArgs.Empty);
                     Invalidate();
                 }
             }
