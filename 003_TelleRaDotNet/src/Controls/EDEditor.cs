@@ -603,10 +603,11 @@ namespace TelleRa.DotNet.Controls
 			{
 				// is reveal button, we need to check datatype
 				object val = item[StepName].Value;
-				// The toggle rules are: null becomes true, a numeric 0 becomes true, an empty
-				// string becomes true, and any other value or type becomes false. The stored value
-				// is always a bool.
+				// The toggle rules are: null becomes true, a bool is inverted, a numeric 0 becomes
+				// true, an empty string becomes true, and any other value or type becomes false. The
+				// stored value is always a bool.
 				if (val == null) val = true;
+				else if (val is bool) val = !(bool)val;
 				else if ((val is int) || (val is long))
 					val = (System.Convert.ToInt64(val) == 0 ? true : false); // toggle
 				else if (val is string)
