@@ -429,6 +429,7 @@ namespace TelleRa.DotNet.Controls
           e.Cancel = true;
         }
       }
+      base.OnSelecting(e);
     }
 
     List<TabPage> originalTabs = null;
