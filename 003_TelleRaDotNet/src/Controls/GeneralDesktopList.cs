@@ -337,8 +337,8 @@ namespace TelleRa.DotNet.Controls {
 
         /// <summary>
         /// Reorders all rows by the keys. Throws when the key count differs from TotalRows. With
-        /// AllowAddNewRow the keys must also cover the blank last row, which is sorted along with
-        /// the data rows.
+        /// AllowAddNewRow the keys must also cover the blank last row, which stays at the end
+        /// after the data rows are sorted.
         /// </summary>
         public void SortItems(object[] SortKeys, bool Descending) {
             if (SortKeys == null) return;
@@ -360,9 +360,10 @@ namespace TelleRa.DotNet.Controls {
                     items[i] = i;
                 // Sorts the row-index array in step with the keys. For example, keys {"b","a","c"}
                 // give items {1,0,2}.
-                Array.Sort(SortKeys, items);
+                int sortCount = this.allowAddNewRow && SortKeys.Length > 0 ? SortKeys.Length - 1 : SortKeys.Length;
+                Array.Sort(SortKeys, items, 0, sortCount);
                 if (Descending)
-                    Array.Reverse(items);
+                    Array.Reverse(items, 0, sortCount);
                 List<object[]> finalItems = new List<object[]>();
                 foreach (int j in items) {
                     finalItems.Add(this.GetRowDataAt(j));
