@@ -24,6 +24,10 @@ namespace TelleRa.DotNet.Controls
 		/// When true, stored cell values are in 96ths of an inch and the spinner shows inches.
 		/// </summary>
 		private bool inInches;
+		/// <summary>
+		/// When true, the stored cell value could not be shown in the spinner and is kept unless the user changes the value.
+		/// </summary>
+		private bool keepStoredValue;
 
 
 		//
@@ -44,6 +48,15 @@ namespace TelleRa.DotNet.Controls
 			this.Controls.Add(this.ud);
 			this.ud.Dock				= DockStyle.Fill;
 			this.ud.LostFocus += new EventHandler(ud_LostFocus);
+			this.ud.ValueChanged += new EventHandler(ud_ValueChanged);
+		}
+
+		/// <summary>
+		/// Marks that the user has changed the spinner value.
+		/// </summary>
+		private void ud_ValueChanged(object sender, EventArgs e)
+		{
+			keepStoredValue = false;
 		}
 
 		/// <summary>
@@ -74,10 +87,17 @@ namespace TelleRa.DotNet.Controls
 		}
 
 		/// <summary>
-		/// Attempts to convert and accept the new value.
+		/// Attempts to convert and accept the new value. While the stored value could not be
+		/// shown and the user has not changed the spinner, the edit is cancelled instead, so the
+		/// stored value stays.
 		/// </summary>
 		private void AcceptNewValue(decimal Value)
 		{
+			if (keepStoredValue)
+			{
+				CancelEdit();
+				return;
+			}
 			double newValue				= Convert.ToDouble(Value);
 			// Converts inches back to stored units; for example, 1.5 shown becomes 144.
 			if (inInches)	newValue	*= 96;
@@ -121,6 +141,7 @@ namespace TelleRa.DotNet.Controls
 		{
 			this.Font			= ((Control)ParentGrid).Font;
 			ud.Font				= this.Font;
+			keepStoredValue		= false;
 
 			try
 			{
@@ -129,11 +150,15 @@ namespace TelleRa.DotNet.Controls
 				// For example, a stored value of 192 shows as 2. A value outside Minimum to
 				// Maximum throws when assigned, and the spinner then falls back to Minimum.
 				if (inInches)	nValue = nValue / 96;
+				keepStoredValue	= true;
 				ud.Value		= Convert.ToDecimal(nValue);
+				keepStoredValue	= false;
 			}
 			catch
 			{
+				bool keep		= keepStoredValue;
 				ud.Value		= ud.Minimum;
+				keepStoredValue	= keep;
 			}
 
 			base.ShowEditor(ParentGrid, CellBounds, Row, Column);
