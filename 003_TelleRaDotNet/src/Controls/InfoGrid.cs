@@ -235,7 +235,7 @@ namespace TelleRa.DotNet.Controls
             DrawDefaultBackground(Graphics, DisplayRectangle, true, BackColor, fixedBackColorStart, fixedBackColorEnd);
             // Row 0 is the header row, which shows the column name. Other fixed cells show their
             // data value as text, with no image or checkbox drawing.
-            DrawDefaultContents(Graphics, DisplayRectangle, (Row == 0 ? columnSetup[Col].DisplayName : rowData[Row - 1][Col]), Font, (Enabled ? Color.Black : Color.Gray), true, (Enabled ? fixedTextColor : Color.Gray), columnSetup[Col]);
+            DrawDefaultContents(Graphics, DisplayRectangle, (Row == 0 ? columnSetup[Col].DisplayName : rowData[Row - 1][Col]), Font, (Enabled ? Color.Black : Color.Gray), true, (Enabled ? fixedTextColor : Color.Gray), (Row == 0 ? columnSetup[Col] : null));
             DrawDefaultBorders(Graphics, DisplayRectangle, true, true, true, gridLineColor, fixedGridLineColor);
         }
 
