@@ -54,7 +54,9 @@ namespace TelleRa.DotNet.Controls
             // point is returned as the edited value.
             editorService.DropDownControl(message);
 
-			return message.CurrentAnchor;
+			AnchorStyles result = message.CurrentAnchor;
+			message.Dispose();
+			return result;
 		}
 		public override UITypeEditorEditStyle GetEditStyle(System.ComponentModel.ITypeDescriptorContext context)
 		{
@@ -296,6 +298,16 @@ namespace TelleRa.DotNet.Controls
 			// positions.
 			LayoutControls();
 			base.OnResize(e);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && sampleTimer != null)
+			{
+				sampleTimer.Stop();
+				sampleTimer.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 
         #endregion
