@@ -488,7 +488,10 @@ namespace TelleRa.DotNet.Controls {
                 Invalidate();
             }
             else {
-                currentDate = new DateTime(Date.Year, Date.Month, Date.Day, currentDate.Hour, currentDate.Minute, currentDate.Second);
+                if (ChangeTimeAlso)
+                    currentDate = Date;
+                else
+                    currentDate = new DateTime(Date.Year, Date.Month, Date.Day, currentDate.Hour, currentDate.Minute, currentDate.Second);
                     selectedTime = null;
                 Invalidate();
             }
