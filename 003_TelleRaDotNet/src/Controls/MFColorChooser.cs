@@ -452,8 +452,21 @@ namespace TelleRa.DotNet.Controls
                 ProcessSearch(keyData);
                 return true;
             }
-            else
-                return base.ProcessCmdKey(ref msg, keyData);
+            else if (keyData == Keys.Return)
+            {
+                // Enter in the list chooses the highlighted color, as a click on it does. A search
+                // only highlights a color, so the drop-down closed any other way keeps the old one.
+                ListBox list = (ListBox)((TabControl)Controls[0]).SelectedTab.Controls[0];
+                object item = list.SelectedItem;
+                if (item is ListEntry<System.Drawing.Color>)
+                    item = ((ListEntry<System.Drawing.Color>)item).Value;
+                if (list.Focused && item is System.Drawing.Color)
+                {
+                    ChooseColor((System.Drawing.Color)item);
+                    return true;
+                }
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
         }
         private void ProcessSearch(Keys Key)
         {
@@ -506,7 +519,6 @@ namespace TelleRa.DotNet.Controls
                 if (index >= 0 && index < list.Items.Count)
                 {
                     list.SelectedIndex = index;
-                    curColor = (System.Drawing.Color)list.SelectedItem;
                 }
 
                 // When nothing matches, the prefix is cleared so the next key starts a fresh
