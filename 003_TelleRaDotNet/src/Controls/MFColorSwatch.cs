@@ -389,7 +389,7 @@ namespace TelleRa.DotNet.Controls
 		{
 			base.OnMouseLeave(e);
 
-			if (this.isOver)
+			if (this.isOver && !this.Focused)
 			{
 				this.isOver = false;
 				this.Invalidate();
