@@ -221,7 +221,7 @@ namespace TelleRa.DotNet.Controls
 					// recently used host, never the new one or the current one. If every other
 					// host is excluded, ViewID stays null and nothing is removed, so the loop
 					// relies on a candidate always existing. Evicted hosts are removed from the
-					// dictionary here but not disposed.
+					// dictionary here and disposed.
 					while (viewHosts.Count > MaxViewCache)
 					{
 						DateTime Time = DateTime.Now;
@@ -238,7 +238,11 @@ namespace TelleRa.DotNet.Controls
 						}
 
 						if (ViewID != null)
+						{
+							PageViewHost Evicted = viewHosts[ViewID];
 							viewHosts.Remove(ViewID);
+							Evicted.Dispose();
+						}
 					}
 
 					return PageView;
