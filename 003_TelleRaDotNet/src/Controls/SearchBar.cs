@@ -525,11 +525,17 @@ namespace TelleRa.DotNet.Controls
                 else if (ProcessSearchCommandKey != null)
                     try
                     {
-                        return ProcessSearchCommandKey(keyData);
+                        if (ProcessSearchCommandKey(keyData))
+                            return true;
                     }
                     catch { }
+
+                // Keys the text box edits with, such as the arrows, Delete or Ctrl+C, stay with the
+                // search text; function keys go on to the form, such as F5 in the help window.
+                if ((keyData & Keys.KeyCode) < Keys.F1 || (keyData & Keys.KeyCode) > Keys.F24)
+                    return false;
             }
-            return false;
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
 
