@@ -33,6 +33,14 @@ namespace TelleRa.DotNet.Controls {
             }
         }
 
+        protected override void OnFontChanged(EventArgs e) {
+            base.OnFontChanged(e);
+            using (Graphics g = CreateGraphics()) {
+                itemHeight = Convert.ToInt32(Math.Ceiling((g.MeasureString("X_j", Font).Height)));
+            }
+            RecreateHandle();
+        }
+
         protected override void OnMeasureItem(MeasureItemEventArgs e) {
             // An index outside the list, as in the designer, measures zero width and still gets
             // the normal height.
