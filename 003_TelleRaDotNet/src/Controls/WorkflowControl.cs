@@ -829,6 +829,7 @@ namespace TelleRa.DotNet.Controls
 
             foreach (ToolStripItem item in itemsToDispose)
             {
+                if (item == breakpointMenu || item == breakpointSeparator) { continue; }
                 item.Dispose();
             }
         }        
