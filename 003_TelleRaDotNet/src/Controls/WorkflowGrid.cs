@@ -817,7 +817,7 @@ namespace TelleRa.DotNet.Controls {
               currentOffsetX += spaceWidth;
             }
           }
-          else if (word.Length == 1 && endingChar == '\n' || word == "\r\n") {
+          else if (word == "\r" && endingChar == '\n' || word == "\r\n") {
             // Move the current X & Y coordinates, which become relative to the new display field
             currentOffsetX = 0;
             currentOffsetY += textHeight;
