@@ -182,6 +182,11 @@ namespace TelleRa.DotNet.Devices
                     if (s.End.Y > MaxY) { MaxY = s.End.Y; }
                 }
             }
+            // Strokes without any segment leave the starting values, and give an empty rectangle.
+            if (MinX > MaxX || MinY > MaxY)
+            {
+                return new System.Drawing.Rectangle(0, 0, 0, 0);
+            }
             // The +1 is there because the bounds are inclusive: X from 10 to 19 gives a width of
             // 10, and a single point gives a 1 by 1 rectangle.
             return new System.Drawing.Rectangle(MinX, MinY, MaxX - MinX + 1, MaxY - MinY + 1);
