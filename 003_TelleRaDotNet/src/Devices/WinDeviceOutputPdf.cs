@@ -833,7 +833,7 @@ namespace TelleRa.DotNet.Devices
                         StringAlignment imgAlign;
 
                         // When there is no image, the string value is drawn as plain black text.
-                        // Control.StringPrintValue must be non-null on this path.
+                        // A null or empty string value draws nothing.
                         if (imagePrintValue != null)
                         {
                             mfImage = PdfSharpGdi.FromGdiPlusImage(imagePrintValue);
@@ -866,7 +866,7 @@ namespace TelleRa.DotNet.Devices
                             else if (Control.StepStyle == StepStyle.DigitalSignature)
                             {
                                 //Max align left top
-                                imageZoomRect = new XRect(controlArea.Left, controlArea.Top, mfImage.PointHeight, mfImage.PointHeight);
+                                imageZoomRect = new XRect(controlArea.Left, controlArea.Top, mfImage.PointWidth, mfImage.PointHeight);
                                 Graphics.IntersectClip(controlArea);
                             }
                             else if (Control.StepStyle == StepStyle.Drawing)
@@ -879,7 +879,7 @@ namespace TelleRa.DotNet.Devices
 
                             Graphics.Restore(imgState);
                         }
-                        else if (Control.StringPrintValue.Length > 0)
+                        else if (Control.StringPrintValue != null && Control.StringPrintValue.Length > 0)
                         {
                             //Failsafe, should not happen
                             XTextFormatter formatter = new XTextFormatter(Graphics);
@@ -952,10 +952,11 @@ namespace TelleRa.DotNet.Devices
             }
 
             //Adjust for extended column if widths do not match missing width.
-            if (gridStyle.ExtendedColumn >= 0 && totalWidth < controlArea.Width)
+            if (gridStyle.ExtendedColumn > 0 && totalWidth < controlArea.Width)
             {
-                // ExtendedColumn is treated as 1-based here; the remaining width is added to that
-                // column.
+                // ExtendedColumn counts the on-screen grid's columns, whose column 0 is the row-drag
+                // handle, so it is 1-based here and 0 or -1 means none. The remaining width is
+                // added to that column.
                 columnWidths[gridStyle.ExtendedColumn - 1] += controlArea.Width - totalWidth;
             }
 
