@@ -537,7 +537,7 @@ namespace TelleRa.DotNet.Devices
                             UI.DrawPictureZoomed(g, stepImage, PrintRectangle, stringAlign, StringAlignment.Near, 0, false);
                         }
                     }
-                    else if (Control.StringPrintValue.Length > 0)
+                    else if (Control.StringPrintValue != null && Control.StringPrintValue.Length > 0)
                     {
                         g.DrawString(Control.StringPrintValue, Control.Font, Controls.GraphicCache.GetBrush(Color.Black), PrintRectangle);
                     }
@@ -590,7 +590,7 @@ namespace TelleRa.DotNet.Devices
             }
 
             string text = Control.StringPrintValue;
-            if (text != null || text.Length > 0)
+            if (text != null)
             {
                 // The top border is split around the caption, leaving a gap the width of the
                 // measured text.
