@@ -39,14 +39,23 @@ namespace TelleRa.DotNet.Devices
             // Null or empty data, or an extension other than WAV or MP3 in any case, is ignored.
             if ((SoundData == null) || (SoundData.Length == 0) || ((SoundData.Extension.ToUpper() != "WAV") && (SoundData.Extension.ToUpper() != "MP3")))
                 return;
-            // A fixed name means each sound replaces the last one. For example, extension "Mp3"
-            // gives tmpAudio.mp3.
+            // A fixed name means each sound normally replaces the last one. For example, extension "Mp3"
+            // gives tmpAudio.mp3. If that file is still locked, a unique name is used instead.
             string FileName = Utility.DocumentsPath + "tmpAudio." + SoundData.Extension.ToLower();
 
             // Write the sound to a temp file
 
             if (File.Exists(FileName))
-                File.Delete(FileName);
+            {
+                try
+                {
+                    File.Delete(FileName);
+                }
+                catch (IOException)
+                {
+                    FileName = Utility.DocumentsPath + "tmpAudio" + Guid.NewGuid().ToString("N") + "." + SoundData.Extension.ToLower();
+                }
+            }
 
             FileStream fs = null;
             try
