@@ -614,24 +614,8 @@ namespace TelleRa.DotNet.Devices
 
                     capture.GrapImg();
 
-                    // The check below relies on CaptureDone having set capturedImage within this
-                    // wait.
-                    System.Threading.Thread.Sleep(200);
-
-                    if (capturedImage == null)
-                        Err.ShowError(this, "Photo capture failed.  No image was captured.");
-
-                    // Removal matches by target and method, so a new delegate instance removes the
-                    // one added above.
-                    capture.FrameEvent2 -= new Capture.HeFrame(CaptureDone);
-
-                    // The capture is released once a still has been taken. pictureBox is hidden
-                    // while an image is held, and OnPaintBackground draws the still instead.
-                    capture.Stop();
-                    capture.Dispose();
-                    capture = null;
-
-                    Invalidate();
+                    // FinishSnap completes the photo on the UI thread once the camera delivers the
+                    // frame.
                 }
                 else
                 {
@@ -656,7 +640,39 @@ namespace TelleRa.DotNet.Devices
 
         void CaptureDone(Bitmap e)
         {
-            capturedImage = e;
+            // Raised on the graph thread; the frame is handed to the UI thread.
+            BeginInvoke(new Action<Bitmap>(FinishSnap), e);
+        }
+
+        private void FinishSnap(Bitmap e)
+        {
+            if (capture == null || snapOperation)
+                return;
+            try
+            {
+                // Removal matches by target and method, so a new delegate instance removes the
+                // one added in btnSnap_Click.
+                capture.FrameEvent2 -= new Capture.HeFrame(CaptureDone);
+                capturedImage = e;
+                if (capturedImage == null)
+                    Err.ShowError(this, "Photo capture failed.  No image was captured.");
+
+                // The capture is released once a still has been taken. pictureBox is hidden
+                // while an image is held, and OnPaintBackground draws the still instead.
+                capture.Stop();
+                capture.Dispose();
+                capture = null;
+
+                Invalidate();
+            }
+            catch (Exception exc)
+            {
+                Err.ShowError(this, "Photo capture failed due to error: " + exc.Message);
+            }
+            finally
+            {
+                EnableControls();
+            }
         }
 
         void btnSavePhoto_Click(object sender, EventArgs e)
