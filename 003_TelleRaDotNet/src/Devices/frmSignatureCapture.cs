@@ -194,6 +194,7 @@ namespace TelleRa.DotNet.Devices
 
 				// We need to project out the lines before we return the image.
 				Rectangle r = this.sigPath.GetUsedRectangle();
+				Rectangle unflipped = r;
 
 				if (this.flip)
 				{
@@ -211,6 +212,12 @@ namespace TelleRa.DotNet.Devices
 					// at (40,30), a point at (45,35) is drawn at (5,5).
 					this.sigPath.DrawSigPath(g, this.sigPen, (int)this.sigPen.Width, -1 * r.Left,
 					                         -1 * r.Top, true);
+				}
+
+				if (this.flip)
+				{
+					// Put the path back in its original orientation for later reads and redraws.
+					this.sigPath.Flip(unflipped.Width, unflipped.Height);
 				}
 
 				return result;
