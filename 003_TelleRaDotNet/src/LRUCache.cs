@@ -68,8 +68,16 @@ namespace TelleRa.DotNet
             lock (cacheMap)
             {
                 // With a capacity of 0 or less, the cache is empty on the first add and
-                // RemoveLeastUsed throws. Adding a key that already exists evicts an entry first
-                // and then throws in Dictionary.Add.
+                // RemoveLeastUsed throws. Adding a key that already exists updates its value
+                // and marks it as the most recently used.
+                if (cacheMap.TryGetValue(KeyOfValue, out node))
+                {
+                    node.Value.value = ValueToAdd;
+                    lruList.Remove(node);
+                    lruList.AddLast(node);
+                    return;
+                }
+
                 if (cacheMap.Count >= capacity)
                 {
                     RemoveLeastUsed();
