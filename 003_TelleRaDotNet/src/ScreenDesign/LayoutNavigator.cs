@@ -467,7 +467,7 @@ namespace TelleRa.DotNet.ScreenDesign
 					for (int i = 0; i < count; i++)
 					{
 						object[] pageInfo = gridPages.GetRowDataAt(i);
-						if (((MFPage)pageInfo[1]).InternalID == page.InternalID && (string)pageInfo[2] == value.ViewName)
+						if (((MFPage)pageInfo[1]).InternalID == page.InternalID && (string)pageInfo[2] == value.ViewName.ToUpper())
 						{
 							// The orientation is set before the row, so the icons repaint for the
 							// new view and CurrentPageView resolves to it.
