@@ -34,7 +34,7 @@ namespace TelleRa.DotNet.ScreenDesign
         /// </summary>
         public override void InitializeNewComponent(IDictionary defaultValues)
         {
-            if (defaultValues.Contains("Parent") &&
+            if (defaultValues != null && defaultValues.Contains("Parent") &&
                 defaultValues["Parent"] is GroupBoxProxy)
             {
                 IDesignerHost host = (IDesignerHost)GetService(typeof(IDesignerHost));
