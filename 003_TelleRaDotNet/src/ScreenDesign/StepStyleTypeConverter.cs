@@ -63,11 +63,11 @@ namespace TelleRa.DotNet.ScreenDesign
 		{
 			if (destinationType == typeof(string))
 			{
-				// Display text comes from the step's own style rather than from value; with no
-				// single step instance, as in a multi-selection, the text is empty.
-				if (context != null && context.Instance is TelleRa.DotNet.Controls.ClientStep)
+				// Display text comes from the style passed in as value; with no style value the
+				// text is empty.
+				if (value is StepStyle)
 				{
-					return EnumDescription<StepStyle>.GetDisplayName(((TelleRa.DotNet.Controls.ClientStep)context.Instance).Style);
+					return EnumDescription<StepStyle>.GetDisplayName((StepStyle)value);
 				}
 				else 
 					return "";
