@@ -39,8 +39,8 @@ namespace TelleRa.DotNet.ScreenDesign
         }
 
         /// <summary>
-        /// A NewPosition past the end is clamped to the last slot; Index must be a valid position
-        /// or this throws.
+        /// A NewPosition past the end is clamped to the last slot, and one before the start to
+        /// the first; Index must be a valid position or this throws.
         /// </summary>
         public void MoveStyle(int Index, int NewPosition)
         {
@@ -48,6 +48,7 @@ namespace TelleRa.DotNet.ScreenDesign
 
             int insertDestination = NewPosition;
             if (insertDestination > styles.Count - 1) insertDestination = styles.Count - 1;
+            if (insertDestination < 0) insertDestination = 0;
             //Process the change
             lock (styles)
             {
