@@ -238,6 +238,17 @@ namespace TelleRa.DotNet.ScreenDesign
 
         #region IDisposable Members
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.context != null)
+            {
+                this.context.ItemClicked -= new ToolStripItemClickedEventHandler(context_ItemClicked);
+                this.context.Dispose();
+                this.context = null;
+            }
+            base.Dispose(disposing);
+        }
+
         /// <summary>
         /// The menu handler is detached and the menu disposed, and references to the theme and set
         /// type are released.
@@ -254,6 +265,7 @@ namespace TelleRa.DotNet.ScreenDesign
             this.parentTheme = null;
             this.currentSetType = null;
             this.TotalRows = 0;
+            base.Dispose();
         }
 
         #endregion
