@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.IO;
+using System.Globalization;
 
 using TelleRa.ScreenDesign;
 
@@ -156,7 +157,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 string[] WH = Pt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 // The size is written as "width,height", for example "2.5,4" gives 2.5 by 4.
                 if (WH.Length == 2)
-                    DefaultPortraitSize = new SizeF(Convert.ToSingle(WH[0]), Convert.ToSingle(WH[1]));
+                    DefaultPortraitSize = new SizeF(Convert.ToSingle(WH[0], CultureInfo.InvariantCulture), Convert.ToSingle(WH[1], CultureInfo.InvariantCulture));
             }
             catch { }
 
@@ -166,7 +167,7 @@ namespace TelleRa.DotNet.ScreenDesign
             {
                 string[] WH = Pt.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 if (WH.Length == 2)
-                    DefaultLandscapeSize = new SizeF(Convert.ToSingle(WH[0]), Convert.ToSingle(WH[1]));
+                    DefaultLandscapeSize = new SizeF(Convert.ToSingle(WH[0], CultureInfo.InvariantCulture), Convert.ToSingle(WH[1], CultureInfo.InvariantCulture));
             }
             catch { }
         }
