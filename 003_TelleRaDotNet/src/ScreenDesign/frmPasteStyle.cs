@@ -206,7 +206,7 @@ namespace TelleRa.DotNet.ScreenDesign
 					else
 					{
 						targetControl.BackColor = mfcSettings.BackColor;
-						if(okForSize || targetControl is Shape)
+						if(targetControl is ClientStep || targetControl is Shape)
 							props["BackColorBlend"].SetValue(targetControl, mfcSettings.BackColorBlend);
 						if(okForSize)
 							((ClientStep)targetControl).EditBackColor = mfcSettings.EditBackColor;
@@ -328,6 +328,7 @@ namespace TelleRa.DotNet.ScreenDesign
 					{
 						((Shape)targetControl).Style = mfcSettings.ShapeStyle;
 						((Shape)targetControl).LineWidth = mfcSettings.LineWidth;
+						((Shape)targetControl).CornerWidth = mfcSettings.CornerWidth;
 					}
 					else if(okForSize)
 					{
