@@ -264,9 +264,9 @@ namespace TelleRa.DotNet.ScreenDesign
             }
             try {
                 if (c is TelleRa.DotNet.ScreenDesign.ClientGridProxy) {
-                    ((ClientGridProxy)c).Bind("DESIGNER", Control.Name, Control, true);
+                    ((ClientGridProxy)c).Bind("DESIGNER", c.Name, Control, true);
                 } else if (c is TelleRa.DotNet.ScreenDesign.StepControlProxy) {
-                    ((StepControlProxy)c).Bind("DESIGNER", Control.Name, Control);
+                    ((StepControlProxy)c).Bind("DESIGNER", c.Name, Control);
                 } else if (Control != null) {
                     // Plain shapes and groups get their attributes copied here; step and reference
                     // proxies get them through Bind.
