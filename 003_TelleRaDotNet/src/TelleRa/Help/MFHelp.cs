@@ -100,6 +100,8 @@ namespace TelleRa.Help
             help.ShowHelp("{URL:}" + URL);
             if (ParentForm != null && ParentForm.Modal)
             {
+                if (help.Visible)
+                    help.Visible = false;
                 help.ShowDialog((IWin32Window)ParentForm);
             }
             else
