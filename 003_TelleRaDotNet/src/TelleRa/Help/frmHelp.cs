@@ -188,13 +188,8 @@ namespace TelleRa.Help {
                 // now make browser navigate to the URL
                 try {
 
-                    VerifyBrowserIsReady();
-
-                    // update options
-                    this.UpdateBackForward();
-
-                    // now navigate the browser to the url
-                    this.browser.Url = new Uri(url);
+                    // verify, update options and navigate the browser to the url on the UI thread
+                    this.NavigateBrowser(new Uri(url));
 
                 } catch (UriFormatException) {
                     throw new Exception("The TelleRa Online Help has received an invalid URL: " + url + "<BR><BR>" +
@@ -208,11 +203,23 @@ namespace TelleRa.Help {
 
             } catch (Exception ex) {
                 WriteErrorHTML("<BODY>" + ex.Message + "</BODY>");
-                this.browser.Url = new Uri("file://" + Utility.DocumentsPath + "HelpError.html");
+                this.NavigateBrowser(new Uri("file://" + Utility.DocumentsPath + "HelpError.html"));
             } finally {
                 this.ShowWaitCursor(false);
                 this.getHelp = null;
             }
+        }
+
+        private void NavigateBrowser(Uri Url) {
+
+            if (this.InvokeRequired) {
+                this.Invoke(new GenericHandler<Uri>(this.NavigateBrowser), new object[] { Url });
+                return;
+            }
+
+            VerifyBrowserIsReady();
+            this.UpdateBackForward();
+            this.browser.Url = Url;
         }
 
         private void WriteErrorHTML(string ErrorText) {
