@@ -491,7 +491,7 @@ namespace TelleRa.DotNet.Workflow
                 }
                 else if (Config.Operation == GridOperationTypes.GridOperation.ReadValues || Config.Operation == GridOperationTypes.GridOperation.FindValue)
                 {
-                    if (NewGrid.HasColumn(Config.GridValueTargetColumn) == false)
+                    if (!string.IsNullOrEmpty(Config.GridValueTargetColumn) && NewGrid.HasColumn(Config.GridValueTargetColumn) == false && OldGrid.GetColumnIndex(Config.GridValueTargetColumn) <= NewGrid.Count)
                     {
                         // A renamed column is mapped by position, taking whichever column now sits
                         // in the old slot.
@@ -502,7 +502,11 @@ namespace TelleRa.DotNet.Workflow
                 {
                     if (NewGrid.HasColumn(Config.SortColumn) == false)
                     {
-                        Config.SortColumn = NewGrid[OldGrid.GetColumnIndex(Config.SortColumn) - 1].ColumnName;
+                        int OldSortIndex = OldGrid.GetColumnIndex(Config.SortColumn) - 1;
+                        if (OldSortIndex < NewGrid.Count)
+                        {
+                            Config.SortColumn = NewGrid[OldSortIndex].ColumnName;
+                        }
                     }
                 }
             }
