@@ -203,6 +203,7 @@ namespace TelleRa.DotNet.Workflow
 			string masterDBID = DBConnection == null ? ExecuteInfo.MasterDBID : DBConnection.MasterDBID;
 			string listID = ProjectID + ":" + DynamicDataEntryID;
 			//If we have already validated this, return
+			lock (validatedDynamicData)
 			if (validatedDynamicData.ContainsKey(masterDBID) == true)
 			{
 				if (validatedDynamicData[masterDBID].ContainsKey(listID))
@@ -245,7 +246,8 @@ namespace TelleRa.DotNet.Workflow
 			else
 				throw new Exception("The project or dynamic data entry is not valid.  Verify that the project is active and the dynamic data entry is not deleted.");
 
-			validatedDynamicData[masterDBID][listID] = DateTime.Now;
+			lock (validatedDynamicData)
+				validatedDynamicData[masterDBID][listID] = DateTime.Now;
 
 			return true;
 		}
