@@ -60,6 +60,8 @@ namespace TelleRa.DotNet.Workflow
 				// and the painter pass them through Utility.ConvertStepName.
 				if (!Utility.IsStep(Change[1].ToString()))
 					GridRow[1] = Utility.MakeStepName(Change[1].ToString());
+				else
+					GridRow[1] = Change[1].ToString();
 				MFPropertyType MyType = (MFPropertyType)Change[0];
 				// Stored configurations may hold Action, Runtime and Visible as ints; they become
 				// bools here because the value menu, the painter and RealizeChanges only accept
