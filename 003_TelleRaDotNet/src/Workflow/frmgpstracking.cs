@@ -29,7 +29,7 @@ namespace TelleRa.DotNet.Workflow
         private WorkflowExecuteInfo executeInfo;
         private GPSTrackingConfig config;
 
-        private Dictionary<long, object[]> currentUsers;
+        private Dictionary<long, object[]> currentUsers = new Dictionary<long, object[]>();
 
         ToolStripMenuItem cmdCenterDevice;
 
@@ -83,8 +83,8 @@ namespace TelleRa.DotNet.Workflow
             executeInfo = ExecuteInfo;
             config = Config;
 
-            string googleKey = "";
-            string googleSecretKey = "";
+            googleKey = "";
+            googleSecretKey = "";
             // Keys come from system settings or from config, where a step reference is resolved
             // first.
             if (config.UseSystemSettings)
@@ -342,6 +342,8 @@ namespace TelleRa.DotNet.Workflow
                                                          currentStats.Add(ds.DeviceID, ds); }
 
                 //delete any existing device markers that should not be displayed, or are no longer there
+                lock (googleMap)
+                {
                 List<string> markersToRemove = new List<string>();
                 // Removals are collected first so indexes stay valid while walking the markers.
                 int googleMarkerCount = googleMap.MarkerCount;
@@ -368,6 +370,7 @@ namespace TelleRa.DotNet.Workflow
 
                 //update all markers...if any combination of device ID, lat, lng does not match, it'll get updated
                 googleMap.UpdateMarkers(markers);
+                }
             }
 
             //in case things changed
@@ -1253,7 +1256,7 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         private void LoadCurrentMarkersFromSteps()
         {
-            if (config.StaticMarkerSettings != null)
+            if (config.StaticMarkerSettings != null && slatColumnIndex != -1 && slngColumnIndex != -1)
             {
                 List<GoogleMapMarker> markers = new List<GoogleMapMarker>();
 
@@ -1263,8 +1266,8 @@ namespace TelleRa.DotNet.Workflow
 
                 bool gridChanged = false;
 
-                // This return leaves the whole method, so without both coordinate columns the
-                // device section below is skipped too and currentUsers is not rebuilt.
+                // The section is entered only with both coordinate columns, so this return is
+                // not reached and the device section below still runs.
                 if (slatColumnIndex == -1 || slngColumnIndex == -1)
                     return;
 
