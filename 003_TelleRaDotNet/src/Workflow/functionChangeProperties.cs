@@ -411,10 +411,9 @@ namespace TelleRa.DotNet.Workflow
                         {
                             if (Change == ChangeType.StepRenamed)
                             {
-                                // This ChangeEntry runs after the one above and passes the entry's
-                                // original step name, so when an entry matches both checks the
-                                // rename of its step name is overwritten.
-                                config.ChangeEntry(System.Convert.ToUInt32(x), (PropertyType)entry[0], (string)entry[1], TelleRa.DotNet.Utility.MakeStepName(Target.ToString()));
+                                // This ChangeEntry runs after the one above, so it passes the
+                                // renamed step name when the entry matched both checks.
+                                config.ChangeEntry(System.Convert.ToUInt32(x), (PropertyType)entry[0], stepName == Source.ToString() ? Target.ToString() : (string)entry[1], TelleRa.DotNet.Utility.MakeStepName(Target.ToString()));
                             }
 
                             changesMade = true;
