@@ -104,7 +104,7 @@ namespace TelleRa.DotNet.Workflow
                     case DateTimeOption.Add:
                     case DateTimeOption.Difference:
                         DotNet.Authoring.AuthoringUtility.ConfirmStepReferences(config.IntervalSource, Workflow.ParentTask, true);
-                        DotNet.Authoring.AuthoringUtility.ConfirmStepReferences(config.IntervalTarget, Workflow.ParentTask, true);
+                        DotNet.Authoring.AuthoringUtility.ConfirmStepReference(config.IntervalTarget, Workflow.ParentTask, false);
                         break;
                     case DateTimeOption.Convert:
                         // Convert and Extract hold one plain step name, so they use the
@@ -156,8 +156,10 @@ namespace TelleRa.DotNet.Workflow
                 {
                     config.IntervalTarget = DotNet.Utility.MakeStepName(Target.ToString());
                 }
-                config.ExtractStep = DotNet.Authoring.AuthoringUtility.UpdateStepReferences(config.ExtractStep, Source.ToString(), Target.ToString());
-                config.ConvertStep = DotNet.Authoring.AuthoringUtility.UpdateStepReferences(config.ConvertStep, Source.ToString(), Target.ToString());
+                if (config.ExtractStep == Source.ToString())
+                    config.ExtractStep = Target.ToString();
+                if (config.ConvertStep == Source.ToString())
+                    config.ConvertStep = Target.ToString();
             }
             Workflow.Parameters = config.SaveToBytes();
         }
