@@ -153,10 +153,11 @@ namespace TelleRa.DotNet.Workflow
                 //Confirm that the steps aren't nested.
                 LibraryWorkflowCollection workflows = Workflow.Parent;
                 int numForEaches = 0;
-                // checkSteps works as a stack of open loops: each "*FOR" pushes its grid step and
-                // each "*GFR" pops the entry at the last index. Duplicate keys mean a grid step is
-                // reused by an inner loop.
+                // checkSteps holds the grid steps of open loops and openSteps keeps their order:
+                // each "*FOR" pushes its grid step and each "*GFR" pops the most recent one.
+                // Duplicate keys mean a grid step is reused by an inner loop.
                 MFSortedList<string, string> checkSteps = new MFSortedList<string, string>();
+                Stack<string> openSteps = new Stack<string>();
                 try
                 {
                     // Every workflow in the collection is scanned, not just this one, so any
@@ -178,15 +179,16 @@ namespace TelleRa.DotNet.Workflow
                                     throw new WorkflowValidationException("A For Each Grid Row function cannot be nested inside another For Each Grid Row function if they refer to the same grid.  The grid step \"" + step + "\" has been used in both an inner and outer For Each block.", false);
                                 }
                                 checkSteps.Add(step, step);
+                                openSteps.Push(step);
                                 numForEaches++;
                             }
                             else if (check.FunctionID == "*GFR")
                             {
                                 numForEaches--;
-                                // This pop relies on the last index being the most recent push. A
-                                // "*GFR" with no open loop makes GetKeyByIndex(-1) fail, and that
-                                // failure surfaces as the unexpected-error message below.
-                                checkSteps.Remove(checkSteps.GetKeyByIndex(checkSteps.Count - 1));
+                                // This pop removes the most recent push. A "*GFR" with no open
+                                // loop makes Pop fail, and that failure surfaces as the
+                                // unexpected-error message below.
+                                checkSteps.Remove(openSteps.Pop());
                             }
                         }
                     }
