@@ -90,9 +90,10 @@ namespace TelleRa.DotNet.Workflow {
 			if (Change == ChangeType.StepRenamed) {
 				MessageBoxConfig cfg = MessageBoxConfig.GetConfig(Workflow.Parameters);
 				// TargetStep holds a bare step name, so it is compared directly. Message may embed
-				// references and is rewritten through UpdateStepReferences. Title is not rewritten
-				// on rename even though GetReferences reports the references inside it.
+				// references and is rewritten through UpdateStepReferences. Title is rewritten
+				// the same way, as GetReferences reports the references inside it.
 				cfg.Message = AuthoringUtility.UpdateStepReferences(cfg.Message, Source.ToString(), Target.ToString());
+				cfg.Title = AuthoringUtility.UpdateStepReferences(cfg.Title, Source.ToString(), Target.ToString());
 				if (cfg.TargetStep == Source.ToString())
 					cfg.TargetStep = Target.ToString();
 				Workflow.Parameters = cfg.SaveToBytes();
