@@ -112,6 +112,49 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void DeactivateDateClearsWhileAnActivateDateIsSet()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				ScheduledProject project = new ScheduledProject(connection, TelleRa.Database.ScheduledProjectType.Deployment);
+				project.ActivateDate = DateTime.Now.AddDays(1);
+				project.DeactivateDate = DateTime.Now.AddDays(2);
+
+				project.DeactivateDate = Utility.NullDate;
+
+				Assert.True(Utility.IsNullDate(project.DeactivateDate));
+			}
+		}
+
+		[Fact]
+		public void TableUsedByAStepCountsForTheWholeApp()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				LibraryTask app = NewApp(connection, "Visit");
+				TaskReferences stepReferences = new TaskReferences(app);
+				stepReferences.AddObject("MF_USER");
+				TaskReferences appReferences = new TaskReferences(app);
+
+				appReferences.AddStepReferences(app.LibrarySteps["Age"], stepReferences);
+
+				Assert.Contains("MF_USER", appReferences.GetObjectsReferenced());
+			}
+		}
+
+		[Fact]
+		public void StepNameLeftStartingWithADigitIsPrefixed()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				LibraryTask app = NewApp(connection, "Visit");
+				app.LibrarySteps.Add().StepName = "#1 Dose";
+
+				Assert.Equal("MF1Dose", app.LibrarySteps[2].StepName);
+			}
+		}
+
+		[Fact]
 		public void WeeklyScheduleRunsNextAtTheFollowingSlot()
 		{
 			Schedule schedule = new Schedule(new List<ScheduleEntry> {
