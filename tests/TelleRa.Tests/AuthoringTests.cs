@@ -155,6 +155,31 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void PeekAtAWorkflowLineWhoseFunctionIsMissing()
+		{
+			using (DBConnection connection = Open(NewDatabaseFile()))
+			{
+				List<string> messages = new List<string>();
+				LibraryTask app = NewApp(connection, "Visit");
+				using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+				{
+					LibraryWorkflow line = app.Workflow.Add();
+					line.FunctionID = "*ZZZ";
+
+					AuthoringUtility.ShowWorkflowConfigImage(line, designer, new System.Drawing.Point(100, 100));
+					try
+					{
+						Assert.EndsWith("*ZZZ - Line 1", System.Windows.Forms.Application.OpenForms["frmWorkflowConfigViewer"].Text);
+					}
+					finally
+					{
+						AuthoringUtility.HideWorkflowConfigImage();
+					}
+				}
+			}
+		}
+
+		[Fact]
 		public void WeeklyScheduleRunsNextAtTheFollowingSlot()
 		{
 			Schedule schedule = new Schedule(new List<ScheduleEntry> {
