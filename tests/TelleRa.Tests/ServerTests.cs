@@ -183,5 +183,26 @@ namespace TelleRa.Tests
 			Assert.Equal(0, merged.TotalSyncChannelsInUse);
 			Assert.Equal(0, merged.PercentSyncChannelsInUse);
 		}
+
+		[Fact]
+		public void MonitorRequestWithAnIntegerInstanceReadsBack()
+		{
+			DbMonitorRequest request = new DbMonitorRequest(MonitorOperation.EDItemUpdate, "MF_USER", 5);
+			DbMonitorRequest read = MFSerializer.Deserialize<DbMonitorRequest>(MFSerializer.Serialize(request));
+			Assert.Equal("MF_USER", read.ObjectName);
+			Assert.Equal(5L, read.InstanceID);
+			Assert.Equal(request.GUID, read.GUID);
+		}
+
+		[Fact]
+		public void CacheKeyAddedAgainTakesTheNewValue()
+		{
+			LRUCache<string, int> cache = new LRUCache<string, int>(2);
+			cache.AddItem("a", 1);
+			cache.AddItem("b", 2);
+			cache.AddItem("b", 3);
+			Assert.Equal(1, cache.GetItem("a", 0));
+			Assert.Equal(3, cache.GetItem("b", 0));
+		}
 	}
 }
