@@ -232,5 +232,54 @@ namespace TelleRa.Tests
 				frmInspectStepValue.ShowStepValue(null, "Fruit", grid, null);
 			Assert.Contains("Apple", Clipboard.GetText());
 		}
+
+		[Fact]
+		public void SortKeepsTheAddRowLast()
+		{
+			GeneralDesktopList grid = new GeneralDesktopList();
+			grid.ColumnSetup = new InfoGridColumns("AQMAAAAQAAAABAEFTG9naW5gAAAAAAABABUAAAAEAQpOZXcgQ29sdW1uGAAAAAEAAQEUAAAABAEJVXNlciBOYW1lYAAAAAEAAQA=");
+			grid.AllowAddNewRow = true;
+			using (Form form = Host(grid, new Size(300, 200)))
+			{
+				grid.ChangeData(new List<object[]> {
+					new object[] { "cyrus", false, "Cyrus Vance" },
+					new object[] { "ann", false, "Ann Lee" } });
+				grid.SortItems(2, Point.Empty);
+				Assert.Equal("Ann Lee", grid.GetRowDataAt(0)[2]);
+				Assert.Null(grid.GetRowDataAt(2)[2]);
+				grid.SortItems(2, Point.Empty);
+				Assert.Equal("Cyrus Vance", grid.GetRowDataAt(0)[2]);
+				Assert.Null(grid.GetRowDataAt(2)[2]);
+			}
+		}
+
+		[Fact]
+		public void DesignTimeGridTakesAClick()
+		{
+			// Bound at design time with no client handler, as the screen designer previews it.
+			ClientGrid grid = new ClientGrid();
+			using (Form form = Host(grid, new Size(300, 200)))
+			{
+				grid.Bind("DESIGNER", "Items", null, true);
+				bool cancel = false;
+				grid.CellClicked(2, 1, 5, 5, ref cancel);
+				Assert.False(cancel);
+			}
+		}
+
+		[Fact]
+		public void TabSelectingIsRaised()
+		{
+			FlatTabs tabs = new FlatTabs();
+			tabs.TabPages.Add("One");
+			tabs.TabPages.Add("Two");
+			using (Form form = Host(tabs, new Size(300, 200)))
+			{
+				int selecting = -1;
+				tabs.Selecting += delegate(object sender, TabControlCancelEventArgs e) { selecting = e.TabPageIndex; };
+				tabs.SelectedIndex = 1;
+				Assert.Equal(1, selecting);
+			}
+		}
 	}
 }
