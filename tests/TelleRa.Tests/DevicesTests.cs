@@ -27,15 +27,16 @@ namespace TelleRa.Tests
 			raise.Invoke(Target, new object[] { new MouseEventArgs(MouseButtons.Left, 1, X, Y, 0) });
 		}
 
-		[Fact]
-		public void SignatureDrawnByMouseSavedAsPictureValue()
+		/// <summary>
+		/// Signs through the capture dialog with one stroke through the given points, then OK.
+		/// </summary>
+		private static ResultValue Sign(params Point[] Stroke)
 		{
 			using (Form parent = new Form())
 			{
 				parent.CreateControl();
 				WinDeviceInputSignatureCapture device = new WinDeviceInputSignatureCapture(parent);
 
-				// While the capture dialog is up: one stroke from (20,30) to (120,70), then OK.
 				Timer signer = new Timer();
 				signer.Interval = 100;
 				signer.Tick += delegate
@@ -45,10 +46,10 @@ namespace TelleRa.Tests
 						if (!(open is frmSignatureCapture)) continue;
 						signer.Stop();
 						Control pad = open.Controls.Find("pnlSignature", true)[0];
-						Mouse(pad, "MouseDown", 20, 30);
-						Mouse(pad, "MouseMove", 70, 50);
-						Mouse(pad, "MouseMove", 120, 70);
-						Mouse(pad, "MouseUp", 120, 70);
+						Mouse(pad, "MouseDown", Stroke[0].X, Stroke[0].Y);
+						for (int i = 1; i < Stroke.Length; i++)
+							Mouse(pad, "MouseMove", Stroke[i].X, Stroke[i].Y);
+						Mouse(pad, "MouseUp", Stroke[Stroke.Length - 1].X, Stroke[Stroke.Length - 1].Y);
 						((Button)open.Controls.Find("btnOK", true)[0]).PerformClick();
 						return;
 					}
@@ -57,15 +58,43 @@ namespace TelleRa.Tests
 
 				ResultValue value = null;
 				Assert.True(device.InputGetData(ref value, TelleRa.AppRuntime.ResultType.DigitalSignature));
+				return value;
+			}
+		}
 
-				ResultBlobValue picture = (ResultBlobValue)value.GetValueAsObject();
-				Assert.True(picture.IsPictureType);
-				using (Bitmap signature = picture.GetAsBitmap())
+		[Fact]
+		public void SignatureDrawnByMouseSavedAsPictureValue()
+		{
+			ResultBlobValue picture = (ResultBlobValue)Sign(new Point(20, 30), new Point(70, 50), new Point(120, 70)).GetValueAsObject();
+			Assert.True(picture.IsPictureType);
+			using (Bitmap signature = picture.GetAsBitmap())
+			{
+				Assert.Equal(101, signature.Width);
+				Assert.Equal(41, signature.Height);
+				Assert.Equal(Color.Black.ToArgb(), signature.GetPixel(50, 20).ToArgb());
+			}
+		}
+
+		[Fact]
+		public void FlippedSignatureSavedTurnedOver()
+		{
+			TelleRa.DotNet.Utility.AppSettings.SetSetting("DIGITAL_SIGNATURE_FLIP", true);
+			try
+			{
+				// Signed on the turned pad: a stroke along the top, then down the right side.
+				ResultValue value = Sign(new Point(20, 30), new Point(120, 30), new Point(120, 70));
+
+				// Turned over: the top stroke lies along the bottom, the side one on the left.
+				using (Bitmap signature = ((ResultBlobValue)value.GetValueAsObject()).GetAsBitmap())
 				{
-					Assert.Equal(101, signature.Width);
-					Assert.Equal(41, signature.Height);
-					Assert.Equal(Color.Black.ToArgb(), signature.GetPixel(50, 20).ToArgb());
+					Assert.Equal(Color.Black.ToArgb(), signature.GetPixel(50, signature.Height - 1).ToArgb());
+					Assert.Equal(Color.Black.ToArgb(), signature.GetPixel(0, 20).ToArgb());
+					Assert.Equal(Color.White.ToArgb(), signature.GetPixel(50, 0).ToArgb());
 				}
+			}
+			finally
+			{
+				TelleRa.DotNet.Utility.AppSettings.RemoveSetting("DIGITAL_SIGNATURE_FLIP");
 			}
 		}
 
@@ -160,6 +189,16 @@ namespace TelleRa.Tests
 			Assert.Equal("Layout.PDF", pdf.FullFileName);
 			PdfSharp.Pdf.PdfDocument read = PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(pdf.GetData()), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
 			Assert.Equal(2, read.PageCount);
+		}
+
+		[Fact]
+		public void PdfWrittenWithAnEmptyBarcodeStep()
+		{
+			// The barcode step of the layout has no value yet.
+			PrintOutputInfo job = PrintJob(false);
+			Set(job.GetPrintControl(0, 1), "StringPrintValue", null);
+			ResultBlobValue pdf = MFSerializer.Deserialize<ResultBlobValue>((byte[])new WinDeviceOutputPdf(null).OutputSendData(job));
+			Assert.Equal(1, PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(pdf.GetData()), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount);
 		}
 
 		static long AddStep(DBConnection Connection, long TaskID, string Name, TelleRa.AppRuntime.ResultType Type, TelleRa.AppRuntime.ResultInputMechanism InputMechanism)

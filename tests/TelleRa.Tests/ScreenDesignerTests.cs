@@ -177,5 +177,43 @@ namespace TelleRa.Tests
 			Assert.Equal(Color.Gold.ToArgb(), town.BackColor.ToArgb());
 			Assert.Equal(Color.DarkRed.ToArgb(), town.ForeColor.ToArgb());
 		}
+
+		[Fact]
+		public void StylePreviewOnAToolAndAStepUndoneByCancel()
+		{
+			// A rounded rectangle's style previewed on a square rectangle and on a step.
+			TelleRa.DotNet.Controls.Shape source = new TelleRa.DotNet.Controls.Shape(), shape = new TelleRa.DotNet.Controls.Shape();
+			source.Style = shape.Style = ShapeStyle.Rectangle;
+			source.CornerWidth = 0.25;
+			source.BackColorBlend = Color.Gold;
+			TelleRa.DotNet.Controls.ClientStep step = new TelleRa.DotNet.Controls.ClientStep();
+			step.BackColorBlend = Color.Silver;
+			using (frmPasteStyle paste = new frmPasteStyle(new MFControl(source), new List<Control> { shape, step }, null))
+			{
+				((CheckBox)paste.Controls.Find("chkStyle", true)[0]).Checked = true;
+				Assert.Equal(0.25, shape.CornerWidth);
+				Assert.Equal(Color.Gold.ToArgb(), step.BackColorBlend.ToArgb());
+				typeof(frmPasteStyle).GetMethod("btnCancel_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(paste, new object[] { null, EventArgs.Empty });
+			}
+			Assert.Equal(0.0, shape.CornerWidth);
+			Assert.Equal(Color.Silver.ToArgb(), step.BackColorBlend.ToArgb());
+		}
+
+		[Fact]
+		public void PresetSizesReadUnderACommaLocale()
+		{
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				SystemPresetEntry desktop = new SystemPresetEntry("0;Desktop;1;0;Desktop or Tablet;;Any Desktop Device;6.67,5;6.5,4.5|Desktop;Tablet");
+				Assert.Equal(new SizeF(6.67F, 5F), desktop.DefaultPortraitSize);
+				Assert.Equal(new SizeF(6.5F, 4.5F), desktop.DefaultLandscapeSize);
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+		}
 	}
 }
