@@ -179,6 +179,17 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void ViewNamedInLowerCaseSelected()
+		{
+			Open(NewApp());
+			MFPage page = designer.CurrentPageView.Parent;
+			page.AddPageView("Tall", false);
+			MFPageView tall = page[page.FindViewIndex("Tall", false)];
+			((LayoutNavigator)Get(designer, "layoutNavigator")).CurrentPageView = tall;
+			Assert.Same(tall, designer.CurrentPageView);
+		}
+
+		[Fact]
 		public void StylePreviewOnAToolAndAStepUndoneByCancel()
 		{
 			// A rounded rectangle's style previewed on a square rectangle and on a step.
