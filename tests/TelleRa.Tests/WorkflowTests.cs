@@ -149,6 +149,82 @@ namespace TelleRa.Tests
 			Assert.Equal("Execute formula \"({S:Amount} + 2) * 3\" and put result in {S:Result}", engine["*CLC"].GetConfigSummary(line));
 		}
 
+		private LibraryWorkflow Append(string FunctionID, WorkflowFunctionConfig Config)
+		{
+			return task.Workflow.Insert(task.Workflow.Count, FunctionID, WorkflowEventType.AfterStepValueChange, Config == null ? null : Config.SaveToBytes());
+		}
+
+		[Fact]
+		public void ForEachOverLinesTwiceInsideForEachOverOrdersIsValid()
+		{
+			foreach (string name in new string[] { "Orders", "Lines" })
+			{
+				LibraryStep grid = task.LibrarySteps.Add();
+				grid.StepName = name;
+				grid.InputType = ResultType.MultiValueGrid;
+			}
+			LibraryWorkflow outer = null;
+			foreach (string grid in new string[] { "Orders", "Lines", null, "Lines", null, null })
+			{
+				ForEachConfig config = ForEachConfig.GetConfig(null);
+				config.GridStep = grid;
+				LibraryWorkflow line = Append(grid == null ? "*GFR" : "*FOR", grid == null ? null : config);
+				outer = outer ?? line;
+			}
+
+			Assert.True(engine["*FOR"].Configure(outer, true));
+		}
+
+		[Fact]
+		public void RenamedStepIsRenamedInPropertyChangesDateOperationsAndPopupTitles()
+		{
+			LibraryStep due = task.LibrarySteps.Add();
+			due.StepName = "Due";
+			due.InputType = ResultType.DateTime;
+			ChangePropertiesConfig change = ChangePropertiesConfig.GetConfig(null);
+			change.AddEntry(PropertyType.Caption, "Due", "{S:Due}");
+			DateTimeOperationConfig extract = DateTimeOperationConfig.GetConfig(null);
+			extract.Option = TelleRa.Workflow.DateTimeOperationTypes.DateTimeOption.Extract;
+			extract.TargetStep = "Result";
+			extract.ExtractStep = "Due";
+			MessageBoxConfig popup = MessageBoxConfig.GetConfig(null);
+			popup.Title = "Order due {S:Due}";
+			popup.Message = "Ship it";
+			LibraryWorkflow changeLine = Append("*SSA", change), extractLine = Append("*DTE", extract), popupLine = Append("*MSG", popup);
+
+			due.StepName = "Deadline";
+			Assert.Equal(new object[] { PropertyType.Caption, "Deadline", "{S:Deadline}" }, ChangePropertiesConfig.GetConfig(changeLine.Parameters).GetEntry(0));
+			Assert.True(engine["*DTE"].Configure(extractLine, true));
+			Assert.Equal("Order due {S:Deadline}", MessageBoxConfig.GetConfig(popupLine.Parameters).Title);
+		}
+
+		[Fact]
+		public void DateAdditionToAStepNotInTheAppIsRefused()
+		{
+			DateTimeOperationConfig add = DateTimeOperationConfig.GetConfig(null);
+			add.Option = TelleRa.Workflow.DateTimeOperationTypes.DateTimeOption.Add;
+			add.TargetStep = "Result";
+			add.IntervalSource = "{S:Amount}";
+			add.IntervalTarget = "Due";
+			LibraryWorkflow line = Append("*DTE", add);
+
+			Exception refused = Assert.ThrowsAny<Exception>(() => engine["*DTE"].Configure(line, true));
+			Assert.Contains("\"Due\"", refused.Message);
+		}
+
+		[Fact]
+		public void PropertyChangeSavedWithAStepReferenceKeepsItsRowInItsDialog()
+		{
+			ChangePropertiesConfig saved = ChangePropertiesConfig.GetConfig(null);
+			saved.AddEntry(PropertyType.Visible, "{S:Amount}", false);
+			LibraryWorkflow line = Append("*SSA", saved);
+			line.TaskDesigner = designer;
+			using (frmChangePropertiesConfigure dialog = new frmChangePropertiesConfigure(line))
+				Call(dialog, "RealizeChanges");
+
+			Assert.Equal(new object[] { PropertyType.Visible, "Amount", false }, ChangePropertiesConfig.GetConfig(line.Parameters).GetEntry(0));
+		}
+
 		[Fact]
 		public void AdvancedPackFunctionsAreAbsentWhenUnlicensed()
 		{
