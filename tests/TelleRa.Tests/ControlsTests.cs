@@ -18,6 +18,132 @@ namespace TelleRa.Tests
 {
 	public class ControlsTests : IDisposable
 	{
+		[Fact]
+		public void NumberEditorKeepsAStoredValueOutsideItsRange()
+		{
+			GeneralDesktopList grid = new GeneralDesktopList();
+			grid.ColumnSetup = new InfoGridColumns("AQMAAAAQAAAABAEFTG9naW5gAAAAAAABABUAAAAEAQpOZXcgQ29sdW1uGAAAAAEAAQEUAAAABAEJVXNlciBOYW1lYAAAAAEAAQA=");
+			GridNumericColumnEditor editor = new GridNumericColumnEditor(0, 25, 1, 0);
+			grid.AddEditor(2, editor);
+			using (Form form = Host(grid, new Size(300, 200)))
+			{
+				grid.ChangeData(new List<object[]> { new object[] { "a", false, 40 }, new object[] { "b", false, 30 } });
+				// The spinner can show no more than 25: leaving it, or pressing Tab, keeps 40.
+				grid.BeginEdit(1, 2);
+				grid.CloseAndAcceptEdit();
+				Assert.Equal(40, grid.GetRowDataAt(0)[2]);
+				grid.BeginEdit(2, 2);
+				typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, new object[] { new Message(), Keys.Tab });
+				Assert.Equal(30, grid.GetRowDataAt(1)[2]);
+				Assert.False(grid.IsEditing);
+				// A value the user sets is taken.
+				grid.BeginEdit(1, 2);
+				((NumericUpDown)editor.Controls[0]).Value = 20;
+				grid.CloseAndAcceptEdit();
+				Assert.Equal(20, grid.GetRowDataAt(0)[2]);
+			}
+		}
+
+		/// <summary>
+		/// A window with its own shortcut keys, as frmHelp takes F5 and Escape.
+		/// </summary>
+		private class ShortcutForm : Form
+		{
+			public Keys Pressed;
+
+			protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+			{
+				Pressed = keyData;
+				return true;
+			}
+		}
+
+		[Fact]
+		public void WindowShortcutWorksInTheSearchBar()
+		{
+			using (ShortcutForm form = new ShortcutForm())
+			{
+				SearchBar search = new SearchBar();
+				form.Controls.Add(search);
+				form.Show();
+				TextBox box = search.Controls.OfType<TextBox>().Single();
+				box.Focus();
+				Application.DoEvents();
+				// F5 pressed in the search text reaches the window.
+				object[] key = { new Message(), Keys.F5 };
+				Assert.True((bool)typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, key));
+				Assert.Equal(Keys.F5, form.Pressed);
+			}
+		}
+
+		/// <summary>
+		/// The colour editor's drop-down, where the user types S on the Named list to find a
+		/// colour, then presses Enter or closes the drop-down some other way.
+		/// </summary>
+		private class ColorSearch : ColorPick, IWindowsFormsEditorService
+		{
+			public bool Enter;
+
+			public new void DropDownControl(Control control)
+			{
+				using (Form form = Host(control, control.Size))
+				{
+					((TabControl)control.Controls[0]).SelectedIndex = 1;
+					MethodInfo key = typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic);
+					key.Invoke(control, new object[] { new Message(), Keys.S });
+					if (Enter)
+						key.Invoke(control, new object[] { new Message(), Keys.Return });
+				}
+			}
+		}
+
+		[Fact]
+		public void ColorChooserKeepsTheColorUnlessTheFoundOneIsChosen()
+		{
+			ColorSearch search = new ColorSearch();
+			Assert.Equal(Color.White, new MFColorEdit().EditValue(search, search, Color.White));
+			search.Enter = true;
+			Color chosen = (Color)new MFColorEdit().EditValue(search, search, Color.White);
+			Assert.True(search.Closed);
+			Assert.StartsWith("S", MFColorSwatch.GetColorName(chosen, null));
+		}
+
+		[Fact]
+		public void WorkflowSummaryDrawsAOneLetterWordBeforeALineBreak()
+		{
+			// "X" ends the first line of "X\nY": drawn, it inks more than "\nY" alone.
+			Func<string, int> ink = delegate(string text)
+			{
+				int dark = 0;
+				using (Bitmap bitmap = new Bitmap(200, 60))
+				using (Graphics g = Graphics.FromImage(bitmap))
+				using (Font font = new Font("Segoe UI", 9))
+				{
+					g.Clear(Color.White);
+					WorkflowGrid.DrawWorkflowConfigurationSummary(g, font, new Rectangle(0, 0, 200, 60), text, Color.Black, Color.White, false, false);
+					for (int x = 0; x < bitmap.Width; x++)
+						for (int y = 0; y < bitmap.Height; y++)
+							if (bitmap.GetPixel(x, y).GetBrightness() < 0.5)
+								dark++;
+				}
+				return dark;
+			};
+			Assert.True(ink("X\nY") > ink("\nY"));
+		}
+
+		[Fact]
+		public void StepListRowsFollowTheFont()
+		{
+			StepPickerListBox list = new StepPickerListBox();
+			list.Items.Add("Customer");
+			using (Form form = Host(list, new Size(200, 200)))
+			{
+				list.Font = new Font(list.Font.FontFamily, 24);
+				Application.DoEvents();
+				Assert.True(list.GetItemRectangle(0).Height >= list.Font.Height);
+			}
+		}
+
 		private string file = Path.Combine(Path.GetTempPath(), "TelleRaControlsTests-" + Guid.NewGuid().ToString("N") + ".db");
 
 		public void Dispose()

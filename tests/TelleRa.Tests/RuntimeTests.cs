@@ -81,6 +81,25 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void PagesDroppedFromTheCacheAreReleased()
+		{
+			Client client = new Client(connection, null, null);
+			RunningAppHost host = new RunningAppHost();
+			using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
+			{
+				form.Controls.Add(host);
+				form.Show();
+				// Each app shown gets its own page; the host keeps 25 of them.
+				for (int i = 0; i < 30; i++)
+				{
+					client.StartApp(new TaskInfo(connection, taskID, false));
+					host.Bind(client);
+				}
+				Assert.Equal(25, host.Controls.Count);
+			}
+		}
+
+		[Fact]
 		public void AppRunsItsWorkflowAndSavesAResultRow()
 		{
 			Client client = new Client(connection, null, null);
