@@ -69,9 +69,10 @@ namespace TelleRa.Tests
 				TextBox box = search.Controls.OfType<TextBox>().Single();
 				box.Focus();
 				Application.DoEvents();
-				// F5 pressed in the search text reaches the window.
-				object[] key = { new Message(), Keys.F5 };
-				Assert.True((bool)typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, key));
+				// F5 pressed in the search text reaches the window; an arrow moves in the text.
+				MethodInfo process = typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic);
+				Assert.True((bool)process.Invoke(box, new object[] { new Message(), Keys.F5 }));
+				Assert.False((bool)process.Invoke(box, new object[] { new Message(), Keys.Right }));
 				Assert.Equal(Keys.F5, form.Pressed);
 			}
 		}
