@@ -101,9 +101,7 @@ namespace TelleRa.DotNet.Controls
                 bHoldDetach = false;
                 return;
             }
-            else if (parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad
-                || parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad
-                || parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad)
+            else if (parent.Style == TelleRa.ScreenDesign.StepStyle.AlphaKeypad)
             {
                 ap = new AlphaKeypad();
                 if ((r.Right - ap.Width) < tl.Left)
