@@ -1399,11 +1399,11 @@ namespace TelleRa.DotNet.Controls
         private void DrawWorkflowEventContent(Graphics Graphics, EnumDescription<WorkflowEventType> Event, Rectangle Bounds, Color TextColor, Font Font)
         {
             Rectangle nameRect = new Rectangle(Bounds.Left + 2, Bounds.Top, Bounds.Width - 2, Bounds.Height);
-            // Value 128 and AppStart get an icon; the text then starts after the icon width plus 8
-            // px.
-            if ((int)Event.Value == 128 || Event.Value == WorkflowEventType.TaskStart)
+            // The server workflow and app start events get an icon; the text then starts after the
+            // icon width plus 8 px.
+            if (Event.Value == WorkflowEventType.ServerWorkflow || Event.Value == WorkflowEventType.TaskStart)
             {
-                Bitmap image = (int)Event.Value == 128 ? GraphicCache.ImageServerWorkflow : GraphicCache.ImageAppStart;
+                Bitmap image = Event.Value == WorkflowEventType.ServerWorkflow ? GraphicCache.ImageServerWorkflow : GraphicCache.ImageAppStart;
                 Rectangle pictureLocation = nameRect;
                 pictureLocation.Inflate(-2, -2);
                 Rectangle pictureBounds = UI.DrawPictureZoomed(Graphics, image, pictureLocation, StringAlignment.Near, StringAlignment.Center, 1, false);
