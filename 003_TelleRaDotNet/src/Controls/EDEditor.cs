@@ -348,9 +348,9 @@ namespace TelleRa.DotNet.Controls
 					foreach (ClientStep cs in p.Controls)
 					{
 						string caption = cs.LabelCaption;
-						SizeF fon = g.MeasureString(caption, cs.Font);
-						int predic = fon.ToSize().Width + 4;
-						if (predic > maxWidth) maxWidth = predic;
+						SizeF captionSize = g.MeasureString(caption, cs.Font);
+						int captionWidth = captionSize.ToSize().Width + 4;
+						if (captionWidth > maxWidth) maxWidth = captionWidth;
 					}
 					labelWidths[i] = maxWidth;
 				}
