@@ -505,7 +505,7 @@ namespace TelleRa.DotNet.Controls {
         {
             if (hitButton != null)
             {
-                Rectangle Invalidion = hitButton.Rect;
+                Rectangle ButtonRect = hitButton.Rect;
 
                 if (hitButton.Rect.Contains(new Point(e.X, e.Y)))
                 {
@@ -620,7 +620,7 @@ namespace TelleRa.DotNet.Controls {
 
                 hitButton = null;
                 overHitButton = false;
-                Invalidate(Invalidion);
+                Invalidate(ButtonRect);
             }
         }
 
