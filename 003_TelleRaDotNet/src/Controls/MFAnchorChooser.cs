@@ -284,7 +284,7 @@ namespace TelleRa.DotNet.Controls
 
             // Layout the sample master and sample control
             samplePanel.Location = new Point(sampleAreaRect.Left, sampleAreaRect.Top);
-            samplePanel.Size = new Size((int)30, (int)30);
+            samplePanel.Size = new Size(30, 30);
 
 			UpdateAnchorDisplay();
 		}
@@ -398,12 +398,12 @@ namespace TelleRa.DotNet.Controls
 
                 // Set up the Master Sample Control
                 this.samplePanel.Location = new Point(this.sampleAreaRect.Left, this.sampleAreaRect.Top);
-                this.samplePanel.Size = new Size((int)30, (int)30);
+                this.samplePanel.Size = new Size(30, 30);
 
                 // Set up the sample control
                 this.sampleControl.Anchor = currentAnchoring;
-                this.sampleControl.Location = new Point((int)2, (int)2);
-                this.sampleControl.Size = new Size((int)24, (int)24);
+                this.sampleControl.Location = new Point(2, 2);
+                this.sampleControl.Size = new Size(24, 24);
 
                 // Init to "expanding"
                 this.sampleExpanding = true;
