@@ -283,8 +283,8 @@ namespace TelleRa.DotNet.Controls
 
         protected override void OnResize(EventArgs e)
         {
-            // Line styles are locked to their thickness: an HLine's height and a VLine's width are
-            // forced to the line width in whole pixels.
+            // Line styles are locked to their thickness: a horizontal line's height and a vertical
+            // line's width are forced to the line width in whole pixels.
             if (this.style == ShapeStyle.HorizontalLine && lineWidth > 0)
             {
                 this.Size = new Size(Width, UI.GetFullPixelsFromInches(this.lineWidth));
