@@ -17,8 +17,7 @@ namespace TelleRa.DotNet
         public GoogleMapKeyGetterException(string Message, GoogleKeyGetterErrorType ErrorType)
             : base(Message)
         {
-            // The cast is to the same enum type, so the value is stored unchanged.
-            this.ErrorType = (GoogleKeyGetterErrorType)ErrorType;
+            this.ErrorType = ErrorType;
         }
     }
 
