@@ -71,23 +71,23 @@ namespace TelleRa.DotNet.Workflow
 
         unsafe ChangePhotoConfig(TelleRa.Workflow.ChangePhotoConfig* Config)
         {
-            TelleRa.Workflow.ChangePhotoConfig* changePhotoConfig1;
+            TelleRa.Workflow.ChangePhotoConfig* newConfig;
             // This allocates a raw 176-byte native block. Construct then builds the object in
             // place inside it, so the size has to cover that object.
-            TelleRa.Workflow.ChangePhotoConfig* changePhotoConfig2 =
+            TelleRa.Workflow.ChangePhotoConfig* block =
                 (TelleRa.Workflow.ChangePhotoConfig*)NativeHeap.New(176ul);
             bool constructed = false;
             try
             {
                 // Construct is only run on a non-null block.
-                if (changePhotoConfig2 != null)
+                if (block != null)
                 {
-                    changePhotoConfig1 =
-                        TelleRa.Workflow.ChangePhotoConfig.Construct(changePhotoConfig2);
+                    newConfig =
+                        TelleRa.Workflow.ChangePhotoConfig.Construct(block);
                 }
                 else
                 {
-                    changePhotoConfig1 = null;
+                    newConfig = null;
                 }
                 // This is set only after Construct returns. If Construct throws, the flag stays
                 // false and the finally frees the raw block, since no field holds it yet.
@@ -97,14 +97,14 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)changePhotoConfig2);
+                    NativeHeap.Delete((void*)block);
                 }
             }
             // The field is set before Attach so that, if Attach throws, the finalizer still
             // destructs and frees the block. A finalizer runs even for an object whose constructor
             // threw.
-            this.changePhotoConfig = changePhotoConfig1;
-            TelleRa.Workflow.ChangePhotoConfig.Attach(changePhotoConfig1, Config);
+            this.changePhotoConfig = newConfig;
+            TelleRa.Workflow.ChangePhotoConfig.Attach(newConfig, Config);
         }
 
         unsafe void ReleaseNative()
@@ -164,22 +164,22 @@ namespace TelleRa.DotNet.Workflow
 
         unsafe CreateChartConfig(TelleRa.Workflow.CreateChartConfig* Config)
         {
-            TelleRa.Workflow.CreateChartConfig* createChartConfig2;
+            TelleRa.Workflow.CreateChartConfig* newConfig;
             // This allocates a raw 216-byte block for Construct to build the chart settings in. On
             // failure, the finally frees it.
-            TelleRa.Workflow.CreateChartConfig* createChartConfig3 =
+            TelleRa.Workflow.CreateChartConfig* block =
                 (TelleRa.Workflow.CreateChartConfig*)NativeHeap.New(216ul);
             bool constructed = false;
             try
             {
-                if (createChartConfig3 != null)
+                if (block != null)
                 {
-                    createChartConfig2 =
-                        TelleRa.Workflow.CreateChartConfig.Construct(createChartConfig3);
+                    newConfig =
+                        TelleRa.Workflow.CreateChartConfig.Construct(block);
                 }
                 else
                 {
-                    createChartConfig2 = null;
+                    newConfig = null;
                 }
                 constructed = true;
             }
@@ -187,13 +187,13 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)createChartConfig3);
+                    NativeHeap.Delete((void*)block);
                 }
             }
             // The field is set before Attach, so a throwing Attach still leaves the block to the
             // finalizer.
-            this.createChartConfig = createChartConfig2;
-            TelleRa.Workflow.CreateChartConfig.Attach(createChartConfig2, Config);
+            this.createChartConfig = newConfig;
+            TelleRa.Workflow.CreateChartConfig.Attach(newConfig, Config);
         }
 
         unsafe void ReleaseNative()
@@ -248,22 +248,22 @@ namespace TelleRa.DotNet.Workflow
 
         unsafe EncryptionConfig(TelleRa.Workflow.EncryptionConfig* EncryptionConfig)
         {
-            TelleRa.Workflow.EncryptionConfig* encryptionConfig2;
+            TelleRa.Workflow.EncryptionConfig* newConfig;
             // This allocates a raw 112-byte block. The flag and finally follow the same rule: free
             // it only if Construct did not return.
-            TelleRa.Workflow.EncryptionConfig* encryptionConfig3 =
+            TelleRa.Workflow.EncryptionConfig* block =
                 (TelleRa.Workflow.EncryptionConfig*)NativeHeap.New(112ul);
             bool constructed = false;
             try
             {
-                if (encryptionConfig3 != null)
+                if (block != null)
                 {
-                    encryptionConfig2 =
-                        TelleRa.Workflow.EncryptionConfig.Construct(encryptionConfig3);
+                    newConfig =
+                        TelleRa.Workflow.EncryptionConfig.Construct(block);
                 }
                 else
                 {
-                    encryptionConfig2 = null;
+                    newConfig = null;
                 }
                 constructed = true;
             }
@@ -271,13 +271,13 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)encryptionConfig3);
+                    NativeHeap.Delete((void*)block);
                 }
             }
             // The field is set before Attach, so the finalizer can still release the block if
             // Attach throws.
-            this.encryptionConfig = encryptionConfig2;
-            TelleRa.Workflow.EncryptionConfig.Attach(encryptionConfig2, EncryptionConfig);
+            this.encryptionConfig = newConfig;
+            TelleRa.Workflow.EncryptionConfig.Attach(newConfig, EncryptionConfig);
         }
 
         unsafe void ReleaseNative()
@@ -331,22 +331,22 @@ namespace TelleRa.DotNet.Workflow
 
         unsafe GetMapConfig(TelleRa.Workflow.GetMapConfig* NativeConfig)
         {
-            TelleRa.Workflow.GetMapConfig* getMapConfig2;
+            TelleRa.Workflow.GetMapConfig* newConfig;
             // This allocates a raw 368-byte block for the map settings, freed by the finally if
             // Construct throws.
-            TelleRa.Workflow.GetMapConfig* getMapConfig3 =
+            TelleRa.Workflow.GetMapConfig* block =
                 (TelleRa.Workflow.GetMapConfig*)NativeHeap.New(368ul);
             bool constructed = false;
             try
             {
-                if (getMapConfig3 != null)
+                if (block != null)
                 {
-                    getMapConfig2 =
-                        TelleRa.Workflow.GetMapConfig.Construct(getMapConfig3);
+                    newConfig =
+                        TelleRa.Workflow.GetMapConfig.Construct(block);
                 }
                 else
                 {
-                    getMapConfig2 = null;
+                    newConfig = null;
                 }
                 constructed = true;
             }
@@ -354,13 +354,13 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)getMapConfig3);
+                    NativeHeap.Delete((void*)block);
                 }
             }
             // The field is set before Attach, so the finalizer can still release the block if
             // Attach throws.
-            this.getMapConfig = getMapConfig2;
-            TelleRa.Workflow.GetMapConfig.Attach(getMapConfig2, NativeConfig);
+            this.getMapConfig = newConfig;
+            TelleRa.Workflow.GetMapConfig.Attach(newConfig, NativeConfig);
         }
 
         unsafe void ReleaseNative()
