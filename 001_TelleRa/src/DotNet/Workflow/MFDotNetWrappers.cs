@@ -28,7 +28,7 @@ namespace TelleRa.DotNet.Workflow
                 TelleRa.Workflow.WorkflowOperation* _op = Operation;
                 // Only delete is called here. No separate native call runs on the object first,
                 // unlike most wrappers in this file.
-                Module1.delete((void*)_op);
+                Module1.delete(_op);
                 // Clearing the field keeps a second Dispose from releasing the block again.
                 Operation = (TelleRa.Workflow.WorkflowOperation*)0;
             }
@@ -109,7 +109,7 @@ namespace TelleRa.DotNet.Database
                 // avjx runs on the object before delete frees it; swapping the two would hand
                 // freed memory to avjx.
                 Module1.avjx(_val);
-                Module1.delete((void*)_val);
+                Module1.delete(_val);
                 vals = (TelleRa.Database.MFDBValues*)0;
             }
         }
@@ -211,7 +211,7 @@ namespace TelleRa.DotNet.AppRuntime
                 TelleRa.AppRuntime.ResultBlobValue* _resultBlobValue = resultBlobValue;
                 // alui runs before delete so it never sees freed memory.
                 Module1.alui(_resultBlobValue);
-                Module1.delete((void*)_resultBlobValue);
+                Module1.delete(_resultBlobValue);
                 resultBlobValue = (TelleRa.AppRuntime.ResultBlobValue*)0;
             }
         }
@@ -291,7 +291,7 @@ namespace TelleRa.DotNet.AppRuntime
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)_memory);
+                    Module1.delete(_memory);
                 }
             }
             // The field is set only after the try block completes, so a failed construction never
@@ -369,7 +369,7 @@ namespace TelleRa.DotNet.AppRuntime
             {
                 if (!constructed)
                 {
-                    Module1.delete((void*)_memory);
+                    Module1.delete(_memory);
                 }
             }
             gridDef = _copy;
@@ -387,7 +387,7 @@ namespace TelleRa.DotNet.AppRuntime
                 TelleRa.AppRuntime.GridDefinition* _gridDef = gridDef;
                 // aoir runs before delete so it never sees freed memory.
                 Module1.aoir(_gridDef);
-                Module1.delete((void*)_gridDef);
+                Module1.delete(_gridDef);
                 gridDef = (TelleRa.AppRuntime.GridDefinition*)0;
             }
         }
@@ -454,7 +454,7 @@ namespace TelleRa.DotNet.AppRuntime
                 TelleRa.AppRuntime.ResultGrid* _resultGrid = resultGrid;
                 // aoss runs before delete so it never sees freed memory.
                 Module1.aoss(_resultGrid);
-                Module1.delete((void*)_resultGrid);
+                Module1.delete(_resultGrid);
                 resultGrid = (TelleRa.AppRuntime.ResultGrid*)0;
             }
         }
@@ -506,7 +506,7 @@ namespace TelleRa.DotNet.AppRuntime
                 TelleRa.AppRuntime.ResultValue* _resultValue = resultValue;
                 // apdu runs before delete so it never sees freed memory.
                 Module1.apdu(_resultValue);
-                Module1.delete((void*)_resultValue);
+                Module1.delete(_resultValue);
                 resultValue = (TelleRa.AppRuntime.ResultValue*)0;
             }
         }
@@ -561,7 +561,7 @@ namespace TelleRa.DotNet.AppRuntime
             {
                 TelleRa.AppRuntime.SyncConfig* _syncConfig = syncConfig;
                 Module1.amhi(_syncConfig);
-                Module1.delete((void*)_syncConfig);
+                Module1.delete(_syncConfig);
                 syncConfig = (TelleRa.AppRuntime.SyncConfig*)0;
             }
         }
@@ -618,7 +618,7 @@ namespace TelleRa.DotNet.AppRuntime
                 TelleRa.AppRuntime.ServerInfo* _serverInfo = serverInfo;
                 // aixk runs before delete so it never sees freed memory.
                 Module1.aixk(_serverInfo);
-                Module1.delete((void*)_serverInfo);
+                Module1.delete(_serverInfo);
                 serverInfo = (TelleRa.AppRuntime.ServerInfo*)0;
             }
         }
@@ -664,7 +664,7 @@ namespace TelleRa.DotNet.AppRuntime
             {
                 TelleRa.AppRuntime.GridChangeInfo* _gridChangeInfo = gridChangeInfo;
                 // Only delete is called; no native call runs on the object first.
-                Module1.delete((void*)_gridChangeInfo);
+                Module1.delete(_gridChangeInfo);
                 gridChangeInfo = (TelleRa.AppRuntime.GridChangeInfo*)0;
             }
         }
@@ -782,7 +782,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 TelleRa.ScreenDesign.GridDisplayInfo* _displayInfo = displayInfo;
                 // aixm runs before delete so it never sees freed memory.
                 Module1.aixm(_displayInfo);
-                Module1.delete((void*)_displayInfo);
+                Module1.delete(_displayInfo);
                 displayInfo = (TelleRa.ScreenDesign.GridDisplayInfo*)0;
             }
         }
@@ -856,7 +856,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 {
                     TelleRa.ScreenDesign.GridStyle* _gridStyle = gridStyle;
                     Module1.ayrg(_gridStyle);
-                    Module1.delete((void*)_gridStyle);
+                    Module1.delete(_gridStyle);
                 }
                 gridStyle = (TelleRa.ScreenDesign.GridStyle*)0;
             }
@@ -1050,7 +1050,7 @@ namespace TelleRa.DotNet.ScreenDesign
                     TelleRa.ScreenDesign.MFControl* _control = control;
                     // ayzo runs before delete so it never sees freed memory.
                     Module1.ayzo(_control);
-                    Module1.delete((void*)_control);
+                    Module1.delete(_control);
                 }
                 control = (TelleRa.ScreenDesign.MFControl*)0;
             }
@@ -1103,7 +1103,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 TelleRa.ScreenDesign.PrintOutputControl* _printOutputControl = printOutputControl;
                 // baeb runs before delete so it never sees freed memory.
                 Module1.baeb(_printOutputControl);
-                Module1.delete((void*)_printOutputControl);
+                Module1.delete(_printOutputControl);
                 printOutputControl = (TelleRa.ScreenDesign.PrintOutputControl*)0;
             }
         }
@@ -1155,7 +1155,7 @@ namespace TelleRa.DotNet.ScreenDesign
                 TelleRa.ScreenDesign.PrintOutputInfo* _printOutputInfo = printOutputInfo;
                 // balj runs before delete so it never sees freed memory.
                 Module1.balj(_printOutputInfo);
-                Module1.delete((void*)_printOutputInfo);
+                Module1.delete(_printOutputInfo);
                 printOutputInfo = (TelleRa.ScreenDesign.PrintOutputInfo*)0;
             }
         }

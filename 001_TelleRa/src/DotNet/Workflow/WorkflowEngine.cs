@@ -97,7 +97,7 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)block);
+                    NativeHeap.Delete(block);
                 }
             }
             // The field is set before Attach so that, if Attach throws, the finalizer still
@@ -115,7 +115,7 @@ namespace TelleRa.DotNet.Workflow
                 // Destruct must run while the memory is still allocated, so it comes before
                 // Delete.
                 TelleRa.Workflow.ChangePhotoConfig.Destruct(config);
-                NativeHeap.Delete((void*)config);
+                NativeHeap.Delete(config);
                 // Nulling the field makes a second call a no-op, for example Dispose followed by
                 // the finalizer.
                 changePhotoConfig = null;
@@ -187,7 +187,7 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)block);
+                    NativeHeap.Delete(block);
                 }
             }
             // The field is set before Attach, so a throwing Attach still leaves the block to the
@@ -204,7 +204,7 @@ namespace TelleRa.DotNet.Workflow
                 // Destruct runs before Delete, and the nulled field keeps repeat releases
                 // harmless.
                 TelleRa.Workflow.CreateChartConfig.Destruct(config);
-                NativeHeap.Delete((void*)config);
+                NativeHeap.Delete(config);
                 createChartConfig = null;
             }
         }
@@ -271,7 +271,7 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)block);
+                    NativeHeap.Delete(block);
                 }
             }
             // The field is set before Attach, so the finalizer can still release the block if
@@ -354,7 +354,7 @@ namespace TelleRa.DotNet.Workflow
             {
                 if (!constructed)
                 {
-                    NativeHeap.Delete((void*)block);
+                    NativeHeap.Delete(block);
                 }
             }
             // The field is set before Attach, so the finalizer can still release the block if
@@ -371,7 +371,7 @@ namespace TelleRa.DotNet.Workflow
                 // Destruct runs before Delete. Nulling the field afterwards makes repeat releases
                 // no-ops.
                 TelleRa.Workflow.GetMapConfig.Destruct(config);
-                NativeHeap.Delete((void*)config);
+                NativeHeap.Delete(config);
                 getMapConfig = null;
             }
         }
