@@ -990,7 +990,7 @@ namespace TelleRa.DotNet.ScreenDesign
         /// </summary>
         internal unsafe static void SetBooleanProperty(string PropertyName, System.Windows.Forms.Control Control, [MarshalAs(UnmanagedType.U1)] bool Value)
         {
-            Control.GetType().GetProperty(PropertyName).SetValue(Control, (Boolean)Value, BindingFlags.Public | BindingFlags.SetProperty, null, null, null);
+            Control.GetType().GetProperty(PropertyName).SetValue(Control, Value, BindingFlags.Public | BindingFlags.SetProperty, null, null, null);
         }
 
         internal unsafe static void SetDoubleProperty(string PropertyName, System.Windows.Forms.Control Control, double Value)
@@ -1010,7 +1010,7 @@ namespace TelleRa.DotNet.ScreenDesign
 
         internal unsafe static void SetByteProperty(string PropertyName, System.Windows.Forms.Control Control, byte Value)
         {
-            Control.GetType().GetProperty(PropertyName).SetValue(Control, (byte)Value, BindingFlags.Public | BindingFlags.SetProperty, null, null, null);
+            Control.GetType().GetProperty(PropertyName).SetValue(Control, Value, BindingFlags.Public | BindingFlags.SetProperty, null, null, null);
         }
 
         internal unsafe static void SetStringProperty(string PropertyName, System.Windows.Forms.Control Control, NativeLayouts.NativeDbId* Value)
