@@ -327,20 +327,19 @@ namespace TelleRa.DotNet
         /// dot only if it is missing.
         /// </summary>
         public static string CreateFileName(string Name, string Extension) {
-            string str = "";
             // Only the "\r\n" pair is removed; a lone '\r' or '\n' stays in the name. A null Name
             // throws here. Example: " a/b:c " becomes "abc".
-            string str2 = Name.Replace("/", str).Replace(@"\", str).Replace("\"", str).Replace(":", str).Replace("?", str).Replace("*", str).Replace("<", str).Replace(">", str).Replace("|", str).Replace("\r\n", str).Trim();
+            string fileName = Name.Replace("/", "").Replace(@"\", "").Replace("\"", "").Replace(":", "").Replace("?", "").Replace("*", "").Replace("<", "").Replace(">", "").Replace("|", "").Replace("\r\n", "").Trim();
             // A null or empty Extension leaves the cleaned name unchanged. An empty result is
             // possible if Name held only removed characters.
             if ((Extension != null) && (Extension.Length > 0)) {
                 if (Extension[0] == '.') {
-                    str2 = str2 + Extension;
+                    fileName = fileName + Extension;
                 } else {
-                    str2 = str2 + "." + Extension;
+                    fileName = fileName + "." + Extension;
                 }
             }
-            return str2;
+            return fileName;
         }
 
         
