@@ -166,7 +166,7 @@ namespace TelleRa.DotNet.Workflow
                 if (count < 0)
                     return null;
                 Type itemType = ValueType.IsArray ? ValueType.GetElementType() : ValueType.GetGenericArguments()[0];
-                IList items = ValueType.IsArray ? (IList)Array.CreateInstance(itemType, count) : (IList)Activator.CreateInstance(ValueType);
+                IList items = ValueType.IsArray ? Array.CreateInstance(itemType, count) : (IList)Activator.CreateInstance(ValueType);
                 for (int i = 0; i < count; i++)
                 {
                     if (ValueType.IsArray)
