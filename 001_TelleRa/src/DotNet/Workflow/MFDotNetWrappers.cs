@@ -272,7 +272,7 @@ namespace TelleRa.DotNet.AppRuntime
         {
             // A block of a fixed byte count is allocated, then aohu is handed that block and the
             // caller's pointer. The wrapper stores what aohu returns, never the caller's pointer.
-            TelleRa.AppRuntime.GridColumnDefinition* _memory = (TelleRa.AppRuntime.GridColumnDefinition*)Module1.@new((ulong)80);
+            TelleRa.AppRuntime.GridColumnDefinition* _memory = (TelleRa.AppRuntime.GridColumnDefinition*)Module1.@new(80);
             TelleRa.AppRuntime.GridColumnDefinition* _copy = (TelleRa.AppRuntime.GridColumnDefinition*)0;
             bool constructed = false;
             try
@@ -354,7 +354,7 @@ namespace TelleRa.DotNet.AppRuntime
         {
             // Same allocate-then-build pattern as GridColumnDefinition, with its own fixed byte
             // count. If aoiq throws, the block is freed and the field is never set.
-            TelleRa.AppRuntime.GridDefinition* _memory = (TelleRa.AppRuntime.GridDefinition*)Module1.@new((ulong)48);
+            TelleRa.AppRuntime.GridDefinition* _memory = (TelleRa.AppRuntime.GridDefinition*)Module1.@new(48);
             TelleRa.AppRuntime.GridDefinition* _copy = (TelleRa.AppRuntime.GridDefinition*)0;
             bool constructed = false;
             try
