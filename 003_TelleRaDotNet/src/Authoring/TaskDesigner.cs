@@ -14,7 +14,7 @@ namespace TelleRa.DotNet.Authoring
     {
         private LibraryTask task;
         private WorkflowDesignTimeEngine workflowDesignEngine;
-        private StepChangeHandler bw;
+        private StepChangeHandler taskChanged;
 
         #region Constructors
         public TaskDesigner(LibraryTask Task, WorkflowDesignTimeEngine WorkflowDesignEngine)
@@ -62,8 +62,8 @@ namespace TelleRa.DotNet.Authoring
             }
 
             //pass to any listeneres that they should be aware of
-            if (bw != null)
-            { bw(ChangeType, ChangedStep, OldData); }
+            if (taskChanged != null)
+            { taskChanged(ChangeType, ChangedStep, OldData); }
         }
 
         public event StepChangeHandler TaskChanged
@@ -71,9 +71,9 @@ namespace TelleRa.DotNet.Authoring
             // Combine and Remove on the private field let this class raise the event itself in
             // Task_StepChange after its own fix-ups have run.
             add
-            { bw = (StepChangeHandler)Delegate.Combine(bw, value); }
+            { taskChanged = (StepChangeHandler)Delegate.Combine(taskChanged, value); }
             remove
-            { bw = (StepChangeHandler)Delegate.Remove(bw, value); }
+            { taskChanged = (StepChangeHandler)Delegate.Remove(taskChanged, value); }
         }
         #endregion
 
@@ -113,7 +113,7 @@ namespace TelleRa.DotNet.Authoring
                         // A null step with StepDeleted tells listeners that every step of the old
                         // task is gone; listener exceptions are swallowed so swapping tasks always
                         // completes.
-                        if (bw != null) { bw(LibraryStepChange.StepDeleted, null, null); }
+                        if (taskChanged != null) { taskChanged(LibraryStepChange.StepDeleted, null, null); }
                     }
                     catch { }
                 }
