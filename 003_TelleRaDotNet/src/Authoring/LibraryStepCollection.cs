@@ -531,29 +531,29 @@ namespace TelleRa.DotNet.Authoring {
 
       // Keep the steps of each group together at the position of the group's first step.
       Dictionary<string, List<LibraryStep>> dictGroupsOut = new Dictionary<string, List<LibraryStep>>();
-      string cgn;
+      string groupName;
       foreach(LibraryStep st in notdeleted) {
-        cgn = st.Attributes.GroupName;
-        if(cgn != null) {
-          if(!dictGroupsOut.ContainsKey(cgn)) {
-            dictGroupsOut[cgn] = new List<LibraryStep>();
+        groupName = st.Attributes.GroupName;
+        if(groupName != null) {
+          if(!dictGroupsOut.ContainsKey(groupName)) {
+            dictGroupsOut[groupName] = new List<LibraryStep>();
           }
-          dictGroupsOut[cgn].Add(st);
+          dictGroupsOut[groupName].Add(st);
         }
       }
       List<LibraryStep> renumbered = new List<LibraryStep>();
-      string aug;
+      string stepGroupName;
       foreach(LibraryStep st in notdeleted) {
-        aug = st.Attributes.GroupName;
-        if(aug == null) {
+        stepGroupName = st.Attributes.GroupName;
+        if(stepGroupName == null) {
           renumbered.Add(st);
         } else {
           // The whole group is emitted at the first member met and then removed from the
           // dictionary, so later members of the same group add nothing. With A, G1, B, G2 where G1
           // and G2 share a group, the result is A, G1, G2, B.
-          if(dictGroupsOut.ContainsKey(aug)) {
-            renumbered.AddRange(dictGroupsOut[aug]);
-            dictGroupsOut.Remove(aug);
+          if(dictGroupsOut.ContainsKey(stepGroupName)) {
+            renumbered.AddRange(dictGroupsOut[stepGroupName]);
+            dictGroupsOut.Remove(stepGroupName);
           }
         }
       }
