@@ -278,9 +278,9 @@ namespace TelleRa.DotNet.Authoring
 
         public void Dispose()
 		{
-			foreach (ScheduledProjectUser course in listUserItems.Values)
+			foreach (ScheduledProjectUser user in listUserItems.Values)
 			{
-				course.Dispose();
+				user.Dispose();
 			}
 
 			listUserItems.Dispose();
