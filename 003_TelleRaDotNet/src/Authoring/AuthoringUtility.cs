@@ -1472,7 +1472,7 @@ namespace TelleRa.DotNet.Authoring
                 // The handle is forced while the form is hidden, so its controls exist before it
                 // is resized and drawn.
                 ConfigurationForm.Visible = false;
-                IntPtr foo = ConfigurationForm.Handle;
+                IntPtr handle = ConfigurationForm.Handle;
 
                 // Take a peek at what size the dialog should be by analyzing previously saved
                 // local settings.
