@@ -104,7 +104,7 @@ namespace TelleRa.DotNet.Workflow
 				List<object[]> rows = new List<object[]>();
 				UpdateLists();
 				
-				// #818 - Wizard query mode
+				// Wizard query mode
 				if(cmbGridStep.StepName != null && ccWizard.ObjectName != null && ccWizard.ObjectName.Length > 0)
 				{
 					// The grid step must be a library step whose attributes hold a grid
@@ -246,7 +246,7 @@ namespace TelleRa.DotNet.Workflow
 			this.cmbSort.Visible = this.radioWizard.Checked;
 			this.cmbSort.Enabled = this.chkSort.Checked;
 
-			// #521 A custom connection string always populates on the server; CSV population never runs on the server.
+			// A custom connection string always populates on the server; CSV population never runs on the server.
 			this.chkRemote.Enabled = workflow.WorkflowType != WorkflowEventType.ForeignEntry && !chkConnectionString.Checked && !this.radioCSV.Checked;
 		}
 
