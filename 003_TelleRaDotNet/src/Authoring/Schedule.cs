@@ -9,12 +9,12 @@ using TelleRa.DotNet.UserInterface;
 namespace TelleRa.DotNet.Authoring
 {
     /// <summary>
-    /// A schedule is either a fixed frequency (internalMinutes &gt; 0) or a set of weekly times
-    /// (internalMinutes = -1). A weekly schedule with no times means on demand.
+    /// A schedule is either a fixed frequency (frequencyMinutes &gt; 0) or a set of weekly times
+    /// (frequencyMinutes = -1). A weekly schedule with no times means on demand.
     /// </summary>
     public class Schedule : MFISerialize, System.Collections.Generic.IEnumerable<ScheduleEntry>, System.Collections.IEnumerable
     {
-        private double internalMinutes;
+        private double frequencyMinutes;
         private List<ScheduleEntry> specificSchedules;
 
         /// <summary>
@@ -25,11 +25,11 @@ namespace TelleRa.DotNet.Authoring
         {
             if (FrequencyInMinutes < 0.15)
             {
-                this.internalMinutes = 1;
+                this.frequencyMinutes = 1;
                 return;
             }
 
-            this.internalMinutes = FrequencyInMinutes;
+            this.frequencyMinutes = FrequencyInMinutes;
         }
 
         /// <summary>
@@ -39,11 +39,11 @@ namespace TelleRa.DotNet.Authoring
         {
             if (FrequencyInMinutes < 1)
             {
-                this.internalMinutes = 1;
+                this.frequencyMinutes = 1;
             }
             else
             {
-                this.internalMinutes = Convert.ToDouble(FrequencyInMinutes);
+                this.frequencyMinutes = Convert.ToDouble(FrequencyInMinutes);
             }
         }
 
@@ -53,7 +53,7 @@ namespace TelleRa.DotNet.Authoring
         /// </summary>
         public Schedule(List<ScheduleEntry> SpecificTimes)
         {
-            this.internalMinutes = -1;
+            this.frequencyMinutes = -1;
 
             this.specificSchedules = new List<ScheduleEntry>();
 
@@ -70,7 +70,7 @@ namespace TelleRa.DotNet.Authoring
         {
             get
             {
-                return (this.internalMinutes > 0);
+                return (this.frequencyMinutes > 0);
             }
         }
 
@@ -83,8 +83,8 @@ namespace TelleRa.DotNet.Authoring
             get
             {
                 // This would throw if specificSchedules were null, which the frequency
-                // constructors leave it as. It is safe only when internalMinutes is not negative.
-                return (this.internalMinutes < 0 && this.specificSchedules.Count == 0);
+                // constructors leave it as. It is safe only when frequencyMinutes is not negative.
+                return (this.frequencyMinutes < 0 && this.specificSchedules.Count == 0);
             }
         }
 
@@ -113,7 +113,7 @@ namespace TelleRa.DotNet.Authoring
         {
             get
             {
-                return this.internalMinutes;
+                return this.frequencyMinutes;
             }
         }
 
@@ -124,12 +124,12 @@ namespace TelleRa.DotNet.Authoring
         {
             get
             {
-                if ((this.internalMinutes % 1) > 0)
+                if ((this.frequencyMinutes % 1) > 0)
                 {
-                    return (Convert.ToInt32(this.internalMinutes - (this.internalMinutes % 1)) + 1);
+                    return (Convert.ToInt32(this.frequencyMinutes - (this.frequencyMinutes % 1)) + 1);
                 }
 
-                return Convert.ToInt32(this.internalMinutes);
+                return Convert.ToInt32(this.frequencyMinutes);
             }
         }
 
@@ -138,7 +138,7 @@ namespace TelleRa.DotNet.Authoring
             get
             {
                 // Rounds to the nearest second. For example, 0.15 minutes gives 9 seconds.
-                return Convert.ToInt32(this.internalMinutes * 60);
+                return Convert.ToInt32(this.frequencyMinutes * 60);
             }
         }
 
@@ -159,7 +159,7 @@ namespace TelleRa.DotNet.Authoring
 
                 TimeSpan Ts = DateTime.Now.Subtract(LastRunDate.Value);
 
-                if (Ts.TotalMinutes >= this.internalMinutes)
+                if (Ts.TotalMinutes >= this.frequencyMinutes)
                 {
                     return true;
                 }
@@ -230,7 +230,7 @@ namespace TelleRa.DotNet.Authoring
                     return DateTime.Now;
                 }
 
-                return LastRunDate.Value.AddMinutes(this.internalMinutes);
+                return LastRunDate.Value.AddMinutes(this.frequencyMinutes);
             }
 
             //Else, we are a specific time schedule
@@ -346,7 +346,7 @@ namespace TelleRa.DotNet.Authoring
             // follows. The constructor below reads them in the same order.
             Serializer.PushByte((byte)0x01);
 
-            Serializer.PushDouble(this.internalMinutes);
+            Serializer.PushDouble(this.frequencyMinutes);
 
             if ((object)this.specificSchedules == null)
             {
@@ -364,7 +364,7 @@ namespace TelleRa.DotNet.Authoring
             // The version byte is read but not checked.
             Serializer.GetByte();
 
-            this.internalMinutes = Serializer.GetDouble();
+            this.frequencyMinutes = Serializer.GetDouble();
 
             if (Serializer.GetByte() == (byte)0x01)
             {
