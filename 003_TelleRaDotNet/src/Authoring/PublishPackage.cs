@@ -45,7 +45,7 @@ namespace TelleRa.DotNet.Authoring
 
             for (int i = 0; i < Projects.Count; i++)
             {
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("Loading projects from database...", Convert.ToInt32(((double)(i + 1) / (double)Projects.Count) * 50));
                 }
@@ -55,7 +55,7 @@ namespace TelleRa.DotNet.Authoring
             }
 
             //Load object usage
-            if ((object)Progress != null)
+            if (Progress != null)
             {
                 Progress.Progress("Loading workflow functions...", 50);
             }
@@ -67,7 +67,7 @@ namespace TelleRa.DotNet.Authoring
 
             foreach (string Message in Messages)
             {
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress(Message, 50);
                 }
@@ -77,7 +77,7 @@ namespace TelleRa.DotNet.Authoring
             {
                 PublishedProject Project = projects[i];
 
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("Analyzing \"" + Project.Name + "\"...", Convert.ToInt32(((double)(i + 1) / (double)projects.Count) * 50) + 50);
                 }
@@ -89,9 +89,9 @@ namespace TelleRa.DotNet.Authoring
 
                     try
                     {
-                        if ((object)App.Task.Attributes != null)
+                        if (App.Task.Attributes != null)
                         {
-                            if ((object)App.Task.Attributes.AuthoringAttributes != null)
+                            if (App.Task.Attributes.AuthoringAttributes != null)
                             {
                                 App.Task.Attributes.AuthoringAttributes.VerifyFunctionAvailability(WorkflowEngine);
                             }
@@ -165,7 +165,7 @@ namespace TelleRa.DotNet.Authoring
             }
 
             //Done, lets clean up
-            if ((object)Progress != null)
+            if (Progress != null)
             {
                 // Resets the progress display to empty once the analysis is done.
                 Progress.Progress("", 0);
@@ -320,7 +320,7 @@ namespace TelleRa.DotNet.Authoring
                 //Save Project Data
                 foreach (PublishedProject Project in this.projects)
                 {
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Saving project \"" + Project.Name + "\" configuration...", Convert.ToInt32(((double)TotalProgress / (double)Progressed) * 100));
                     }
@@ -332,7 +332,7 @@ namespace TelleRa.DotNet.Authoring
                 //Save Project Items
                 foreach (ProjectPublishItem Item in ProjectItems.Values)
                 {
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Saving project data...", Convert.ToInt32(((double)TotalProgress / (double)Progressed) * 100));
                     }
@@ -350,14 +350,14 @@ namespace TelleRa.DotNet.Authoring
                 Serializer.Close();
                 Serializer = null;
 
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("Deployment package saved successfully.", 0);
                 }
             }
             catch
             {
-                if ((object)Serializer != null)
+                if (Serializer != null)
                 {
                     Serializer.Close();
                     Serializer = null;
@@ -393,7 +393,7 @@ namespace TelleRa.DotNet.Authoring
                 Serializer.AddContext("LIBRARYTASKSERIALIZATIONCONTEXT", SerializationContext);
 
                 //Read file format
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("Loading object requirements...", 0);
                 }
@@ -437,7 +437,7 @@ namespace TelleRa.DotNet.Authoring
                 Serializer.Close();
                 Serializer = null;
 
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("", 0);
                 }
@@ -446,7 +446,7 @@ namespace TelleRa.DotNet.Authoring
             }
             catch
             {
-                if ((object)Serializer != null)
+                if (Serializer != null)
                 {
                     Serializer.Close();
                     Serializer = null;
@@ -456,7 +456,7 @@ namespace TelleRa.DotNet.Authoring
                 // the original exception, which is rethrown.
                 try
                 {
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("", 0);
                     }
@@ -486,7 +486,7 @@ namespace TelleRa.DotNet.Authoring
                 Serializer.AddContext("LIBRARYTASKSERIALIZATIONCONTEXT", SerializationContext);
 
                 //Read data
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("Loading objects...", 0);
                 }
@@ -514,7 +514,7 @@ namespace TelleRa.DotNet.Authoring
 
                     if (Connection.HasObject(InternalObject.Name))
                     {
-                        if ((object)Progress != null)
+                        if (Progress != null)
                         {
                             Progress.Progress("Merging object \"" + InternalObject.DisplayName + "\" (" + InternalObject.Name + ") into existing object in database...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                         }
@@ -526,7 +526,7 @@ namespace TelleRa.DotNet.Authoring
                     }
                     else
                     {
-                        if ((object)Progress != null)
+                        if (Progress != null)
                         {
                             Progress.Progress("Adding object \"" + InternalObject.DisplayName + "\" (" + InternalObject.Name + ") to database...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                         }
@@ -537,7 +537,7 @@ namespace TelleRa.DotNet.Authoring
 
                     Object.Save(null);
 
-                    if ((object)ObjectsAltered != null)
+                    if (ObjectsAltered != null)
                     {
                         ObjectsAltered.Add(Object);
                     }
@@ -553,7 +553,7 @@ namespace TelleRa.DotNet.Authoring
                 //Load all app library and project definitions in memory before making database changes
                 for (int i = 0; i < ProjectCount; i++)
                 {
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Loading projects...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -571,7 +571,7 @@ namespace TelleRa.DotNet.Authoring
                 {
                     // To limit UI updates, the text changes only every 50 items: at 0, 50, 100 and
                     // so on.
-                    if (i % 50 == 0 && (object)Progress != null)
+                    if (i % 50 == 0 && Progress != null)
                     {
                         Progress.Progress("Publishing project(s) data... (" + i.ToString() + " of " + ItemCount.ToString() + ")", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -599,7 +599,7 @@ namespace TelleRa.DotNet.Authoring
 
                 foreach (PublishedProject PP in PPs)
                 {
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Publishing apps for project \"" + PP.Name + "\"...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -616,7 +616,7 @@ namespace TelleRa.DotNet.Authoring
 
                         if (TaskID >= 0)
                         {
-                            if ((object)Progress != null)
+                            if (Progress != null)
                             {
                                 Progress.Progress("Replacing app \"" + PApp.Task.Name + "\" with version " + PApp.Task.TaskVersionNumber + "...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                             }
@@ -626,7 +626,7 @@ namespace TelleRa.DotNet.Authoring
                         }
                         else
                         {
-                            if ((object)Progress != null)
+                            if (Progress != null)
                             {
                                 Progress.Progress("Adding app \"" + PApp.Task.Name + "\" (Version " + PApp.Task.TaskVersionNumber + ") to app library...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                             }
@@ -649,7 +649,7 @@ namespace TelleRa.DotNet.Authoring
 
                 foreach (PublishedProject PP in PPs)
                 {
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Publishing project \"" + PP.Name + "\"...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -680,7 +680,7 @@ namespace TelleRa.DotNet.Authoring
                     //Assign app tasks
                     foreach (ProjectPublishApp App in PP.Apps)
                     {
-                        if ((object)Progress != null)
+                        if (Progress != null)
                         {
                             Progress.Progress("Adding app \"" + App.Task.Name + "\" to project \"" + SP.Name + "\"...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                         }
@@ -692,7 +692,7 @@ namespace TelleRa.DotNet.Authoring
                     }
 
                     //Assign dynamic data definitions
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Adding dynamic data entries to project \"" + SP.Name + "\"...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -703,7 +703,7 @@ namespace TelleRa.DotNet.Authoring
                     }
 
                     //Assign ItemEntryPointers
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Adding project data entries to project \"" + SP.Name + "\"...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -719,14 +719,14 @@ namespace TelleRa.DotNet.Authoring
                             Pointer = ProjectItems[Item.ObjectName + ":" + Item.InstanceID];
                         }
                         
-                        if ((object)Pointer != null)
+                        if (Pointer != null)
                         {
                             SP.AssignedItems.Add(Pointer);
                         }
                     }
 
                     //Save down new objects
-                    if ((object)Progress != null)
+                    if (Progress != null)
                     {
                         Progress.Progress("Saving project \"" + SP.Name + "\"...", Convert.ToInt32(((double)Progressed / (double)TotalProgress) * 100));
                     }
@@ -741,12 +741,12 @@ namespace TelleRa.DotNet.Authoring
             }
             finally
             {
-                if ((object)Serializer != null)
+                if (Serializer != null)
                 {
                     Serializer.Close();
                 }
 
-                if ((object)Progress != null)
+                if (Progress != null)
                 {
                     Progress.Progress("", 0);
                 }

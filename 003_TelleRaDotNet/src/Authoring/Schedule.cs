@@ -57,7 +57,7 @@ namespace TelleRa.DotNet.Authoring
 
             this.specificSchedules = new List<ScheduleEntry>();
 
-            if ((object)SpecificTimes != null)
+            if (SpecificTimes != null)
             {
                 foreach (ScheduleEntry ThisEntry in SpecificTimes)
                 {
@@ -92,7 +92,7 @@ namespace TelleRa.DotNet.Authoring
         {
             get
             {
-                if ((object)this.specificSchedules == null)
+                if (this.specificSchedules == null)
                 {
                     return 0;
                 }
@@ -319,7 +319,7 @@ namespace TelleRa.DotNet.Authoring
 
         public IEnumerator<ScheduleEntry> GetEnumerator()
         {
-            if ((object)this.specificSchedules == null)
+            if (this.specificSchedules == null)
             {
                 throw (new MFException(MFErrors.InvalidCollectionIndex, "This schedule is a constant frequency and has no specific entries."));
             }
@@ -329,7 +329,7 @@ namespace TelleRa.DotNet.Authoring
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
-            if ((object)this.specificSchedules == null)
+            if (this.specificSchedules == null)
             {
                 throw (new MFException(MFErrors.InvalidCollectionIndex, "This schedule is a constant frequency and has no specific entries."));
             }
@@ -348,7 +348,7 @@ namespace TelleRa.DotNet.Authoring
 
             Serializer.PushDouble(this.frequencyMinutes);
 
-            if ((object)this.specificSchedules == null)
+            if (this.specificSchedules == null)
             {
                 Serializer.PushByte((byte)0x00);
             }
