@@ -188,7 +188,7 @@ namespace TelleRa.DotNet.Authoring
                     values.AddInt64(ID, "ID");
                 // A new step takes the ID the insert returns, so IsNew becomes false after its
                 // first save.
-                id = (long)dbConnection.Insert("MF_LIBRARY_STEP", values);
+                id = dbConnection.Insert("MF_LIBRARY_STEP", values);
             }   //End of if we're updating an existing record or inserting a new one
         }
 
@@ -225,7 +225,7 @@ namespace TelleRa.DotNet.Authoring
             values.AddInt32((int)syncType, "SYNCTYPE");
             values.AddByteArray(attributes.SaveToBytes(), "ATTRIBUTES");
 
-            long StepID = (long)dbConnection.Insert("MF_SCHEDULED_STEP", values);
+            long StepID = dbConnection.Insert("MF_SCHEDULED_STEP", values);
 
             for (int i = 0; i < workflows.Count; i++)
                 workflows[i].SaveToScheduledStep(StepID);

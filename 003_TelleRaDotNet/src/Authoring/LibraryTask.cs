@@ -315,7 +315,7 @@ namespace TelleRa.DotNet.Authoring
 				this.disablePasswordChecking = false;
 			}
 			
-			return (long)this.dbConnection.Insert("MF_LIBRARY_TASK_HISTORY", values);
+			return this.dbConnection.Insert("MF_LIBRARY_TASK_HISTORY", values);
 		}
 
 		public static LibraryTask RetrieveFromHistory(DBConnection DBConnection, long TaskHistoryID, IRequestPassword PasswordRequestHost)
@@ -609,7 +609,7 @@ namespace TelleRa.DotNet.Authoring
 					values.AddInt64(this.ID, "ID");
 				}
 
-				this.id = (long)this.dbConnection.Insert("MF_LIBRARY_TASK", values);
+				this.id = this.dbConnection.Insert("MF_LIBRARY_TASK", values);
 			}
 			else
 			{
@@ -659,7 +659,7 @@ namespace TelleRa.DotNet.Authoring
 					this.SaveToHistory("App added to project \"" + projectName + "\" (ID " + ProjectID.ToString() + ")");
 				}
 
-				long			newTaskID = (long)this.dbConnection.Insert("MF_SCHEDULED_TASK", values);
+				long			newTaskID = this.dbConnection.Insert("MF_SCHEDULED_TASK", values);
 				
 				for (int i = 0; i < this.steps.Count; i++)
 				{

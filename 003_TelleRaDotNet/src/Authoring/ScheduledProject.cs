@@ -605,7 +605,7 @@ namespace TelleRa.DotNet.Authoring
                 
                 // A new project receives its ID from the insert, which also makes IsNew false from
                 // here on.
-                id = (long)dbConnection.Insert("MF_SCHEDULED_PROJECT", vals);
+                id = dbConnection.Insert("MF_SCHEDULED_PROJECT", vals);
             }
             else
                 dbConnection.Update("MF_SCHEDULED_PROJECT", vals, ID);

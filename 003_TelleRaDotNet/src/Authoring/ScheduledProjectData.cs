@@ -266,7 +266,7 @@ namespace TelleRa.DotNet.Authoring
 				//If inserting then include the ID field if set
 				if(!IsNew)
 					dataValues.AddInt64(id, "ID"); //Send the ID with this INSERT
-				id = (long)dbConnection.Insert("MF_SCHEDULED_PROJECT_DATA", dataValues);
+				id = dbConnection.Insert("MF_SCHEDULED_PROJECT_DATA", dataValues);
 			
 			}		
 			else {

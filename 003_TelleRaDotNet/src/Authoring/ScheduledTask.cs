@@ -222,7 +222,7 @@ namespace TelleRa.DotNet.Authoring {
                     // A new task sends no ID, and the value Insert returns becomes this.id. From
                     // then on IsNew is false.
                     if (!this.IsNew) values.AddInt64(this.ID, "ID");
-                    this.id = (Int64)dbConnection.Insert("MF_SCHEDULED_TASK", values);
+                    this.id = dbConnection.Insert("MF_SCHEDULED_TASK", values);
                 }
                 else {
                     dbConnection.Update("MF_SCHEDULED_TASK", values, this.ID);

@@ -155,7 +155,7 @@ namespace TelleRa.DotNet.Authoring
 					vals.AddInt64(ID, "ID");
 
 				// The id returned by Insert replaces the -1, and after that IsNew is false.
-				this.id = (long)this.parent.dbConnection.Insert("MF_SCHEDULED_WORKFLOW", vals);
+				this.id = this.parent.dbConnection.Insert("MF_SCHEDULED_WORKFLOW", vals);
 			}
 			else
 				this.parent.dbConnection.Update("MF_SCHEDULED_WORKFLOW", vals, ID);
