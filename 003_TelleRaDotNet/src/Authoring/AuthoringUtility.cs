@@ -2297,7 +2297,7 @@ namespace TelleRa.DotNet.Authoring
                 ControlToCreateStyle.Size = new Size(Convert.ToInt32(UserInterface.UI.CurrentDPI.Width * UnitWidth), Convert.ToInt32(UserInterface.UI.CurrentDPI.Height * UnitHeight));
 
                 // Apply style props to control.
-                ForStyle.ApplyStyleToControl((LibraryTask)null, ControlToCreateStyle);
+                ForStyle.ApplyStyleToControl(null, ControlToCreateStyle);
                 
                 SampleBitmap = AuthoringUtility.CreateControlViewThumbnail(ControlToCreateStyle, BackColor);
 

@@ -40,7 +40,7 @@ namespace TelleRa.DotNet.Authoring
 			// Setup SQL configuration
 			cbObjectName.Bind(task.Task.DBConnection, true, false);
 			cbGridStep.Bind(task, new ResultType[] { ResultType.MultiValueGrid }, null);
-			pnlSQL.Bind((string)null, task.Task.DBConnection, task);
+			pnlSQL.Bind(null, task.Task.DBConnection, task);
 
 			// Setup filter grid
 			gridFilterValues.AddEditor(1, new GridComboColumnEditor<string>(false, new List<ListEntry<string>>(), true));

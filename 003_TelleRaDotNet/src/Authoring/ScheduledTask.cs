@@ -77,7 +77,7 @@ namespace TelleRa.DotNet.Authoring {
                 }
                 // With no stored attributes, defaults are built from the current version. The
                 // license key is empty when the connection or its license info is absent.
-                this.attributes = new ScheduledTaskAttributes((string)null, (string)null, (string)null, Utility.CurrentVersion, licenseKey, (Bitmap)null, (string)null, 0u, (WorkflowAuthoringAttributes)null, (string)null);
+                this.attributes = new ScheduledTaskAttributes(null, null, null, Utility.CurrentVersion, licenseKey, null, null, 0u, null, null);
             }
 
             this.steps = new ScheduledStepCollection(this.dbConnection, this, AllowDeleted);
@@ -777,7 +777,7 @@ namespace TelleRa.DotNet.Authoring {
                 if ((dbConnection != null) && (dbConnection.LicenseInfo != null)) {
                     licenseKey = dbConnection.LicenseInfo.LicenseKey;
                 }
-                this.attributes = new ScheduledTaskAttributes(obsoleteAttrib.SyncStatusStep, obsoleteAttrib.SyncMessageStep, obsoleteAttrib.ErrorStep, obsoleteAttrib.LastValidatedOnVersion, licenseKey, obsoleteAttrib.Image, obsoleteAttrib.TimerStep, obsoleteAttrib.TimerIntervalSeconds, (WorkflowAuthoringAttributes)null, obsoleteAttrib.MessageStep);
+                this.attributes = new ScheduledTaskAttributes(obsoleteAttrib.SyncStatusStep, obsoleteAttrib.SyncMessageStep, obsoleteAttrib.ErrorStep, obsoleteAttrib.LastValidatedOnVersion, licenseKey, obsoleteAttrib.Image, obsoleteAttrib.TimerStep, obsoleteAttrib.TimerIntervalSeconds, null, obsoleteAttrib.MessageStep);
                 obsoleteAttrib = null;
             }
             else if (Version > 4) {

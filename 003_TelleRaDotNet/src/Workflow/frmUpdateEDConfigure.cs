@@ -208,7 +208,7 @@ namespace TelleRa.DotNet.Workflow
             }
             catch (Exception ex)
             {
-                Err.ShowError(this, ex.Message, MessageBoxIcon.Exclamation, "TelleRa", (string)null, (DBConnection)null, "&Don't tell me this again");
+                Err.ShowError(this, ex.Message, MessageBoxIcon.Exclamation, "TelleRa", null, null, "&Don't tell me this again");
             }
             
         }

@@ -185,7 +185,7 @@ namespace TelleRa.DotNet.Workflow
 					// line is re-saved in the current format.
 					if (ShowPrintSettings && version < 3)
 					{
-						PrintingConfig PrintSettings = PrintingConfig.GetConfig((byte[])null);
+						PrintingConfig PrintSettings = PrintingConfig.GetConfig(null);
 						PrintSettings.DoPrint = false;
 						PrintSettings.ShowPrintSettings = true;
 						Workflow.Parent.Insert(Workflow.EvaluationOrder, Workflow.FunctionID, Workflow.WorkflowType, PrintSettings.SaveToBytes());
