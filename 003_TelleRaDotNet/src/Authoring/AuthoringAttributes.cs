@@ -192,7 +192,7 @@ namespace TelleRa.DotNet.Authoring
                     GetStepGroupInfo(StepToCopy.Attributes.GroupName);
 
                 // we need to make a copy of this UI group info
-                retVal = MFSerializer.Deserialize<UIGroupInfo>(MFSerializer.Serialize((MFISerialize)srcGroup));
+                retVal = MFSerializer.Deserialize<UIGroupInfo>(MFSerializer.Serialize(srcGroup));
 
                 // make sure the group is set to not be collapsed, because it will have no UI
                 // children.

@@ -2130,7 +2130,7 @@ namespace TelleRa.DotNet.Authoring
                     }
                     else
                     {
-                        return (int)0;
+                        return 0;
                     }
                 }
             }

@@ -559,7 +559,7 @@ namespace TelleRa.DotNet.Authoring
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return (System.Collections.IEnumerator)this.listWorkflows.GetEnumerator();
+			return this.listWorkflows.GetEnumerator();
 		}
 
 

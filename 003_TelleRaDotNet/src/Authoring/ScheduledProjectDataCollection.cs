@@ -105,7 +105,7 @@ namespace TelleRa.DotNet.Authoring
 		/// </summary>
 		public ScheduledProjectData this[int Index] {
 			get {
-				return (ScheduledProjectData)listDataItems[Index];
+				return listDataItems[Index];
 			}
 		}
 	
@@ -144,7 +144,7 @@ namespace TelleRa.DotNet.Authoring
 			//Look up the object.
 			string itemSync = ObjectID.ToString() + ":" + InstanceID.ToString() + ":" + UserID.ToString() + ":" + DynamicDefinitionID.ToString();
 			if(itemHash.ContainsKey(itemSync)) {
-				return (ScheduledProjectData)itemHash[itemSync];
+				return itemHash[itemSync];
 			}
 
 			return null;

@@ -66,7 +66,7 @@ namespace TelleRa.DotNet.Authoring
 		/// </summary>
 		public ScheduledProjectDynData this[int Index] {
 			get {
-				return (ScheduledProjectDynData)listDataItems[Index];
+				return listDataItems[Index];
 			}
 		}
 	

@@ -68,7 +68,7 @@ namespace TelleRa.DotNet.Workflow
 				// Only indexes 0 to 3 exist in the combo; anything larger keeps the default index
 				// 0 set just above.
 				if (config.BuiltInSoundType < 4)
-					cmbBuiltIn.SelectedIndex = (int)(config.BuiltInSoundType);
+					cmbBuiltIn.SelectedIndex = config.BuiltInSoundType;
 			}
 			else if (config.PlayType == 1)
 			{

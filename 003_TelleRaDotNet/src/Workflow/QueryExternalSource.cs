@@ -88,7 +88,7 @@ namespace TelleRa.DotNet.Workflow
 			for (int i = 0; i < stepsCount; i++)
 				StepNames.Add(Serializer.GetString());
 			if (Serializer.IsAtEnd == false)
-				ExternalConnection = (ExternalDBConnectionInfo)Serializer.GetObject<ExternalDBConnectionInfo>();
+				ExternalConnection = Serializer.GetObject<ExternalDBConnectionInfo>();
 			return;
 		}
 
@@ -158,7 +158,7 @@ namespace TelleRa.DotNet.Workflow
 				try
 				{
 					if (this.icon == null)
-						this.icon = (System.Drawing.Bitmap)(new System.Drawing.Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("TelleRa.DotNet.Workflow.Built_In_Functions.Icons.QueryExternalSource.png")));
+						this.icon = new System.Drawing.Bitmap(Assembly.GetExecutingAssembly().GetManifestResourceStream("TelleRa.DotNet.Workflow.Built_In_Functions.Icons.QueryExternalSource.png"));
 				}
 				catch
 				{

@@ -223,7 +223,7 @@ namespace TelleRa.DotNet.Workflow
 				List<string> resultSteps=config.ResultSteps;
 				LibraryStepCollection steps=workflow.ParentTask.LibrarySteps;
 				foreach (string stepName in resultSteps)
-					if (steps.HasStepName(stepName) && ((LibraryStep) steps[stepName]).CanStoreData) resultList.Add(new object[]{null,stepName});
+					if (steps.HasStepName(stepName) && steps[stepName].CanStoreData) resultList.Add(new object[]{null,stepName});
 				gridResults.ChangeData(resultList);
 				// Only result steps that still exist in the parent app and can store data are
 				// listed. If none remain, the box is ticked, which matches what RealizeChanges

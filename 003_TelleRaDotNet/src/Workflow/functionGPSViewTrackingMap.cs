@@ -86,7 +86,7 @@ namespace TelleRa.DotNet.Workflow
 
         public string GetConfigSummary(LibraryWorkflow Workflow)
         {
-            GPSTrackingConfig Config = GPSTrackingConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GPSTrackingConfig Config = GPSTrackingConfig.GetConfig(Workflow.Parameters);
             string Summary = "";
             if (Config.DeviceMarkerSettings != null)
             {
@@ -157,7 +157,7 @@ namespace TelleRa.DotNet.Workflow
 
         public bool Configure(LibraryWorkflow Workflow, bool Validating)
         {
-            GPSTrackingConfig Config = GPSTrackingConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GPSTrackingConfig Config = GPSTrackingConfig.GetConfig(Workflow.Parameters);
             // Check for the advanced GPS pack.
             try
             {
@@ -168,7 +168,7 @@ namespace TelleRa.DotNet.Workflow
                     if (Config.CustomerKey != Workflow.DBConnection.LicenseInfo.LicenseKey)
                     {
                         Config.CustomerKey = Workflow.DBConnection.LicenseInfo.LicenseKey;
-                        ((LibraryWorkflow)Workflow).Parameters = Config.SaveToBytes();
+                        Workflow.Parameters = Config.SaveToBytes();
                     }
                 }
                 else
@@ -176,7 +176,7 @@ namespace TelleRa.DotNet.Workflow
                     // The key is cleared and saved before the exception, so an unlicensed workflow
                     // keeps no old key.
                     Config.CustomerKey = "";
-                    ((LibraryWorkflow)Workflow).Parameters = Config.SaveToBytes();
+                    Workflow.Parameters = Config.SaveToBytes();
 
                     throw new WorkflowValidationException("You are not licensed to use the View Device Tracking Map function.  Please contact your sales adivsor to add the Advanced GPS Pack to your license.", true);
                 }
@@ -250,7 +250,7 @@ namespace TelleRa.DotNet.Workflow
 
         public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
-            GPSTrackingConfig config = GPSTrackingConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GPSTrackingConfig config = GPSTrackingConfig.GetConfig(Workflow.Parameters);
             if (Change == ChangeType.StepRenamed)
             {
                 if (config.StaticMarkerSettings != null && config.StaticMarkerSettings.GridStep == Source.ToString())
@@ -295,7 +295,7 @@ namespace TelleRa.DotNet.Workflow
                 }
 
                 // Save the modified configuration.
-                ((LibraryWorkflow)Workflow).Parameters = config.SaveToBytes();
+                Workflow.Parameters = config.SaveToBytes();
             }
         }
 
@@ -305,7 +305,7 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         public void GetReferences(TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, TaskReferences References)
         {
-            GPSTrackingConfig config = GPSTrackingConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GPSTrackingConfig config = GPSTrackingConfig.GetConfig(Workflow.Parameters);
             if (config.DeviceMarkerSettings != null)
             {
                 References.AddStep(config.DeviceMarkerSettings.GridStep);

@@ -35,7 +35,7 @@ namespace TelleRa.DotNet.Workflow
 
         public string GetConfigSummary(LibraryWorkflow Workflow)
         {
-            GetMapConfig Config = GetMapConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GetMapConfig Config = GetMapConfig.GetConfig(Workflow.Parameters);
             if (Config.CenterLatitude != null && Config.CenterLongitude != null)
             {
                 return "Get map for coordinates " + Config.CenterLatitude.ToString() + "," + Config.CenterLongitude.ToString() + " and put into step " + Utility.MakeStepName(Config.TargetMapStep);
@@ -88,7 +88,7 @@ namespace TelleRa.DotNet.Workflow
 
         public bool Configure(LibraryWorkflow Workflow, bool Validating)
         {
-            GetMapConfig Config = GetMapConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GetMapConfig Config = GetMapConfig.GetConfig(Workflow.Parameters);
 
             // The stored customer key follows the current license: it is rewritten only when it
             // differs, so an unchanged key leaves Parameters untouched.
@@ -159,7 +159,7 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         public void AutoCorrect(ChangeType Change, TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, object Source, object Target)
         {
-            GetMapConfig Config = GetMapConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GetMapConfig Config = GetMapConfig.GetConfig(Workflow.Parameters);
             if (Change == ChangeType.StepRenamed)
             {
                 if (Config.CenterLatitude != null && Config.CenterLatitude is string && Utility.IsStep(Config.CenterLatitude.ToString()) == true)
@@ -208,7 +208,7 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         public void GetReferences(TelleRa.DotNet.Authoring.LibraryWorkflow Workflow, TaskReferences References)
         {
-            GetMapConfig Config = GetMapConfig.GetConfig(((LibraryWorkflow)Workflow).Parameters);
+            GetMapConfig Config = GetMapConfig.GetConfig(Workflow.Parameters);
             if (Config.CenterLatitude != null && Config.CenterLatitude is string && Utility.IsStep(Config.CenterLatitude.ToString()) == true)
             {
                 References.AddStep(Config.CenterLatitude.ToString());
@@ -249,8 +249,8 @@ namespace TelleRa.DotNet.Workflow
 
         public bool CompareTo(TelleRa.DotNet.Authoring.LibraryWorkflow WorkflowLine1, TelleRa.DotNet.Authoring.LibraryWorkflow WorkflowLine2)
         {
-            GetMapConfig Config1 = GetMapConfig.GetConfig(((LibraryWorkflow)WorkflowLine1).Parameters);
-            GetMapConfig Config2 = GetMapConfig.GetConfig(((LibraryWorkflow)WorkflowLine2).Parameters);
+            GetMapConfig Config1 = GetMapConfig.GetConfig(WorkflowLine1.Parameters);
+            GetMapConfig Config2 = GetMapConfig.GetConfig(WorkflowLine2.Parameters);
 
             // Two steps are equal only when every stored setting matches; object.Equals is used
             // for the coordinates because they are typed as object and may be boxed values.
