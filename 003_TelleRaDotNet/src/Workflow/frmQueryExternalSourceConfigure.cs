@@ -65,18 +65,18 @@ namespace TelleRa.DotNet.Workflow
 			{
 				// Return types 0, 1 and 2 must match the branches in the Load handler, which
 				// treats any other value as 0.
-				config.ReturnType = 0;
+				config.ReturnType = ReturnType.None;
 				config.StepNames = new List<string>();
 			}
 			else if(rdoOneRecord.Checked)
 			{
-				config.ReturnType = (ReturnType)1;
+				config.ReturnType = ReturnType.SingleRecord;
 				if(cmbStep.StepName == null) throw new Exception("Please choose the step to put the returned value into.");
 				config.StepNames = new List<string>(new string[] { cmbStep.StepName });
 			}
 			else if(rdoManyRecords.Checked)
 			{
-				config.ReturnType = (ReturnType)2;
+				config.ReturnType = ReturnType.MultipleRecords;
 				List<string> stepNames = new List<string>();
 				for(int i = 0, iMax = gridSteps.TotalRows; i < iMax; i++)
 				{
@@ -136,7 +136,7 @@ namespace TelleRa.DotNet.Workflow
 			gridSteps.TotalRows = 1;
 
 			//*** Map parameter data onto controls ***
-			if(config.ReturnType == (ReturnType)2)
+			if(config.ReturnType == ReturnType.MultipleRecords)
 			{
 				//*** Update list of record steps ***
 				rdoManyRecords.Checked = true;
@@ -150,7 +150,7 @@ namespace TelleRa.DotNet.Workflow
 				foreach(string stepName in stepNames) colValues.Add(new object[] { null, Utility.MakeStepName(stepName) });
 				gridSteps.ChangeData(colValues);
 			}
-			else if(config.ReturnType == (ReturnType)1)
+			else if(config.ReturnType == ReturnType.SingleRecord)
 			{
 				//*** Update choice field ***
 				rdoOneRecord.Checked = true;
