@@ -197,7 +197,7 @@ namespace TelleRa.DotNet.Workflow
 				// Scheduled-project workflows get their connection rebuilt with the final flag set
 				// to false, and the rewritten config is saved back to the workflow while
 				// validating.
-				if ((int)Workflow.WorkflowType == (int)WorkflowEventType.Procedure_ScheduledProject && config.ExternalConnection.UseDirect)
+				if (Workflow.WorkflowType == WorkflowEventType.Procedure_ScheduledProject && config.ExternalConnection.UseDirect)
 				{
 					config.ExternalConnection = new ExternalDBConnectionInfo(config.ExternalConnection.Type, config.ExternalConnection.ServerName, config.ExternalConnection.DatabaseName, config.ExternalConnection.ServerLogin, config.ExternalConnection.ServerPassword,
 						config.ExternalConnection.UseWindowsAuthentication, config.ExternalConnection.UseODBC, false)
