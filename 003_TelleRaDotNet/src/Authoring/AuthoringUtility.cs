@@ -2421,7 +2421,7 @@ namespace TelleRa.DotNet.Authoring
         public static TelleRa.DotNet.ScreenDesign.GridStyle EnsureGridStyleCompatible(DotNet.ScreenDesign.GridStyle GridStyle, DotNet.AppRuntime.GridDefinition OriginalDefinition, DotNet.AppRuntime.GridDefinition NewDefinition)
         {
             // Store off old info if new definition doesn't have it.
-            Dictionary<string, TelleRa.DotNet.ScreenDesign.GridColumnStyle> HiddenItem = new Dictionary<string, TelleRa.DotNet.ScreenDesign.GridColumnStyle>();
+            Dictionary<string, TelleRa.DotNet.ScreenDesign.GridColumnStyle> OldColumnStyles = new Dictionary<string, TelleRa.DotNet.ScreenDesign.GridColumnStyle>();
             // Column styles are saved by name. With no original definition, the new names are
             // paired with the existing styles by index.
             if (OriginalDefinition != null)
@@ -2431,14 +2431,14 @@ namespace TelleRa.DotNet.Authoring
                     // Only columns that have an existing style are kept. A duplicate column name
                     // would make Add throw.
                     if (i < GridStyle.ColumnCount)
-                        HiddenItem.Add(OriginalDefinition[(int)i].ColumnName, GridStyle.GetGridColumnStyle(i));
+                        OldColumnStyles.Add(OriginalDefinition[(int)i].ColumnName, GridStyle.GetGridColumnStyle(i));
                 }
             }
             else
             {
                 for (uint i = 0; i < NewDefinition.Count; i++)
                 {
-                    HiddenItem.Add(NewDefinition[(int)i].ColumnName, GridStyle.GetGridColumnStyle(i));
+                    OldColumnStyles.Add(NewDefinition[(int)i].ColumnName, GridStyle.GetGridColumnStyle(i));
                 }
             }
 
@@ -2473,9 +2473,9 @@ namespace TelleRa.DotNet.Authoring
                 string ColumnName = NewDefinition[i].ColumnName;
                 // A column whose name is unchanged keeps its full style. Otherwise a column at the
                 // same index inherits layout settings.
-                if (HiddenItem.ContainsKey(ColumnName))
+                if (OldColumnStyles.ContainsKey(ColumnName))
                 {
-                    NewStyle.ChangeGridColumnStyle((uint)i, HiddenItem[ColumnName]);
+                    NewStyle.ChangeGridColumnStyle((uint)i, OldColumnStyles[ColumnName]);
                 }
                 else if (OriginalDefinition != null && i < OriginalDefinition.Count)
                 {
