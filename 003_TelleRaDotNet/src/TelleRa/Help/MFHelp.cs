@@ -184,18 +184,17 @@ namespace TelleRa.Help
             COPYDATASTRUCT cdata = new COPYDATASTRUCT();
             // dwData carries the size of the COPYDATASTRUCT itself, so the receiving window must
             // read it the same way rather than as a message type code.
-            cdata.dwData = (IntPtr)Marshal.SizeOf((object)cdata);
+            cdata.dwData = (IntPtr)Marshal.SizeOf(cdata);
             // cbData is the character count, which equals the byte count of the ANSI copy only
             // while every character maps to a single byte.
             cdata.cbData = (IntPtr)Message.Length;
             cdata.lpData = Marshal.StringToHGlobalAnsi(Message);
-            IntPtr cpyDataPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf((object)cdata));
-            Marshal.StructureToPtr((object)cdata, cpyDataPtr, true);
-            IntPtr to = Target;
+            IntPtr cpyDataPtr = Marshal.AllocCoTaskMem(Marshal.SizeOf(cdata));
+            Marshal.StructureToPtr(cdata, cpyDataPtr, true);
             // SendMessage blocks until the target window has handled the message, so both buffers
             // can be freed right afterwards; posting the message instead would let them be freed
             // before the target reads them.
-            RawWindows.SendMessage(to, 74U, IntPtr.Zero, cpyDataPtr);
+            RawWindows.SendMessage(Target, frmHelp.WM_COPY_DATA, IntPtr.Zero, cpyDataPtr);
             Marshal.FreeHGlobal(cdata.lpData);
             Marshal.FreeCoTaskMem(cpyDataPtr);
 
