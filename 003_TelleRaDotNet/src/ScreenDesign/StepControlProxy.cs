@@ -487,15 +487,15 @@ namespace TelleRa.DotNet.ScreenDesign
                 // Leaving Square resets the background to transparent with no blend; entering
                 // Square gives the WhiteSmoke to Silver fill. Moving between two non-Square styles
                 // keeps the colors.
-                bool changedViaBorder = this.Style == StepStyle.Square;
-                bool newised = value == StepStyle.Square;
+                bool wasSquare = this.Style == StepStyle.Square;
+                bool nowSquare = value == StepStyle.Square;
                 
-                if (changedViaBorder && !newised)
+                if (wasSquare && !nowSquare)
                 {
                     BackColor = System.Drawing.Color.Transparent;
                     BackColorBlend = System.Drawing.Color.Empty;                    
                 }
-                else if (newised && !changedViaBorder)
+                else if (nowSquare && !wasSquare)
                 {
                     BackColor = System.Drawing.Color.WhiteSmoke;
                     BackColorBlend = System.Drawing.Color.Silver;        
