@@ -56,7 +56,7 @@ namespace TelleRa.Help
                 // before being shown modally.
                 if (help.Visible)
                     help.Visible = false;
-                help.ShowDialog((IWin32Window)ParentForm);
+                help.ShowDialog(ParentForm);
             }
             else
             {
@@ -89,7 +89,7 @@ namespace TelleRa.Help
                     return;
                 // Reopens the last topic shown externally in the in-app window; a null ID here is
                 // passed on unchanged.
-                ShowHelp(lastExternalHelpID, (Form)null);
+                ShowHelp(lastExternalHelpID, null);
             }
         }
 
@@ -102,7 +102,7 @@ namespace TelleRa.Help
             {
                 if (help.Visible)
                     help.Visible = false;
-                help.ShowDialog((IWin32Window)ParentForm);
+                help.ShowDialog(ParentForm);
             }
             else
             {
@@ -123,7 +123,7 @@ namespace TelleRa.Help
             externalHelpProcess.CloseMainWindow();
             // The reference is dropped right after asking the window to close, without waiting for
             // the process to exit.
-            externalHelpProcess = (Process)null;
+            externalHelpProcess = null;
         }
         /// <summary>
         /// Address of the help web site, from the HelpSiteURL application setting; by default
@@ -213,12 +213,12 @@ namespace TelleRa.Help
                     return;
                 SettingsCollection settingsCollection = Utility.AppSettings.GetSetting<SettingsCollection>("Settings_" + MFHelp.userLogin, new SettingsCollection());
                 string key = "frmHelpEXTERNALPROCESS";
-                settingsCollection.SetSetting(key + "_Left", (object)Convert.ToInt32(strArray[2]));
-                settingsCollection.SetSetting(key + "_Top", (object)Convert.ToInt32(strArray[3]));
-                settingsCollection.SetSetting(key + "_Width", (object)Convert.ToInt32(strArray[4]));
-                settingsCollection.SetSetting(key + "_Height", (object)Convert.ToInt32(strArray[5]));
-                settingsCollection.SetSetting(key + "_State", (object)Convert.ToInt32(strArray[6]));
-                Utility.AppSettings.SetSetting("Settings_" + MFHelp.userLogin, (object)settingsCollection);
+                settingsCollection.SetSetting(key + "_Left", Convert.ToInt32(strArray[2]));
+                settingsCollection.SetSetting(key + "_Top", Convert.ToInt32(strArray[3]));
+                settingsCollection.SetSetting(key + "_Width", Convert.ToInt32(strArray[4]));
+                settingsCollection.SetSetting(key + "_Height", Convert.ToInt32(strArray[5]));
+                settingsCollection.SetSetting(key + "_State", Convert.ToInt32(strArray[6]));
+                Utility.AppSettings.SetSetting("Settings_" + MFHelp.userLogin, settingsCollection);
                 Utility.SaveAppSettings(false);
             }
             catch
@@ -230,32 +230,30 @@ namespace TelleRa.Help
         {
             try
             {
-                string str1 = "";
                 SettingsCollection settingsCollection = Utility.AppSettings.GetSetting<SettingsCollection>("Settings_" + MFHelp.userLogin, new SettingsCollection());
                 string key = "frmHelpEXTERNALPROCESS";
-                int num1 = -1;
-                int num2 = -1;
-                int num3 = -1;
-                int num4 = -1;
+                int left = -1;
+                int top = -1;
+                int width = -1;
+                int height = -1;
                 FormWindowState formWindowState = FormWindowState.Normal;
                 if (settingsCollection.HasSetting(key + "_Left"))
-                    num1 = settingsCollection.GetSetting<int>(key + "_Left", num1);
+                    left = settingsCollection.GetSetting<int>(key + "_Left", left);
                 if (settingsCollection.HasSetting(key + "_Top"))
-                    num2 = settingsCollection.GetSetting<int>(key + "_Top", num2);
+                    top = settingsCollection.GetSetting<int>(key + "_Top", top);
                 if (settingsCollection.HasSetting(key + "_Width"))
-                    num3 = settingsCollection.GetSetting<int>(key + "_Width", num3);
+                    width = settingsCollection.GetSetting<int>(key + "_Width", width);
                 if (settingsCollection.HasSetting(key + "_Height"))
-                    num4 = settingsCollection.GetSetting<int>(key + "_Height", num4);
+                    height = settingsCollection.GetSetting<int>(key + "_Height", height);
                 if (settingsCollection.HasSetting(key + "_State"))
                     formWindowState = (FormWindowState)settingsCollection.GetSetting<int>(key + "_State", (int)formWindowState);
                 // Any position value missing or negative means no saved layout, so nothing is sent
                 // and the external window opens at its default place.
-                if (num1 < 0 || num2 < 0 || (num3 < 0 || num4 < 0))
+                if (left < 0 || top < 0 || (width < 0 || height < 0))
                     return "";
                 // For example, left 100, top 50, width 800, height 600 and Normal state give
                 // "100:50:800:600:0".
-                string Expression = str1 + num1.ToString() + ":" + num2.ToString() + ":" + num3.ToString() + ":" + num4.ToString() + ":" + Convert.ToInt32((object)formWindowState).ToString();
-                return Expression;
+                return left.ToString() + ":" + top.ToString() + ":" + width.ToString() + ":" + height.ToString() + ":" + Convert.ToInt32(formWindowState).ToString();
             }
             catch
             {
