@@ -65,7 +65,7 @@ namespace TelleRa.DotNet.ScreenDesign
         {
           	// This overload passes an opt-out checkbox label, which the other ShowMessage
           	// overloads do not.
-          	Err.ShowError(mainForm, message, MessageBoxIcon.None, caption, (string)null, (TelleRa.DotNet.Database.DBConnection)null, "&Don't tell me this again");
+          	Err.ShowError(mainForm, message, MessageBoxIcon.None, caption, null, null, "&Don't tell me this again");
         }
 
         public void ShowMessage(string message)

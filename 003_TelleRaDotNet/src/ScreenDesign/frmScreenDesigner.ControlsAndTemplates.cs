@@ -149,7 +149,7 @@ namespace TelleRa.DotNet.ScreenDesign
                         if (ClientPoint.Y > screenHeight && i < lstSteps.SelectedItems.Count - 1)
                         {
                             string mesg = "Not all steps were created because they would have extended beyond the bottom of the current screen size.";
-                            Err.ShowError(this, mesg, MessageBoxIcon.Asterisk, "TelleRa", (string)null, (DBConnection)null, "&Don't tell me this again");
+                            Err.ShowError(this, mesg, MessageBoxIcon.Asterisk, "TelleRa", null, null, "&Don't tell me this again");
                             break;
                         }
                     }
