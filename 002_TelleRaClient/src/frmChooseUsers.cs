@@ -99,11 +99,11 @@ namespace TelleRa.Client
 				{
 					// With several rows selected, all of them take the inverse of the clicked
 					// row's state.
-					bool flag = (bool)this.gridUsers.GetRowDataAt(Row - 1)[1];
-					flag = !flag;
+					bool check = (bool)this.gridUsers.GetRowDataAt(Row - 1)[1];
+					check = !check;
 					foreach (int current in currentSelection)
 					{
-						this.gridUsers.ChangeCellValue(current + 1, 1, flag);
+						this.gridUsers.ChangeCellValue(current + 1, 1, check);
 					}
 					this.UpdateToDisplay();
 					// The rows are already set here, so the grid's own handling of this click is
@@ -115,11 +115,11 @@ namespace TelleRa.Client
 		private void searchBar_PerformSearch(string SearchText)
 		{
 			int totalRows = this.gridUsers.TotalRows;
-			int[] array = new int[totalRows];
-			bool[] array2 = new bool[totalRows];
+			int[] rows = new int[totalRows];
+			bool[] visible = new bool[totalRows];
 			for (int i = 0; i < totalRows; i++)
 			{
-				bool flag = true;
+				bool show = true;
 				// Null or empty search text shows every row.
 				if (SearchText != null && SearchText.Length > 0)
 				{
@@ -128,13 +128,13 @@ namespace TelleRa.Client
 					// ignoring case.
 					if (((string)rowDataAt[2]).IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) == -1 && ((string)rowDataAt[0]).IndexOf(SearchText, StringComparison.OrdinalIgnoreCase) == -1)
 					{
-						flag = false;
+						show = false;
 					}
 				}
-				array[i] = i;
-				array2[i] = flag;
+				rows[i] = i;
+				visible[i] = show;
 			}
-			this.gridUsers.SetRowVisibility(array, array2);
+			this.gridUsers.SetRowVisibility(rows, visible);
 		}
 		protected override void Dispose(bool disposing)
 		{
