@@ -82,8 +82,7 @@ namespace TelleRa.DotNet.ScreenDesign
 
 		public AttributeCollection GetAttributes()
 		{
-			AttributeCollection att = TypeDescriptor.GetAttributes (this, true);
-			return att;
+			return TypeDescriptor.GetAttributes (this, true);
 		}
 
 		/// <summary>
