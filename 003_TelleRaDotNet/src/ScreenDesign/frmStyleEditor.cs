@@ -207,7 +207,7 @@ namespace TelleRa.DotNet.ScreenDesign {
                   else if(propName == "GRIDSTYLE-DATAROWHEIGHT") {
                      // This value is held as pixels at 96 per inch and shown in inches, e.g. 24 is
                      // drawn as "0.25 in".
-                     valueToDisplay = Convert.ToDouble(((Convert.ToDouble(propValue) / 96))).ToString("0.00") + " in";
+                     valueToDisplay = (Convert.ToDouble(propValue) / 96).ToString("0.00") + " in";
                      }
                   else {
                      valueToDisplay = propValue.ToString();
