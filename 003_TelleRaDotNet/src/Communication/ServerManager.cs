@@ -160,7 +160,7 @@ namespace TelleRa.DotNet.Communication
                 // The indexer throws if the stored ID is no longer in the list, which can happen
                 // after Refresh or UnregisterServer removes that server.
                 if (this.currentServerID > -1)
-                    return (Server)this.servers[this.currentServerID];
+                    return this.servers[this.currentServerID];
                 return null;
             }
         }
@@ -173,7 +173,7 @@ namespace TelleRa.DotNet.Communication
                 // loaded environment. When the client monitor ID is not registered they return
                 // null, or a fixed version string for ClientMonitorServerVersion.
                 if (servers.ContainsKey(environmentSetup.ClientMonitor))
-                    return ((Server)servers[environmentSetup.ClientMonitor]).ClientMessageURL;
+                    return servers[environmentSetup.ClientMonitor].ClientMessageURL;
                 return null;
             }
         }
@@ -183,7 +183,7 @@ namespace TelleRa.DotNet.Communication
             get
             {
                 if (servers.ContainsKey(environmentSetup.ClientMonitor))
-                    return ((Server)servers[environmentSetup.ClientMonitor]).InternalMessageURL;
+                    return servers[environmentSetup.ClientMonitor].InternalMessageURL;
                 return null;
             }
         }
@@ -193,7 +193,7 @@ namespace TelleRa.DotNet.Communication
             get
             {
                 if (servers.ContainsKey(environmentSetup.ClientMonitor))
-                    return ((Server)servers[environmentSetup.ClientMonitor]).ServerVersion;
+                    return servers[environmentSetup.ClientMonitor].ServerVersion;
                 return "6.0.0.0";
             }
         }
@@ -241,13 +241,13 @@ namespace TelleRa.DotNet.Communication
         /// </summary>
         public Server this[int Index]
         {
-            get { return (Server)this.servers.Values[Index]; }
+            get { return this.servers.Values[Index]; }
         }
 
         public Server GetByServerID(long ServerID)
         {
             if (this.servers.ContainsKey(ServerID))
-                return (Server)this.servers[ServerID];
+                return this.servers[ServerID];
             return null;
         }
         

@@ -39,14 +39,14 @@ namespace TelleRa.DotNet.Communication
 
             public System.Collections.Generic.IEnumerator<string> GetEnumerator()
             {
-                return (IEnumerator<string>)list.GetEnumerator();
+                return list.GetEnumerator();
             }
 
             #region IEnumerable Members
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
             {
-                return (System.Collections.IEnumerator)list.GetEnumerator();
+                return list.GetEnumerator();
             }
 
             #endregion

@@ -125,7 +125,7 @@ namespace TelleRa.DotNet.Communication
 
             if (serverId < 0)
             {
-                serverId = (long)DBConnection.Insert("MF_SERVER", vals);
+                serverId = DBConnection.Insert("MF_SERVER", vals);
             }
             else
             {
