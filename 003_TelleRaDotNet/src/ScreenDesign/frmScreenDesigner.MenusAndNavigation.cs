@@ -74,15 +74,15 @@ namespace TelleRa.DotNet.ScreenDesign
                     {
                         if (key == "cmdNoResize")
                         {
-                            c.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left);
+                            c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
                         }
                         else if (key == "cmdResizeWidth")
                         {
-                            c.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+                            c.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
                         }
                         else if (key == "cmdRightJustify")
                         {
-                            c.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Right);
+                            c.Anchor = AnchorStyles.Top | AnchorStyles.Right;
                         }
                     }
                     // The grid is refreshed only when visible so the Anchor values it shows are
@@ -133,7 +133,7 @@ namespace TelleRa.DotNet.ScreenDesign
                         if (frm.ShowDialog(this) == DialogResult.OK)
                         {
                             layoutNavigator.Bind(layoutNavigator.CurrentLayoutCollection, task, -1);
-                            layoutNavigator.CurrentLayout = layoutNavigator.CurrentLayoutCollection[(uint)(layoutNavigator.CurrentLayoutCollection.Count - 1)];
+                            layoutNavigator.CurrentLayout = layoutNavigator.CurrentLayoutCollection[layoutNavigator.CurrentLayoutCollection.Count - 1];
                         }
                     }
                     break;

@@ -63,7 +63,7 @@ namespace TelleRa.DotNet.ScreenDesign
 				// default, so renaming it leaves the theme's own default untouched.
 				if(rv.Count == 0)
 				{
-					StyleInfo tmp = thm.GetDefaultStyleForControl(ctl[0]).Clone() as StyleInfo;
+					StyleInfo tmp = thm.GetDefaultStyleForControl(ctl[0]).Clone();
 					tmp.Name = "(Theme Default)";
 					rv.Add(tmp);
 				}
