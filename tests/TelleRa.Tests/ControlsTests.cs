@@ -44,6 +44,28 @@ namespace TelleRa.Tests
 			}
 		}
 
+		[Fact]
+		public void ChoiceFromAGridDropDownIsTakenAndEscapeLeavesIt()
+		{
+			GeneralDesktopList grid = new GeneralDesktopList();
+			grid.ColumnSetup = new InfoGridColumns("AQMAAAAQAAAABAEFTG9naW5gAAAAAAABABUAAAAEAQpOZXcgQ29sdW1uGAAAAAEAAQEUAAAABAEJVXNlciBOYW1lYAAAAAEAAQA=");
+			GridComboColumnEditor<int> editor = new GridComboColumnEditor<int>(false, new List<TelleRa.DotNet.ListEntry<int>> { new TelleRa.DotNet.ListEntry<int>("Ten", 10), new TelleRa.DotNet.ListEntry<int>("Twenty", 20) }, true);
+			grid.AddEditor(2, editor);
+			using (Form form = Host(grid, new Size(300, 200)))
+			{
+				grid.ChangeData(new List<object[]> { new object[] { "a", false, 10 } });
+				// A click on an entry takes it, and the drop-down's closing ends nothing more (under
+				// Mono each Close inside Closing raised Closing again, without end).
+				grid.BeginEdit(1, 2);
+				Assert.True(editor.AcceptValue(20));
+				Assert.Equal(20, grid.GetRowDataAt(0)[2]);
+				grid.BeginEdit(1, 2);
+				editor.CancelEdit();
+				Assert.Equal(20, grid.GetRowDataAt(0)[2]);
+				Assert.False(grid.IsEditing);
+			}
+		}
+
 		/// <summary>
 		/// A window with its own shortcut keys, as frmHelp takes F5 and Escape.
 		/// </summary>

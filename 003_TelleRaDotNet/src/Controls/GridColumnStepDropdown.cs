@@ -114,14 +114,15 @@ namespace TelleRa.DotNet.Controls
         }
         private void dropDown_Closing(object sender, ToolStripDropDownClosingEventArgs e)
         {
-            // The CurrentGrid check skips committing when the close follows an accept or cancel
-            // that already ended the edit.
+            // The CurrentGrid check skips committing and cancelling when the close follows an
+            // accept or cancel that already ended the edit (under Mono each Close inside Closing
+            // raises Closing once more).
             if (CurrentGrid != null && content.CustomValueChanged)
             {
                 AcceptValue(content.textBox.Text);
                 return;
             }
-            CancelEdit();
+            if (CurrentGrid != null) CancelEdit();
         }
         public override void ShowEditor(IEditableGrid ParentGrid, Rectangle CellBounds, int Row, int Column)
         {

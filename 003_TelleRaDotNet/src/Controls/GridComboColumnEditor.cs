@@ -118,10 +118,11 @@ namespace TelleRa.DotNet.Controls
 		private void dropDown_Closing(object sender, ToolStripDropDownClosingEventArgs e)
 		{
 			// CurrentGrid is checked because AcceptValue and CancelEdit close the drop-down again,
-			// which raises Closing a second time after the edit has already ended.
+			// which raises Closing a second time after the edit has already ended; that Closing
+			// does nothing, as under Mono each Close inside Closing raises Closing once more.
 			if (this.CurrentGrid != null && this.content.CustomValueChanged)
 				AcceptValue(this.content.textBox.Text);
-			else
+			else if (this.CurrentGrid != null)
 				CancelEdit();
 		}
 
