@@ -46,9 +46,7 @@ namespace TelleRa.DotNet.Controls
                 // When direct connections are disallowed, a copy with the direct flag cleared
                 // replaces the assigned object, so the caller's object keeps its own flag.
                 if (!showDirect && conn != null && conn.UseDirect)
-                    conn = new ExternalDBConnectionInfo(conn.Type, conn.ServerName, conn.DatabaseName,
-                        conn.ServerLogin, conn.ServerPassword, conn.UseWindowsAuthentication, conn.UseODBC, false)
-                        { CustomConnectionString = conn.CustomConnectionString };
+                    conn = conn.WithoutDirect();
 
                 if (conn == null || conn.IsMissingData)
                 {
@@ -129,9 +127,7 @@ namespace TelleRa.DotNet.Controls
                 // a connection that is already set. The label stays valid because the summary
                 // never shows the direct flag.
                 if (conn != null && !showDirect && conn.UseDirect)
-                    conn = new ExternalDBConnectionInfo(conn.Type, conn.ServerName, conn.DatabaseName,
-                        conn.ServerLogin, conn.ServerPassword, conn.UseWindowsAuthentication, conn.UseODBC, false)
-                        { CustomConnectionString = conn.CustomConnectionString };
+                    conn = conn.WithoutDirect();
             }
         }
 

@@ -199,9 +199,7 @@ namespace TelleRa.DotNet.Workflow
 				// validating.
 				if (Workflow.WorkflowType == WorkflowEventType.Procedure_ScheduledProject && config.ExternalConnection.UseDirect)
 				{
-					config.ExternalConnection = new ExternalDBConnectionInfo(config.ExternalConnection.Type, config.ExternalConnection.ServerName, config.ExternalConnection.DatabaseName, config.ExternalConnection.ServerLogin, config.ExternalConnection.ServerPassword,
-						config.ExternalConnection.UseWindowsAuthentication, config.ExternalConnection.UseODBC, false)
-						{ CustomConnectionString = config.ExternalConnection.CustomConnectionString };
+					config.ExternalConnection = config.ExternalConnection.WithoutDirect();
 					Workflow.Parameters = config.SaveToBytes();
 				}
 

@@ -161,8 +161,7 @@ namespace TelleRa.DotNet.Workflow
                     {
                         // The connection is rebuilt with the last flag false rather than edited in
                         // place; the parameters are saved again so the cleared flag persists.
-                        config.ExternalConnection = new ExternalDBConnectionInfo(config.ExternalConnection.Type, config.ExternalConnection.ServerName, config.ExternalConnection.DatabaseName, config.ExternalConnection.ServerLogin, config.ExternalConnection.ServerPassword, config.ExternalConnection.UseWindowsAuthentication, config.ExternalConnection.UseODBC, false)
-                            { CustomConnectionString = config.ExternalConnection.CustomConnectionString };
+                        config.ExternalConnection = config.ExternalConnection.WithoutDirect();
                         Workflow.Parameters = config.SaveToBytes();
                     }
 

@@ -78,7 +78,7 @@ namespace TelleRa.DotNet.Database
           /// The device connects to the database itself rather than through the server.
           /// </summary>
           public bool UseDirect { get { return useDirect; } }
-          public string CustomConnectionString { get { return customConnectionString; } set { customConnectionString = value ?? ""; } }
+          public string CustomConnectionString { get { return customConnectionString; } }
 
           /// <summary>
           /// "Custom connection", or the type with the server (or database) it connects to.
@@ -199,6 +199,17 @@ namespace TelleRa.DotNet.Database
                using (DbDataReader reader = (DbDataReader)catalog.Invoke(command, new object[] { arguments, Enum.Parse(catalog.GetParameters()[1].ParameterType, "SQLTABLES") }))
                     schema.Load(reader, LoadOption.OverwriteChanges, CollectionName);
                return schema.Tables[0];
+          }
+
+          /// <summary>
+          /// A copy with the direct flag cleared, so it connects through the server; all else,
+          /// the custom connection string too, is kept.
+          /// </summary>
+          public ExternalDBConnectionInfo WithoutDirect()
+          {
+               ExternalDBConnectionInfo copy = new ExternalDBConnectionInfo(type, serverName, databaseName, serverLogin, serverPassword, useWindowsAuthentication, useODBC, false);
+               copy.customConnectionString = customConnectionString;
+               return copy;
           }
 
           /// <summary>
