@@ -16,6 +16,10 @@ namespace TelleRa.DotNet.Controls {
 
         public StepPickerListBox() {
             DrawMode = DrawMode.OwnerDrawFixed;
+            MeasureItemHeight();
+        }
+
+        private void MeasureItemHeight() {
             using (Graphics g = CreateGraphics()) {
                 itemHeight = Convert.ToInt32(Math.Ceiling((g.MeasureString("X_j", Font).Height)));
             }
@@ -35,9 +39,7 @@ namespace TelleRa.DotNet.Controls {
 
         protected override void OnFontChanged(EventArgs e) {
             base.OnFontChanged(e);
-            using (Graphics g = CreateGraphics()) {
-                itemHeight = Convert.ToInt32(Math.Ceiling((g.MeasureString("X_j", Font).Height)));
-            }
+            MeasureItemHeight();
             RecreateHandle();
         }
 
