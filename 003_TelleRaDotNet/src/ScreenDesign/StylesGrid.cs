@@ -243,6 +243,7 @@ namespace TelleRa.DotNet.ScreenDesign
             if (disposing && this.context != null)
             {
                 this.context.ItemClicked -= new ToolStripItemClickedEventHandler(context_ItemClicked);
+                this.context.Items.Clear();
                 this.context.Dispose();
                 this.context = null;
             }
@@ -250,18 +251,11 @@ namespace TelleRa.DotNet.ScreenDesign
         }
 
         /// <summary>
-        /// The menu handler is detached and the menu disposed, and references to the theme and set
-        /// type are released.
+        /// References to the theme and set type are released; the base then detaches the menu
+        /// handler and disposes the menu.
         /// </summary>
         void IDisposable.Dispose()
         {
-            if (this.context != null)
-            {
-                this.context.ItemClicked -= new ToolStripItemClickedEventHandler(context_ItemClicked);
-                this.context.Items.Clear();
-                this.context.Dispose();
-                this.context = null;
-            }
             this.parentTheme = null;
             this.currentSetType = null;
             this.TotalRows = 0;
