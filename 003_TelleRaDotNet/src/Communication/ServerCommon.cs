@@ -547,17 +547,8 @@ namespace TelleRa.DotNet.Communication
 
                 
                     string docPath = MFUtility.DocumentsPath;
-                    try
-                    {
-                        //try to set directory permissions using the impersonated user, this will work on computers that do not have the replace process token permission (WindowsXP/2000/2003/Vista/Workstation)                   
-                        SetDirectoryPermissions(docPath, currUser);
-                    }
-                    catch
-                    {
-                        // Falls back to granting Everyone full control when granting the process
-                        // account fails.
-                        SetDirectoryPermissions(docPath, "Everyone");  //try really hard to make the directories valid
-                    }
+                    //try to set directory permissions using the impersonated user, this will work on computers that do not have the replace process token permission (WindowsXP/2000/2003/Vista/Workstation)                   
+                    SetDirectoryPermissions(docPath, currUser);
 
                     
                    
@@ -659,15 +650,8 @@ namespace TelleRa.DotNet.Communication
 
             if (SetPermissions)
             {
-                try
-                {
-                    //try to set directory permissions using the impersonated user, this will work on computers that do not have the replace process token permission (WindowsXP/2000/2003/Vista/Workstation)                   
-                    SetDirectoryPermissions(Directory, IISUser);
-                }
-                catch
-                {
-                    SetDirectoryPermissions(Directory, "Everyone");  //try really hard to make the directories valid
-                }
+                //try to set directory permissions using the impersonated user, this will work on computers that do not have the replace process token permission (WindowsXP/2000/2003/Vista/Workstation)                   
+                SetDirectoryPermissions(Directory, IISUser);
             }
             //make sure we can create a file and read a file in the Directory
             string tempFileName = Directory + "\\" + Guid.NewGuid() + ".tmp";
@@ -844,18 +828,20 @@ namespace TelleRa.DotNet.Communication
                     MFDotNetDatabase.DBConnection dbConn = Connection == null || !Connection.Connected ? (reconnect ? dbConnection : DBConnection) : Connection;
                     if (dbConn != null)
                     {
+                        long ret;
                         lock (dbConn)
                         {
-                            long ret = dbConn.LogMessage(Message, Source, Severity, SessionID == null ? "" : SessionID, UserID);
-                            // Only errors that reach the database are counted as recent errors.
-                            // Errors that fall through to the file or the event log are not
-                            // counted.
-                            if (Severity == MFDatabase.MessageSeverity.Error)
-                            {
-                                AddRecentError();
-                            }
-                            return ret;
+                            ret = dbConn.LogMessage(Message, Source, Severity, SessionID == null ? "" : SessionID, UserID);
                         }
+                        // Only errors that reach the database are counted as recent errors.
+                        // Errors that fall through to the file or the event log are not
+                        // counted. The count is kept outside the connection lock, as ErrorList
+                        // takes errorLock before the connection.
+                        if (Severity == MFDatabase.MessageSeverity.Error)
+                        {
+                            AddRecentError();
+                        }
+                        return ret;
                     }
                 }
             }
@@ -1256,10 +1242,9 @@ namespace TelleRa.DotNet.Communication
                         if (recentErrors == null)
                         {
                             recentErrors = new List<DateTime>();
-                            // The database lock is taken inside errorLock. Code that holds the
-                            // connection lock and then logs an error reaches AddRecentError, which
-                            // takes errorLock second, so the two paths take the locks in opposite
-                            // orders.
+                            // The database lock is taken inside errorLock; LogMessage counts an
+                            // error only after releasing the connection, so no path takes the two
+                            // the other way round.
                             lock (DBConnection)
                             {
                                 DateTime now = DateTime.Now;
