@@ -292,6 +292,23 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void RetiredCompleteOperationValidatedStillSavesTheApp()
+		{
+			List<string> messages = new List<string>();
+			LibraryTask app = CreateApp("Order", "*TSK", AppOperation(AppOperationType.CompleteApp, "", null, null));
+			using (TaskDesigner designer = new TaskDesigner(app, new WorkflowDesignTimeEngine(connection.LicenseInfo, ref messages)))
+				Assert.Empty(designer.ValidateTask());
+			app.Save();
+			using (frmRunApp form = new frmRunApp(connection, Deploy(app), "Order"))
+			{
+				form.Show();
+				Host(form).SetStepValue(Session(form), "Customer", "Ann");
+				Host(form).ButtonClick(Session(form), "Go");
+			}
+			Assert.Equal(1, connection.ExecuteReader("SELECT ID FROM MF_RESULTSET", null).GetAsRecords().RecordCount);
+		}
+
+		[Fact]
 		public void AppStartsAChildThatReturnsItsResultsAndResumesIt()
 		{
 			long order = CreateDeployedApp("*TSK", AppOperation(AppOperationType.ChangeName, "Order {S:Quantity}", null, null),

@@ -282,8 +282,8 @@ namespace TelleRa.DotNet.Workflow
         }
 
         /// <summary>
-        /// Both retired types map to DeleteCurrentInstance. The new function's parameters start
-        /// from a default config, built from null.
+        /// The retired types map to DeleteCurrentInstance and CompleteCurrentInstance. The new
+        /// function's parameters start from a default config, built from null.
         /// </summary>
         public void ConvertToSystemOperation(AppOperationConfig Config, LibraryWorkflow Workflow)
         {
@@ -291,7 +291,7 @@ namespace TelleRa.DotNet.Workflow
             if (Config.OperationType == AppOperationType.DeleteAppImmediately)
                 Config2.OperationType = SystemOperationType.DeleteCurrentInstance;
             else if (Config.OperationType == AppOperationType.CompleteApp)
-                Config2.OperationType = SystemOperationType.DeleteCurrentInstance;
+                Config2.OperationType = SystemOperationType.CompleteCurrentInstance;
 
             functionSystemOperation Function=new functionSystemOperation();
             // FunctionID changes before Parameters, so the line ends up owned by the system

@@ -247,6 +247,8 @@ namespace TelleRa.DotNet.AppRuntime
 		{
 			if (Operation == SystemOperationType.DeleteCurrentInstance)
 				CloseApp(App.SessionID);
+			else if (Operation == SystemOperationType.CompleteCurrentInstance)
+				SaveAndCloseApp(App.SessionID);
 			else if ((Operation == SystemOperationType.Logoff || Operation == SystemOperationType.Exit) && notificationHost != null)
 				notificationHost.ClientExited();
 			else if (Operation == SystemOperationType.CompactDatabase)

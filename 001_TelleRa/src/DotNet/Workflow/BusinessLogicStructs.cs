@@ -288,6 +288,11 @@ namespace TelleRa.DotNet.Workflow
         /// </summary>
         [global::System.ComponentModel.Description("Delete the current app instance")]
         DeleteCurrentInstance,
+        /// <summary>
+        /// Save the current app instance as complete and close it
+        /// </summary>
+        [global::System.ComponentModel.Description("Complete the current app instance")]
+        CompleteCurrentInstance,
     }
     /// <summary>
     /// Types of events that can trigger an workflow
