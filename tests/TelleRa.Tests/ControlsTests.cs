@@ -417,6 +417,20 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void ErrorOfAButtonsClickHandlerIsNotHidden()
+		{
+			MFButton button = new MFButton();
+			button.Click += delegate { throw new InvalidOperationException("Refused"); };
+			using (Form form = Host(button, new Size(100, 40)))
+			{
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(button, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+				Assert.Equal("Refused", Assert.Throws<TargetInvocationException>(() => MouseUp(button, new Point(5, 5))).InnerException.Message);
+				Assert.Throws<InvalidOperationException>(() => button.PerformClick());
+			}
+		}
+
+		[Fact]
 		public void TabSelectingIsRaised()
 		{
 			FlatTabs tabs = new FlatTabs();

@@ -176,18 +176,11 @@ namespace TelleRa.DotNet.Controls
             this.Invalidate();
 
             // State is reset and a repaint queued before the click handler runs, so the button
-            // does not stay drawn as pressed if the handler opens a modal dialog or throws.
+            // does not stay drawn as pressed if the handler opens a modal dialog or throws; an
+            // exception from a Click handler goes on to the message loop.
             if (click)
             {
-                // Any exception thrown by a Click handler is swallowed here, so a failing handler
-                // never reaches the message loop.
-                try
-                {
-                    OnClick(new EventArgs());
-                }
-                catch
-                {
-                }
+                OnClick(new EventArgs());
             }
         }
 
@@ -206,13 +199,7 @@ namespace TelleRa.DotNet.Controls
 
         public void PerformClick()
         {
-            try
-            {
-                OnClick(new EventArgs());
-            }
-            catch
-            {
-            }
+            OnClick(new EventArgs());
         }
 
         [Browsable(true), Description("The image to display when the user isn't hovering or pressing the button.")]
