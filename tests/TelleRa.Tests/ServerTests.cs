@@ -166,6 +166,48 @@ namespace TelleRa.Tests
 			Assert.Null(unhandled);
 		}
 
+		/// <summary>
+		/// Lets the window run until the condition holds or five seconds pass.
+		/// </summary>
+		private static bool WaitFor(Func<bool> Condition)
+		{
+			for (int i = 0; i < 100 && !Condition(); i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(50);
+			}
+			return Condition();
+		}
+
+		[Fact]
+		public void MonitorBoundAgainShowsItsChannelsAndFreezes()
+		{
+			// Registered, as the servers listed in the program are.
+			Server server = StartStandIn();
+			server = MFSerializer.Deserialize<Server>((byte[])server.SendServerRequest(RequestType.CommonRegisterServer, MFSerializer.Serialize(server)));
+			using (Form window = new Form())
+			using (TelleRa.DotNet.ServerMonitoring.ServerMonitor monitor = new TelleRa.DotNet.ServerMonitoring.ServerMonitor())
+			{
+				monitor.Dock = DockStyle.Fill;
+				window.Controls.Add(monitor);
+				window.Show();
+				GeneralDesktopList channels = (GeneralDesktopList)monitor.Controls.Find("gridChannels", true)[0];
+				ToggleButton freeze = (ToggleButton)monitor.Controls.Find("btnFreeze", true)[0];
+				monitor.Bind(server);
+				Assert.True(WaitFor(() => channels.TotalRows > 0));
+				monitor.Unbind();
+				Assert.Equal(0, channels.TotalRows);
+				monitor.Bind(server);
+				Assert.True(WaitFor(() => channels.TotalRows > 0));
+
+				monitor.FreezeMonitoring();
+				Assert.True(freeze.Checked);
+				monitor.UnfreezeMonitoring();
+				Assert.False(freeze.Checked);
+				monitor.Unbind();
+			}
+		}
+
 		[Fact]
 		public void MonitorStateSerializedAndMerged()
 		{

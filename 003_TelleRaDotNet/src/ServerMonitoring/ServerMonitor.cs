@@ -270,7 +270,9 @@ namespace TelleRa.DotNet.ServerMonitoring
 
                 catch (ThreadAbortException)
                 {
-                    monitorThread = null;
+                    // A monitor started since the abort keeps its own thread.
+                    if (monitorThread == Thread.CurrentThread)
+                        monitorThread = null;
                     return;
                 }
 
@@ -567,6 +569,7 @@ namespace TelleRa.DotNet.ServerMonitoring
                 if (currentState == null)
                 {
                     gridChannels.ChangeData(null);
+                    gridChannels.Tag = null;
 
                     return;
                 }
@@ -694,7 +697,9 @@ namespace TelleRa.DotNet.ServerMonitoring
                 lock (currentStateLock)
                 {
                     // The server time and channel state are read under one lock so the age shown
-                    // matches the same snapshot.
+                    // matches the same snapshot; a cleared state leaves the cell empty.
+                    if (currentState == null)
+                        return true;
                     ServerTime = currentState.ServerDate;
 
                     if (ChannelType == "S")
@@ -978,21 +983,21 @@ namespace TelleRa.DotNet.ServerMonitoring
         #region Monitoring A Still Server
 
         /// <summary>
-        /// Check the freeze button, which pauses monitoring.
+        /// Uncheck the freeze button, which resumes monitoring.
         /// </summary>
         public void UnfreezeMonitoring()
         {
-            if (!btnFreeze.Checked)
-                btnFreeze.Checked = true;
+            if (btnFreeze.Checked)
+                btnFreeze.Checked = false;
         }
 
         /// <summary>
-        /// Uncheck the freeze button, which resumes monitoring.
+        /// Check the freeze button, which pauses monitoring.
         /// </summary>
         public void FreezeMonitoring()
         {
-            if (btnFreeze.Checked)
-                btnFreeze.Checked = false;
+            if (!btnFreeze.Checked)
+                btnFreeze.Checked = true;
         }
 
         /// <summary>
