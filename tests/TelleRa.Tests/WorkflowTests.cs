@@ -226,6 +226,25 @@ namespace TelleRa.Tests
 		}
 
 		[Fact]
+		public void QueryOnTheAppsOwnConnectionFollowsARenamedStep()
+		{
+			// Saved without an outside connection, which leaves it null.
+			QueryExternalSourceConfig query = QueryExternalSourceConfig.GetConfig(null);
+			query.SQLStatement = "SELECT NAME FROM ITEMS WHERE ID={S:Amount}";
+			query.StepNames.Add("Result");
+			LibraryWorkflow line = task.Workflow.Insert(0, "{243C698E-BCC1-441f-A11B-315B7148F6AF}", WorkflowEventType.AfterStepValueChange, query.SaveToBytes());
+			functionQueryExternalSource function = new functionQueryExternalSource();
+
+			using (TaskReferences references = new TaskReferences(task))
+			{
+				function.GetReferences(line, references);
+				Assert.Equal(new List<string> { "Amount", "Result" }, references.GetStepsReferenced());
+			}
+			function.AutoCorrect(ChangeType.StepRenamed, line, "Amount", "Total");
+			Assert.Equal("SELECT NAME FROM ITEMS WHERE ID={S:Total}", QueryExternalSourceConfig.GetConfig(line.Parameters).SQLStatement);
+		}
+
+		[Fact]
 		public void AdvancedPackFunctionsAreAbsentWhenUnlicensed()
 		{
 			Assert.True(engine.HasFunctionID("*CMT"));

@@ -243,7 +243,8 @@ namespace TelleRa.DotNet.Workflow
 				config.StepNames = tempList;
 
 				ExternalDBConnectionInfo connection = config.ExternalConnection;
-				connection.ReplaceStepReferences(Source.ToString(), Target.ToString());
+				if (connection != null)
+					connection.ReplaceStepReferences(Source.ToString(), Target.ToString());
 				config.ExternalConnection = connection;
 
 				Workflow.Parameters = config.SaveToBytes();
@@ -261,9 +262,8 @@ namespace TelleRa.DotNet.Workflow
 			QueryExternalSourceConfig config = QueryExternalSourceConfig.GetConfig(Workflow.Parameters);
 			References.AddSteps(Utility.GetStepReferences(config.SQLStatement));
 			References.AddSteps(config.StepNames.ToArray());
-			// This dereferences ExternalConnection without a null check, unlike Configure's
-			// validation path.
-			References.AddSteps(config.ExternalConnection.GetStepReferences().ToArray());
+			if (config.ExternalConnection != null)
+				References.AddSteps(config.ExternalConnection.GetStepReferences().ToArray());
 		}
 		public Bitmap GetConfigDialogSnapshot(LibraryWorkflow Workflow)
 		{
