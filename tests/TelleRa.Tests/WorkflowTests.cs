@@ -232,8 +232,8 @@ namespace TelleRa.Tests
 			QueryExternalSourceConfig query = QueryExternalSourceConfig.GetConfig(null);
 			query.SQLStatement = "SELECT NAME FROM ITEMS WHERE ID={S:Amount}";
 			query.StepNames.Add("Result");
-			LibraryWorkflow line = task.Workflow.Insert(0, "{243C698E-BCC1-441f-A11B-315B7148F6AF}", WorkflowEventType.AfterStepValueChange, query.SaveToBytes());
 			functionQueryExternalSource function = new functionQueryExternalSource();
+			LibraryWorkflow line = task.Workflow.Insert(0, function.UniqueID, WorkflowEventType.AfterStepValueChange, query.SaveToBytes());
 
 			using (TaskReferences references = new TaskReferences(task))
 			{
